@@ -1,0 +1,9 @@
+using UnityEngine;
+using Flow;
+
+/// <summary>
+/// Has no members, so attaching it to an object adds no behaviour.
+/// </summary>
+public class EventExport : MonoBehaviour
+{
+}
