@@ -278,14 +278,14 @@ namespace Accessibility
                 AccessibilityUtils.EnableLogs(true);
 
                 Loc.Init();
-                AccessibilityConfig config = new AccessibilityConfig();
+                AccessibilityConfig config = AccessibilityConfig.Load(PIALog.Folder);
                 PIALog.Info("Config loaded. Building screen-reader backend chain...");
 
                 // Backend priority: NVDA, then Tolk, then SAPI5, then log-only null.
                 IScreenReaderBackend[] backends = new IScreenReaderBackend[]
                 {
                     new NvdaBackend(),
-                    new TolkBackend(handOffToExternalReader: true),
+                    new TolkBackend(trySapi: false),
                     new SapiBackend(),
                     new NullBackend(),
                 };
@@ -404,7 +404,7 @@ namespace Accessibility
                 new GenericButtonBinder("MerchandiseScreen", "Merchandise"),
 
                 // Multiplayer chat overlay
-                new GenericButtonBinder("CChatOverlay", "Multiplayer Chat", isOverlay: true),
+                new GenericButtonBinder("CChatOverlay", "Multiplayer Chat", asOverlay: true),
 
                 // Confirm / picker overlays
                 new GenericButtonBinder("CConfirmImageOverlay", "Confirmation"),

@@ -42,5 +42,21 @@ namespace PlagueIncAccess.Config
         // the user has explicitly overridden are stored; missing keys
         // use InputActions.Defaults.
         public Dictionary<string, int> KeyBindings { get; set; } = new Dictionary<string, int>();
+
+        /// <summary>
+        /// Reads config.json from the given folder; a missing or unreadable file gives the
+        /// defaults, and keys it leaves out keep theirs.
+        /// </summary>
+        public static AccessibilityConfig Load(string folder)
+        {
+            string path = System.IO.Path.Combine(folder ?? System.IO.Directory.GetCurrentDirectory(), "config.json");
+            try
+            {
+                if (System.IO.File.Exists(path))
+                    return System.Text.Json.JsonSerializer.Deserialize<AccessibilityConfig>(System.IO.File.ReadAllText(path)) ?? new AccessibilityConfig();
+            }
+            catch (System.Exception ex) { PlagueIncAccess.PIALog.Error("config.json", ex); }
+            return new AccessibilityConfig();
+        }
     }
 }

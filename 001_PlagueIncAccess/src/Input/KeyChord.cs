@@ -17,6 +17,9 @@ public readonly struct KeyChord : System.IEquatable<KeyChord>
         Alt = alt;
     }
 
+    public KeyChord(UnityEngine.KeyCode keyCode, bool shift = false, bool control = false, bool alt = false)
+        : this((int)keyCode, shift, control, alt) { }
+
     public bool Equals(KeyChord o) => KeyCode == o.KeyCode && Shift == o.Shift && Ctrl == o.Ctrl && Alt == o.Alt;
     public override bool Equals(object obj) => obj is KeyChord c && Equals(c);
     /// <summary>

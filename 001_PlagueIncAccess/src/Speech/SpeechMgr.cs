@@ -12,7 +12,7 @@ namespace PlagueIncAccess.Speech
     /// </summary>
     public sealed class SpeechMgr : IDisposable
     {
-        private readonly ScreenReader.ScreenReader _reader;
+        private readonly PlagueIncAccess.ScreenReader.ScreenReader _reader;
         private readonly LinkedList<QueuedSpeech>[] _queues;
         private readonly Thread _worker;
         private volatile bool _running;
@@ -29,7 +29,7 @@ namespace PlagueIncAccess.Speech
         // long is dropped instead of spoken.
         public TimeSpan AmbientStaleAfter { get; set; } = TimeSpan.FromMilliseconds(1500);
 
-        public SpeechMgr(ScreenReader.ScreenReader reader)
+        public SpeechMgr(PlagueIncAccess.ScreenReader.ScreenReader reader)
         {
             _reader = reader ?? throw new ArgumentNullException(nameof(reader));
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using Accessibility;
-using PlagueIncAccess.Interface;
 using PlagueIncAccess.Plugin;
 
 namespace PlagueIncAccess.Windowless

@@ -390,7 +390,7 @@ namespace PlagueIncAccess.Windowless
             }
             catch (Exception e)
             {
-                Accessibility.AccessibilityUtils.LogFatalError(e);
+                AccessibilityUtils.LogFatalError(e);
                 Say(name + " failed.", interrupt: true);
                 return;
             }

@@ -395,7 +395,7 @@ namespace PlagueIncAccess.Windowless
 
             try
             {
-                Type t = Binders.TypeCache.Resolve("CGameManager");
+                Type t = Plugin.Binders.TypeCache.Resolve("CGameManager");
                 if (t == null) return false;
 
                 MethodInfo want = null;
@@ -515,7 +515,7 @@ namespace PlagueIncAccess.Windowless
 
             try
             {
-                Type cg = Binders.TypeCache.Resolve("CGameManager");
+                Type cg = Plugin.Binders.TypeCache.Resolve("CGameManager");
                 object dict = cg?.GetField("GameTypeNames", SF)?.GetValue(null);
                 if (dict is System.Collections.IDictionary && ((System.Collections.IDictionary)dict).Contains(gt))
                 {
@@ -592,7 +592,7 @@ namespace PlagueIncAccess.Windowless
             int d = MetaInt(meta, "difficulty");
             try
             {
-                Type cg = Binders.TypeCache.Resolve("CGameManager");
+                Type cg = Plugin.Binders.TypeCache.Resolve("CGameManager");
                 MethodInfo m = cg?.GetMethod("GetDifficultyLocalisedString", SF, null,
                     new Type[] { typeof(int), typeof(bool) }, null);
                 string name = m?.Invoke(null, new object[] { d, false }) as string;
@@ -608,7 +608,7 @@ namespace PlagueIncAccess.Windowless
         {
             try
             {
-                Type cu = Binders.TypeCache.Resolve("CUtils");
+                Type cu = Plugin.Binders.TypeCache.Resolve("CUtils");
                 MethodInfo m = cu?.GetMethod("IsValidScenarioText", SF, null, new Type[] { typeof(string) }, null);
                 // When the game's check is absent, any non-empty text passes. When the check
                 // throws, the text is rejected.
@@ -641,7 +641,7 @@ namespace PlagueIncAccess.Windowless
         {
             try
             {
-                Type t = Binders.TypeCache.Resolve(typeName);
+                Type t = Plugin.Binders.TypeCache.Resolve(typeName);
                 if (t == null) return null;
                 // A field is tried first, then a property of the same name. A null field value
                 // also falls through to the property.
@@ -662,7 +662,7 @@ namespace PlagueIncAccess.Windowless
             if (arg == null) return null;
             try
             {
-                Type t = Binders.TypeCache.Resolve(typeName);
+                Type t = Plugin.Binders.TypeCache.Resolve(typeName);
                 if (t == null) return null;
                 foreach (MethodInfo m in t.GetMethods(SF))
                 {

@@ -96,7 +96,7 @@ namespace PlagueIncAccess.Plugin.Binders
                 ModelRow captured = row;
                 _screen.AddItem(new AccessibleItem(
                     captured.Label,
-                    captured.Commit != null ? ItemRole.ToggleButton : ItemRole.StaticText)
+                    captured.Commit != null ? ItemRole.Toggle : ItemRole.StaticText)
                 {
                     Group = captured.Group,
                     IsDisabled = false,

@@ -3,7 +3,6 @@ using System.Reflection;
 using PlagueIncAccess.Input;
 using Accessibility;
 using UnityEngine;
-using PlagueIncAccess.Localization;
 using PlagueIncAccess.Menu;
 using PlagueIncAccess.Speech;
 using PlagueIncAccess.Windowless;

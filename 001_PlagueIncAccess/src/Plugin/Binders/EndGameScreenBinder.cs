@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using Accessibility;
 using UnityEngine;
-using PlagueIncAccess.Localization;
 using PlagueIncAccess.Menu;
 using PlagueIncAccess.Speech;
 using PlagueIncAccess.Windowless;

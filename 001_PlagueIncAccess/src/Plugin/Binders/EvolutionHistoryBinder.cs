@@ -1,7 +1,6 @@
 using System;
 using Accessibility;
 using PlagueIncAccess.Input;
-using PlagueIncAccess.Localization;
 using PlagueIncAccess.Menu;
 using PlagueIncAccess.Speech;
 using UnityEngine;

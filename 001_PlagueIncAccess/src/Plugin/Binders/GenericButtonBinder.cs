@@ -3,7 +3,6 @@ using Accessibility;
 using PlagueIncAccess.Input;
 using UnityEngine;
 using PlagueIncAccess.Menu;
-using PlagueIncAccess.Menu.Announce;
 using PlagueIncAccess.Speech;
 
 namespace PlagueIncAccess.Plugin.Binders

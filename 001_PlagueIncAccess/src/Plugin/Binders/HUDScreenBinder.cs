@@ -184,7 +184,7 @@ namespace PlagueIncAccess.Plugin.Binders
                         PlagueIncAccess.Plugin.GameplayCycle
                             .LastCountryArrivalAnnounce = now;
                         int armedSpeedPre =
-                            PlagueIncAccess.Menu
+                            PlagueIncAccess.Plugin
                                 .HudInfoHotkeys.ReadCurrentSpeed();
                         // A speed of 0 is read as paused, and only then is the resume hint added.
                         string pausedSuffix = armedSpeedPre == 0
@@ -411,7 +411,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     PIALog.Warn("PERF: Scanner.Refresh took " + scanSw.ElapsedMilliseconds + " ms for " + Scanner.Count + " rows — this is the world-map stall.");
                 int count = Scanner.Count;
                 _lastBoundCountryCount = count;
-                PIALog.Info("HUD BuildItems: category=" + Scanner.CategoryName + " rows=" + count + " speed=" + PlagueIncAccess.Menu.HudInfoHotkeys.ReadCurrentSpeed());
+                PIALog.Info("HUD BuildItems: category=" + Scanner.CategoryName + " rows=" + count + " speed=" + PlagueIncAccess.Plugin.HudInfoHotkeys.ReadCurrentSpeed());
                 _screen.ClearItems();
                 if (count == 0)
                 {
@@ -632,7 +632,7 @@ namespace PlagueIncAccess.Plugin.Binders
                             screen.AddItem(new AccessibleItem(
                                 captured.Label,
                                 role: ItemRole.ListItem,
-                                action: null)
+                                onActivate: null)
                             {
                                 Group = captured.Group,
                                 DescriptionProvider = () =>

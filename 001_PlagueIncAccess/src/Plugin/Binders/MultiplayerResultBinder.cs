@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using PlagueIncAccess.Menu;
-using PlagueIncAccess.MenuBuilder;
 using PlagueIncAccess.Speech;
 using UnityEngine;
 

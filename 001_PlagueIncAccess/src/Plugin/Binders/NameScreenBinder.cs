@@ -5,7 +5,6 @@ using System.Reflection;
 using PlagueIncAccess.Menu;
 using PlagueIncAccess.Speech;
 using PlagueIncAccess.Input;
-using PlagueIncAccess.MenuBuilder;
 using Accessibility;
 using UnityEngine;
 

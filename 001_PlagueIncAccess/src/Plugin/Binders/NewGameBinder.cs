@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using PlagueIncAccess.Input;
 using PlagueIncAccess.Menu;
-using PlagueIncAccess.MenuBuilder;
 using Accessibility;
 using UnityEngine;
 

@@ -67,7 +67,7 @@ namespace PlagueIncAccess.Plugin.Binders
                         {
                             NguiClick.Click(contButton);
                         }
-                        catch (Exception ex) { PlagueIncAccess.Plugin.AccessibilityUtils.LogFatalError(ex); }
+                        catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
                     }));
             }
             else
@@ -86,7 +86,7 @@ namespace PlagueIncAccess.Plugin.Binders
                                 BindingFlags.Public | BindingFlags.Instance);
                             if (m != null) m.Invoke(gameScreen, null);
                         }
-                        catch (Exception ex) { PlagueIncAccess.Plugin.AccessibilityUtils.LogFatalError(ex); }
+                        catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
                     }));
             }
 

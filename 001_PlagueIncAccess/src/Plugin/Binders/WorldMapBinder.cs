@@ -278,7 +278,7 @@ namespace PlagueIncAccess.Plugin.Binders
                 // A local copy for each item, so every closure keeps its own country.
                 object captured = tup.Country;
                 var item = new AccessibleItem(
-                    text: tup.Name,
+                    label: tup.Name,
                     role: ItemRole.ListItem,
                     onActivate: () => OpenCountryPanel(captured))
                 {
