@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Prime31;
 
 /// <summary>
 /// Switches to screenName on click. In tutorial games some screens are blocked or delayed depending

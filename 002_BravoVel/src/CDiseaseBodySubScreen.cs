@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Reflection;
-using Cure;
 
 public class CDiseaseBodySubScreen : IGameSubScreen
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Flags;
 
 public class CDiseaseTechOverviewSubScreen : IGameSubScreen {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Flow;
 
 /// <summary>
 /// Has no members, so attaching it to an object adds no behaviour.

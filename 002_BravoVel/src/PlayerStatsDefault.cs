@@ -1,4 +1,3 @@
-using Game.Services;
 
 public class PlayerStatsDefault
 {

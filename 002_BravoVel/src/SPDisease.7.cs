@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using BravoVel;
 using ICSharpCode.SharpZipLib.Zip;
 using Steamworks;
-using Unity;
 using UnityEngine;
 
 public partial class SPDisease : Disease, BravoVel.ITutorial

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Cure;
 
 /// <summary>
 /// UI Script for the Scenario Details Screen (Modding Center > Scenario Details)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.Services;
 
 public class UISliderSound : MonoBehaviour
 {

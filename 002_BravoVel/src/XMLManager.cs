@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using System.Xml;
 using UnityEngine;
 
-using Game.Services;
 
 public static class XMLManager
 {

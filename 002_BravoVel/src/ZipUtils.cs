@@ -25,7 +25,7 @@ public static class ZipUtils
         {
             // This is a static setting shared by every SharpZipLib user in the process; it makes
             // entry names use UTF-8.
-            ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+            ZipStrings.CodePage = Encoding.UTF8.CodePage;
             // Disposing the zip stream then leaves ms open.
             zs.IsStreamOwner = false;
             // Deflate levels run from 0 (stored) to 9 (smallest output); 6 is the default.
@@ -55,7 +55,7 @@ public static class ZipUtils
         MemoryStream ms = new MemoryStream(zippedData);
         using (ZipInputStream zipStream = new ZipInputStream(ms))
         {
-            ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+            ZipStrings.CodePage = Encoding.UTF8.CodePage;
             ZipEntry file;
             while ((file = zipStream.GetNextEntry()) != null)
             {
