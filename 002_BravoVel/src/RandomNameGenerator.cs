@@ -33,7 +33,7 @@ public class RandomNameGenerator : MonoBehaviour
 
         lastRandomName = "";
 
-        TextAsset myData = EncodedResources.Load<TextAsset>("Data/Game/randomnames.txt");
+        TextAsset myData = EncodedResources.Load("Data/Game/randomnames.txt");
 
         if (myData == null)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Component, Behaviour and MonoBehaviour (coroutines, Invoke).
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -11,6 +12,9 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
 
         public Transform transform => m_GameObject?.transform;
+
+        /// <summary>The Camera on the same GameObject, or null.</summary>
+        public Camera camera => m_GameObject?.GetComponent<Camera>();
 
         public string tag
         {
@@ -37,6 +41,7 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
         public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, options);
+        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => m_GameObject.SendMessage(methodName, value, options);
     }
 
@@ -79,6 +84,24 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
+        /// <summary>Starts the coroutine method of that name (any visibility, no parameter or one); StopCoroutine(name) stops it.</summary>
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = EngineLoop.FindMessage(GetType(), methodName, value);
+            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            Coroutine c = StartCoroutine(routine);
+            if (c != null) c.m_MethodName = methodName;
+            return c;
+        }
+
+        public void StopCoroutine(string methodName) => Coroutines.Stop(this, methodName);
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
         public void StopAllCoroutines() => Coroutines.StopAll(this);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): coroutines (Coroutine, yield instructions) and MonoBehaviour.Invoke scheduling.
+// Stand-in for the Unity engine (UnityEngine): coroutines (Coroutine, yield instructions, AsyncOperation) and MonoBehaviour.Invoke scheduling.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,6 +18,27 @@ namespace UnityEngine
     /// <summary>Resumes the coroutine at the end of the current frame, after LateUpdate.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
+    /// <summary>Work that finishes later (such as a web request); yield it to wait until isDone.</summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        volatile bool m_IsDone;
+
+        public bool isDone => m_IsDone;
+
+        // May be called from another thread.
+        internal void SetDone() => m_IsDone = true;
+    }
+
+    /// <summary>Yield one to wait while keepWaiting is true (checked once a frame).</summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public virtual void Reset() { }
+    }
+
     /// <summary>A running coroutine; yield it to wait until it has finished.</summary>
     public sealed class Coroutine : YieldInstruction
     {
@@ -32,6 +53,10 @@ namespace UnityEngine
         internal int m_Frame;
         internal float m_Time;
         internal Coroutine m_Other;
+        internal AsyncOperation m_Operation;
+
+        // Set when started by method name, for StopCoroutine(string).
+        internal string m_MethodName;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -64,6 +89,12 @@ namespace UnityEngine
                 if (c.m_Owner == owner && c.m_Routine == routine) c.m_Done = true;
         }
 
+        internal static void Stop(MonoBehaviour owner, string methodName)
+        {
+            foreach (Coroutine c in s_Running)
+                if (ReferenceEquals(c.m_Owner, owner) && c.m_MethodName == methodName) c.m_Done = true;
+        }
+
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_Running)
@@ -79,6 +110,7 @@ namespace UnityEngine
             {
                 if (c.m_Done || c.m_EndOfFrame != endOfFrame || Time.frameCount < c.m_Frame) continue;
                 if (c.m_Other != null && !c.m_Other.m_Done) continue;
+                if (c.m_Operation != null && !c.m_Operation.isDone) continue;
                 if (!endOfFrame && Time.time < c.m_Time) continue;
                 Advance(c);
             }
@@ -90,6 +122,7 @@ namespace UnityEngine
         {
             c.m_EndOfFrame = false;
             c.m_Other = null;
+            c.m_Operation = null;
             c.m_Time = 0f;
             c.m_Frame = Time.frameCount + 1;
             while (!c.m_Done)
@@ -117,6 +150,10 @@ namespace UnityEngine
                     case Coroutine other:
                         if (other.m_Done) continue;
                         c.m_Other = other;
+                        return;
+                    case AsyncOperation op:
+                        if (op.isDone) continue;
+                        c.m_Operation = op;
                         return;
                     case WaitForSeconds wait:
                         c.m_Time = Time.time + wait.m_Seconds;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the player loop that runs frames (Start, Update, coroutines, Invoke, LateUpdate, destruction) and Application.
+// Stand-in for the Unity engine (UnityEngine): the player loop that runs frames (Start, Update, coroutines, Invoke, LateUpdate, destruction).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -167,17 +167,19 @@ namespace UnityEngine
             {
                 Object[] batch = s_PendingDestroy.ToArray();
                 s_PendingDestroy.Clear();
-                foreach (Object o in batch)
-                {
-                    if (!o.IsAlive) continue;
-                    if (o is GameObject go) DestroyGameObject(go);
-                    else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead.");
-                    else if (o is Component c) DestroyComponent(c);
-                    else o.m_Destroyed = true;
-                }
+                foreach (Object o in batch) DestroyNow(o);
             }
             s_Objects.RemoveAll(o => o.m_Destroyed);
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
+        }
+
+        internal static void DestroyNow(Object o)
+        {
+            if (!o.IsAlive) return;
+            if (o is GameObject go) DestroyGameObject(go);
+            else if (o is Transform) Debug.LogError("Destroying the transform component is not allowed; destroy the GameObject instead.");
+            else if (o is Component c) DestroyComponent(c);
+            else o.m_Destroyed = true;
         }
 
         static void DestroyGameObject(GameObject go)
@@ -255,13 +257,5 @@ namespace UnityEngine
             try { m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
-    }
-
-    public static class Application
-    {
-        public static bool isPlaying => true;
-
-        /// <summary>Stops EngineLoop.Run after the current frame.</summary>
-        public static void Quit() => EngineLoop.QuitRequested = true;
     }
 }

@@ -30,7 +30,12 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
 
+        public GameObject gameObject => this;
+
         public string tag { get; set; } = "Untagged";
+
+        /// <summary>Held only (nothing renders or collides).</summary>
+        public int layer { get; set; }
 
         public bool activeSelf => m_ActiveSelf;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Input (keyboard state per frame) and KeyCode; keys are pressed by the program or tests.
+// Stand-in for the Unity engine (UnityEngine): Input (keyboard and mouse button state per frame) and KeyCode; keys are pressed by the program or tests.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,6 +33,16 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => !s_Reset && s_Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => !s_Reset && s_Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !s_Reset && s_Up.Contains(key);
+
+        /// <summary>Mouse buttons 0, 1, 2 are the keys KeyCode.Mouse0, Mouse1, Mouse2 (press them with PressKey).</summary>
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        /// <summary>Pointer position in pixels; nothing moves it but the program or tests.</summary>
+        public static Vector3 mousePosition { get; set; }
+
+        /// <summary>There are no axes (no mouse motion or joystick): always 0.</summary>
+        public static float GetAxis(string axisName) => 0f;
 
         public static bool anyKey => !s_Reset && s_Held.Count > 0;
         public static bool anyKeyDown => !s_Reset && s_Down.Count > 0;
@@ -80,6 +90,7 @@ namespace UnityEngine
             s_Down.Clear();
             s_Up.Clear();
             s_Reset = false;
+            mousePosition = Vector3.zero;
         }
     }
 

@@ -1,10 +1,17 @@
-// Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object (names, destruction, lookup, Unity's null semantics).
+// Stand-in for the Unity engine (UnityEngine): Object, the base of every engine object (names, destruction, lookup, Unity's null semantics, hide flags).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Object
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0,
+        HideInHierarchy = 1,
+    }
+
+    public partial class Object
     {
         string m_Name;
 
@@ -14,10 +21,16 @@ namespace UnityEngine
         // Set by Destroy until the end of the frame, when the object is really destroyed.
         internal bool m_DestroyPending;
 
+        static int s_NextInstanceId;
+        readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+
         public Object()
         {
             EngineLoop.Register(this);
         }
+
+        /// <summary>Unique for each object of the run.</summary>
+        public int GetInstanceID() => m_InstanceId;
 
         public string name
         {
@@ -29,6 +42,9 @@ namespace UnityEngine
         internal virtual void SetName(string value) => m_Name = value;
 
         internal bool IsAlive => !m_Destroyed;
+
+        /// <summary>Held only (there is no editor or hierarchy window).</summary>
+        public HideFlags hideFlags { get; set; }
 
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
@@ -60,6 +76,14 @@ namespace UnityEngine
             if (obj == null || obj.m_DestroyPending) return;
             obj.m_DestroyPending = true;
             EngineLoop.QueueDestroy(obj);
+        }
+
+        /// <summary>Destroys the object now rather than at the end of the frame.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj == null) return;
+            obj.m_DestroyPending = true;
+            EngineLoop.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
