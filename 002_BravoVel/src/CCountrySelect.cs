@@ -856,7 +856,7 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 		mpCountdown.value = 1.0f;
 	}
 
-	public void OnTutorialBegin(Tutorial.Module withModule)
+	public void OnTutorialBegin(BravoVel.Tutorial.Module withModule)
 	{
 		switch (withModule.Name)
 		{
@@ -869,7 +869,7 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 		}
 	}
 
-	public void OnTutorialComplete(Tutorial.Module completedModule)
+	public void OnTutorialComplete(BravoVel.Tutorial.Module completedModule)
 	{
 		switch (completedModule.Name)
 		{
@@ -893,8 +893,8 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 		}
 	}
 
-	public void OnTutorialModeExit(Tutorial.Module currentModule) { }
-	public void OnTutorialSkip(Tutorial.Module skippedModule) { }
-	public void OnTutorialSuspend(Tutorial.Module currentModule) { }
-	public void OnTutorialResume(Tutorial.Module currentModule) { }
+	public void OnTutorialModeExit(BravoVel.Tutorial.Module currentModule) { }
+	public void OnTutorialSkip(BravoVel.Tutorial.Module skippedModule) { }
+	public void OnTutorialSuspend(BravoVel.Tutorial.Module currentModule) { }
+	public void OnTutorialResume(BravoVel.Tutorial.Module currentModule) { }
 }

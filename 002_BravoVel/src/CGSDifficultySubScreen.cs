@@ -321,7 +321,7 @@ public class CGSDifficultySubScreen : IGameSetupSubScreen, ITutorial {
         }
     }
 
-    public void OnTutorialBegin(Tutorial.Module withModule)
+    public void OnTutorialBegin(BravoVel.Tutorial.Module withModule)
     {
         var id = withModule.Name;
 
@@ -344,7 +344,7 @@ public class CGSDifficultySubScreen : IGameSetupSubScreen, ITutorial {
         }
     }
 
-    public void OnTutorialComplete(Tutorial.Module completedModule)
+    public void OnTutorialComplete(BravoVel.Tutorial.Module completedModule)
     {
         var id = completedModule.Name;
 
@@ -361,12 +361,12 @@ public class CGSDifficultySubScreen : IGameSetupSubScreen, ITutorial {
         }
     }
 
-    public void OnTutorialSkip(Tutorial.Module skippedModule)
+    public void OnTutorialSkip(BravoVel.Tutorial.Module skippedModule)
     {
         
     }
 
-    public void OnTutorialModeExit(Tutorial.Module currentModule)
+    public void OnTutorialModeExit(BravoVel.Tutorial.Module currentModule)
     {
         for (int i = 0; i < buttons.Length; i++)
         {
@@ -376,12 +376,12 @@ public class CGSDifficultySubScreen : IGameSetupSubScreen, ITutorial {
     }
 
 
-    public void OnTutorialSuspend(Tutorial.Module currentModule)
+    public void OnTutorialSuspend(BravoVel.Tutorial.Module currentModule)
     {
         
     }
 
-    public void OnTutorialResume(Tutorial.Module currentModule)
+    public void OnTutorialResume(BravoVel.Tutorial.Module currentModule)
     {
         
     }

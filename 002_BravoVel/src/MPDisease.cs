@@ -3386,18 +3386,18 @@ public class MPDisease : Disease {
   /// The history entry is added before base handling. Its index is the history count at that
   /// moment, as with tech entries.
   /// </summary>
-  public override void RecordActiveAbilityUse (ActiveAbility.EAbilityType type) {
+  public override void RecordActiveAbilityUse (EAbilityType type) {
     ((MPWorld)World.instance).allHistory.Add(new AbilityHistory(type, this.turnNumber, ((MPWorld)World.instance).allHistory.Count, this));
 
     base.RecordActiveAbilityUse(type);
   }
 
-  public override float GetActiveAbilityCost(ActiveAbility ability, ActiveAbility.EAbilityType abilityType) {
+  public override float GetActiveAbilityCost(ActiveAbility ability, EAbilityType abilityType) {
     float cost = base.GetActiveAbilityCost(ability, abilityType);
 
     // Only benign_mimic costs more, and only while research leans toward this disease. The
     // surcharge is ceil(mod * 4): 0.20 adds 1, 0.45 adds 2, and 0.99 adds 4.
-    if (abilityType == ActiveAbility.EAbilityType.benign_mimic) {
+    if (abilityType == EAbilityType.benign_mimic) {
       if (researchFocusMod > 0) {
         cost += Mathf.CeilToInt(researchFocusMod * 4);
       }

@@ -9,60 +9,8 @@ using BravoVel.Tutorial;
 /// property below reads and writes straight through to it, so replacing diseaseData swaps the whole
 /// state at once.
 /// </summary>
-public class SPDisease : Disease, ITutorial
+public partial class SPDisease : Disease, ITutorial
 {
-	/// <summary>
-	/// Must be assigned before any property or method here is used, since every accessor
-	/// dereferences it without a null check.
-	/// </summary>
-	public SPDiseaseData diseaseData;
-	
-	public override int id { get { return diseaseData.id; } set { diseaseData.id = value; } }
-	public override int evoPoints { get { return diseaseData.evoPoints; } set { diseaseData.evoPoints = value; } }
-	public override float globalInfectiousness { get { return diseaseData.globalInfectiousness; } set { diseaseData.globalInfectiousness = value; } }
-	public override float globalInfectiousnessMax { get { return diseaseData.globalInfectiousnessMax; } set { diseaseData.globalInfectiousnessMax = value; } }
-	public override float globalSeverity { get { return diseaseData.globalSeverity; } set { diseaseData.globalSeverity = value; } }
-	public override float globalSeverityMax { get { return diseaseData.globalSeverityMax; } set { diseaseData.globalSeverityMax = value; } }
-	public override float globalLethality { get { return diseaseData.globalLethality; } set { diseaseData.globalLethality = value; } }
-	public override float cureRequirements { get { return diseaseData.cureRequirements; } set { diseaseData.cureRequirements = value; } }
-	public override float globalCureResearch { get { return diseaseData.globalCureResearch; } set { diseaseData.globalCureResearch = value; } }
-	public override float globalZombiePercent { get { return diseaseData.globalZombiePercent; } set { diseaseData.globalZombiePercent = value; } }
-	public override int dnaPointsGained { get { return diseaseData.dnaPointsGained; } set { diseaseData.dnaPointsGained = value; } }
-	
-	public override int turnNumber { get { return diseaseData.turnNumber; } set { diseaseData.turnNumber = value; } }
-	public override int evoPointsSpent { get { return diseaseData.evoPointsSpent; } set { diseaseData.evoPointsSpent = value; } }
-	public override int evoBoost { get { return diseaseData.evoBoost; } set { diseaseData.evoBoost = value; } }
-	public override int symptomExtraCost { get { return diseaseData.symptomExtraCost; } set { diseaseData.symptomExtraCost = value; } }
-	public override int abilityExtraCost { get { return diseaseData.abilityExtraCost; } set { diseaseData.abilityExtraCost = value; } }
-	public override int transmissionExtraCost { get { return diseaseData.transmissionExtraCost; } set { diseaseData.transmissionExtraCost = value; } }
-	public override int numDNABubblesWithoutTouch { get { return diseaseData.numDNABubblesWithoutTouch; } set { diseaseData.numDNABubblesWithoutTouch = value; } }
-	public override int numCureBubblesWithoutTouch { get { return diseaseData.numCureBubblesWithoutTouch; } set { diseaseData.numCureBubblesWithoutTouch = value; } }
-	public override int numInfectBubblesWithoutTouch { get { return diseaseData.numInfectBubblesWithoutTouch; } set { diseaseData.numInfectBubblesWithoutTouch = value; } }
-	public override float orangeBubbleMult { get { return diseaseData.orangeBubbleMult; } set { diseaseData.orangeBubbleMult = value; } }
-	public override float redBubbleMult { get { return diseaseData.redBubbleMult; } set { diseaseData.redBubbleMult = value; } }
-	public override bool blueBubbleBonusDNA { get { return diseaseData.blueBubbleBonusDNA; } set { diseaseData.blueBubbleBonusDNA = value; } }
-	public override bool dnaBubbleShowing { get { return diseaseData.dnaBubbleShowing; } set { diseaseData.dnaBubbleShowing = value; } }
-	public override int symptomDevolveCost { get { return diseaseData.symptomDevolveCost; } set { diseaseData.symptomDevolveCost = value; } }
-	public override int transmissionDevolveCost { get { return diseaseData.transmissionDevolveCost; } set { diseaseData.transmissionDevolveCost = value; } }
-	public override int abilityDevolveCost { get { return diseaseData.abilityDevolveCost; } set { diseaseData.abilityDevolveCost = value; } }
-	public override int difficulty { get { return diseaseData.difficulty; } set { diseaseData.difficulty = value; } }
-	public override bool firstFortSelected { get { return diseaseData.firstFortSelected; } set { diseaseData.firstFortSelected = value; } }
-	public override int zdayCounter { get { return diseaseData.zdayCounter; } set { diseaseData.zdayCounter = value; } }
-	public override int daysUntilMinifortPlaneSpawn { get { return diseaseData.daysUntilMinifortPlaneSpawn; } set { diseaseData.daysUntilMinifortPlaneSpawn = value; } }
-	public override int fortSelectionDay { get { return diseaseData.fortSelectionDay; } set { diseaseData.fortSelectionDay = value; } }
-	public override int numWormBubblesWithoutTouch { get { return diseaseData.numWormBubblesWithoutTouch; } set { diseaseData.numWormBubblesWithoutTouch = value; } }
-	public override int wormBubbleHiddenStatus { get { return diseaseData.wormBubbleHiddenStatus; } set { diseaseData.wormBubbleHiddenStatus = value; } }
-	public override long totalDead { get { return diseaseData.totalDead; } set { diseaseData.totalDead = value; } }
-	public override float globalDeadPercent { get { return diseaseData.globalDeadPercent; } set { diseaseData.globalDeadPercent = value; } }
-
-    public override Disease.EDiseaseType diseaseType { get { return diseaseData.diseaseType; } set { diseaseData.diseaseType = value; } }
-	public override float populationImmunity { get { return diseaseData.populationImmunity; } set { diseaseData.populationImmunity = value; } }
-
-	public override float apeTotalInfected { get { return diseaseData.apeTotalInfected; } set { diseaseData.apeTotalInfected = value; } }
-	public override float apeTotalDead { get { return diseaseData.apeTotalDead; } set { diseaseData.apeTotalDead = value; } }
-	public override long apeTotalPopulation { get { return diseaseData.apeTotalPopulation; } set { diseaseData.apeTotalPopulation = value; } }
-	public override int numCastleBubblesWithoutTouch { get { return diseaseData.numCastleBubblesWithoutTouch; } set { diseaseData.numCastleBubblesWithoutTouch = value; } }
-	public override int numberOfFortsCreated { get { return diseaseData.numberOfFortsCreated; } set { diseaseData.numberOfFortsCreated = value; } }
 	public override bool isCure { get { return diseaseData.isCure; } set { diseaseData.isCure = value; } }
 	public override Disease.EVaccineProgressStage vaccineStage { get { return diseaseData.vaccineStage; } set { diseaseData.vaccineStage = value; } }
 	public override float vaccineKnowledge { get { return diseaseData.vaccineKnowledge; } set { diseaseData.vaccineKnowledge = value; } }
@@ -70,7 +18,6 @@ public class SPDisease : Disease, ITutorial
 	public override float globalBaseInfluence { get { return diseaseData.globalBaseInfluence; } set { diseaseData.globalBaseInfluence = value; } }
 	public override int numTotalDeadBubblesDNA { get { return diseaseData.numTotalDeadBubblesDNA; } set { diseaseData.numTotalDeadBubblesDNA = value; } }
     public override float authority { get { return diseaseData.authority; } set { diseaseData.authority = value; } }
-    public override string scenario { get { return diseaseData.scenario; } set { diseaseData.scenario = value; } }
     /// <summary>
     /// Handles a click on a map bonus bubble. Cure mode and normal mode treat the same bubble types
     /// differently. Random rewards are applied only when no replay is running and are recorded as
@@ -755,27 +702,27 @@ public class SPDisease : Disease, ITutorial
         return ret;
     }	
 	
-	public void OnTutorialBegin(Tutorial.Module withModule)
+	public void OnTutorialBegin(BravoVel.Tutorial.Module withModule)
 	{
 	}
 	
-	public void OnTutorialComplete(Tutorial.Module completedModule)
+	public void OnTutorialComplete(BravoVel.Tutorial.Module completedModule)
 	{		
 	}
 	
-	public void OnTutorialSkip(Tutorial.Module skippedModule)
+	public void OnTutorialSkip(BravoVel.Tutorial.Module skippedModule)
 	{		
 	}
 
-	public void OnTutorialModeExit(Tutorial.Module currentModule)
+	public void OnTutorialModeExit(BravoVel.Tutorial.Module currentModule)
 	{
 	}
 
-	public void OnTutorialSuspend(Tutorial.Module currentModule)
+	public void OnTutorialSuspend(BravoVel.Tutorial.Module currentModule)
 	{
 	}
 
-	public void OnTutorialResume(Tutorial.Module currentModule)
+	public void OnTutorialResume(BravoVel.Tutorial.Module currentModule)
 	{
 	}
 
