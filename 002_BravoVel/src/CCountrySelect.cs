@@ -387,17 +387,17 @@ public class CCountrySelect : BaseMapScreen, ITutorial
             {
                 if (CGameManager.IsCoopMPGame)
                 {
-                    title1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Title", null);
-                    text1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Text", null);
-                    title2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Title", null);
-                    text2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Text", null);
+                    title1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Title");
+                    text1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Text");
+                    title2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Title");
+                    text2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Text");
                 }
                 else
                 {
-                    title1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Title", null);
-                    text1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Text", null);
-                    title2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Title", null);
-                    text2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Text", null);
+                    title1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Title");
+                    text1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Text");
+                    title2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Title");
+                    text2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Text");
                 }
 
                 icon1 = "MP_popup_vs";

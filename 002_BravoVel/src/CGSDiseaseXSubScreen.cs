@@ -321,7 +321,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		if ((UnityEngine.Object)currentDiseaseXToggle == (UnityEngine.Object)diseaseXToggles[0])
 		{
 			SwitchElementsActive(true);
-			FocusGroupController.ForceFocus(diseaseFocus, refocus: false);
+			FocusGroupController.ForceFocus(diseaseFocus, reset: false);
 			return;
 		}
 		SwitchElementsActive(false);
@@ -334,7 +334,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 				break;
 			}
 		}
-		FocusGroupController.ForceFocus(sliderFocus, refocus: false);
+		FocusGroupController.ForceFocus(sliderFocus, reset: false);
 	}
 
 	private void SwitchElementsActive(bool b)

@@ -153,11 +153,12 @@ public class CUtils : MonoBehaviour
 		return formatted;
 	}
 
-	public static string FormatValueToDisplay(float value, bool showPercentage = false, bool showPlus = false)
+	public static string FormatValueToDisplay(float value, bool showPercentage = false, bool includeSign = false, bool thousandsSeparator = false)
 	{
 		// The plus sign is added for zero as well as positive values.
-		string plusString = (!showPlus || value < 0f) ? "" : "+";
-		string displayValueString = FormatPercentSignificantDigits(value).ToString();
+		string plusString = (!includeSign || value < 0f) ? "" : "+";
+		// Separators only matter from 1000 up, where the value is shown whole anyway.
+		string displayValueString = thousandsSeparator && Mathf.Abs(value) >= 1000f ? (value < 0f ? "-" : "") + FormatNumberWithCommas((long)Mathf.Round(Mathf.Abs(value)), false) : FormatPercentSignificantDigits(value);
 		string percentString = showPercentage ? "%" : "";
 		return plusString + displayValueString + percentString;
 	}

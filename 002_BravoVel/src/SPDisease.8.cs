@@ -84,7 +84,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 	{
 		Vampire vampire = Vampire.Create();
 		vampire.actingDisease = this;
-		vampire.AddToCountry(c, c.initialSpawnPosition);
+		vampire.AddToCountry(c, c.initialSpawnPosition, true);
 		vampire.vampireHealth = 100f;
 		// The maximum is set from the starting health first, so with the health increase the
 		// vampire starts at 100 out of 110.
@@ -111,7 +111,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 			}
 			Vampire vampire2 = Vampire.Create();
 			vampire2.actingDisease = this;
-			vampire2.AddToCountry(secondNexus, secondNexus.initialSpawnPosition);
+			vampire2.AddToCountry(secondNexus, secondNexus.initialSpawnPosition, true);
 			vampire2.vampireHealth = vampire.vampireHealth;
 			vampire2.vampireHealthMax = vampire.vampireHealthMax;
 			vampires.Add(vampire2);

@@ -410,7 +410,7 @@ public class Technology
 		transmission = 0,
 		ability,
 		symptom,
-		all
+		all, ESpread
 	};
 
     /// <summary>

@@ -122,7 +122,7 @@ public class TestNetwork : MonoBehaviour
 		yield return null;
 		uint num = 0u;
 		StandardGame game = CGameManager.game as StandardGame;
-		game.Difficulty = (Difficulty)num;
+		game.Difficulty = (uint)(Difficulty)num;
 		game.ChooseDisease("Test", Disease.EDiseaseType.BACTERIA);
 		game.ChooseGenes(new Gene[0]);
 		// The disease and an empty gene set are chosen one frame before the country.

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 public static class UIFlowData
 {
 	public static readonly IDictionary<string, IList<string>> ixrevioUIHistoryMap;
+	public static IDictionary<string, IList<string>> aurochUIHistoryMap => ixrevioUIHistoryMap;
 
 	static UIFlowData()
 	{

@@ -120,4 +120,54 @@ namespace Steamworks
         public EResult m_eResult;
         public CSteamID m_steamIDUser;
     }
+
+    /// <summary>Posted, and the request's result, in answer to SteamUserStats.RequestGlobalStats.</summary>
+    public struct GlobalStatsReceived_t
+    {
+        public EResult m_eResult;
+    }
+
+    /// <summary>Result of SteamMatchmaking.CreateLobby.</summary>
+    public struct LobbyCreated_t
+    {
+        public EResult m_eResult;
+        public ulong m_ulSteamIDLobby;
+    }
+
+    /// <summary>Result of SteamMatchmaking.RequestLobbyList.</summary>
+    public struct LobbyMatchList_t
+    {
+        public uint m_nLobbiesMatching;
+    }
+
+    /// <summary>Result of SteamMatchmaking.JoinLobby; the response is an <see cref="EChatRoomEnterResponse"/> value.</summary>
+    public struct LobbyEnter_t
+    {
+        public ulong m_ulSteamIDLobby;
+        public uint m_EChatRoomEnterResponse;
+    }
+
+    /// <summary>Posted when someone enters or leaves a lobby the local user is in (never here: nobody else can).</summary>
+    public struct LobbyChatUpdate_t
+    {
+        public ulong m_ulSteamIDLobby;
+    }
+
+    /// <summary>Posted when the user accepts a lobby invite in Steam (never here: there are no invites).</summary>
+    public struct GameLobbyJoinRequested_t
+    {
+        public CSteamID m_steamIDLobby;
+    }
+
+    /// <summary>Posted when another user wants a peer-to-peer session (never here: nobody else exists).</summary>
+    public struct P2PSessionRequest_t
+    {
+        public CSteamID m_steamIDRemote;
+    }
+
+    /// <summary>Posted when a peer-to-peer session fails (never here: no session opens).</summary>
+    public struct P2PSessionConnectFail_t
+    {
+        public CSteamID m_steamIDRemote;
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Steam client API (Steamworks): the enums the game names (results, workshop item states and query kinds, visibility, gamepad text input, Steam Input origins).
+// Stand-in for the Steam client API (Steamworks): the enums the game names (results, workshop item states and query kinds, visibility, gamepad text input, Steam Input origins, lobbies, peer-to-peer sends, friends and persona states).
 namespace Steamworks
 {
     /// <summary>Outcome of a request. Only the outcomes this stand-in gives are listed.</summary>
@@ -139,5 +139,36 @@ namespace Steamworks
         k_EInputActionOrigin_SteamDeck_X,
         k_EInputActionOrigin_SteamDeck_Y,
         k_EInputActionOrigin_Count,
+    }
+
+    public enum ELobbyType
+    {
+        k_ELobbyTypePrivate = 0,
+        k_ELobbyTypeFriendsOnly = 1,
+        k_ELobbyTypePublic = 2,
+    }
+
+    public enum EP2PSend
+    {
+        k_EP2PSendReliable = 2,
+    }
+
+    [System.Flags]
+    public enum EFriendFlags
+    {
+        k_EFriendFlagImmediate = 4,
+    }
+
+    public enum EPersonaState
+    {
+        k_EPersonaStateOffline = 0,
+        k_EPersonaStateOnline = 1,
+    }
+
+    /// <summary>Answer to joining a lobby, carried as a number in <see cref="LobbyEnter_t"/>.</summary>
+    public enum EChatRoomEnterResponse
+    {
+        k_EChatRoomEnterResponseSuccess = 1,
+        k_EChatRoomEnterResponseDoesntExist = 2,
     }
 }

@@ -38,5 +38,28 @@ namespace Steamworks
         {
             return false;
         }
+
+        /// <summary>0: the friends list is empty.</summary>
+        public static int GetFriendCount(EFriendFlags friendFlags)
+        {
+            return 0;
+        }
+
+        /// <summary><see cref="CSteamID.Nil"/>: there is no friend at any index.</summary>
+        public static CSteamID GetFriendByIndex(int friend, EFriendFlags friendFlags)
+        {
+            return CSteamID.Nil;
+        }
+
+        /// <summary>Online for the local user; offline for anyone else.</summary>
+        public static EPersonaState GetFriendPersonaState(CSteamID steamIDFriend)
+        {
+            return steamIDFriend == SteamUser.LocalUser ? EPersonaState.k_EPersonaStateOnline : EPersonaState.k_EPersonaStateOffline;
+        }
+
+        /// <summary>Does nothing: there is no overlay.</summary>
+        public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
+        {
+        }
     }
 }

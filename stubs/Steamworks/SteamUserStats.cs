@@ -1,4 +1,4 @@
-// Stand-in for the Steam client API (Steamworks): SteamUserStats, the local user's stats and achievements, kept in memory for the run.
+// Stand-in for the Steam client API (Steamworks): SteamUserStats, the local user's stats and achievements, kept in memory for the run; global stats are the local user's own.
 using System.Collections.Generic;
 
 namespace Steamworks
@@ -85,6 +85,53 @@ namespace Steamworks
 
         public static bool StoreStats()
         {
+            return true;
+        }
+
+        /// <summary>
+        /// Completes with <see cref="GlobalStatsReceived_t"/> (<c>k_EResultOK</c>) for the next pump,
+        /// both as this request's result and as a posted callback. The history length is accepted
+        /// and changes nothing.
+        /// </summary>
+        public static SteamAPICall_t RequestGlobalStats(int historyDays)
+        {
+            var result = new GlobalStatsReceived_t
+            {
+                m_eResult = EResult.k_EResultOK,
+            };
+            CallbackDispatcher.Post(result);
+            return CallbackDispatcher.NewCall(result);
+        }
+
+        // The local user is the only player, so a global stat is the local user's own value. The
+        // whole-number form answers for stats set as int, the fractional form for stats set as
+        // float; any other name answers false and 0.
+
+        public static bool GetGlobalStat(string name, out long value)
+        {
+            value = 0;
+            if (name == null) return false;
+            int stat;
+            lock (s_lock)
+            {
+                if (!s_intStats.TryGetValue(name, out stat))
+                    return false;
+            }
+            value = stat;
+            return true;
+        }
+
+        public static bool GetGlobalStat(string name, out double value)
+        {
+            value = 0d;
+            if (name == null) return false;
+            float stat;
+            lock (s_lock)
+            {
+                if (!s_floatStats.TryGetValue(name, out stat))
+                    return false;
+            }
+            value = stat;
             return true;
         }
     }

@@ -13,6 +13,7 @@ namespace UnityEngine
     public static class GUILayout
     {
         public static void Label(string text) { }
+        public static void Label(Texture image) { }
         public static bool Button(string text) => false;
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }

@@ -290,9 +290,9 @@ namespace PlagueIncAccess.Plugin {
             try {
                 string dt = GetDlcModeName(d);
                 if (dt == "CURE") {
-                    FieldInfo fi = d.GetType().GetField("vaccineStage", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+                    PropertyInfo fi = d.GetType().GetProperty("vaccineStage", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
                     // The stage is spoken through ToString, so an enum value reads as its member
-                    // name. A missing field or a null value reads "unknown".
+                    // name. A missing property or a null value reads "unknown".
                     string stage = fi != null ? (fi.GetValue(d) ?? "unknown").ToString() : "unknown";
                     _core.Speech.Speak("Vaccine stage: " + stage + ".", SpeechPriority.UI);
                     return;
@@ -320,7 +320,7 @@ namespace PlagueIncAccess.Plugin {
             try {
                 // NonPublic is included, so a private diseaseType is found as well. The result is
                 // the value's ToString, which the mode switches compare against literal names.
-                FieldInfo fi = disease.GetType().GetField("diseaseType", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
+                PropertyInfo fi = disease.GetType().GetProperty("diseaseType", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic);
                 object dlc = fi != null ? fi.GetValue(disease) : null;
                 return dlc == null ? null : dlc.ToString();
             } catch { return null; }
@@ -549,7 +549,7 @@ namespace PlagueIncAccess.Plugin {
                     object d = GetPlayerDisease();
                     if (d != null) {
                         string dName = d.GetType().GetField("name", BindingFlags.Public | BindingFlags.Instance)?.GetValue(d) as string ?? "?";
-                        object dlc = d.GetType().GetField("diseaseType", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(d);
+                        object dlc = d.GetType().GetProperty("diseaseType", BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(d);
                         PIALog.Info("Player disease: name='" + dName + "' type=" + (dlc?.ToString() ?? "?"));
                     }
                 } catch (Exception ex) { PIALog.Error("dump game state", ex); }

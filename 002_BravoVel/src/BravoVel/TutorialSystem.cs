@@ -301,6 +301,9 @@ namespace BravoVel
             instance.currentModuleSectionName = string.Empty;
         }
 
+        /// <summary>Forgets the current module; the game's tutorial system also rewinds and reloads.</summary>
+        public virtual void ResetAndRewind() { currentModuleName = currentModuleSectionName = string.Empty; }
+
         protected virtual void OnModuleUpdate(Module module)
         {
             // Also sets the current section, which decides which modules CheckModule will accept

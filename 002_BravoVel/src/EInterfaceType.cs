@@ -1,0 +1,8 @@
+/// <summary>
+/// Full shows every optional interface element; Minimal hides the ones registered with the options.
+/// </summary>
+public enum EInterfaceType
+{
+	Full,
+	Minimal
+}
