@@ -8,6 +8,19 @@ using Xunit;
 
 namespace Tests
 {
+    static class TestEnvironment
+    {
+        // Saves, PlayerPrefs and player progress go to a fresh folder of this test run, never
+        // to the user's own data folder.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseTemporaryDataFolder()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+            System.IO.Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        }
+    }
+
     /// <summary>A screen reader that records what it is asked to say; Hold makes Speak wait.</summary>
     sealed class RecordingReader : IScreenReaderBackend
     {
