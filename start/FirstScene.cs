@@ -1,0 +1,339 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BravoVel;
+using BravoVel.Tutorial;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>
+    /// What the game's first scene holds, made in code as blank placeholders: the data, sound,
+    /// language and options objects, the game's boot (missions, the simulation library's
+    /// callbacks, the tutorial, the network and the local player, saves and scores), the action
+    /// map, the interface manager, and the interface root with every screen, sub-screen and overlay
+    /// the code looks up by name. Their Awake runs as they appear, in the order the code needs;
+    /// their Start runs in the first frame, when CUIManager shows the main menu.
+    /// </summary>
+    public static class FirstScene
+    {
+        /// <summary>A sub-screen of a screen: its GameObject name, class, category, whether the
+        /// screen shows it first, and (for setup steps) its place in the order.</summary>
+        sealed class Sub
+        {
+            public string Name; public Type Type; public string Category = ""; public bool Initial; public int Index;
+            public Action<MonoBehaviour> Set;
+        }
+
+        sealed class Screen
+        {
+            public string Name; public Type Type; public Sub[] Subs = new Sub[0];
+            public Action<MonoBehaviour> Set;
+        }
+
+        static Sub S<T>(string name, string category = "", bool initial = false, int index = 0, Action<T> set = null) where T : IGameSubScreen =>
+            new Sub { Name = name, Type = typeof(T), Category = category, Initial = initial, Index = index, Set = set == null ? null : m => set((T)m) };
+
+        static Screen Sc<T>(string name, params Sub[] subs) where T : IGameScreen =>
+            new Screen { Name = name, Type = typeof(T), Subs = subs };
+
+        static Screen Sc<T>(string name, Action<T> set, params Sub[] subs) where T : IGameScreen =>
+            new Screen { Name = name, Type = typeof(T), Subs = subs, Set = m => set((T)m) };
+
+        // The main menu's pages: the start page (category "Start", shown first) and the pages it opens.
+        static Sub[] MainMenuPages() => new[]
+        {
+            S<CMainStartSubScreen>("Main_Sub_Main", "Start", initial: true),
+            S<CMainNewSubScreen>("Main_Sub_NewGame"),
+            S<CMainLoadSubScreen>("Menu_Sub_Load"),
+            S<CMainMultiSubScreen>("Main_Sub_Multi"),
+            S<MultiplayerGameModeScreen>("Main_Sub_MultiGameMode"),
+            S<MultiplayerLobbyScreen>("MultiplayerLobby"),
+            S<MultiplayerPrototypeScreen>("Main_Sub_MultiPrototype"),
+            S<MultiplayerHowToPlaySubScreen>("Main_Sub_HowToPlay_MP"),
+            S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select"),
+            S<CMainScoresSubScreen>("Main_Sub_Highscore"),
+            S<CMainStatsSubScreen>("Main_Sub_Statistics"),
+            S<CMainAchievementsSubScreen>("Main_Sub_Achievements"),
+            S<CMainOptionsSubScreen>("Main_Sub_Options"),
+            S<CMainAboutSubScreen>("Main_Sub_About"),
+            S<CMainHelpSubScreen>("Main_Sub_Help"),
+            S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay"),
+            S<CMainCreditsSubScreen>("Menu_Sub_Credits"),
+            S<CMainPrivacySubScreen>("Menu_Sub_Licenses"),
+            S<CMainPrivacySubScreen>("Menu_Sub_Privacy"),
+            S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
+            S<CMainSubScreen>("Menu_Sub_Merchandise"),
+            S<CMainSpeedSubScreen>("Menu_Sub_Speedrun"),
+            S<CMainOfficialSubScreen>("Menu_Sub_Official"),
+            S<CMainOfficialSubScreen>("Menu_Sub_Custom"),
+            S<CScenarioReportSubScreen>("Menu_Sub_ScenarioReport"),
+        };
+
+        // A new game's setup steps, in the order Continue goes through them.
+        static Sub[] SetupSteps(bool cure, bool outbreak)
+        {
+            var steps = new List<Sub>();
+            int i = 0;
+            if (outbreak)
+            {
+                steps.Add(S<CGSOutbreakSubScreen>("Outbreak", index: i++));
+                steps.Add(S<CGSOutbreakLoadoutSubScreen>("Loadout", index: i++));
+            }
+            steps.Add(S<CGSDiseaseSubScreen>("DiseaseSelection", index: i++, set: d => d.isCureScreen = cure));
+            if (cure) steps.Add(S<CGSDiseaseXSubScreen>("DiseaseX", index: i++));
+            steps.Add(S<CGSDifficultySubScreen>("Difficulty", index: i++, set: d =>
+            {
+                d.isCureUI = cure;
+                for (int k = 0; k < d.buttons.Length; k++) d.buttons[k].difficulty = k;
+            }));
+            steps.Add(S<CGSGeneSubScreen>("Genes", index: i++, set: g => g.isCureUIElement = cure));
+            if (outbreak)
+            {
+                steps.Add(S<CGSOutbreakRewardsSubScreen>("Rewards", "rewards", index: 100));
+                steps.Add(S<CGSOutbreakRewardsListSubScreen>("RewardsList", "rewards", index: 101));
+            }
+            return steps.ToArray();
+        }
+
+        static Sub[] HudPages(bool cure) => new[]
+        {
+            cure ? S<CHUDCureContextSubScreen>("contextSubScreen", "context", initial: true) : S<CHUDContextSubScreen>("contextSubScreen", "context", initial: true),
+            S<CHUDAbilitySubScreen>("abilitySubscreen", "ability"),
+            S<CHUDAbilitiesHelpSubScreen>("abilityHelpSubScreen", "popup"),
+            S<CHUDGemSubScreen>("gemSubscreen", "gem"),
+            S<CHUDGemsHelpSubScreen>("gemHelpSubScreen", "popup"),
+            S<CHUDPopupSubScreen>("popupSubScreen", "popup"),
+            S<CHUDMPPopupSubScreen>("mpPopupSubscreen", "popup"),
+        };
+
+        static Sub[] DiseasePages() => new[]
+        {
+            S<CDiseaseBodySubScreen>("Disease_Sub_Body", "body", initial: true),
+            S<CDiseaseTechOverviewSubScreen>("Disease_Sub_Overview"),
+            S<CTechTreeSubScreen>("Disease_Sub_Transmission", set: t => t.techType = Technology.ETechType.transmission),
+            S<CTechTreeSubScreen>("Disease_Sub_Symptoms", set: t => t.techType = Technology.ETechType.symptom),
+            S<CTechTreeSubScreen>("Disease_Sub_Abilities", set: t => t.techType = Technology.ETechType.ability),
+            S<CUpgradeSubScreen>("diseaseUpgradeScreen", "upgrade"),
+            S<CDiseaseGraphSubScreen>("Disease_Sub_Graph"),
+            S<CDiseaseCureCountrySubScreen>("Disease_Sub_CureCountry"),
+            S<CEvolutionHistorySubScreen>("Disease_Sub_History"),
+            S<CMPEvolutionHistorySubScreen>("Disease_Sub_HistoryMP"),
+        };
+
+        static Screen[] Screens() => new[]
+        {
+            Sc<CMainMenuScreen>("MainMenuScreen", MainMenuPages()),
+            Sc<CGSScreen>("GameSetupScreen", SetupSteps(cure: false, outbreak: false)),
+            Sc<CGSScreen>("GameSetupScreen_Cure", SetupSteps(cure: true, outbreak: false)),
+            Sc<CGSScreen>("GameSetupScreen_Outbreak", SetupSteps(cure: false, outbreak: true)),
+            Sc<CCountrySelect>("CountrySelect", S<CHUDPopupSubScreen>("popupSubscreen", "popup"), S<CHUDMPPopupSubScreen>("mpPopupSubscreen", "popup")),
+            Sc<CCountrySelectCure>("CountrySelect_Cure", S<CHUDPopupSubScreen>("popupSubscreen", "popup")),
+            Sc<CHUDScreen>("HUDScreen", HudPages(cure: false)),
+            Sc<CWorldScreen>("WorldScreen"),
+            Sc<CWorldScreenCure>("WorldScreen_Cure"),
+            Sc<CWorldScreenMP>("WorldScreenMP"),
+            Sc<CCountryScreen>("CountryScreen", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
+            Sc<CCountryScreenCure>("CountryScreen_Cure", S<CCountryGraphSubScreen>("Country_Sub_Graph", set: g => g.isCure = true)),
+            Sc<CCountryScreenMP>("CountryScreenMP", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
+            Sc<CDiseaseScreen>("DiseaseScreen", DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreen_Cure", DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreenMP", DiseasePages()),
+            Sc<CGraphScreen>("GraphScreen"),
+            Sc<CGraphScreen>("GraphScreen_Cure", g => g.isCure = true),
+            Sc<MultiPlayerGraphScreen>("GraphScreenMP"),
+            Sc<IGameScreen>("PauseScreen", S<CMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options")),
+            Sc<CResultScreen>("ResultScreen"),
+            Sc<SinglePlayerGraphScreen>("EndScreen"),
+            Sc<MultiplayerEndScreen>("MP_EndScreen"),
+        };
+
+        // Overlays by the names the code asks CUIManager for.
+        static readonly (string name, Type type)[] Overlays =
+        {
+            ("Red_Confirm_Overlay", typeof(CConfirmOverlay)),
+            ("Red_Confirm_Overlay_Single", typeof(CConfirmOverlay)),
+            ("Red_Confirm_Overlay_Cure", typeof(CConfirmOverlay)),
+            ("Red_Confirm_Overlay_Single_Cure", typeof(CConfirmOverlay)),
+            ("Red_Confirm_Overlay_Outbreak", typeof(CConfirmOverlay)),
+            ("Confirm_Overlay", typeof(CConfirmOverlay)),
+            ("Cure_DLC_Overlay", typeof(CConfirmOverlay)),
+            ("Outbreak_Overlay", typeof(CConfirmOverlay)),
+            ("Xenolith_Overlay", typeof(CConfirmOverlay)),
+            ("Kickstarter_Overlay", typeof(CConfirmOverlay)),
+            ("Mobile_Overlay", typeof(CConfirmOverlay)),
+            ("Red_Confirm_Image_Overlay", typeof(CConfirmImageOverlay)),
+            ("Red_Translation_Overlay", typeof(CConfirmLocalisationOverlay)),
+            ("Red_Settings_Overlay", typeof(CSettingsOverlay)),
+            ("Red_Settings_Overlay_Cure", typeof(CSettingsOverlay)),
+            ("Popup_Overlay", typeof(CPopupOverlay)),
+            ("Cheat_Overlay", typeof(CGSCheatOverlay)),
+            ("Cheat_Overlay_Cure", typeof(CGSCheatOverlay)),
+            ("Cheat_Overlay_Outbreak", typeof(CGSCheatOverlay)),
+            ("MultiplayerData_Overlay", typeof(MultiplayerData_Overlay)),
+            // The tutorial's popups, one of each kind, named like PIETutorialSystem's fields for them.
+            ("standardPopup", typeof(TutorialPopupOverlay)),
+            ("majorPopup", typeof(TutorialPopupOverlay)),
+            ("curePopup", typeof(TutorialPopupOverlay)),
+        };
+
+        /// <summary>Where the scene holds more than a blank: arrays the code indexes, and templates
+        /// the code copies and then reads a component of.</summary>
+        static void SceneFacts()
+        {
+            Blanks.Counts["CGSDifficultySubScreen.buttons"] = 4;            // one per difficulty
+            Blanks.Counts["CGSDifficultySubScreen.difficultyBullets"] = 4;
+            Blanks.Counts["CGSDifficultySubScreen.difficultySprites"] = 4;
+            Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
+            Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
+        }
+
+        /// <summary>Makes the scene's objects; the frame loop then starts them.</summary>
+        public static void Load(string resourcesFolder)
+        {
+            SceneFacts();
+            Resources.RootPath = resourcesFolder;
+
+            Make<EncodedResources>("EncodedResources", r => r.resources = ResourceTable(resourcesFolder));
+            Make<CSoundManager>("SoundManager");
+            // Options read the language as they wake, so the languages must be known first.
+            CLocalisationManager.Initialise();
+            Make<COptionsManager>("OptionsManager");
+            Make<Analytics>("Analytics"); // reads the version from the options as it wakes
+
+            // The game's boot.
+            Make<Main>("Main");
+            CNetworkManager network = CNetworkManager.CreateNetwork();
+            CGameManager.localPlayerInfo = network.LocalPlayerInfo;
+            CGameManager.saves = new ISaves();
+            CGameManager.scores = new IScores();
+            MissionController.Initialise();
+            try { SPPluginManager.InitialisePluginCallbacks(); }
+            catch (DllNotFoundException e) { Debug.LogError("The simulation library is missing: " + e.Message); }
+
+            // The scene's other single objects that the code reaches through their instance.
+            Make<CSteamControllerManager>("SteamControllerManager");
+            Make<CSocialShare>("SocialShare");
+            Make<DynamicMusic>("DynamicMusic");
+            Make<MultiplayerRankings>("MultiplayerRankings");
+            Make<PNGLoader>("PNGLoader");
+            Make<Camera_Zoom>("WorldCamera", z => z.gameObject.AddComponent<Camera>());
+            Make<CountryStateCamera>("CountryStateCamera");
+            Make<WorldMapController>("WorldMap");
+            Make<MiniMapController>("MiniMap");
+            Make<DiseaseTrailParticles>("DiseaseTrailParticles");
+
+            Make<CActionManager>("ActionManager");
+            Make<CInterfaceManager>("InterfaceManager");
+            GameObject ui = InterfaceRoot();
+            Make<PIETutorialSystem>("TutorialSystem");
+            ui.SetActive(true);
+        }
+
+        /// <summary>Every file under the data folder, under its path relative to it ("Data/World/countries.txt").</summary>
+        static EncodedResources.Resource[] ResourceTable(string folder)
+        {
+            var table = new List<EncodedResources.Resource>();
+            if (!Directory.Exists(folder))
+            {
+                Debug.LogError("No game data folder at " + folder);
+                return table.ToArray();
+            }
+            foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                string path = Path.GetRelativePath(folder, file).Replace('\\', '/');
+                table.Add(new EncodedResources.Resource
+                {
+                    name = Path.GetFileNameWithoutExtension(file),
+                    path = path,
+                    asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) },
+                });
+            }
+            return table.ToArray();
+        }
+
+        /// <summary>
+        /// The interface root, still inactive: CUIManager with a camera, each screen with its
+        /// sub-screens as children, and the overlays, their fields filled once all of them exist.
+        /// </summary>
+        static GameObject InterfaceRoot()
+        {
+            var root = new GameObject("UI Root");
+            root.SetActive(false);
+            GameObject camera = Child("Camera", root.transform);
+            camera.AddComponent<Camera>();
+            camera.AddComponent<UICamera>();
+
+            var setters = new List<(MonoBehaviour, Action<MonoBehaviour>)>();
+            var screens = new List<(IGameScreen, Screen, List<IGameSubScreen>)>();
+            foreach (Screen sc in Screens())
+            {
+                var screen = (IGameScreen)Child(sc.Name, root.transform).AddComponent(sc.Type);
+                screen.gameObject.AddComponent<UIPanel>();
+                Blanks.SceneObjects.Add(screen);
+                if (sc.Set != null) setters.Add((screen, sc.Set));
+                var subs = new List<IGameSubScreen>();
+                foreach (Sub s in sc.Subs)
+                {
+                    var sub = (IGameSubScreen)Child(s.Name, screen.transform).AddComponent(s.Type);
+                    sub.gameObject.AddComponent<UIPanel>();
+                    sub.category = s.Category;
+                    if (sub is IGameSetupSubScreen step) step.screenIndex = s.Index;
+                    Blanks.SceneObjects.Add(sub);
+                    subs.Add(sub);
+                    if (s.Set != null) setters.Add((sub, s.Set));
+                }
+                screens.Add((screen, sc, subs));
+            }
+            foreach ((string name, Type type) in Overlays)
+            {
+                var overlay = (CGameOverlay)Child(name, root.transform).AddComponent(type);
+                overlay.gameObject.AddComponent<UIPanel>();
+                Blanks.SceneObjects.Add(overlay);
+            }
+            SetPopupType("standardPopup", PopupType.Standard);
+            SetPopupType("majorPopup", PopupType.Major);
+            SetPopupType("curePopup", PopupType.Cure);
+
+            foreach (MonoBehaviour m in Blanks.SceneObjects.ToArray()) Blanks.Fill(m);
+            foreach ((IGameScreen screen, Screen sc, List<IGameSubScreen> subs) in screens)
+            {
+                screen.subScreens = subs;
+                screen.initialSubScreens = subs.Where((s, i) => sc.Subs[i].Initial).ToList();
+            }
+            foreach ((MonoBehaviour m, Action<MonoBehaviour> set) in setters) set(m);
+
+            var ui = root.AddComponent<CUIManager>();
+            ui.NGUICamera = camera.GetComponent<Camera>();
+            return root;
+        }
+
+        static void SetPopupType(string overlayName, PopupType type)
+        {
+            MonoBehaviour overlay = Blanks.SceneObjects.Find(o => o.name == overlayName);
+            typeof(TutorialPopupOverlay).GetField("popupType", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(overlay, type);
+        }
+
+        /// <summary>A scene object: made inactive, its fields filled with blanks (and then by fill), then
+        /// woken (Awake) by activating it.</summary>
+        static T Make<T>(string name, Action<T> fill = null) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            T c = go.AddComponent<T>();
+            Blanks.Fill(c);
+            fill?.Invoke(c);
+            go.SetActive(true);
+            return c;
+        }
+
+        static GameObject Child(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+    }
+}
