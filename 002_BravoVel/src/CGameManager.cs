@@ -270,6 +270,9 @@ public static class CGameManager
     {
         ClearGame();
         gameType = type;
+        // The native simulation draws its random numbers from the game's own source, so a day
+        // replays the same from its seed.
+        SPPluginManager.InitialisePluginCallbacks();
         GameObject go = new GameObject("Game");
         UnityEngine.Object.DontDestroyOnLoad(go);
         switch (type)

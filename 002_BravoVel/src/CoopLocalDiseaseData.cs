@@ -1,3 +1,4 @@
+// Mirrored field for field, in order, by struct CoopLocalDiseaseData in stubs/PlagueNative/records.h.
 using System.Runtime.InteropServices;
 
 /// <summary>

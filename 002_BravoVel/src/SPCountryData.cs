@@ -1,9 +1,10 @@
+// Mirrored field for field, in order, by struct SPCountryData in stubs/PlagueNative/records.h.
 using System.Runtime.InteropServices;
 
 /// <summary>
 /// Per-country model of a single-player game, behind SPCountry's overrides and handed pinned to the
-/// native simulation library by SPDiseaseExternal. The native replacement library (stubs/, a later
-/// step) mirrors this field order, so fields must not be reordered, added, removed or retyped
+/// native simulation library by SPDiseaseExternal. The native replacement library (stubs/PlagueNative)
+/// mirrors this field order, so fields must not be reordered, added, removed or retyped
 /// without changing it. Flags are int fields holding 1 or 0 behind bool properties. Initial values
 /// match Country's defaults (open borders, full public order, everyone healthy).
 /// </summary>

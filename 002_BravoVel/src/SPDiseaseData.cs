@@ -1,9 +1,10 @@
+// Mirrored field for field, in order, by struct SPDiseaseData in stubs/PlagueNative/records.h.
 using System.Runtime.InteropServices;
 
 /// <summary>
 /// Whole single-player disease state, read and written by SPDisease through its override
 /// properties and handed pinned to the native simulation library by SPDiseaseExternal.
-/// The native replacement library (stubs/, a later step) mirrors this field order, so fields must
+/// The native replacement library (stubs/PlagueNative) mirrors this field order, so fields must
 /// not be reordered, added, removed or retyped without changing it. Only blittable value types are
 /// stored: flags are int fields holding 1 or 0 behind bool properties, as in MPLocalDiseaseData.
 /// </summary>

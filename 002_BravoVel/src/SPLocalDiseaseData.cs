@@ -1,9 +1,10 @@
+// Mirrored field for field, in order, by struct SPLocalDiseaseData in stubs/PlagueNative/records.h.
 using System.Runtime.InteropServices;
 
 /// <summary>
 /// Per-country state of the single-player disease, behind SPLocalDisease's overrides and handed
 /// pinned to the native simulation library by SPDiseaseExternal. The native replacement library
-/// (stubs/, a later step) mirrors this field order, so fields must not be reordered, added, removed
+/// (stubs/PlagueNative) mirrors this field order, so fields must not be reordered, added, removed
 /// or retyped without changing it. The first block is LocalDisease's abstract model (in
 /// MPLocalDiseaseData's order), the second its virtual model used by the cure, vampire and
 /// misinformation modes. Flags are int fields holding 1 or 0 behind bool properties.
