@@ -25,7 +25,7 @@ public class CRand : IRand
 			return min;
 		}
 
-		return ModelUtils.IntRand(min, max);
+		return ModelUtils.IntRand(min, max - 1);
 	}
 
 	public virtual int RandomIntInclusive(int min, int max)
