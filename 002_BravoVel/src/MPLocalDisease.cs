@@ -12,7 +12,8 @@ public class MPLocalDisease : LocalDisease
 	/// <summary>
 	/// The country step of MPDisease.GameUpdate, run between the disease update and the post-local
 	/// update: the native side moves this disease's population in the country, seeing the opponent's
-	/// local data there too. Afterwards the weekly samples shown on the country screens are pushed.
+	/// local data there too. Afterwards the weekly samples shown on the country screens are pushed,
+	/// the disease spreads along routes and borders, and a first infection shows an infect bubble.
 	/// </summary>
 	public override void GameUpdate()
 	{
@@ -39,6 +40,23 @@ public class MPLocalDisease : LocalDisease
 
 		infectedPercWeeklyChange.Push(infectedPercent);
 		deadPercWeeklyChange.Push(deadPercent);
+
+		// The native step stays inside the country; spread to other countries is managed, as in
+		// single player.
+		if (country.hasAirports)
+			LocalDiseaseSpread.AlongRoutes(this, country.airRoutes, false);
+		if (country.hasPorts)
+			LocalDiseaseSpread.AlongRoutes(this, country.seaRoutes, true);
+		LocalDiseaseSpread.OverLand(this);
+		LocalDiseaseSpread.CurePlane(this);
+
+		// The first infection here shows an infect bubble once.
+		if (allInfected > 0 && !infectBonusShown)
+		{
+			infectBonusShown = true;
+			disease.numInfectBubblesWithoutTouch += 1;
+			World.instance.AddBonusIcon(new BonusIcon(disease, country, BonusIcon.EBonusIconType.INFECT));
+		}
 	}
 
 	public override float GetPublicOrderEffect()
