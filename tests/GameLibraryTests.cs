@@ -51,6 +51,7 @@ namespace Tests
             Assert.Same(map, EncodedResources.Load("Data/Maps/World/map"));
             Assert.Null(EncodedResources.Load("Data/Game/none"));
             Assert.Equal(new[] { "Game", "Maps" }, res.GetDirectories("Data").OrderBy(s => s));
+            Object.DestroyImmediate(go);
         }
 
         [Fact]

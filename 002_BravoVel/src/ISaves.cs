@@ -225,6 +225,12 @@ public class ISaves
                 return false;
             }
             scenario = Scenario.LoadScenario(meta.scenario, false, true, CustomScenarioCache.GetPath(customId));
+            if (scenario != null)
+            {
+                // The cached files do not hold the published id (CustomScenarioCache.Load sets it too),
+                // and the game takes its scenario id from here.
+                scenario.scenarioInformation.id = meta.scenario;
+            }
         }
         else if (!string.IsNullOrEmpty(meta.scenario))
         {

@@ -224,6 +224,12 @@ namespace BravoVel
                 overlay.SetButtonTitle(CLocalisationManager.GetText(button != null && !string.IsNullOrEmpty(button.Description) ? button.Description : "OK"));
                 overlay.RegisterClickCallbacks(buttonType == ButtonType.Skip ? (EventDelegate.Callback)OnSkipClicked : OnOkClicked);
             }
+            else
+            {
+                // The last popup's OK must not run when this one is closed (the accessibility
+                // layer's Enter clicks the button): the module waits for its action.
+                overlay.RegisterClickCallbacks(() => { });
+            }
             overlay.ButtonType = buttonType;
             overlay.SetActive(true);
             overlay.SetMessage(CLocalisationManager.GetLocalisedText(description, currentModule.LocalisedDictionary));
@@ -256,6 +262,7 @@ namespace BravoVel
         {
             if (shownPopup != null)
             {
+                Accessibility.AccessibilityMgr.OnTutorialPopupDismissed(shownPopup);
                 shownPopup.SetActive(false);
                 shownPopup = null;
             }
