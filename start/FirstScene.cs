@@ -82,14 +82,23 @@ namespace Start
                 steps.Add(S<CGSOutbreakSubScreen>("Outbreak", index: i++));
                 steps.Add(S<CGSOutbreakLoadoutSubScreen>("Loadout", index: i++));
             }
-            steps.Add(S<CGSDiseaseSubScreen>("DiseaseSelection", index: i++, set: d => d.isCureScreen = cure));
+            steps.Add(S<CGSDiseaseSubScreen>("DiseaseSelection", index: i++, set: d =>
+            {
+                d.isCureScreen = cure;
+                LastChild(d.buttonTemplate.diseaseName.transform); // a card reads as its name
+            }));
             if (cure) steps.Add(S<CGSDiseaseXSubScreen>("DiseaseX", index: i++));
+            steps.Add(S<CGSGeneSubScreen>("Genes", index: i++, set: g => g.isCureUIElement = cure));
             steps.Add(S<CGSDifficultySubScreen>("Difficulty", index: i++, set: d =>
             {
                 d.isCureUI = cure;
-                for (int k = 0; k < d.buttons.Length; k++) d.buttons[k].difficulty = k;
+                for (int k = 0; k < d.buttons.Length; k++)
+                {
+                    d.buttons[k].difficulty = k;
+                    Child("nameLabel", d.buttons[k].transform).AddComponent<UILabel>().text = CGameManager.GetDifficultyLocalisedString(k, false);
+                }
             }));
-            steps.Add(S<CGSGeneSubScreen>("Genes", index: i++, set: g => g.isCureUIElement = cure));
+            if (!cure) steps.Add(S<CGSNameSubScreen>("Name", index: i++));
             if (outbreak)
             {
                 steps.Add(S<CGSOutbreakRewardsSubScreen>("Rewards", "rewards", index: 100));
@@ -123,6 +132,15 @@ namespace Start
             S<CMPEvolutionHistorySubScreen>("Disease_Sub_HistoryMP"),
         };
 
+        // The disease screen's tabs: one toggle each, the first one on, showing the body or a tech tree.
+        static void DiseaseTabs(CDiseaseScreen d)
+        {
+            string[] pages = { "Disease_Sub_Body", "Disease_Sub_Transmission", "Disease_Sub_Symptoms", "Disease_Sub_Abilities" };
+            d.tabSubScreens = pages.Select(p => d.subScreens.Find(s => s.name == p)).ToArray();
+            foreach (UIToggle toggle in d.diseaseToggles) toggle.group = 1;
+            d.diseaseToggles[0].value = true;
+        }
+
         static Screen[] Screens() => new[]
         {
             Sc<CMainMenuScreen>("MainMenuScreen", MainMenuPages()),
@@ -138,9 +156,9 @@ namespace Start
             Sc<CCountryScreen>("CountryScreen", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CCountryScreenCure>("CountryScreen_Cure", S<CCountryGraphSubScreen>("Country_Sub_Graph", set: g => g.isCure = true)),
             Sc<CCountryScreenMP>("CountryScreenMP", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
-            Sc<CDiseaseScreen>("DiseaseScreen", DiseasePages()),
-            Sc<CDiseaseScreen>("DiseaseScreen_Cure", DiseasePages()),
-            Sc<CDiseaseScreen>("DiseaseScreenMP", DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreen", DiseaseTabs, DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreen_Cure", DiseaseTabs, DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreenMP", DiseaseTabs, DiseasePages()),
             Sc<CGraphScreen>("GraphScreen"),
             Sc<CGraphScreen>("GraphScreen_Cure", g => g.isCure = true),
             Sc<MultiPlayerGraphScreen>("GraphScreenMP"),
@@ -186,6 +204,12 @@ namespace Start
             Blanks.Counts["CGSDifficultySubScreen.buttons"] = 4;            // one per difficulty
             Blanks.Counts["CGSDifficultySubScreen.difficultyBullets"] = 4;
             Blanks.Counts["CGSDifficultySubScreen.difficultySprites"] = 4;
+            Blanks.Counts["CDiseaseScreen.diseaseToggles"] = 4;               // one per tab
+            Blanks.Counts["CCountrySelect.mpIcons"] = 4;                     // one per country trait
+            Blanks.Counts["CHUDContextSubScreen.mpIcons"] = 4;
+            Blanks.Counts["CGSGeneSubScreen.geneTypeButtons"] = 5;           // one per gene category
+            Blanks.Counts["CGSGeneSubScreen.selectedGeneButtons"] = 5;
+            Blanks.Counts["CGSGeneSubScreen.geneSelectButtons"] = 6;         // a category's genes
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }
@@ -219,9 +243,12 @@ namespace Start
             Make<DynamicMusic>("DynamicMusic");
             Make<MultiplayerRankings>("MultiplayerRankings");
             Make<PNGLoader>("PNGLoader");
+            Make<RandomNameGenerator>("RandomNameGenerator");
             Make<Camera_Zoom>("WorldCamera", z => z.gameObject.AddComponent<Camera>());
             Make<CountryStateCamera>("CountryStateCamera");
-            Make<WorldMapController>("WorldMap");
+            WorldMapController map = Make<WorldMapController>("WorldMap");
+            foreach (string id in CountryIds(resourcesFolder)) // the map's country shapes, named by country id
+                Blanks.Fill(Child(id, map.transform).AddComponent<CountryView>());
             Make<MiniMapController>("MiniMap");
             Make<DiseaseTrailParticles>("DiseaseTrailParticles");
 
@@ -230,6 +257,14 @@ namespace Start
             GameObject ui = InterfaceRoot();
             Make<PIETutorialSystem>("TutorialSystem");
             ui.SetActive(true);
+        }
+
+        /// <summary>The country ids of the game data (Data/World/countryorder.txt), in order.</summary>
+        static IEnumerable<string> CountryIds(string folder)
+        {
+            string file = Path.Combine(folder, "Data", "World", "countryorder.txt");
+            if (!File.Exists(file)) return new string[0];
+            return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"));
         }
 
         /// <summary>Every file under the data folder, under its path relative to it ("Data/World/countries.txt").</summary>
@@ -327,6 +362,15 @@ namespace Start
             fill?.Invoke(c);
             go.SetActive(true);
             return c;
+        }
+
+        /// <summary>Moves a child to the end of its parent's children, where a reader of the parent's
+        /// labels (last child first) meets it first.</summary>
+        static void LastChild(Transform child)
+        {
+            Transform parent = child.parent;
+            child.SetParent(null, false);
+            child.SetParent(parent, false);
         }
 
         static GameObject Child(string name, Transform parent)

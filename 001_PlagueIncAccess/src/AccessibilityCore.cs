@@ -101,8 +101,17 @@ namespace PlagueIncAccess
             AccessibleScreen screen = ActiveScreen;
             if (screen == null || !screen.Context.TryGetAction(chord, out LogicalAction action)) return false;
             screen.HandleAction(action);
+            // Binders that act on keys of their own screen hear them on Input.OnAction, while that
+            // screen is still the active one; the screen, which has the action already, is not
+            // given it again through DispatchAction.
+            if (ActiveScreen != screen) return true;
+            _screenActionRaised = true;
+            try { Input.Raise(action); }
+            finally { _screenActionRaised = false; }
             return true;
         }
+
+        bool _screenActionRaised;
 
         public void OnText(char ch)
         {
@@ -113,6 +122,7 @@ namespace PlagueIncAccess
         /// <summary>An action raised by a global context: the popup UI first, then the active screen.</summary>
         public void DispatchAction(LogicalAction action)
         {
+            if (_screenActionRaised) return;
             if (_ui != null && HandleUiAction(action)) return;
             ActiveScreen?.HandleAction(action);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,6 +39,7 @@ public class CUIManager : MonoBehaviour
 	public string startScreenName = "MainMenuScreen";
 
 	[Header("Screen names")]
+	public string hudScreenName = "HUDScreen";
 	public string worldScreenName = "WorldScreen";
 	public string countryScreenName = "CountryScreen";
 	public string pauseScreenName = "PauseScreen";
@@ -514,6 +516,26 @@ public class CUIManager : MonoBehaviour
 				SetActiveScreen(crumb.screen, -1f, -1f, crumb.subScreens);
 			}
 			return;
+		}
+	}
+
+	/// <summary>
+	/// The HUD over the world map, where a game's days are played, from the next frame, once the
+	/// screen that started the game is done with it. Nothing goes back from it.
+	/// </summary>
+	public void OpenHUDScreen()
+	{
+		StartCoroutine(OpenHUDScreenNextFrame());
+	}
+
+	private IEnumerator OpenHUDScreenNextFrame()
+	{
+		yield return null;
+		IGameScreen screen = GetModeScreen(hudScreenName);
+		if (screen != null)
+		{
+			ClearHistory();
+			SetActiveScreen(screen);
 		}
 	}
 

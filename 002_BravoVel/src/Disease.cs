@@ -212,7 +212,8 @@ public abstract class Disease
 
     // ------------------------------------------------------------------ identity
 
-    public string name { get; set; }
+    /// <summary>The name the player gave the disease (a field: the accessibility layer reads it so).</summary>
+    public string name;
 
     /// <summary>The disease's own name, as the end screens show it.</summary>
     public string diseaseName

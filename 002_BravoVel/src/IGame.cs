@@ -202,6 +202,11 @@ public abstract class IGame : MonoBehaviour
         }
         CurrentGameState = GameState.InProgress;
         world.StartSimulation();
+        // The days are played on the HUD.
+        if (CUIManager.instance != null)
+        {
+            CUIManager.instance.OpenHUDScreen();
+        }
     }
 
     /// <summary>Plays the recorded game again from the start; only recorded games have one.</summary>

@@ -1481,6 +1481,14 @@ namespace Accessibility
                     return;
                 }
 
+                // The chat overlay activates repeatedly outside multiplayer games; ignore it there.
+                if (typeName == "CChatOverlay" &&
+                    !IsMultiplayerGameNow())
+                {
+                    PIALog.Info("OnScreenSetActive: ignoring CChatOverlay — not a multiplayer game, so this is the boot-time activation storm, not real chat.");
+                    return;
+                }
+
                 // Non-overlay: drain speech before the new Bind.
                 try { s_core.Speech.FlushBelow(PlagueIncAccess.Speech.SpeechPriority.Critical); }
                 catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
@@ -1495,14 +1503,6 @@ namespace Accessibility
                         catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
                     }
                     s_overlayBinderStack.Clear();
-                }
-
-                // The chat overlay activates repeatedly outside multiplayer games; ignore it there.
-                if (typeName == "CChatOverlay" &&
-                    !IsMultiplayerGameNow())
-                {
-                    PIALog.Info("OnScreenSetActive: ignoring CChatOverlay — not a multiplayer game, so this is the boot-time activation storm, not real chat.");
-                    return;
                 }
 
                 // Unbind the old binder before assigning the new one, so two binders never hold

@@ -168,7 +168,12 @@ namespace PlagueIncAccess.Windowless
             if (cat.Name == "Largest population")
                 withName.Sort((a, b) => Num(b.Key, "currentPopulation").CompareTo(Num(a.Key, "currentPopulation")));
             else
-                withName.Sort((a, b) => string.Compare(a.Value, b.Value, StringComparison.CurrentCultureIgnoreCase));
+                // Continent first, so each continent's rows are together for Tab to jump between.
+                withName.Sort((a, b) =>
+                {
+                    int r = CountryContinentMap.ContinentRank(ContinentFor(a.Key, a.Value)).CompareTo(CountryContinentMap.ContinentRank(ContinentFor(b.Key, b.Value)));
+                    return r != 0 ? r : string.Compare(a.Value, b.Value, StringComparison.CurrentCultureIgnoreCase);
+                });
 
             foreach (KeyValuePair<object, string> kv in withName)
             {
@@ -189,7 +194,7 @@ namespace PlagueIncAccess.Windowless
                 rows.Add(new ModelRow
                 {
                     Label  = display,
-                    Group  = ContinentFor(captured, display),
+                    Group  = ContinentFor(captured, kv.Value),
                     Tag    = captured,
                     Detail = () => Dossier(captured),
                 });

@@ -105,7 +105,7 @@ namespace PlagueIncAccess.Plugin.Binders
             // hasDropdowns is true here, unlike the how-to-play screen.
             DefaultKeyMap.Apply(
                 _screen, gameScreen,
-                hasDropdowns: true, hasTimeouts: false);
+                tabCyclesGroups: true, hasDropdowns: true, hasTimeouts: false);
             _screen.Context.Bind(
                 KeyCode.RightArrow, LogicalAction.NudgeRight);
             _screen.Context.Bind(
