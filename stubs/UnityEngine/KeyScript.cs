@@ -28,6 +28,7 @@ namespace UnityEngine
             ["Enter"] = KeyCode.Return, ["Esc"] = KeyCode.Escape, ["PgUp"] = KeyCode.PageUp, ["PgDn"] = KeyCode.PageDown,
             ["Del"] = KeyCode.Delete, ["Ins"] = KeyCode.Insert,
             ["Shift"] = KeyCode.LeftShift, ["Ctrl"] = KeyCode.LeftControl, ["Control"] = KeyCode.LeftControl, ["Alt"] = KeyCode.LeftAlt,
+            ["["] = KeyCode.LeftBracket, ["]"] = KeyCode.RightBracket, [","] = KeyCode.Comma, ["."] = KeyCode.Period, ["/"] = KeyCode.Slash,
         };
 
         /// <summary>The keys of one line ("shift+F1" gives LeftShift and F1); false when a part names no key.</summary>
@@ -56,7 +57,7 @@ namespace UnityEngine
                 char c = char.ToLowerInvariant(name[0]);
                 if (c >= 'a' && c <= 'z') { key = KeyCode.A + (c - 'a'); return true; }
                 if (c >= '0' && c <= '9') { key = KeyCode.Alpha0 + (c - '0'); return true; }
-                return false;
+                return s_Aliases.TryGetValue(name, out key);
             }
             if (s_Aliases.TryGetValue(name, out key)) return true;
             // A KeyCode name; numbers are not names.
@@ -96,10 +97,12 @@ namespace UnityEngine
 
             int lineNumber = 0;
             int framesToGo = FramesAfterKey; // the first frames start the scene, like a key does
+            var pending = new Queue<Action>(); // a chord's later steps, one a frame
             EngineLoop.Run(() =>
             {
                 while (true)
                 {
+                    if (pending.Count > 0) { pending.Dequeue()(); return true; }
                     if (framesToGo > 0) { framesToGo--; return true; }
                     if (settled != null && !settled()) return true;
                     if (!lines.TryTake(out string line)) return !lines.IsCompleted;
@@ -115,7 +118,11 @@ namespace UnityEngine
                         errors.WriteLine("Line " + lineNumber + ": no key is called \"" + line.Trim() + "\"; skipped.");
                         continue;
                     }
-                    foreach (KeyCode k in keys) Input.PressKey(k);
+                    // As on a real keyboard, modifiers go down a frame before the key and up after it,
+                    // so a chord is never mistaken for a lone modifier tap.
+                    for (int i = 0; i < keys.Length - 1; i++) Input.HoldKey(keys[i]);
+                    pending.Enqueue(() => Input.PressKey(keys[keys.Length - 1]));
+                    if (keys.Length > 1) pending.Enqueue(() => { for (int i = 0; i < keys.Length - 1; i++) Input.ReleaseKey(keys[i]); });
                     framesToGo = FramesAfterKey;
                     return true;
                 }
