@@ -121,7 +121,6 @@ public class CHUDScreen : BaseMapScreen
 		actions.AddListener("INPUT_SPEED1", (CActionManager.ActionType t) => SpeedKey(t, 1), gameObject);
 		actions.AddListener("INPUT_SPEED2", (CActionManager.ActionType t) => SpeedKey(t, 2), gameObject);
 		actions.AddListener("INPUT_SPEED3", (CActionManager.ActionType t) => SpeedKey(t, 3), gameObject);
-		actions.AddListener("INPUT_CONTINUE", ToggleSpeed, gameObject);
 		actions.AddListener("INPUT_DISEASE", GoToDisease, gameObject);
 		actions.AddListener("INPUT_WORLD", GoToWorld, gameObject);
 		actions.AddListener("INPUT_EXIT", GoToPause, gameObject);
