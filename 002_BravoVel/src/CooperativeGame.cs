@@ -76,19 +76,7 @@ public class CooperativeGame : MultiplayerGame
         stats.MP_Coop_Lifetime_Cured += (long)mine.accumulatedCures;
         stats.MP_Coop_Lifetime_DNA_Spent += mine.evoPointsSpent;
         stats.MP_Coop_Lifetime_Bubbles_Popped += (long)mine.bubblesPopped;
-        int seconds = world.DiseaseTurn * 86400;
-        if (won)
-        {
-            stats.MP_Coop_Lifetime_Games_Won++;
-            if (stats.MP_Coop_Quickest_Win <= 0 || seconds < stats.MP_Coop_Quickest_Win)
-            {
-                stats.MP_Coop_Quickest_Win = seconds;
-            }
-        }
-        else if (stats.MP_Coop_Quickest_Loss <= 0 || seconds < stats.MP_Coop_Quickest_Loss)
-        {
-            stats.MP_Coop_Quickest_Loss = seconds;
-        }
+        RecordResult(won, ref stats.MP_Coop_Lifetime_Games_Won, ref stats.MP_Coop_Quickest_Win, ref stats.MP_Coop_Quickest_Loss);
         int score = (int)Mathf.Min(int.MaxValue, mine.GetScore(won, false));
         switch ((int)Difficulty)
         {

@@ -100,6 +100,9 @@ public abstract class IGame : MonoBehaviour
     /// <summary>Real seconds one day lasts at normal speed.</summary>
     public const float SECONDS_PER_DAY = 1f;
 
+    /// <summary>At most this many days run in one frame, so a long frame cannot race ahead.</summary>
+    protected const int MAX_DAYS_PER_FRAME = 4;
+
     public World world { get; protected set; }
     public ReplayData ReplayData { get; protected set; } = new ReplayData();
     public virtual bool IsReplayActive { get; set; }
@@ -274,8 +277,11 @@ public abstract class IGame : MonoBehaviour
         return history;
     }
 
-    /// <summary>Adds today's figures of every disease, and in cure games of every country.</summary>
-    protected virtual void RecordHistory()
+    /// <summary>
+    /// Adds today's figures of every disease (NewGameStats), and of every country for the diseases
+    /// that GraphsCountries names.
+    /// </summary>
+    protected void RecordHistory()
     {
         for (int i = 0; i < world.diseases.Count; i++)
         {
@@ -285,10 +291,8 @@ public abstract class IGame : MonoBehaviour
             {
                 gameHistory[disease] = new List<GameStats>();
             }
-            gameHistory[disease].Add(new GameStats(disease, other));
-
-            // Only the cure screens graph single countries.
-            if (!disease.isCure)
+            gameHistory[disease].Add(NewGameStats(disease, other));
+            if (!GraphsCountries(disease))
             {
                 continue;
             }
@@ -305,6 +309,38 @@ public abstract class IGame : MonoBehaviour
                 }
                 localHistory[localDisease].Add(new LocalGameStats(localDisease));
             }
+        }
+    }
+
+    protected virtual GameStats NewGameStats(Disease disease, Disease other)
+    {
+        return new GameStats(disease, other);
+    }
+
+    /// <summary>Only the cure screens graph single countries.</summary>
+    protected virtual bool GraphsCountries(Disease disease)
+    {
+        return disease.isCure;
+    }
+
+    /// <summary>
+    /// A finished game counts as won or not, and its length in game calendar seconds is kept when
+    /// it is the quickest win or loss so far.
+    /// </summary>
+    protected void RecordResult(bool won, ref long gamesWon, ref int quickestWin, ref int quickestLoss)
+    {
+        int seconds = world.DiseaseTurn * 86400;
+        if (won)
+        {
+            gamesWon++;
+            if (quickestWin <= 0 || seconds < quickestWin)
+            {
+                quickestWin = seconds;
+            }
+        }
+        else if (quickestLoss <= 0 || seconds < quickestLoss)
+        {
+            quickestLoss = seconds;
         }
     }
 
@@ -332,6 +368,16 @@ public abstract class IGame : MonoBehaviour
     }
 
     #region Vehicles
+    /// <summary>A vehicle on its way: game seconds left, and for drones the attack time left.</summary>
+    protected class Journey
+    {
+        public Vehicle vehicle;
+        public float timeLeft;
+        public bool circling;
+    }
+
+    protected readonly List<Journey> journeys = new List<Journey>();
+
     /// <summary>
     /// A vehicle reached its target; targetPosition, when known, replaces the planned landing point.
     /// </summary>
@@ -380,8 +426,125 @@ public abstract class IGame : MonoBehaviour
     {
     }
 
-    /// <summary>Sends the vehicles waiting in the world on their way now rather than at the next day.</summary>
-    public abstract void ForceSpawnVehicles();
+    /// <summary>
+    /// Sends the vehicles waiting in the world on their way now rather than at the next day: takes
+    /// the vehicles the world launched and sets them travelling.
+    /// </summary>
+    public void ForceSpawnVehicles()
+    {
+        if (world == null)
+        {
+            return;
+        }
+        foreach (Vehicle vehicle in world.GetVehicles())
+        {
+            Journey journey = new Journey();
+            journey.vehicle = vehicle;
+            journey.timeLeft = TravelTime(vehicle);
+            journeys.Add(journey);
+        }
+        world.ClearVehicles();
+    }
+
+    /// <summary>
+    /// Game seconds a trip takes: hordes walk for a few days, everything else travels one to four
+    /// and a half days, set by the vehicle's own delay.
+    /// </summary>
+    protected virtual float TravelTime(Vehicle vehicle)
+    {
+        float days = 1f + vehicle.delay;
+        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde)
+        {
+            days = (2f + vehicle.delay) / Mathf.Max(0.25f, vehicle.hordeSpeed);
+        }
+        return days * SECONDS_PER_DAY;
+    }
+
+    /// <summary>False on a machine that lands vehicles only when another machine says they landed.</summary>
+    protected virtual bool LandsVehiclesOnTime
+    {
+        get { return true; }
+    }
+
+    /// <summary>Where LandsVehiclesOnTime is false: whether the vehicle's landing was announced (taken once).</summary>
+    protected virtual bool TakeAnnouncedArrival(Vehicle vehicle)
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// Vehicles land when their time is up; a drone first circles its target for its attack time.
+    /// In a replay, arrivals that were recorded wait for their recorded day.
+    /// </summary>
+    protected void UpdateJourneys(float delta)
+    {
+        if (delta <= 0f)
+        {
+            return;
+        }
+        for (int i = 0; i < journeys.Count; i++)
+        {
+            Journey journey = journeys[i];
+            journey.timeLeft -= delta;
+            Vehicle vehicle = journey.vehicle;
+            if (!LandsVehiclesOnTime)
+            {
+                if (TakeAnnouncedArrival(vehicle))
+                {
+                    journeys.RemoveAt(i--);
+                    Arrive(vehicle);
+                }
+                continue;
+            }
+            if (journey.circling && !IsReplayActive && vehicle.destination.GetLocalDisease(vehicle.actingDisease).consumeFlag > 0)
+            {
+                journeys.RemoveAt(i--);
+                DroneDestroyed(vehicle);
+                continue;
+            }
+            if (journey.timeLeft > 0f || (IsReplayActive && ArrivalIsRecorded(vehicle)))
+            {
+                continue;
+            }
+            if (vehicle.subType == Vehicle.EVehicleSubType.TargetingDrone_Linear && !journey.circling)
+            {
+                journey.circling = true;
+                journey.timeLeft = vehicle.droneAttackTimer;
+                world.DroneStartCircling(vehicle);
+                continue;
+            }
+            journeys.RemoveAt(i--);
+            Arrive(vehicle);
+            if (CurrentGameState == GameState.EndGame)
+            {
+                return;
+            }
+        }
+    }
+
+    /// <summary>World.VehicleArrived records every arrival but those of mini forts and the start meteor.</summary>
+    static bool ArrivalIsRecorded(Vehicle vehicle)
+    {
+        return vehicle.subType != Vehicle.EVehicleSubType.MiniFort && vehicle.subType != Vehicle.EVehicleSubType.Xeno_Start_Meteor;
+    }
+
+    /// <summary>Hordes walk into their destination before arriving; then the world takes over.</summary>
+    protected void Arrive(Vehicle vehicle)
+    {
+        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde && vehicle.destination != null && vehicle.currentCountry != vehicle.destination)
+        {
+            if (vehicle.apes != null)
+            {
+                world.ChangeApeHordeCountry(vehicle, vehicle.currentCountry, vehicle.destination);
+            }
+            if (vehicle.currentCountry != null)
+            {
+                vehicle.lastHordeCountry = vehicle.currentCountry;
+            }
+            vehicle.currentCountry = vehicle.destination;
+        }
+        VehicleArrived(vehicle, vehicle.destinationPosition);
+    }
     #endregion
 
     #region Chat

@@ -13,22 +13,11 @@ using UnityEngine;
 /// </summary>
 public class MultiplayerGame : IGame
 {
-    /// <summary>A vehicle on its way: game seconds left, and for drones the attack time left.</summary>
-    class Journey
-    {
-        public Vehicle vehicle;
-        public float timeLeft;
-        public bool circling;
-    }
-
     /// <summary>View id of the game's RPCs; the same on every machine.</summary>
     public const byte GAME_VIEW_ID = 200;
 
     /// <summary>Real seconds an opponent may be gone before the computer takes over their disease.</summary>
     const float RECONNECT_TIMEOUT = 60f;
-
-    /// <summary>At most this many days run in one frame, so a long frame cannot race ahead.</summary>
-    const int MAX_DAYS_PER_FRAME = 4;
 
     /// <summary>A practice game against the computer: nothing goes over the network.</summary>
     public bool IsAIGame { get; set; }
@@ -50,7 +39,6 @@ public class MultiplayerGame : IGame
     /// <summary>The last day the host has announced (other machines only).</summary>
     private int hostTurn;
     private readonly Dictionary<int, int> daySeeds = new Dictionary<int, int>();
-    private readonly List<Journey> journeys = new List<Journey>();
     private readonly HashSet<int> landedVehicles = new HashSet<int>();
     private readonly HashSet<int> hostArrivals = new HashSet<int>();
     private bool hostArrival;
@@ -425,31 +413,15 @@ public class MultiplayerGame : IGame
     }
 
     /// <summary>Both players' figures each day; versus graphs read MPGameStats.</summary>
-    protected override void RecordHistory()
+    protected override GameStats NewGameStats(Disease disease, Disease other)
     {
-        for (int i = 0; i < world.diseases.Count; i++)
-        {
-            Disease disease = world.diseases[i];
-            Disease other = world.diseases.Count > 1 ? world.diseases[(i + 1) % world.diseases.Count] : null;
-            if (!gameHistory.ContainsKey(disease))
-            {
-                gameHistory[disease] = new List<GameStats>();
-            }
-            gameHistory[disease].Add(new MPGameStats(disease, other));
-            foreach (Country country in world.countries)
-            {
-                LocalDisease localDisease = disease.GetLocalDisease(country);
-                if (localDisease == null)
-                {
-                    continue;
-                }
-                if (!localHistory.ContainsKey(localDisease))
-                {
-                    localHistory[localDisease] = new List<LocalGameStats>();
-                }
-                localHistory[localDisease].Add(new LocalGameStats(localDisease));
-            }
-        }
+        return new MPGameStats(disease, other);
+    }
+
+    /// <summary>Every country's figures are kept for every disease.</summary>
+    protected override bool GraphsCountries(Disease disease)
+    {
+        return true;
     }
 
     /// <summary>
@@ -522,19 +494,7 @@ public class MultiplayerGame : IGame
         stats.MP_VS_Lifetime_Cured += (long)mine.accumulatedCures;
         stats.MP_VS_Lifetime_DNA_Spent += mine.evoPointsSpent;
         stats.MP_VS_Lifetime_Bubbles_Popped += (long)mine.bubblesPopped;
-        int seconds = world.DiseaseTurn * 86400;
-        if (won)
-        {
-            stats.MP_VS_Lifetime_Games_Won++;
-            if (stats.MP_VS_Quickest_Win <= 0 || seconds < stats.MP_VS_Quickest_Win)
-            {
-                stats.MP_VS_Quickest_Win = seconds;
-            }
-        }
-        else if (stats.MP_VS_Quickest_Loss <= 0 || seconds < stats.MP_VS_Quickest_Loss)
-        {
-            stats.MP_VS_Quickest_Loss = seconds;
-        }
+        RecordResult(won, ref stats.MP_VS_Lifetime_Games_Won, ref stats.MP_VS_Quickest_Win, ref stats.MP_VS_Quickest_Loss);
         me.StorePlayerStats();
         me.IncrementStat("MP_GamesPlayed");
 
@@ -765,88 +725,16 @@ public class MultiplayerGame : IGame
     #endregion
 
     #region Vehicles
-    /// <summary>Takes the vehicles the world launched and sets them travelling.</summary>
-    public override void ForceSpawnVehicles()
+    /// <summary>The machine that does not run the days lands vehicles when the host says so.</summary>
+    protected override bool LandsVehiclesOnTime
     {
-        if (world == null)
-        {
-            return;
-        }
-        foreach (Vehicle vehicle in world.GetVehicles())
-        {
-            Journey journey = new Journey();
-            journey.vehicle = vehicle;
-            journey.timeLeft = TravelTime(vehicle);
-            journeys.Add(journey);
-        }
-        world.ClearVehicles();
+        get { return RunsDays; }
     }
 
-    /// <summary>
-    /// Game seconds a trip takes: hordes walk for a few days, everything else travels one to four
-    /// and a half days, set by the vehicle's own delay.
-    /// </summary>
-    static float TravelTime(Vehicle vehicle)
+    protected override bool TakeAnnouncedArrival(Vehicle vehicle)
     {
-        float days = 1f + vehicle.delay;
-        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde)
-        {
-            days = (2f + vehicle.delay) / Mathf.Max(0.25f, vehicle.hordeSpeed);
-        }
-        return days * SECONDS_PER_DAY;
-    }
-
-    /// <summary>
-    /// Vehicles land when their time is up. On the machine that does not run the days they land
-    /// when the host says so instead.
-    /// </summary>
-    void UpdateJourneys(float delta)
-    {
-        if (delta <= 0f)
-        {
-            return;
-        }
-        for (int i = 0; i < journeys.Count; i++)
-        {
-            Journey journey = journeys[i];
-            journey.timeLeft -= delta;
-            Vehicle vehicle = journey.vehicle;
-            if (!RunsDays)
-            {
-                if (hostArrivals.Remove(vehicle.id))
-                {
-                    journeys.RemoveAt(i--);
-                    hostArrival = true;
-                    Arrive(vehicle);
-                    hostArrival = false;
-                }
-                continue;
-            }
-            if (journey.circling && vehicle.destination.GetLocalDisease(vehicle.actingDisease).consumeFlag > 0)
-            {
-                journeys.RemoveAt(i--);
-                DroneDestroyed(vehicle);
-                continue;
-            }
-            if (journey.timeLeft > 0f)
-            {
-                continue;
-            }
-            if (vehicle.subType == Vehicle.EVehicleSubType.TargetingDrone_Linear && !journey.circling)
-            {
-                // A drone reaching its target circles it for its attack time before it strikes.
-                journey.circling = true;
-                journey.timeLeft = vehicle.droneAttackTimer;
-                world.DroneStartCircling(vehicle);
-                continue;
-            }
-            journeys.RemoveAt(i--);
-            Arrive(vehicle);
-            if (CurrentGameState == GameState.EndGame)
-            {
-                return;
-            }
-        }
+        hostArrival = hostArrivals.Remove(vehicle.id);
+        return hostArrival;
     }
 
     /// <summary>The host landed a vehicle; it lands here on the next frame it is known.</summary>
@@ -861,7 +749,9 @@ public class MultiplayerGame : IGame
     /// </summary>
     public override void VehicleArrived(Vehicle vehicle, Vector3? targetPosition)
     {
-        if (landedVehicles.Contains(vehicle.id) || (!RunsDays && !hostArrival))
+        bool announced = hostArrival;
+        hostArrival = false;
+        if (landedVehicles.Contains(vehicle.id) || (!RunsDays && !announced))
         {
             return;
         }
@@ -874,22 +764,5 @@ public class MultiplayerGame : IGame
         base.VehicleArrived(vehicle, targetPosition);
     }
 
-    /// <summary>Hordes walk into their destination before arriving; then the world takes over.</summary>
-    void Arrive(Vehicle vehicle)
-    {
-        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde && vehicle.destination != null && vehicle.currentCountry != vehicle.destination)
-        {
-            if (vehicle.apes != null)
-            {
-                world.ChangeApeHordeCountry(vehicle, vehicle.currentCountry, vehicle.destination);
-            }
-            if (vehicle.currentCountry != null)
-            {
-                vehicle.lastHordeCountry = vehicle.currentCountry;
-            }
-            vehicle.currentCountry = vehicle.destination;
-        }
-        VehicleArrived(vehicle, vehicle.destinationPosition);
-    }
     #endregion
 }

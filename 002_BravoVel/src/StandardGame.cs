@@ -13,14 +13,6 @@ using UnityEngine;
 /// </summary>
 public class StandardGame : IGame
 {
-    /// <summary>A vehicle on its way: game seconds left, and for drones the attack time left.</summary>
-    class Journey
-    {
-        public Vehicle vehicle;
-        public float timeLeft;
-        public bool circling;
-    }
-
     /// <summary>The disease type the game was created for; the setup screen starts on it.</summary>
     public Disease.EDiseaseType DiseaseType { get; set; } = Disease.EDiseaseType.BACTERIA;
 
@@ -28,10 +20,6 @@ public class StandardGame : IGame
     Disease.ECheatType[] cheats = new Disease.ECheatType[0];
     bool genesApplied;
     float dayTimer;
-    readonly List<Journey> journeys = new List<Journey>();
-
-    /// <summary>At most this many days run in one frame, so a long frame cannot race ahead.</summary>
-    const int MAX_DAYS_PER_FRAME = 4;
 
     #region Setup
     public override void CreateGame()
@@ -485,20 +473,7 @@ public class StandardGame : IGame
         {
             stats.SP_Lifetime_Cured += disease.totalHealthy;
         }
-        // Quickest times are kept in seconds of game calendar time.
-        int seconds = world.DiseaseTurn * 86400;
-        if (won)
-        {
-            stats.SP_Lifetime_Games_Won++;
-            if (stats.SP_Quickest_Win <= 0 || seconds < stats.SP_Quickest_Win)
-            {
-                stats.SP_Quickest_Win = seconds;
-            }
-        }
-        else if (stats.SP_Quickest_Loss <= 0 || seconds < stats.SP_Quickest_Loss)
-        {
-            stats.SP_Quickest_Loss = seconds;
-        }
+        RecordResult(won, ref stats.SP_Lifetime_Games_Won, ref stats.SP_Quickest_Win, ref stats.SP_Quickest_Loss);
         FieldInfo played = typeof(PlayerStats).GetField("SP_DISEASE_" + disease.diseaseType);
         if (played != null && played.FieldType == typeof(int))
         {
@@ -716,101 +691,10 @@ public class StandardGame : IGame
     #endregion
 
     #region Vehicles
-    /// <summary>Takes the vehicles the world launched and sets them travelling.</summary>
-    public override void ForceSpawnVehicles()
+    /// <summary>The start meteor takes a day; everything else travels as in every game.</summary>
+    protected override float TravelTime(Vehicle vehicle)
     {
-        if (world == null)
-        {
-            return;
-        }
-        foreach (Vehicle vehicle in world.GetVehicles())
-        {
-            Journey journey = new Journey();
-            journey.vehicle = vehicle;
-            journey.timeLeft = TravelTime(vehicle);
-            journeys.Add(journey);
-        }
-        world.ClearVehicles();
-    }
-
-    /// <summary>
-    /// Game seconds a trip takes: a day for the start meteor, a few days for hordes, which walk,
-    /// and one to four and a half days for everything else, set by the vehicle's own delay.
-    /// </summary>
-    static float TravelTime(Vehicle vehicle)
-    {
-        if (vehicle.subType == Vehicle.EVehicleSubType.Xeno_Start_Meteor)
-        {
-            return SECONDS_PER_DAY;
-        }
-        float days = 1f + vehicle.delay;
-        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde)
-        {
-            days = (2f + vehicle.delay) / Mathf.Max(0.25f, vehicle.hordeSpeed);
-        }
-        return days * SECONDS_PER_DAY;
-    }
-
-    void UpdateJourneys(float delta)
-    {
-        if (delta <= 0f)
-        {
-            return;
-        }
-        for (int i = 0; i < journeys.Count; i++)
-        {
-            Journey journey = journeys[i];
-            journey.timeLeft -= delta;
-            Vehicle vehicle = journey.vehicle;
-            if (journey.circling && !IsReplayActive && vehicle.destination.GetLocalDisease(vehicle.actingDisease).consumeFlag > 0)
-            {
-                journeys.RemoveAt(i--);
-                DroneDestroyed(vehicle);
-                continue;
-            }
-            if (journey.timeLeft > 0f || (IsReplayActive && ArrivalIsRecorded(vehicle)))
-            {
-                continue;
-            }
-            if (vehicle.subType == Vehicle.EVehicleSubType.TargetingDrone_Linear && !journey.circling)
-            {
-                // A drone reaching its target circles it for its attack time before it strikes.
-                journey.circling = true;
-                journey.timeLeft = vehicle.droneAttackTimer;
-                world.DroneStartCircling(vehicle);
-                continue;
-            }
-            journeys.RemoveAt(i--);
-            Arrive(vehicle);
-            if (CurrentGameState == GameState.EndGame)
-            {
-                return;
-            }
-        }
-    }
-
-    /// <summary>World.VehicleArrived records every arrival but those of mini forts and the start meteor.</summary>
-    static bool ArrivalIsRecorded(Vehicle vehicle)
-    {
-        return vehicle.subType != Vehicle.EVehicleSubType.MiniFort && vehicle.subType != Vehicle.EVehicleSubType.Xeno_Start_Meteor;
-    }
-
-    /// <summary>Hordes walk into their destination before arriving; then the world takes over.</summary>
-    void Arrive(Vehicle vehicle)
-    {
-        if (vehicle.type == Vehicle.EVehicleType.ZombieHorde && vehicle.destination != null && vehicle.currentCountry != vehicle.destination)
-        {
-            if (vehicle.apes != null)
-            {
-                world.ChangeApeHordeCountry(vehicle, vehicle.currentCountry, vehicle.destination);
-            }
-            if (vehicle.currentCountry != null)
-            {
-                vehicle.lastHordeCountry = vehicle.currentCountry;
-            }
-            vehicle.currentCountry = vehicle.destination;
-        }
-        VehicleArrived(vehicle, vehicle.destinationPosition);
+        return vehicle.subType == Vehicle.EVehicleSubType.Xeno_Start_Meteor ? SECONDS_PER_DAY : base.TravelTime(vehicle);
     }
     #endregion
 }
