@@ -19,13 +19,14 @@ namespace Tests
     {
         /// <summary>
         /// Main menu → New game → Classic → Bacteria → genes → Casual → the name "Pest" → Canada,
-        /// then the HUD: the day, infected and dead, the disease; very fast for a few seconds; the
-        /// same again; Tab to the next continent.
+        /// then the disease screen with no DNA: Enter on Air 1, Tab to the evolved list, back; then the
+        /// HUD: the day, infected and dead, the disease; very fast for a few seconds; the same again;
+        /// Tab to the next continent.
         /// </summary>
         const string Keys =
             "Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
             "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\n" +
-            "Down\nReturn\nReturn\n" +
+            "Down\nReturn\nReturn\n" + "ctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nTab\nctrl+Tab\n" +
             "F6\nF3\nF7\nalt+F3\nalt+F3\nwait 5\nF6\nF3\nDown\nTab\n";
 
         [Fact]
@@ -56,6 +57,11 @@ namespace Tests
                     Assert.True(found >= 0, "not spoken after line " + at + ": " + step + "\n" + output);
                     at = found + 1;
                 }
+
+                // The disease screen: the refused evolve is not spoken as done, and Tab lists the evolved (none).
+                Assert.Contains("Cannot evolve Air 1. 0 DNA available.", spoken);
+                Assert.DoesNotContain(spoken, l => l.StartsWith("Evolved Air 1", StringComparison.Ordinal));
+                Assert.Contains(spoken, l => l.StartsWith("Evolved Transmissions. 0 items.", StringComparison.Ordinal));
 
                 // F6 and F3 twice: the day moves on and more people are infected.
                 int hud = spoken.FindIndex(l => l.StartsWith("Game world.", StringComparison.Ordinal));

@@ -445,6 +445,8 @@ namespace PlagueIncAccess.Plugin.Binders
         /// </summary>
         private bool TryBuildTechItemsFromData()
         {
+            // The model lists only available techs; the evolved view (devolving) is the hex walk's.
+            if (_techView == TechView.Purchased) return false;
             try
             {
                 // The model is told the tech tab index, which is the disease tab index minus one.
@@ -1081,8 +1083,16 @@ namespace PlagueIncAccess.Plugin.Binders
                     if (evoM != null)
                     {
                         evoM.Invoke( _upgradePanel,new object[] { _gameScreen.gameObject });
-                        // The message is spoken once the handler returns, whether or not the game
-                        // went ahead with the purchase.
+                        // The game may refuse (too little DNA, locked): say so rather than "Evolved".
+                        object disease = ResolveTabDisease() ?? GetPlayerDisease();
+                        MethodInfo isEvolvedM = disease?.GetType().GetMethod("IsTechEvolved", new[] { tech.GetType() });
+                        if (isEvolvedM != null && !(bool)isEvolvedM.Invoke(disease, new[] { tech }))
+                        {
+                            _core?.Output("Cannot evolve " + (GetStringField(tech, "name") ?? "tech") + ". " + DnaSummary(),
+                                SpeechPriority.Critical, null, interrupt: true);
+                            return;
+                        }
+                        // Reached only when the game went ahead with the purchase.
                         _core?.Output("Evolved " + (GetStringField(tech, "name") ?? "tech") + ". Still on Disease screen.",
                             SpeechPriority.Critical, null, interrupt: true);
                         return;
