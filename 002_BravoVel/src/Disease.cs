@@ -1058,70 +1058,45 @@ public abstract class Disease
 
     public long GetCurrentTotalInfected()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.allInfected;
-        }
-        return total;
+        return SumLocal(ld => ld.allInfected);
     }
 
     public long GetCurrentTotalControlledInfected()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.controlledInfected;
-        }
-        return total;
+        return SumLocal(ld => ld.controlledInfected);
     }
 
     public long GetCurrentTotalUncontrolledInfected()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.uncontrolledInfected;
-        }
-        return total;
+        return SumLocal(ld => ld.uncontrolledInfected);
     }
 
     public long GetCurrentTotalKilled()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.killedPopulation;
-        }
-        return total;
+        return SumLocal(ld => ld.killedPopulation);
     }
 
     public long GetCurrentTotalZombie()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.zombie;
-        }
-        return total;
+        return SumLocal(ld => ld.zombie);
     }
 
     public long GetCurrentTotalInfectedApes()
     {
-        long total = 0;
-        foreach (LocalDisease ld in localDiseases)
-        {
-            total += ld.apeInfectedPopulation;
-        }
-        return total;
+        return SumLocal(ld => ld.apeInfectedPopulation);
     }
 
     public long GetCurrentTotalDeadApes()
     {
+        return SumLocal(ld => ld.apeDeadPopulation);
+    }
+
+    long SumLocal(System.Func<LocalDisease, long> value)
+    {
         long total = 0;
         foreach (LocalDisease ld in localDiseases)
         {
-            total += ld.apeDeadPopulation;
+            total += value(ld);
         }
         return total;
     }
