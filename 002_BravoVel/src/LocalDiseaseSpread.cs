@@ -13,6 +13,18 @@ public static class LocalDiseaseSpread
     /// </summary>
     public const int BLUE_PLANE_INTERVAL = 21;
 
+    /// <summary>A day's spread out of the local disease's country: routes, land, then the cure plane.</summary>
+    public static void FromCountry(LocalDisease ld)
+    {
+        Country country = ld.country;
+        if (country.hasAirports)
+            AlongRoutes(ld, country.airRoutes, false);
+        if (country.hasPorts)
+            AlongRoutes(ld, country.seaRoutes, true);
+        OverLand(ld);
+        CurePlane(ld);
+    }
+
     /// <summary>
     /// Each route builds up fractional departures from the source's living share and severity; a
     /// vehicle leaves for each whole unit and may carry 1 to 10 infected. Rare 1% and 5% rolls

@@ -43,12 +43,7 @@ public class MPLocalDisease : LocalDisease
 
 		// The native step stays inside the country; spread to other countries is managed, as in
 		// single player.
-		if (country.hasAirports)
-			LocalDiseaseSpread.AlongRoutes(this, country.airRoutes, false);
-		if (country.hasPorts)
-			LocalDiseaseSpread.AlongRoutes(this, country.seaRoutes, true);
-		LocalDiseaseSpread.OverLand(this);
-		LocalDiseaseSpread.CurePlane(this);
+		LocalDiseaseSpread.FromCountry(this);
 
 		// The first infection here shows an infect bubble once.
 		if (allInfected > 0 && !infectBonusShown)

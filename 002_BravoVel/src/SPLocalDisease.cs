@@ -251,12 +251,7 @@ public class SPLocalDisease : LocalDisease
         infectedPercWeeklyChange.Push(infectedPercent);
         deadPercWeeklyChange.Push(deadPercent);
 
-        if (country.hasAirports)
-            LocalDiseaseSpread.AlongRoutes(this, country.airRoutes, false);
-        if (country.hasPorts)
-            LocalDiseaseSpread.AlongRoutes(this, country.seaRoutes, true);
-        LocalDiseaseSpread.OverLand(this);
-        LocalDiseaseSpread.CurePlane(this);
+        LocalDiseaseSpread.FromCountry(this);
 
         // The first infection (zombies count too, except for vampires) shows an infect bubble once.
         long showInfection = allInfected + (disease.isVampire ? 0 : zombie);
