@@ -53,7 +53,11 @@ namespace Start
             S<MultiplayerLobbyScreen>("MultiplayerLobby"),
             S<MultiplayerPrototypeScreen>("Main_Sub_MultiPrototype"),
             S<MultiplayerHowToPlaySubScreen>("Main_Sub_HowToPlay_MP"),
-            S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select"),
+            S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select", set: p => // the two choices' captions
+            {
+                Child("label", p.stats.transform).AddComponent<UILabel>().text = CLocalisationManager.GetText("FE_Stats");
+                Child("label", p.leaderboards.transform).AddComponent<UILabel>().text = CLocalisationManager.GetText("FE_Leaderboards");
+            }),
             S<CMainScoresSubScreen>("Main_Sub_Highscore"),
             S<CMainStatsSubScreen>("Main_Sub_Statistics"),
             S<CMainAchievementsSubScreen>("Main_Sub_Achievements"),
@@ -61,7 +65,8 @@ namespace Start
             S<CMainAboutSubScreen>("Main_Sub_About"),
             S<CMainHelpSubScreen>("Main_Sub_Help"),
             S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay"),
-            S<CMainCreditsSubScreen>("Menu_Sub_Credits"),
+            S<CMainCreditsSubScreen>("Menu_Sub_Credits", set: c => // the page's label templates, whose copies the credits binder reads
+                (c.h1Element.name, c.h2Element.name, c.textElement.name) = ("CreditsH1", "CreditsH2", "CreditsText")),
             S<CMainPrivacySubScreen>("Menu_Sub_Licenses"),
             S<CMainPrivacySubScreen>("Menu_Sub_Privacy"),
             S<CMainReportSubScreen>("Menu_Sub_ReportBug"),

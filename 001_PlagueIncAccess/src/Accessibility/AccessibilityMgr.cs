@@ -70,6 +70,8 @@ namespace Accessibility
             "CTechTreeSubScreen",
             // Upgrade panel host.
             "CUpgradeSubScreen",
+            // Tutorial popups are read and dismissed through OnTutorialPopupShown.
+            "TutorialPopupOverlay",
         };
 
         /// <summary>
@@ -1295,6 +1297,13 @@ namespace Accessibility
             if (!s_initialized) Initialize();
             if (s_core == null) return;
             if (screen == null) return;
+            // Screens call this before their own base.SetActive(true); a show is bound once the
+            // screen is active, so rows that check activeInHierarchy are there.
+            if (active && !screen.gameObject.activeInHierarchy)
+            {
+                AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy) OnScreenSetActive(screen, true); });
+                return;
+            }
             try
             {
                 // Dedupe: one call per (screen, state) within 50 ms.

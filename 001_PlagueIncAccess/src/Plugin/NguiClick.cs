@@ -34,19 +34,16 @@ namespace PlagueIncAccess.Plugin
             // Move the cursor onto the button first so the click lands on the right widget.
             try { AccessibleInputMgr.Instance?.MoveMouseTo(comp); } catch { }
 
-            // Every path below runs even after an earlier one succeeds, so a button wired several
-            // ways can receive more than one click.
-            bool delivered = false;
+            // Synthetic click through UICamera, the same path as a real mouse release. It reaches
+            // every OnClick receiver on the object, so the paths below run only when it is missing
+            // and a button gets one click.
+            bool delivered = TryUICameraNotify(go, "OnClick", null);
 
-            // Synthetic click through UICamera, the same path as a real mouse release.
-            bool gotClickEvent = TryUICameraNotify(go, "OnClick", null);
-            if (gotClickEvent) delivered = true;
-
-            // UIButtonMessage components SendMessage a configured function name to a target — call that too.
-            if (TryFireUIButtonMessages(go)) delivered = true;
+            // UIButtonMessage components SendMessage a configured function name to a target.
+            if (!delivered && TryFireUIButtonMessages(go)) delivered = true;
 
             // Invoke the UIButton.onClick EventDelegate list directly via reflection.
-            if (TryFireOnClickList(comp)) delivered = true;
+            if (!delivered && TryFireOnClickList(comp)) delivered = true;
 
             // Last resort: plain GameObject.SendMessage.
             if (!delivered)

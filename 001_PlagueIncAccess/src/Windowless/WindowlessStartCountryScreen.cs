@@ -38,7 +38,7 @@ namespace PlagueIncAccess.Windowless
         {
             StringBuilder sb = new StringBuilder("Select starting country. ");
             if (Count == 0) sb.Append("The country list is not ready yet.");
-            else sb.Append(Count).Append(Count == 1 ? " country" : " countries").Append(", grouped by continent.");
+            else sb.Append(Count).Append(Count == 1 ? " country" : " countries").Append(", grouped by continent. Tab moves between continents.");
             object fixedCountry = CountryOfView(Get(_gameScreen, "mpSelectedCountry"));
             if (fixedCountry != null) sb.Append(" Start country already set: ").Append(WindowlessCountryScanner.DisplayNameOf(fixedCountry)).Append(".");
             sb.Append(" Enter picks a country, Enter again on it starts the infection there. Space describes it.");

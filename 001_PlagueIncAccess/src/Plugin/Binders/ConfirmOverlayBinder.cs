@@ -88,13 +88,13 @@ namespace PlagueIncAccess.Plugin.Binders
                     () => ClickAndAnnounce(captured, textB)));
             }
 
-            // Escape presses button A, the same button whose label falls back to No, so backing
-            // out never takes the B answer.
-            if (buttonA != null)
+            // Backing out does what the game's Exit key does: it closes an escapeable dialog
+            // without an answer, whichever button says No.
+            _screen.BackAction = () =>
             {
-                var captured = buttonA;
-                _screen.BackAction = () => ClickAndAnnounce(captured, textA);
-            }
+                if (_overlay != null && _overlay.GetType().GetField("IsEscapeable")?.GetValue(_overlay) is bool esc && esc)
+                    _overlay.GetType().GetMethod("Hide", Type.EmptyTypes)?.Invoke(_overlay, null);
+            };
 
             // Remembered so Unbind pops the overlay only if it was pushed; a screen set with
             // SetActiveScreen must not be popped.

@@ -50,7 +50,7 @@ namespace PlagueIncAccess.Plugin.Binders
             _gameScreen = gameScreen;
 
             _screen = new AccessibleScreen("Select starting country", core.Speech, core.Input);
-            DefaultKeyMap.Apply(_screen, gameScreen, allowTabCycle: true, hasSlider: false);
+            DefaultKeyMap.Apply(_screen, gameScreen, tabCyclesGroups: true, allowTabCycle: true, hasSlider: false);
 
             _model.Attach(core);
             _model.UseScreen(gameScreen);

@@ -28,7 +28,7 @@ namespace PlagueIncAccess.Plugin.Binders {
             if (!s_orientationSpoken) {
                 s_orientationSpoken = true;
                 core.Output(Model.Header()
-                    + " Up and Down arrows navigate, Enter selects, type a letter to jump. Space reads what an option does.",
+                    + " Up and Down arrows navigate, Enter selects, type a letter to jump. Shift+Space reads what an option does.",
                     SpeechPriority.UI);
             }
         }

@@ -12,7 +12,8 @@ namespace PlagueIncAccess.Plugin.Binders
     /// Items:
     ///   Game mode    slider over the modes the selection model finds
     ///   Start        clicks whichever start button is active
-    ///   Tutorial, Ultimate board game and Santa's little helper toggles.
+    ///   Tutorial     starts the tutorial as the game's Q key does
+    ///   Ultimate board game and Santa's little helper toggles.
     /// When the model finds no modes, one toggle per mode is listed instead.
     /// </summary>
     public sealed class NewGameBinder : IScreenBinder, IBinderContract
@@ -28,6 +29,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
         // Selection model behind the game mode slider.
         private readonly Windowless.WindowlessGameModeScreen _model = new Windowless.WindowlessGameModeScreen();
+        private readonly CActionMgrGuard _guard = new CActionMgrGuard();
 
         private const string SliderHint = "Left and Right arrows change the mode. Enter starts it.";
 
@@ -57,8 +59,8 @@ namespace PlagueIncAccess.Plugin.Binders
             "buttonStartOutbreak", "buttonStartSTWScenario", "buttonStartTutorial"
         };
 
-        // Left/Right with nothing focused move focus to the mode slider
-        // before the action is handled.
+        // Left/Right, Enter and Space with nothing focused move focus to the
+        // mode slider before the action is handled.
         private sealed class ModeScreen : AccessibleScreen
         {
             public ModeScreen(PlagueIncAccess.Speech.SpeechMgr speech, PlagueIncAccess.Input.InputMgr input)
@@ -66,7 +68,8 @@ namespace PlagueIncAccess.Plugin.Binders
 
             public override void HandleAction(LogicalAction action)
             {
-                if ((action == LogicalAction.NudgeLeft || action == LogicalAction.NudgeRight)
+                if ((action == LogicalAction.NudgeLeft || action == LogicalAction.NudgeRight
+                     || action == LogicalAction.Activate || action == LogicalAction.ReadCurrent)
                     && Current == null)
                 {
                     // Focus moves first, so the base handler then applies the nudge to the slider.
@@ -95,6 +98,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     "CMainNewSubScreen.buttonOutbreak",
                     "CMainNewSubScreen.buttonOfficial",
                     "CMainNewSubScreen.buttonCustom",
+                    "CMainNewSubScreen.PressTutorial",
                     "CGameManager.gameType",
                     "CGameManager.GameTypeNames"
                 };
@@ -108,9 +112,12 @@ namespace PlagueIncAccess.Plugin.Binders
             _screen = new ModeScreen(core.Speech, core.Input);
             DefaultKeyMap.Apply(_screen, gameScreen, isList: false, hasTabs: false);
 
-            // The Left and Right arrows change the mode on this page.
+            // The Left and Right arrows change the mode on this page; Space reads its details.
             _screen.Context.Bind(KeyCode.LeftArrow, LogicalAction.NudgeLeft);
             _screen.Context.Bind(KeyCode.RightArrow, LogicalAction.NudgeRight);
+            _screen.Context.Bind(KeyCode.Space, LogicalAction.ReadCurrent);
+            // The page's own Enter and Space would start the mode as well; Unbind restores them.
+            _guard.Detach(new[] { "INPUT_ACCEPT", "INPUT_CONTINUE" }, gameScreen.gameObject);
 
             // The model is attached before Rebuild, because Rebuild reads Count and Current from
             // it.
@@ -143,6 +150,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
         public void Unbind()
         {
+            _guard.Restore();
             _screen = null;
             _gameScreen = null;
             _core = null;
@@ -183,7 +191,10 @@ namespace PlagueIncAccess.Plugin.Binders
 
             _screen.AddItem(new AccessibleItem("Start", ItemRole.Button, ClickActiveStart));
 
-            AddToggleItem("Tutorial", "buttonTutorial", previewOnFocus: false);
+            _screen.AddItem(new AccessibleItem("Tutorial", ItemRole.Button, StartTutorial)
+            {
+                Description = "Starts the tutorial of the chosen mode, Classic or The Cure."
+            });
             AddToggleItem("Ultimate board game", "buttonUltimateBoardGame", previewOnFocus: true);
             AddToggleItem("Santa's little helper", "buttonSantasLittleHelper", previewOnFocus: true);
         }
@@ -303,6 +314,13 @@ namespace PlagueIncAccess.Plugin.Binders
                 catch { }
             }
             return null;
+        }
+
+        // The game's Q key on this page: the tutorial of the chosen mode.
+        private void StartTutorial()
+        {
+            MethodInfo press = _gameScreen?.GetType().GetMethod("PressTutorial", BindingFlags.NonPublic | BindingFlags.Instance);
+            press?.Invoke(_gameScreen, new[] { Enum.ToObject(press.GetParameters()[0].ParameterType, 0) });
         }
 
         private void ClickActiveStart()

@@ -84,6 +84,7 @@ namespace PlagueIncAccess.Plugin.Binders
         private bool _openIsModelBacked;
         private AccessibilityCore _core;
         private Action _defaultBack;
+        private readonly CActionMgrGuard _guard = new CActionMgrGuard();
 
         /// <summary>
         /// An AccessibleScreen that can run the focused item's Left/Right
@@ -145,6 +146,8 @@ namespace PlagueIncAccess.Plugin.Binders
             // than leaving Preferences.
             _defaultBack = _screen.BackAction;
             _screen.BackAction = OnBackPressed;
+            // The page's own Backspace would leave Options as well; Unbind restores it.
+            _guard.Detach(new[] { "INPUT_GOBACK" }, gameScreen.gameObject);
 
             Rebuild();
             core.SetActiveScreen(_screen);
@@ -158,6 +161,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
         public void Unbind()
         {
+            _guard.Restore();
             _screen = null;
             _gameScreen = null;
             _core = null;

@@ -1,0 +1,61 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Accessibility;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class OneKeyOneActionTests
+    {
+        [Fact]
+        public void Enter_on_a_button_clicks_it_once_and_a_disabled_button_not_at_all()
+        {
+            AccessibilityMgr.Initialize();
+            using var s = new MenuScene();
+            EngineLoop.Step(2);
+            Assert.True(AccessibilityMgr.Core.ActiveScreen.TryFocusLabel("How to play"));
+            UnityEngine.Input.PressKey(KeyCode.Return);
+            EngineLoop.Step(2);
+            Assert.True(s.HowToPlay.isActive);
+
+            // One click saved one breadcrumb, so one step back is the help page.
+            s.UI.GoBack();
+            EngineLoop.Step(2);
+            Assert.True(s.Help.isActive);
+
+            s.Help.buttonHowToPlay.isEnabled = false;
+            Assert.True(AccessibilityMgr.Core.ActiveScreen.TryFocusLabel("How to play"));
+            UnityEngine.Input.PressKey(KeyCode.Return);
+            EngineLoop.Step(2);
+            Assert.False(s.HowToPlay.isActive);
+        }
+
+        [Fact]
+        public void Space_on_the_mode_page_reads_the_details_and_the_game_does_not_start_the_mode()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-onekey-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(StartTests.StartProgram());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            try
+            {
+                using Process program = Process.Start(psi);
+                _ = program.StandardError.ReadToEndAsync(); // read so the program never waits on it
+                program.StandardInput.Write("Down\nReturn\nSpace\nwait 1\n");
+                program.StandardInput.Close();
+                string[] spoken = program.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                Assert.True(program.WaitForExit(60000), "the program did not end after its input");
+
+                Assert.StartsWith("Game mode, Classic, slider. Classic. The standard game.", spoken.Last());
+                Assert.DoesNotContain(spoken, l => l.StartsWith("Disease type.", StringComparison.Ordinal));
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+    }
+}
