@@ -89,7 +89,7 @@ namespace PlagueIncAccess.Plugin.Binders
             }
 
             // Backing out does what the game's Exit key does: it closes an escapeable dialog
-            // without an answer, whichever button says No.
+            // without taking either answer (button A is OK on some dialogs).
             _screen.BackAction = () =>
             {
                 if (_overlay != null && _overlay.GetType().GetField("IsEscapeable")?.GetValue(_overlay) is bool esc && esc)
