@@ -141,6 +141,12 @@ namespace Start
             d.diseaseToggles[0].value = true;
         }
 
+        // The country panel's rows for the government actions taken, a label each; SetActions hides those left over.
+        static void ActionRows(CCountryScreen c)
+        {
+            for (int i = 0; i < 10; i++) Child("action" + i, c.actionsParent.transform).AddComponent<UILabel>();
+        }
+
         static Screen[] Screens() => new[]
         {
             Sc<CMainMenuScreen>("MainMenuScreen", MainMenuPages()),
@@ -153,7 +159,7 @@ namespace Start
             Sc<CWorldScreen>("WorldScreen"),
             Sc<CWorldScreenCure>("WorldScreen_Cure"),
             Sc<CWorldScreenMP>("WorldScreenMP"),
-            Sc<CCountryScreen>("CountryScreen", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
+            Sc<CCountryScreen>("CountryScreen", ActionRows, S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CCountryScreenCure>("CountryScreen_Cure", S<CCountryGraphSubScreen>("Country_Sub_Graph", set: g => g.isCure = true)),
             Sc<CCountryScreenMP>("CountryScreenMP", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CDiseaseScreen>("DiseaseScreen", DiseaseTabs, DiseasePages()),

@@ -50,6 +50,8 @@ public class BonusObject : MonoBehaviour
         clickable = !unclickable;
     }
 
+    private void OnMouseDown() => OnClick();
+
     private void OnClick()
     {
         if (!clickable || bonusIcon == null)

@@ -92,10 +92,7 @@ public class CCountryScreen : IGameScreen
 		mDisease = disease;
 		mpLocalDisease = country != null && disease != null ? country.GetLocalDisease(disease) : null;
 		Accessibility.AccessibilityMgr.OnCountryPanelChanged(this, country, disease);
-		if (gameObject.activeInHierarchy)
-		{
-			Refresh();
-		}
+		Refresh();
 	}
 
 	private void Update()
@@ -152,6 +149,15 @@ public class CCountryScreen : IGameScreen
 		if (statsZombieValue != null)
 		{
 			statsZombieValue.text = FormatPopulation(zombies);
+		}
+		// Funding is the share of the medical budget put to the cure; the rank counts the countries researching more, 1 the most.
+		if (cureFunding != null)
+		{
+			cureFunding.text = Mathf.RoundToInt(mpLocalDisease.cureResearchAllocation * 100f) + "%";
+		}
+		if (cureRank != null && World.instance != null)
+		{
+			cureRank.text = (World.instance.countries.FindAll(c => c.GetLocalDisease(mDisease).localCureResearch > mpLocalDisease.localCureResearch).Count + 1).ToString();
 		}
 	}
 

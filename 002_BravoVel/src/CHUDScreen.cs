@@ -246,7 +246,7 @@ public class CHUDScreen : BaseMapScreen
 		UseAbility(new Country[] { cv.GetCountry() }, new Vector3[] { hit });
 	}
 
-	/// <summary>Selects the country (null: the world) and shows it in the context panel.</summary>
+	/// <summary>Selects the country (null: the world) and shows it in the context panel; a country's panel opens.</summary>
 	private void SelectCountry(CountryView cv)
 	{
 		if (WorldMapController.instance != null)
@@ -261,6 +261,7 @@ public class CHUDScreen : BaseMapScreen
 		if (country != null)
 		{
 			contextSubScreen.SetContextCountry(country);
+			contextSubScreen.OpenContextScreen();
 		}
 		else
 		{

@@ -64,6 +64,10 @@ public class MPWorld : World
         {
             disease.turnNumber = turn;
             disease.GameUpdate();
+            if (disease.mutatedThisTurn)
+            {
+                EvolveRandomTech(disease, null, null);
+            }
             if (disease.Mission != null)
             {
                 MapModsCommon.OnDiseaseSimulate(disease);

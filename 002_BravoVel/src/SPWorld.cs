@@ -473,6 +473,8 @@ public class SPWorld : World, ITutorial
 				_base.preSimulate--;
 			
 			_base.GameUpdate();
+			if(_base.mutatedThisTurn)
+				EvolveRandomTech(_base, null, null);
 
 			if(_base.Mission != null)
 				MapModsCommon.OnDiseaseSimulate(_base);

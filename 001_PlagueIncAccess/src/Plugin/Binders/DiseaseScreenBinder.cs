@@ -195,17 +195,15 @@ namespace PlagueIncAccess.Plugin.Binders
             {
                 switch (action)
                 {
-                    // The number keys map to toggle indices 0 to 2, which are Overview,
-                    // Transmissions and Symptoms by TabNames, one lower than the action names
-                    // suggest.
+                    // The number keys open the tabs they name: toggles 1 to 3 by TabNames.
                     case LogicalAction.OpenEvolutionTransmissions:
-                        SwitchTab(0);
+                        GoToTab(1);
                         break;
                     case LogicalAction.OpenEvolutionSymptoms:
-                        SwitchTab(1);
+                        GoToTab(2);
                         break;
                     case LogicalAction.OpenEvolutionAbilities:
-                        SwitchTab(2);
+                        GoToTab(3);
                         break;
                     case LogicalAction.NextLocalTab:
                         CycleTabLocal(+1);
@@ -245,8 +243,13 @@ namespace PlagueIncAccess.Plugin.Binders
         private void CycleTabLocal(int delta)
         {
             if (_currentTabIndex < 0) DiscoverActiveTab();
+            GoToTab(_currentTabIndex + delta);
+        }
+
+        /// <summary>Opens the tab at that index and speaks it; an index past either end is ignored.</summary>
+        private void GoToTab(int next)
+        {
             int tabCount = ResolveTabCount();
-            int next = _currentTabIndex + delta;
             if (next < 0 || next >= tabCount) return;
 
             SwitchTab(next);

@@ -1,0 +1,101 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Accessibility;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class HudJoinsTests
+    {
+        /// <summary>Main menu → a Classic Bacteria game named "Pest" started in Canada, on the HUD.</summary>
+        const string NewGame =
+            "Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
+            "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\nDown\nReturn\nReturn\n";
+
+        [Fact]
+        public void A_day_whose_model_trips_the_mutation_flag_mutates_a_symptom_for_free()
+        {
+            using var g = new ClassicGame();
+            Disease d = g.ChooseBacteria();
+            g.Game.ChooseCountry("canada", false);
+            d.mutationTrigger = 0.01f;
+
+            g.Game.AdvanceDay();
+
+            Assert.Contains(Assert.Single(d.techEvolved), new[] { "nausea", "coughing" });
+            Assert.Contains(g.World.popupMessages, p => p.diseases.Contains(d));
+        }
+
+        [Fact]
+        public void F1_pops_the_bubbles_on_the_map_and_their_DNA_is_the_players()
+        {
+            using var g = new ClassicGame();
+            Disease d = g.ChooseBacteria();
+            g.Game.ChooseCountry("canada", false);
+            var map = new GameObject("InterfaceManager").AddComponent<CInterfaceManager>();
+            try
+            {
+                BonusObject bubble = BonusObject.CreateBonus(BonusIcon.EBonusIconType.DNA, d);
+                bubble.Initialise(new BonusIcon(d, g.Country("canada"), BonusIcon.EBonusIconType.DNA), null, Vector3.zero);
+                map.mpBonuses.Add(bubble);
+                int before = d.evoPoints;
+
+                Assert.Equal(1, AccessibilityMgr.PopBonusBubbles());
+                Assert.True(d.evoPoints > before, "DNA " + before + " -> " + d.evoPoints);
+            }
+            finally { UnityEngine.Object.DestroyImmediate(map.gameObject); }
+        }
+
+        [Fact]
+        public void Enter_on_a_HUD_country_opens_its_panel_with_cure_funding_and_rank()
+        {
+            string[] spoken = Run(NewGame + "Down\nReturn\n" + string.Concat(Enumerable.Repeat("Down\n", 9)));
+            int panel = Array.IndexOf(spoken, "Country Panel");
+            Assert.True(panel >= 0, string.Join("\n", spoken));
+            Assert.Contains(spoken.Skip(panel), l => l.StartsWith("Cure funding, 0%", StringComparison.Ordinal));
+            Assert.Contains(spoken.Skip(panel), l => l.StartsWith("Cure rank, 1,", StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void Number_keys_on_the_disease_screen_open_and_say_the_tabs_they_name()
+        {
+            string[] spoken = Run(NewGame + "ctrl+Tab\nctrl+Tab\n3\n1\n");
+            int screen = Array.FindIndex(spoken, l => l.StartsWith("Disease evolution, Overview.", StringComparison.Ordinal));
+            Assert.True(screen >= 0, string.Join("\n", spoken));
+            Assert.Equal(new[] { "Abilities.", "Transmissions." }, spoken.Skip(screen).Where(l => l.EndsWith("s.") && !l.Contains(' ')));
+        }
+
+        static string[] Run(string keys)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-hud-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(StartProgram());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            try
+            {
+                using Process program = Process.Start(psi);
+                var errors = program.StandardError.ReadToEndAsync();
+                program.StandardInput.Write(keys);
+                program.StandardInput.Close();
+                string output = program.StandardOutput.ReadToEnd();
+                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
+                return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        static string StartProgram()
+        {
+            string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+            string dir = tfmDir;
+            while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfmDir)), Path.GetFileName(tfmDir), "start.dll");
+        }
+    }
+}
