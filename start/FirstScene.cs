@@ -68,7 +68,11 @@ namespace Start
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun"),
             S<CMainOfficialSubScreen>("Menu_Sub_Official"),
-            S<CMainOfficialSubScreen>("Menu_Sub_Custom"),
+            S<CMainCustomSubScreen>("Menu_Sub_Custom", set: c =>
+            {
+                c.pageSize = 1; // one scenario a page, so the two served ones make two pages
+                c.scenarioDetails.scrollPanel.verticalScrollBar = c.scenarioDetails.scrollPanel.gameObject.AddComponent<UIScrollBar>();
+            }),
             S<CScenarioReportSubScreen>("Menu_Sub_ScenarioReport"),
         };
 
@@ -211,6 +215,7 @@ namespace Start
             Blanks.Counts["CGSGeneSubScreen.selectedGeneButtons"] = 5;
             Blanks.Counts["CGSGeneSubScreen.geneSelectButtons"] = 6;         // a category's genes
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
+            Blanks.FieldCarries["UIScenarioDetails.tagLabelPrefab"] = new[] { typeof(UILabel) }; // a tag reads as its label
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }
 

@@ -9,13 +9,24 @@ namespace Start
     /// The program: loads the first scene, then runs the frame loop with keys read from standard
     /// input (UnityEngine.KeyScript) until Application.Quit, or the end of input once the speech
     /// queue is empty. What the accessibility layer speaks reaches standard output through the
-    /// screen reader stand-in; logs go to standard error and the layer's log file.
+    /// screen reader stand-in; logs go to standard error and the layer's log file. The game runs in
+    /// its own folder (where it finds ScenarioCreator/), and its web hosts are answered by the web
+    /// services stand-in on this machine unless GAME_WEB_SERVER already names a server.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            FirstScene.Load(DataFolder());
+            string resources = DataFolder();
+            string data = Environment.GetEnvironmentVariable(Application.DataDirVariable);
+            if (!string.IsNullOrEmpty(data)) Environment.SetEnvironmentVariable(Application.DataDirVariable, Path.GetFullPath(data));
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.ServerVariable)))
+            {
+                var web = WebServices.WebServer.Start(Path.Combine(AppContext.BaseDirectory, "WebScenarios"), Path.Combine(Application.persistentDataPath, "WebServices"));
+                Environment.SetEnvironmentVariable(UnityEngine.Networking.UnityWebRequest.ServerVariable, web.Address);
+            }
+            FirstScene.Load(resources);
             KeyScript.Run(Console.In, SpeechSettled);
             // Frames have stopped, so nothing new is queued: let the reader finish the last line.
             for (int i = 0; i < 100 && !SpeechQueue.IsEmpty(); i++) System.Threading.Thread.Sleep(20);

@@ -111,6 +111,9 @@ public class UIInput : MonoBehaviour
         }
     }
 
+    /// <summary>The older name of isSelected.</summary>
+    public bool selected { get => isSelected; set => isSelected = value; }
+
     public bool isSelected
     {
         get => selection == this;

@@ -30,8 +30,8 @@ namespace Steamworks
 
     // Query kinds the game passes through unchanged; it names no value of these.
     public enum EUGCQuery { }
-    public enum EUserUGCList { }
-    public enum EUserUGCListSortOrder { }
+    public enum EUserUGCList { k_EUserUGCList_Subscribed }
+    public enum EUserUGCListSortOrder { k_EUserUGCListSortOrder_SubscriptionDateDesc }
 
     public enum EUGCMatchingUGCType
     {

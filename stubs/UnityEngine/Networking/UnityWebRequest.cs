@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest, which makes a real HTTP request through HttpClient, and its download handlers.
+// Stand-in for the Unity engine (UnityEngine.Networking): UnityWebRequest, which makes a real HTTP request through HttpClient to the server the GAME_WEB_SERVER setting names, and its download handlers.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -52,9 +52,15 @@ namespace UnityEngine.Networking
     /// <summary>
     /// An HTTP request sent by SendWebRequest on a worker thread. When it is done, error is null on success,
     /// "HTTP/1.1 &lt;code&gt; &lt;reason&gt;" for an error status, or the failure's message.
+    /// Whatever host the address names, the request goes to the server that $GAME_WEB_SERVER names
+    /// (e.g. http://127.0.0.1:5000), with that host as the first part of the path
+    /// (http://127.0.0.1:5000/host/path?query); with no server set nothing is sent and the request fails.
     /// </summary>
     public class UnityWebRequest : IDisposable
     {
+        /// <summary>Environment variable naming the server that answers for every web host.</summary>
+        public const string ServerVariable = "GAME_WEB_SERVER";
+
         static readonly HttpClient s_Client = new HttpClient();
 
         HttpContent m_Body;
@@ -93,7 +99,11 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using var message = new HttpRequestMessage(new HttpMethod(method), url) { Content = m_Body };
+                string server = Environment.GetEnvironmentVariable(ServerVariable);
+                if (string.IsNullOrEmpty(server)) throw new InvalidOperationException("Cannot connect to destination host (no " + ServerVariable + " set)");
+                var address = new Uri(url);
+                string local = server.TrimEnd('/') + "/" + address.Host + address.PathAndQuery;
+                using var message = new HttpRequestMessage(new HttpMethod(method), local) { Content = m_Body };
                 using HttpResponseMessage response = await s_Client.SendAsync(message).ConfigureAwait(false);
                 downloadHandler?.Receive(await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
                 if (!response.IsSuccessStatusCode)
