@@ -268,7 +268,7 @@ namespace WebServices
             var best = Kept("scores.txt").Where(s => s.Length >= 3 && int.TryParse(s[2], out _))
                 .GroupBy(s => s[1]).Select(g => (player: g.Key, score: g.Max(s => int.Parse(s[2]))))
                 .OrderByDescending(p => p.score).ThenBy(p => p.player, StringComparer.Ordinal).ToList();
-            int count = int.TryParse(query["count"], out int c) ? Math.Max(1, c) : 100;
+            int count = int.TryParse(query["count"], out int c) && c > 0 ? c : 100;
             int at = best.FindIndex(p => p.player == query["steamID"]);
             int page = int.TryParse(query["page"], out int p) ? p : at >= 0 ? at / count : 0;
             bool coop = query["type"] == "coop";

@@ -1,0 +1,243 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Networking;
+using WebServices;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The web services stand-in on a free port for one test, the game's web requests pointed at it
+    /// (GAME_WEB_SERVER), with its kept lines in a fresh folder; a menu scene with the UI managers.
+    /// </summary>
+    sealed class WebScene : IDisposable
+    {
+        public readonly string State = GameData.TempFolder();
+        public readonly WebServer Server;
+        public readonly MenuScene Menu = new MenuScene();
+
+        public WebScene()
+        {
+            // The game's English texts, as the scene's encoded resources hold them.
+            string english = Path.Combine(GameData.Root, "Data", "Languages", "en.txt");
+            MenuScene.Add<EncodedResources>(Menu.Root, "EncodedResources").resources = new[] { new EncodedResources.Resource
+                { name = "en", path = "Data/Languages/en.txt", asset = new TextAsset(File.ReadAllText(english)) } };
+            CLocalisationManager.Initialise();
+            CLocalisationManager.ActiveLanguage = "English";
+            CGameManager.saves = new ISaves();
+            Server = WebServer.Start(Path.Combine(AppContext.BaseDirectory, "WebScenarios"), State);
+            Environment.SetEnvironmentVariable(UnityWebRequest.ServerVariable, Server.Address);
+        }
+
+        public string[] Kept(string file) => File.Exists(Path.Combine(State, file)) ? File.ReadAllLines(Path.Combine(State, file)) : new string[0];
+
+        /// <summary>Runs frames until the condition holds (web requests answer on other threads).</summary>
+        public static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>A scene object as the scene hands it over: every component, GameObject and list field
+        /// filled with a blank of its own, down to four levels, before it wakes.</summary>
+        public T Add<T>(string name) where T : Component => (T)Make(typeof(T), Menu.Root, name, 0);
+
+        static Component Make(Type type, GameObject parent, string name, int depth)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(parent.transform);
+            Component c = go.AddComponent(type);
+            foreach (FieldInfo f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(c) != null && !(f.GetValue(c) is UnityEngine.Object o && o == null)) continue;
+                if (t == typeof(GameObject)) f.SetValue(c, MenuScene.Add<Transform>(go, f.Name).gameObject);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || t.IsArray) f.SetValue(c, t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t));
+                else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 4 && !typeof(IGameSubScreen).IsAssignableFrom(t) && !typeof(CGameOverlay).IsAssignableFrom(t))
+                    f.SetValue(c, Make(t, go, f.Name, depth + 1));
+            }
+            go.SetActive(true);
+            return c;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(UnityWebRequest.ServerVariable, null);
+            Server.Dispose();
+            Menu.Dispose();
+            Directory.Delete(State, true);
+        }
+    }
+
+    public class CustomScenariosTests
+    {
+        /// <summary>The start program's own build, beside this test's.</summary>
+        static string StartProgram()
+        {
+            string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+            string dir = tfmDir;
+            while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+            return Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfmDir)), Path.GetFileName(tfmDir), "start.dll");
+        }
+
+        /// <summary>The start program on the keys, with a data folder that also holds the download
+        /// cache: what was spoken, and what its web services stand-in received.</summary>
+        static (string[] spoken, string[] received) Run(string data, string keys)
+        {
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(StartProgram());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            psi.Environment["XDG_DATA_HOME"] = data;
+            psi.Environment.Remove(UnityWebRequest.ServerVariable);
+            using Process program = Process.Start(psi);
+            var errors = program.StandardError.ReadToEndAsync();
+            program.StandardInput.Write(keys.Replace(' ', '\n') + "\n");
+            program.StandardInput.Close();
+            string output = program.StandardOutput.ReadToEnd();
+            Assert.True(program.WaitForExit(120000), "the program did not end after its input");
+            return (output.Split('\n', StringSplitOptions.RemoveEmptyEntries),
+                errors.Result.Split('\n').Where(l => l.StartsWith("web stand-in: ")).Select(l => l.Substring(14)).ToArray());
+        }
+
+        const string OpenCustom = "Down Return Right Right Right Right Right Down Return wait 1 ";
+
+        [Fact]
+        public void The_custom_browser_lists_searches_pages_describes_and_plays_the_served_scenarios_and_lists_the_cached_one_again()
+        {
+            string data = GameData.TempFolder();
+            try
+            {
+                // Search "fever", clear it, next page, More information, Enter on the row twice-selected plays it.
+                var (spoken, received) = Run(data, OpenCustom + "Down Down Down Down Down Down Down Down Down Return f e v e r Return wait 1 " +
+                    "Down Return wait 1 Down Down Down Down Return wait 1 Down Down Down Down Down Down Down Down Return wait 1 Up Up Return wait 2");
+                Assert.Contains("Total, 2, 17 of 26", spoken);
+                Assert.Contains("Night Fever, by Ben Hale. 0 up, 0 down, 20 of 26", spoken);
+                Assert.Contains("Popup. Night Fever. By Ben Hale. Updated 2026-05-11 09:15. A fever that only spreads after dark. Votes: 0 up, 0 down.", spoken);
+                Assert.Contains(spoken, l => l.StartsWith("Disease type. "));
+                Assert.Equal(new[] { "count=1&platform=windows&tab=all", "count=1&search=fever&platform=windows&tab=all", "count=1&from=1&platform=windows&tab=all" }, received.Where(r => r.StartsWith("GET s.scenarios.example/plague/scenarios?")).Select(r => r.Split('?')[1]).Distinct());
+                Assert.Equal(new[] { "GET s.scenarios.example/plague/scenarios_download?id=1002", "GET s.scenarios.example/plague/files/1002.zip" }, received.TakeLast(2));
+
+                // Started again: Local files lists the scenario the cache holds.
+                (spoken, _) = Run(data, OpenCustom + "Down Down Down Down Down Return wait 1 " + string.Join(" ", Enumerable.Repeat("Down", 14)));
+                Assert.Contains("Night Fever, 19 of 22", spoken);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void A_vote_on_the_selected_scenario_is_sent_and_its_new_count_read_back()
+        {
+            using var s = new WebScene();
+            var page = s.Add<CMainCustomSubScreen>("Menu_Sub_Custom");
+            page.tableElementTemplate.gameObject.AddComponent<UILabel>();
+            page.categoryDropdown.prefabElement.gameObject.AddComponent<UIButton>();
+            page.languageTagDropdown.prefabElement.gameObject.AddComponent<UIButton>();
+            page.scenarioDetails.tagLabelPrefab.AddComponent<UILabel>();
+            page.Initialise();
+            page.RefreshTable();
+            WebScene.Until(() => page.SelectedScenario != null);
+
+            page.ShowDetails(false);
+            page.scenarioDetails.rateUpToggle.value = true;
+            WebScene.Until(() => page.SelectedScenario.VoteUps == 1);
+            Assert.Equal(new[] { "1001|1" }, s.Kept("votes.txt"));
+            Assert.Contains("Red Tide, by Ada Moss. 1 up, 0 down", page.customScenarioTable.GetComponentsInChildren<UILabel>().Select(l => l.text));
+        }
+
+        [Fact]
+        public void A_bug_report_is_only_sent_once_its_fields_are_filled_and_then_reported_as_sent()
+        {
+            using var s = new WebScene();
+            var report = s.Add<CMainReportSubScreen>("Menu_Sub_ReportBug");
+            report.mpConfirm = s.Add<CConfirmOverlay>("Red_Confirm_Overlay");
+            report.mpConfirm.Initialise();
+            report.inputFrom.label = report.reportFrom;
+            report.inputBody.label = report.reportBody;
+            report.Initialise();
+
+            UICamera.Notify(report.reportButtonSend.gameObject, "OnClick", null);
+            EngineLoop.Step(5);
+            Assert.Empty(s.Kept("bug-reports.txt"));
+
+            report.inputFrom.value = "ann@mail.org";
+            report.reportSubject.text = "Crash";
+            report.inputBody.value = "The game stops";
+            UICamera.Notify(report.reportButtonSend.gameObject, "OnClick", null);
+            WebScene.Until(() => report.mpConfirm.Title == "Report sent");
+            Assert.Equal(new[] { "email=ann@mail.org | news=0 | cat=Crash | desc=The game stops" }, s.Kept("bug-reports.txt"));
+            Assert.Equal("", report.inputBody.value);
+        }
+
+        [Fact]
+        public void Launch_on_the_scenario_creator_notice_starts_its_program_once()
+        {
+            using var s = new WebScene();
+            string log = Path.Combine(Application.persistentDataPath, "scenario-creator.log");
+            File.Delete(log);
+            s.Add<CConfirmOverlay>("Red_Confirm_Overlay").Initialise();
+            var analytics = MenuScene.Add<Transform>(s.Menu.Root, "Analytics").gameObject;
+            analytics.SetActive(false);
+            Analytics.instance = analytics.AddComponent<Analytics>();
+            Analytics.instance.ga = analytics.AddComponent<GoogleAnalytics>();
+            var start = s.Add<CMainStartSubScreen>("Main_Sub_Main");
+            string folder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            try
+            {
+                start.ScenarioCreator();
+                UICamera.Notify(s.Menu.UI.redConfirmOverlay.buttonB.gameObject, "OnClick", null);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(folder);
+                Analytics.instance = null;
+            }
+            WebScene.Until(() => File.Exists(log));
+            System.Threading.Thread.Sleep(200);
+            Assert.Single(File.ReadAllLines(log), l => l.StartsWith("scenario creator stand-in: started"));
+        }
+
+        [Fact]
+        public void An_outbreak_win_posts_its_score_and_the_rank_table_answers_from_it()
+        {
+            using var s = new WebScene();
+            using var g = new ClassicGame();
+            CGameManager.localPlayerInfo = CNetworkManager.CreateNetwork().LocalPlayerInfo;
+            MissionController.Initialise();
+            // A mission of seed 6 draws its disease from bacteria and virus, the only map mods it needs.
+            var mods = new GameObject("EncodedResources").AddComponent<EncodedResources>();
+            mods.resources = new[] { new EncodedResources.Resource { name = "mapmods", path = "Data/Outbreak/mapmods.txt",
+                asset = new TextAsset("disease_bacteria:\n auto_selectable:false\ndisease_virus:\n auto_selectable:false\n") } };
+            Disease disease = g.ChooseBacteria();
+            MissionController.Instance.OnGameEnd(disease, MissionController.Instance.GetMission(6), true);
+            WebScene.Until(() => s.Kept("scores.txt").Length == 1);
+            UnityEngine.Object.DestroyImmediate(mods.gameObject);
+            string[] posted = s.Kept("scores.txt")[0].Split('|');
+            Assert.Equal(("6", CGameManager.localPlayerInfo.PlayerID), (posted[0], posted[1]));
+
+            var rankings = MenuScene.Add<MultiplayerRankings>(s.Menu.Root, "MultiplayerRankings");
+            rankings.entriesPerPage = 10;
+            rankings.Init();
+            MultiplayerRankingsEntry mine = null;
+            MultiplayerRankingsPage page = null;
+            rankings.LoadMultiplayerRankings(IGame.GameType.VersusMP, 0, posted[1], -1, (p, e) => (page, mine) = (p, e));
+            WebScene.Until(() => mine != null);
+            Assert.Equal((1, int.Parse(posted[2])), (mine.rank, mine.rating));
+            Assert.Equal(posted[1], page.entries.Single().name);
+        }
+    }
+}
