@@ -67,6 +67,7 @@ public class CMainCustomSubScreen : CMainSubScreen
 	private readonly Dictionary<long, int> votes = new Dictionary<long, int>();
 	private UICustomScenarioTableElement selected;
 	private SteamUGCHandler workshop;
+	private CConfirmOverlay mpConfirm;
 
 	/// <summary>The scenario of the selected row, or null.</summary>
 	public CustomScenarioMetadata SelectedScenario
@@ -147,8 +148,6 @@ public class CMainCustomSubScreen : CMainSubScreen
 			scenarioDetails.gameObject.SetActive(false);
 		}
 	}
-
-	private CConfirmOverlay mpConfirm;
 
 	private void ShowTab(ETab shown)
 	{
