@@ -53,11 +53,15 @@ namespace Start
             S<MultiplayerLobbyScreen>("MultiplayerLobby"),
             S<MultiplayerPrototypeScreen>("Main_Sub_MultiPrototype"),
             S<MultiplayerHowToPlaySubScreen>("Main_Sub_HowToPlay_MP"),
-            S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select"),
+            S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select", set: s =>
+            {
+                Tab(s.leaderboards, s.leaderboards.name, CLocalisationManager.GetText("FE_Leaderboards"), 1);
+                Tab(s.stats, s.stats.name, CLocalisationManager.GetText("FE_Stats"), 1);
+            }),
             S<CMainScoresSubScreen>("Main_Sub_Highscore"),
-            S<CMainStatsSubScreen>("Main_Sub_Statistics"),
+            S<CMainStatsSubScreen>("Main_Sub_Statistics", set: StatsToggles),
             S<CMainAchievementsSubScreen>("Main_Sub_Achievements"),
-            S<CMainOptionsSubScreen>("Main_Sub_Options"),
+            S<CMainOptionsSubScreen>("Main_Sub_Options", set: OptionsToggles),
             S<CMainAboutSubScreen>("Main_Sub_About"),
             S<CMainHelpSubScreen>("Main_Sub_Help"),
             S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay"),
@@ -66,7 +70,13 @@ namespace Start
             S<CMainPrivacySubScreen>("Menu_Sub_Privacy"),
             S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
-            S<CMainSpeedSubScreen>("Menu_Sub_Speedrun"),
+            S<CMainSpeedSubScreen>("Menu_Sub_Speedrun", set: s =>
+            {
+                // A challenge button is its own toggle and button (the code reads both off the copy).
+                s.diseaseTemplate.gameObject.AddComponent<UIToggle>().group = 1;
+                s.diseaseTemplate.uiButton = s.diseaseTemplate.gameObject.AddComponent<UIButton>();
+                LastChild(s.diseaseTemplate.diseaseName.transform); // a button reads as its name
+            }),
             S<CMainOfficialSubScreen>("Menu_Sub_Official"),
             S<CMainOfficialSubScreen>("Menu_Sub_Custom"),
             S<CScenarioReportSubScreen>("Menu_Sub_ScenarioReport"),
@@ -82,7 +92,8 @@ namespace Start
                 steps.Add(S<CGSOutbreakSubScreen>("Outbreak", index: i++));
                 steps.Add(S<CGSOutbreakLoadoutSubScreen>("Loadout", index: i++));
             }
-            steps.Add(S<CGSDiseaseSubScreen>("DiseaseSelection", index: i++, set: d =>
+            if (!outbreak) // an outbreak's mission picks the disease
+                steps.Add(S<CGSDiseaseSubScreen>("DiseaseSelection", index: i++, set: d =>
             {
                 d.isCureScreen = cure;
                 LastChild(d.buttonTemplate.diseaseName.transform); // a card reads as its name
@@ -132,6 +143,37 @@ namespace Start
             S<CMPEvolutionHistorySubScreen>("Disease_Sub_HistoryMP"),
         };
 
+        // The options' category tabs, named as ChangeCatagory tells them apart, each panel holding its own rows and buttons.
+        static void OptionsToggles(CMainOptionsSubScreen o)
+        {
+            Tab(o.toggleAccessability, "Toggle_Options_Accessability", null, 1);
+            Tab(o.toggleAudio, "Toggle_Options_Audio", null, 1);
+            Tab(o.toggleControls, "Toggle_Options_Controls", null, 1);
+            Tab(o.toggleGameplay, "Toggle_Options_Gameplay", null, 1);
+            Tab(o.toggleVideo, "Toggle_Options_Video", null, 1);
+            o.controlsActionParent.transform.SetParent(o.catagoryControls.transform, false);
+            o.controlsApplyButton.transform.SetParent(o.catagoryControls.transform, false);
+            o.controlsResetButton.transform.SetParent(o.catagoryControls.transform, false);
+            o.videoApplySettings.transform.SetParent(o.catagoryVideo.transform, false);
+        }
+
+        // The statistics tabs, named as SetCategory tells them apart.
+        static void StatsToggles(CMainStatsSubScreen s)
+        {
+            Tab(s.toggleSP, "Toggle_Stats_SP", null, 1);
+            Tab(s.toggleVS, "Toggle_Stats_VS", null, 1);
+            Tab(s.toggleCoop, "Toggle_Stats_Coop", null, 1);
+            Tab(s.toggleGlobal, "Toggle_Stats_Global", null, 1);
+        }
+
+        /// <summary>A tab toggle: its name, its group, and (where given) a label with its text.</summary>
+        static void Tab(UIToggle toggle, string name, string label, int group)
+        {
+            toggle.name = name;
+            toggle.group = group;
+            if (label != null) Child("Label", toggle.transform).AddComponent<UILabel>().text = label;
+        }
+
         // The disease screen's tabs: one toggle each, the first one on, showing the body or a tech tree.
         static void DiseaseTabs(CDiseaseScreen d)
         {
@@ -162,7 +204,7 @@ namespace Start
             Sc<CGraphScreen>("GraphScreen"),
             Sc<CGraphScreen>("GraphScreen_Cure", g => g.isCure = true),
             Sc<MultiPlayerGraphScreen>("GraphScreenMP"),
-            Sc<IGameScreen>("PauseScreen", S<CMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options")),
+            Sc<IGameScreen>("PauseScreen", S<CMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options", set: OptionsToggles)),
             Sc<CResultScreen>("ResultScreen"),
             Sc<SinglePlayerGraphScreen>("EndScreen"),
             Sc<MultiplayerEndScreen>("MP_EndScreen"),
@@ -210,6 +252,12 @@ namespace Start
             Blanks.Counts["CGSGeneSubScreen.geneTypeButtons"] = 5;           // one per gene category
             Blanks.Counts["CGSGeneSubScreen.selectedGeneButtons"] = 5;
             Blanks.Counts["CGSGeneSubScreen.geneSelectButtons"] = 6;         // a category's genes
+            foreach (string field in new[] { "stretch", "barTitle", "progressSlider", "progressBarObjects", "progressCompletion", "progressLevel" })
+            {
+                Blanks.Counts["CGSOutbreakRewardsSubScreen." + field] = 3;     // one per reward bar
+                Blanks.Counts["CGSOutbreakRewardsListSubScreen." + field] = 3;
+            }
+            Blanks.Counts["CGSOutbreakSubScreen.modButtons"] = 6;          // a mission's shown modifiers, its biosecurity level first
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }
@@ -250,6 +298,7 @@ namespace Start
             foreach (string id in CountryIds(resourcesFolder)) // the map's country shapes, named by country id
                 Blanks.Fill(Child(id, map.transform).AddComponent<CountryView>());
             Make<MiniMapController>("MiniMap");
+            Make<LevelSelectColourSwapper>("LevelSelectColourSwapper");
             Make<DiseaseTrailParticles>("DiseaseTrailParticles");
 
             Make<CActionManager>("ActionManager");
@@ -333,6 +382,14 @@ namespace Start
             SetPopupType("curePopup", PopupType.Cure);
 
             foreach (MonoBehaviour m in Blanks.SceneObjects.ToArray()) Blanks.Fill(m);
+            SettingsOverlayParts("Red_Settings_Overlay");
+            SettingsOverlayParts("Red_Settings_Overlay_Cure");
+            CheatToggles("Cheat_Overlay", false, Disease.ECheatType.UNLIMITED, Disease.ECheatType.IMMUNE, Disease.ECheatType.TURBO,
+                Disease.ECheatType.SHUFFLE, Disease.ECheatType.LUCKY_DIP, Disease.ECheatType.DOUBLE_STRAIN);
+            CheatToggles("Cheat_Overlay_Outbreak", false, Disease.ECheatType.UNLIMITED, Disease.ECheatType.IMMUNE, Disease.ECheatType.TURBO,
+                Disease.ECheatType.SHUFFLE, Disease.ECheatType.LUCKY_DIP, Disease.ECheatType.DOUBLE_STRAIN);
+            CheatToggles("Cheat_Overlay_Cure", true, Disease.ECheatType.GOLDEN_HANDSHAKE, Disease.ECheatType.ADVANCE_PLANNING, Disease.ECheatType.FULL_SUPPORT,
+                Disease.ECheatType.MAXIMUM_POWER, Disease.ECheatType.THE_AVENGERS, Disease.ECheatType.CURE_LUCKY_DIP, Disease.ECheatType.CURE_SHUFFLE);
             foreach ((IGameScreen screen, Screen sc, List<IGameSubScreen> subs) in screens)
             {
                 screen.subScreens = subs;
@@ -343,6 +400,39 @@ namespace Start
             var ui = root.AddComponent<CUIManager>();
             ui.NGUICamera = camera.GetComponent<Camera>();
             return root;
+        }
+
+        /// <summary>The settings overlay's parts under the names they go by: the two buttons, each holding its label, and the texts.</summary>
+        static void SettingsOverlayParts(string overlayName)
+        {
+            var overlay = (CSettingsOverlay)Blanks.SceneObjects.Find(o => o.name == overlayName);
+            overlay.buttonA.name = "Button_Action_A";
+            overlay.buttonB.name = "Button_Action_B";
+            overlay.buttonAText.transform.SetParent(overlay.buttonA.transform, false);
+            overlay.buttonBText.transform.SetParent(overlay.buttonB.transform, false);
+            overlay.msgTitle.name = "Text_Header";
+            overlay.msgText.name = "Text_Timer_Content";
+            overlay.msgCountdown.name = "Text_Time";
+        }
+
+        /// <summary>A cheat overlay's buttons: one toggle (a button too) per cheat, with its rating sprite.</summary>
+        static void CheatToggles(string overlayName, bool cure, params Disease.ECheatType[] cheats)
+        {
+            var overlay = (CGSCheatOverlay)Blanks.SceneObjects.Find(o => o.name == overlayName);
+            overlay.isCureScreen = cure;
+            foreach (Disease.ECheatType cheat in cheats)
+            {
+                GameObject button = Child("Cheat_" + cheat, overlay.transform);
+                button.AddComponent<UIButton>();
+                overlay.toggles.Add(new CGSCheatOverlay.CheatButtonLink
+                {
+                    cheatType = cheat,
+                    toggle = button.AddComponent<UIToggle>(),
+                    completionSprite = Child("completionSprite", button.transform).AddComponent<UISprite>(),
+                    locked = new GameObject[0],
+                    unlocked = new GameObject[0],
+                });
+            }
         }
 
         static void SetPopupType(string overlayName, PopupType type)

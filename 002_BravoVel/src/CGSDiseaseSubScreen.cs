@@ -52,12 +52,13 @@ public class CGSDiseaseSubScreen : IGameSetupSubScreen
 		buttonGrid.Reposition();
 	}
 
-	/// <summary>Locked when the game fixes the disease (a scenario, or the tutorial's own disease).</summary>
+	/// <summary>Locked when the game fixes the disease (a scenario, a speed run, or the tutorial's own disease).</summary>
 	public override bool CheckScreenLocked()
 	{
 		StandardGame standardGame = CGameManager.game as StandardGame;
 		bool tutorial = standardGame != null && (standardGame.DiseaseType == Disease.EDiseaseType.TUTORIAL || standardGame.DiseaseType == Disease.EDiseaseType.CURETUTORIAL);
-		if ((CGameManager.game != null && CGameManager.game.SetupParameters.lockDiseaseType) || tutorial)
+		// A speed run plays the disease chosen on its own page.
+		if ((CGameManager.game != null && CGameManager.game.SetupParameters.lockDiseaseType) || tutorial || CGameManager.gameType == IGame.GameType.SpeedRun)
 		{
 			if (gameSetupScreen != null)
 			{

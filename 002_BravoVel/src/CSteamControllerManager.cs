@@ -256,6 +256,17 @@ public class CSteamControllerManager : MonoBehaviour
 		instance = this;
 	}
 
+	// Steam Input is started once every scene object is awake (Initialize listens on the action map).
+	void Start()
+	{
+		Initialize();
+	}
+
+	void OnApplicationQuit()
+	{
+		Terminate();
+	}
+
 	void OnGUI()
 	{
 		int leftOffset;

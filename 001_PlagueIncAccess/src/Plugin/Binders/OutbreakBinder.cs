@@ -30,6 +30,20 @@ namespace PlagueIncAccess.Plugin.Binders
             // Applied before any item is added, so the default keys are in place for the whole
             // list.
             DefaultKeyMap.Apply(_screen, gameScreen);
+            BuildItems();
+
+            // Activation happens after every item is added, so the first announcement covers the
+            // complete list.
+            core.SetActiveScreen(_screen);
+            // The screen is bound as it shows, before it lays out today's missions, so the list is
+            // built again a frame later.
+            Accessibility.AccessibilityHost.RunNextFrame(Refresh);
+        }
+
+        private void BuildItems()
+        {
+            MonoBehaviour gameScreen = _gameScreen;
+            _screen.ClearItems();
 
             // header text fields
             AddLabel("Title", "outbreakOverviewTitle");
@@ -81,14 +95,11 @@ namespace PlagueIncAccess.Plugin.Binders
             var onContinue = GsContinue.ResolveContinue(gameScreen);
             if (onContinue != null)
                 _screen.AddItem(new AccessibleItem("Continue", ItemRole.Button, onContinue));
-
-            // Activation happens after every item is added, so the first announcement covers the
-            // complete list.
-            core.SetActiveScreen(_screen);
         }
 
         public void Refresh()
         {
+            if (_screen != null && _gameScreen != null) BuildItems();
         }
 
         public void Unbind()

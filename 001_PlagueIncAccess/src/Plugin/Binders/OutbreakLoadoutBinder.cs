@@ -20,7 +20,17 @@ namespace PlagueIncAccess.Plugin.Binders
             _gameScreen = gameScreen;
             _screen = new AccessibleScreen("Outbreak Loadout", core.Speech, core.Input);
             DefaultKeyMap.Apply(_screen, gameScreen);
+            BuildItems();
+            core.SetActiveScreen(_screen);
+            // The screen is bound as it shows, before it makes the mission's loadout buttons, so
+            // the list is built again a frame later.
+            Accessibility.AccessibilityHost.RunNextFrame(Refresh);
+        }
 
+        private void BuildItems()
+        {
+            MonoBehaviour gameScreen = _gameScreen;
+            _screen.ClearItems();
             FieldInfo buttonsField = gameScreen.GetType().GetField("buttons",
                 BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             // A null or non-list value is handled the same as an empty list and falls to the "No
@@ -65,12 +75,11 @@ namespace PlagueIncAccess.Plugin.Binders
             var onContinue = GsContinue.ResolveContinue(gameScreen);
             if (onContinue != null)
                 _screen.AddItem(new AccessibleItem("Continue", ItemRole.Button, onContinue));
-
-            core.SetActiveScreen(_screen);
         }
 
         public void Refresh()
         {
+            if (_screen != null && _gameScreen != null) BuildItems();
         }
 
         public void Unbind()

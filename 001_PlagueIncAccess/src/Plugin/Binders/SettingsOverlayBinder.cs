@@ -108,7 +108,7 @@ namespace PlagueIncAccess.Plugin.Binders
         {
             try
             {
-                NguiClick.Click(button);
+                NguiClick.Click(button.transform); // Click takes a component of the button
                 PIALog.Info("SettingsOverlayBinder: clicked " + label);
             }
             catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
