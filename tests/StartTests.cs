@@ -9,7 +9,7 @@ namespace Tests
     public class StartTests
     {
         /// <summary>The start program's own build (start/bin/CONFIG/TFM/start.dll), beside this test's.</summary>
-        static string StartProgram()
+        internal static string StartProgram()
         {
             string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string tfm = Path.GetFileName(tfmDir);

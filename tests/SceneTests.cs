@@ -1,0 +1,55 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs that need what the first scene holds, played through the start program.</summary>
+    public class SceneTests
+    {
+        /// <summary>What the program speaks for the keys, with a fresh data folder.</summary>
+        static string Play(string keys)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(StartTests.StartProgram());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            try
+            {
+                using Process program = Process.Start(psi);
+                var errors = program.StandardError.ReadToEndAsync();
+                program.StandardInput.Write(keys.Replace(' ', '\n') + "\n");
+                program.StandardInput.Close();
+                string output = program.StandardOutput.ReadToEnd();
+                Assert.True(program.WaitForExit(60000), "the program did not end after its input");
+                Assert.DoesNotContain("Exception", errors.Result);
+                return output;
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        [Fact]
+        public void A_speed_run_lists_its_challenges_and_sets_up_the_one_chosen_without_asking_for_a_disease()
+        {
+            // New game, Speed run, the second challenge starting with S (Simian Flu), Continue, then on through genes and difficulty.
+            string spoken = Play("Down Return Right Return s s Return Home Down Down Return wait 1 End Return wait 1 End Return wait 1");
+            Assert.Contains("Simian Flu, ", spoken);
+            Assert.DoesNotContain("Disease Select", spoken);
+            Assert.Contains("Current name: Simian Flu.", spoken);
+        }
+
+        [Fact]
+        public void Outbreak_lists_todays_missions_and_a_chosen_one_goes_on_to_its_loadouts()
+        {
+            // New game, Outbreak, the last mission listed, Continue.
+            string spoken = Play("Down Return Right Right Right Return wait 1 End Up Return wait 1 End Return wait 1");
+            Assert.Matches(@"Mission \d, Biosecurity Level: \d+, ", spoken);
+            Assert.Contains("Outbreak Loadout", spoken);
+            Assert.DoesNotContain("No loadouts available.", spoken);
+        }
+    }
+}
