@@ -55,8 +55,8 @@ namespace Start
             S<MultiplayerHowToPlaySubScreen>("Main_Sub_HowToPlay_MP"),
             S<StatsLeaderboardsSelectScreen>("Main_Sub_Stats_Select", set: s =>
             {
-                Tab(s.leaderboards, s.leaderboards.name, CLocalisationManager.GetText("FE_Leaderboards"), 1);
-                Tab(s.stats, s.stats.name, CLocalisationManager.GetText("FE_Stats"), 1);
+                Tab(s.leaderboards, s.leaderboards.name, CLocalisationManager.GetText("FE_Leaderboards"), 4);
+                Tab(s.stats, s.stats.name, CLocalisationManager.GetText("FE_Stats"), 4);
             }),
             S<CMainScoresSubScreen>("Main_Sub_Highscore"),
             S<CMainStatsSubScreen>("Main_Sub_Statistics", set: StatsToggles),
@@ -73,7 +73,7 @@ namespace Start
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun", set: s =>
             {
                 // A challenge button is its own toggle and button (the code reads both off the copy).
-                s.diseaseTemplate.gameObject.AddComponent<UIToggle>().group = 1;
+                s.diseaseTemplate.gameObject.AddComponent<UIToggle>().group = 5;
                 s.diseaseTemplate.uiButton = s.diseaseTemplate.gameObject.AddComponent<UIButton>();
                 LastChild(s.diseaseTemplate.diseaseName.transform); // a button reads as its name
             }),
@@ -146,11 +146,11 @@ namespace Start
         // The options' category tabs, named as ChangeCatagory tells them apart, each panel holding its own rows and buttons.
         static void OptionsToggles(CMainOptionsSubScreen o)
         {
-            Tab(o.toggleAccessability, "Toggle_Options_Accessability", null, 1);
-            Tab(o.toggleAudio, "Toggle_Options_Audio", null, 1);
-            Tab(o.toggleControls, "Toggle_Options_Controls", null, 1);
-            Tab(o.toggleGameplay, "Toggle_Options_Gameplay", null, 1);
-            Tab(o.toggleVideo, "Toggle_Options_Video", null, 1);
+            Tab(o.toggleAccessability, "Toggle_Options_Accessability", null, 2);
+            Tab(o.toggleAudio, "Toggle_Options_Audio", null, 2);
+            Tab(o.toggleControls, "Toggle_Options_Controls", null, 2);
+            Tab(o.toggleGameplay, "Toggle_Options_Gameplay", null, 2);
+            Tab(o.toggleVideo, "Toggle_Options_Video", null, 2);
             o.controlsActionParent.transform.SetParent(o.catagoryControls.transform, false);
             o.controlsApplyButton.transform.SetParent(o.catagoryControls.transform, false);
             o.controlsResetButton.transform.SetParent(o.catagoryControls.transform, false);
@@ -160,10 +160,10 @@ namespace Start
         // The statistics tabs, named as SetCategory tells them apart.
         static void StatsToggles(CMainStatsSubScreen s)
         {
-            Tab(s.toggleSP, "Toggle_Stats_SP", null, 1);
-            Tab(s.toggleVS, "Toggle_Stats_VS", null, 1);
-            Tab(s.toggleCoop, "Toggle_Stats_Coop", null, 1);
-            Tab(s.toggleGlobal, "Toggle_Stats_Global", null, 1);
+            Tab(s.toggleSP, "Toggle_Stats_SP", null, 3);
+            Tab(s.toggleVS, "Toggle_Stats_VS", null, 3);
+            Tab(s.toggleCoop, "Toggle_Stats_Coop", null, 3);
+            Tab(s.toggleGlobal, "Toggle_Stats_Global", null, 3);
         }
 
         /// <summary>A tab toggle: its name, its group, and (where given) a label with its text.</summary>
