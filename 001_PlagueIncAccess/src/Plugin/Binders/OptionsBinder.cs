@@ -453,6 +453,9 @@ namespace PlagueIncAccess.Plugin.Binders
                     if (_screen == null || _gameScreen == null)
                         return;
                     Rebuild();
+                    // The category's place in the list would otherwise stay the focus, past the end
+                    // of a short panel; focus starts on the first row.
+                    _screen.TryFocusLabel("Back to categories");
                     // The first item in the settings view is always the "Back to categories" row,
                     // so it is left out of the spoken count. An empty screen reports zero rather
                     // than minus one.
