@@ -141,6 +141,15 @@ namespace Start
             d.diseaseToggles[0].value = true;
         }
 
+        // The pause menu's save page: a slot reads as its name, Back as its label, and the load
+        // page's buttons it inherits are not on it.
+        static void PauseSavePage(CPauseSaveSubScreen s)
+        {
+            LastChild(s.buttonTemplate.gameName.transform);
+            s.buttonBack.gameObject.AddComponent<UILabel>().text = "Back";
+            foreach (UIButton b in new[] { s.loadGameButton, s.loadGameButtonCure, s.loadGameButtonOutbreak, s.deleteGameButton }) b.gameObject.SetActive(false);
+        }
+
         static Screen[] Screens() => new[]
         {
             Sc<CMainMenuScreen>("MainMenuScreen", MainMenuPages()),
@@ -162,7 +171,8 @@ namespace Start
             Sc<CGraphScreen>("GraphScreen"),
             Sc<CGraphScreen>("GraphScreen_Cure", g => g.isCure = true),
             Sc<MultiPlayerGraphScreen>("GraphScreenMP"),
-            Sc<IGameScreen>("PauseScreen", S<CMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options")),
+            Sc<IGameScreen>("PauseScreen", S<CPauseMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseSaveSubScreen>("Pause_Sub_Save", set: PauseSavePage), S<CMainLoadSubScreen>("Pause_Sub_Load"),
+                S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options")),
             Sc<CResultScreen>("ResultScreen"),
             Sc<SinglePlayerGraphScreen>("EndScreen"),
             Sc<MultiplayerEndScreen>("MP_EndScreen"),

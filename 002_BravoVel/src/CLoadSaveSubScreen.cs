@@ -48,7 +48,7 @@ public class CLoadSaveSubScreen : IGameSubScreen
 	}
 
 	/// <summary>Makes one button per saved game, oldest first.</summary>
-	protected void RebuildList()
+	protected virtual void RebuildList()
 	{
 		foreach (CMainLoadGameButton button in buttons)
 		{
