@@ -110,7 +110,7 @@ namespace Tests
         }
 
         /// <summary>The start program's own build (start/bin/CONFIG/TFM/start.dll), beside this test's.</summary>
-        static string StartProgram()
+        internal static string StartProgram()
         {
             string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string dir = tfmDir;

@@ -1,6 +1,3 @@
-using UnityEngine;
-using Accessibility;
-
 /// <summary>
 /// The single player pause menu: save (where the pause screen allows it), load, restart the same
 /// setup, or quit to the main menu; Back returns to the game. Restart and quit leave the game, so

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+    public class PauseSaveTests
+    {
+        /// <summary>NewGameTests' Classic game up to its start in Canada (the disease named "Pest"), then very fast.</summary>
+        const string ClassicGame =
+            "Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
+            "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\n" + "Down\nReturn\nReturn\n" + "alt+F3\nalt+F3\n";
+
+        /// <summary>The lines the start program speaks for the keys, from a fresh data folder.</summary>
+        static List<string> Run(string keys)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-pause-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(NewGameTests.StartProgram());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            try
+            {
+                using Process program = Process.Start(psi);
+                var errors = program.StandardError.ReadToEndAsync();
+                program.StandardInput.Write(keys);
+                program.StandardInput.Close();
+                string output = program.StandardOutput.ReadToEnd();
+                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
+                return output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+            }
+            finally
+            {
+                if (Directory.Exists(data)) Directory.Delete(data, true);
+            }
+        }
+
+        static int[] Days(IEnumerable<string> spoken) =>
+            spoken.Select(l => Regex.Match(l, @"^Day (\d+)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+        [Fact]
+        public void A_game_saved_from_the_pause_menu_continues_from_the_main_menu_on_its_day_with_its_disease_and_trait()
+        {
+            // Evolve Air 1; Escape, the day; Save, the new slot; Quit to menu, Yes; Continue a saved game,
+            // slot 1; the day; the disease screen's evolved transmissions.
+            List<string> spoken = Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
+                "Escape\nF6\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
+                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nTab\nDown\n");
+            string all = string.Join("\n", spoken);
+            Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
+            int saved = Days(spoken.Skip(spoken.IndexOf("Pause"))).First();
+            int loaded = spoken.FindIndex(l => l.StartsWith("Slot 1, Pest, day " + saved + ",", StringComparison.Ordinal));
+            Assert.True(loaded > spoken.IndexOf("Main Menu"), all);
+
+            // The loaded game: the same day (or the one after, while the key is read), Pest, Air 1 evolved.
+            List<string> after = spoken.Skip(loaded).ToList();
+            Assert.InRange(Days(after).First(), saved, saved + 1);
+            Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
+            Assert.Contains(after, l => l.StartsWith("Evolved Transmissions. 1 items", StringComparison.Ordinal));
+            Assert.Contains(after, l => l.StartsWith("Air 1", StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void Restart_from_the_pause_menu_starts_the_same_disease_afresh_from_the_start_country()
+        {
+            // Escape, the day; Restart, Yes; Canada; the day and the disease.
+            List<string> spoken = Run(ClassicGame + "wait 3\nEscape\nF6\nDown\nDown\nDown\nReturn\nEnd\nReturn\nDown\nReturn\nReturn\nF6\nF7\n");
+            string all = string.Join("\n", spoken);
+            int pause = spoken.IndexOf("Pause");
+            Assert.True(Days(spoken.Skip(pause)).First() > 0, all);
+
+            List<string> after = spoken.Skip(spoken.IndexOf("Restart, 3 of 4")).ToList();
+            int select = after.FindIndex(l => l.StartsWith("Select starting country.", StringComparison.Ordinal));
+            Assert.True(select > 0 && after.IndexOf("Starting in Canada.") > select, all);
+            Assert.Equal(0, Days(after).First());
+            Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
+        }
+    }
+}
