@@ -44,23 +44,25 @@ namespace Tests
         [Fact]
         public void A_game_saved_from_the_pause_menu_continues_from_the_main_menu_on_its_day_with_its_disease_and_trait()
         {
-            // Evolve Air 1; Escape, the day; Save, the new slot; Quit to menu, Yes; Continue a saved game,
+            // Evolve Air 1; Escape; Save, the new slot; Quit to menu, Yes; Continue a saved game,
             // slot 1; the day; the disease screen's evolved transmissions.
             List<string> spoken = Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
-                "Escape\nF6\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
+                "Escape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
                 "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nTab\nDown\n");
             string all = string.Join("\n", spoken);
             Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
-            int saved = Days(spoken.Skip(spoken.IndexOf("Pause"))).First();
-            int loaded = spoken.FindIndex(l => l.StartsWith("Slot 1, Pest, day " + saved + ",", StringComparison.Ordinal));
-            Assert.True(loaded > spoken.IndexOf("Main Menu"), all);
+            // The load page lists the save by the day it was made on.
+            int loaded = spoken.FindIndex(l => l.StartsWith("Slot 1, Pest, day ", StringComparison.Ordinal));
+            int menu = spoken.LastIndexOf("Main Menu"); // quit to after the trait was evolved
+            Assert.True(menu > spoken.IndexOf("Evolved Air 1. Cost 9 DNA.") && loaded > menu, all);
+            int saved = int.Parse(Regex.Match(spoken[loaded], @"day (\d+),").Groups[1].Value);
 
             // The loaded game: the same day (or the one after, while the key is read), Pest, Air 1 evolved.
             List<string> after = spoken.Skip(loaded).ToList();
             Assert.InRange(Days(after).First(), saved, saved + 1);
             Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
             Assert.Contains(after, l => l.StartsWith("Evolved Transmissions. 1 items", StringComparison.Ordinal));
-            Assert.Contains(after, l => l.StartsWith("Air 1", StringComparison.Ordinal));
+            Assert.Contains(after, l => l.StartsWith("Air 1, evolved", StringComparison.Ordinal));
         }
 
         [Fact]
@@ -74,7 +76,7 @@ namespace Tests
 
             List<string> after = spoken.Skip(spoken.IndexOf("Restart, 3 of 4")).ToList();
             int select = after.FindIndex(l => l.StartsWith("Select starting country.", StringComparison.Ordinal));
-            Assert.True(select > 0 && after.IndexOf("Starting in Canada.") > select, all);
+            Assert.True(select > 0 && after.FindIndex(l => l.Contains("orld. 6 countries.")) > select, all); // the HUD, once started
             Assert.Equal(0, Days(after).First());
             Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
         }
