@@ -45,10 +45,10 @@ namespace Tests
         public void A_game_saved_from_the_pause_menu_continues_from_the_main_menu_on_its_day_with_its_disease_and_trait()
         {
             // Evolve Air 1; Escape; Save, the new slot; Quit to menu, Yes; Continue a saved game,
-            // slot 1; the day; the disease screen's evolved transmissions.
+            // slot 1; the day; the disease screen (on Overview), Transmissions and its evolved traits.
             List<string> spoken = Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
                 "Escape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
-                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nTab\nDown\n");
+                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n");
             string all = string.Join("\n", spoken);
             Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
             // The load page lists the save by the day it was made on.
