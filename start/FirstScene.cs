@@ -160,6 +160,11 @@ namespace Start
             o.controlsApplyButton.transform.SetParent(o.catagoryControls.transform, false);
             o.controlsResetButton.transform.SetParent(o.catagoryControls.transform, false);
             o.videoApplySettings.transform.SetParent(o.catagoryVideo.transform, false);
+            // The Video selectors step through the names their handlers parse.
+            o.videoWindowed.options = Enum.GetNames(typeof(EWindowedType));
+            o.videoVSync.options = Enum.GetNames(typeof(EVSync));
+            o.videoAnisotropic.options = Enum.GetNames(typeof(AnisotropicFiltering));
+            o.videoDynamics.options = o.videoParticles.options = Enum.GetNames(typeof(EState));
         }
 
         // The statistics tabs, named as SetCategory tells them apart.

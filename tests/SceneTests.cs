@@ -9,7 +9,7 @@ namespace Tests
     public class SceneTests
     {
         /// <summary>What the program speaks for the keys, with a fresh data folder.</summary>
-        static string Play(string keys)
+        internal static string Play(string keys)
         {
             string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
             var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
@@ -19,7 +19,7 @@ namespace Tests
             {
                 using Process program = Process.Start(psi);
                 var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(keys.Replace(' ', '\n') + "\n");
+                program.StandardInput.Write(keys.Replace(' ', '\n').Replace("wait\n", "wait ") + "\n");
                 program.StandardInput.Close();
                 string output = program.StandardOutput.ReadToEnd();
                 Assert.True(program.WaitForExit(60000), "the program did not end after its input");

@@ -240,6 +240,7 @@ public class CMainOptionsSubScreen : CMainSubScreen
 			meParticles = optionsManager.ShowParticles;
 			meTargetFPS = optionsManager.videoSettings.targetFps;
 			meAnisotropic = optionsManager.videoSettings.anisotropicFiltering;
+			meVSync = optionsManager.videoSettings.vSync;
 			Debug.Log("Set Active: local: " + meTargetFPS.ToString() + " options " + optionsManager.videoSettings.targetFps.ToString());
 			StartCoroutine(PopulateResolutionDropdown());
 			StartCoroutine(AddEventListeners());

@@ -13,8 +13,9 @@ namespace PlagueIncAccess.Windowless
     // open this, so a change made anywhere else (the in game options menu, a
     // changed resolution) is never repeated back from a stale copy.
     //
-    // NOTHING here talks to the game's UI. Only the managers' own fields,
-    // properties and methods are used to read and change each setting.
+    // Only the managers' own fields, properties and methods are used to read
+    // and change each setting, save for the Video rows while the game's
+    // options page shows (see Page).
     public sealed class WindowlessOptionsScreen : WindowlessScreen
     {
         private const BindingFlags BF = BindingFlags.Public | BindingFlags.NonPublic |
@@ -91,37 +92,37 @@ namespace PlagueIncAccess.Windowless
                     "keySensivity", "KeySensivityConverted"),
 
                 // Video.
-                VideoField("Pref_Video_WindowMode", "Video",
+                Staged("videoWindowed", "meTargetWindowed", SpeakLower, VideoField("Pref_Video_WindowMode", "Video",
                     "Window mode",
                     "Fullscreen or windowed, at the current resolution.",
-                    "windowMode", SpeakLower, ApplyWindowMode),
+                    "windowMode", SpeakLower, ApplyWindowMode)),
                 Resolution(),
-                VideoField("Pref_Video_FPS", "Video",
+                Staged("videoFPSPopup", "meTargetFPS", SpeakFps, VideoField("Pref_Video_FPS", "Video",
                     "Frame rate limit",
                     "The highest frame rate the game will draw.",
-                    "targetFps", SpeakFps),
-                VideoField("Pref_Video_VSync", "Video",
+                    "targetFps", SpeakFps)),
+                Staged("videoVSync", "meVSync", SpeakVSync, VideoField("Pref_Video_VSync", "Video",
                     "Vertical sync",
                     "Syncs drawing to your monitor to remove tearing, at " +
                     "some cost in responsiveness.",
-                    "vSync", SpeakVSync),
-                VideoField("Pref_Video_AA", "Video",
+                    "vSync", SpeakVSync)),
+                Staged("videoAAPopup", "meTargetAA", SpeakAA, VideoField("Pref_Video_AA", "Video",
                     "Anti aliasing",
                     "Smooths jagged edges. Higher costs more performance.",
-                    "msaaLevel", SpeakAA),
-                VideoField("Pref_Video_Anisotropic", "Video",
+                    "msaaLevel", SpeakAA)),
+                Staged("videoAnisotropic", "meAnisotropic", SpeakLower, VideoField("Pref_Video_Anisotropic", "Video",
                     "Anisotropic filtering",
                     "Sharpens textures viewed at a steep angle.",
-                    "anisotropicFiltering", SpeakLower),
-                EnumProp("Pref_Video_Dynamics", "Video",
+                    "anisotropicFiltering", SpeakLower)),
+                Staged("videoDynamics", "meDynamics", SpeakOnOff, EnumProp("Pref_Video_Dynamics", "Video",
                     "Dynamic effects",
                     "Animated map decoration such as moving vehicles and " +
                     "aircraft.",
-                    "ShowDynamics", SpeakOnOff),
-                EnumProp("Pref_Video_Particles", "Video",
+                    "ShowDynamics", SpeakOnOff)),
+                Staged("videoParticles", "meParticles", SpeakOnOff, EnumProp("Pref_Video_Particles", "Video",
                     "Particle effects",
                     "Smoke, dust and similar particle systems on the map.",
-                    "ShowParticles", SpeakOnOff),
+                    "ShowParticles", SpeakOnOff)),
 
                 // Language.
                 LanguageSetting(),
@@ -705,6 +706,40 @@ namespace PlagueIncAccess.Windowless
                     return true;
                 },
                 null);
+        }
+
+        // The game's options page while its binder is bound. Its Video panel
+        // only stages a change (ApplyVideo applies it, ConfirmApply saves it,
+        // CancelApply goes back to the saved value), so while it shows, a
+        // Video row reads the staged value and steps the page's own widget.
+        internal static MonoBehaviour Page;
+
+        private static OptionSetting Staged(string widget, string staged,
+                                            Func<object, string> speak,
+                                            OptionSetting s)
+        {
+            return new OptionSetting(s.Key, s.Group, s.Name, s.What, s.Kind,
+                () => Alive(Page) ? speak(Fld(Page, staged)) : s.Read(),
+                dir => Alive(Page)
+                    ? StepWidget(Fld(Page, widget) as Component, Fld(Page, staged), dir)
+                    : s.Write(dir),
+                s.ExtraDetail);
+        }
+
+        // A dropdown is set to the next value, which its onSelect handler
+        // stages; a selector's arrow runs the page's handler, which steps it.
+        private static bool StepWidget(Component widget, object cur, int dir)
+        {
+            object next = cur == null ? null : NextEnum(cur.GetType(), cur, dir);
+            if (widget == null || next == null)
+                return false;
+            MethodInfo setByValue = widget.GetType().GetMethod(
+                "SetByValue", BF, null, new Type[] { typeof(string) }, null);
+            if (setByValue != null)
+                setByValue.Invoke(widget, new object[] { next.ToString() });
+            else
+                PlagueIncAccess.Plugin.NguiClick.Click(Fld(widget, dir >= 0 ? "optionNext" : "optionPrev"));
+            return true;
         }
 
         // The sensitivity is read from its field and written through the

@@ -137,6 +137,7 @@ namespace PlagueIncAccess.Plugin.Binders
             _screen = new OptionsAccessibleScreen("Options", core.Speech, core.Input);
             DefaultKeyMap.Apply(_screen, gameScreen);
             Model.Attach(core);
+            WindowlessOptionsScreen.Page = gameScreen;
 
             // Left/Right nudge the focused setting's value one step.
             _screen.Context.Bind(KeyCode.LeftArrow, LogicalAction.NudgeLeft);
@@ -162,6 +163,7 @@ namespace PlagueIncAccess.Plugin.Binders
         public void Unbind()
         {
             _guard.Restore();
+            WindowlessOptionsScreen.Page = null;
             _screen = null;
             _gameScreen = null;
             _core = null;
@@ -240,6 +242,7 @@ namespace PlagueIncAccess.Plugin.Binders
             {
                 foreach (ModelRow model in rows)
                     AddModelSetting(model);
+                AddButtonItem("Apply video settings", "videoApplySettings");
                 return;
             }
 
@@ -559,6 +562,9 @@ namespace PlagueIncAccess.Plugin.Binders
                     case "UIToggle":
                         AddToggleControlItem(c, lbl ?? CleanName(t.name));
                         return true;
+                    case "ActionLabel":
+                        AddKeyItem(c);
+                        return true;
                     case "UIButton":
                     case "UIImageButton":
                         // Bare buttons are not added as rows.
@@ -813,6 +819,55 @@ namespace PlagueIncAccess.Plugin.Binders
                 },
             };
             _screen.AddItem(item);
+        }
+
+        /// <summary>
+        /// A key binding row of the Controls panel (the game's ActionLabel copy). Enter selects
+        /// its primary key field, which the layer keeps as text entry, so the next key pressed
+        /// goes to the row alone (Backspace clears the key, Escape cancels); the game holds the
+        /// change until Apply controls.
+        /// </summary>
+        private void AddKeyItem(Component row)
+        {
+            Component primary = FieldOf(row, "primaryInput"), alternate = FieldOf(row, "alternateInput");
+            string name = ReadLabelText(FieldOf(row, "actionName")) ?? CleanName(row.name);
+            AccessibleItem item = new AccessibleItem(name, ItemRole.Button,
+                // A frame later, so the Enter that chose the row is not taken as its new key.
+                () => AccessibilityHost.RunNextFrame(() =>
+                {
+                    primary.GetType().GetProperty("isSelected")?.SetValue(primary, true, null);
+                    _core?.Output("Press the new key for " + name + ".", SpeechPriority.UI, interrupt: true);
+                    SayKeyWhenTaken(primary, name);
+                }))
+            {
+                ValueProvider = () => InputValue(primary) + ", alternate " + InputValue(alternate),
+                Description = "Enter, then the new key. Backspace clears it, Escape cancels. Apply controls saves the changes.",
+            };
+            _screen.AddItem(item);
+        }
+
+        private void SayKeyWhenTaken(Component input, string name)
+        {
+            AccessibilityMgr.RunAfterDelay(0f, () =>
+            {
+                if (_screen == null)
+                    return;
+                if (input.GetType().GetProperty("isSelected")?.GetValue(input, null) is bool b && b)
+                    SayKeyWhenTaken(input, name);
+                else
+                    _core?.Output(name + ", " + InputValue(input), SpeechPriority.UI, interrupt: true);
+            });
+        }
+
+        private static Component FieldOf(Component c, string field)
+        {
+            return c.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance)?.GetValue(c) as Component;
+        }
+
+        private static string InputValue(Component input)
+        {
+            string v = input?.GetType().GetProperty("value")?.GetValue(input, null) as string;
+            return string.IsNullOrEmpty(v) ? "none" : v;
         }
 
         private void AddButtonItem(string label, string fieldName)
