@@ -164,7 +164,7 @@ namespace Start
             Sc<MultiPlayerGraphScreen>("GraphScreenMP"),
             Sc<IGameScreen>("PauseScreen", S<CMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options")),
             Sc<CResultScreen>("ResultScreen"),
-            Sc<SinglePlayerGraphScreen>("EndScreen"),
+            Sc<CEndGameScreen>("EndScreen"),
             Sc<MultiplayerEndScreen>("MP_EndScreen"),
         };
 
@@ -210,6 +210,8 @@ namespace Start
             Blanks.Counts["CGSGeneSubScreen.geneTypeButtons"] = 5;           // one per gene category
             Blanks.Counts["CGSGeneSubScreen.selectedGeneButtons"] = 5;
             Blanks.Counts["CGSGeneSubScreen.geneSelectButtons"] = 6;         // a category's genes
+            Blanks.Counts["CResultScreen.endingSprites"] = 2;                // won, lost
+            Blanks.Counts["GraphRenderer.fixedXAxisLabels"] = 5;            // the day labels along a graph
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }

@@ -13,7 +13,7 @@ using UnityEngine;
 /// </summary>
 public class StandardGame : IGame
 {
-    /// <summary>The disease type the game was created for; the setup screen starts on it.</summary>
+    /// <summary>The disease type the game was created for, the setup screen starts on it; then the one chosen.</summary>
     public Disease.EDiseaseType DiseaseType { get; set; } = Disease.EDiseaseType.BACTERIA;
 
     Gene[] genes = new Gene[0];
@@ -99,6 +99,7 @@ public class StandardGame : IGame
         {
             diseaseType = DiseaseType;
         }
+        DiseaseType = diseaseType;
         Scenario scenario = CurrentLoadedScenario;
         bool cure = CGameManager.IsCureGame;
         string scenarioID = scenario != null ? scenario.scenarioInformation.id : null;
@@ -257,6 +258,25 @@ public class StandardGame : IGame
                 break;
         }
         return !string.IsNullOrEmpty(fromScenario) ? fromScenario : CGameManager.LoadGameText("GovActions/govactions_" + file + ".txt");
+    }
+
+    /// <summary>
+    /// A new game of this one's setup (game type, scenario, difficulty, cheats, genes, disease and
+    /// its name) in its place, waiting for the start country.
+    /// </summary>
+    public StandardGame Retry()
+    {
+        string name = GetMyDisease().name;
+        CGameManager.InitialiseGame(CGameManager.gameType);
+        StandardGame game = (StandardGame)CGameManager.game;
+        game.CurrentLoadedScenario = CurrentLoadedScenario;
+        game.DiseaseType = DiseaseType;
+        game.CreateGame();
+        game.Difficulty = Difficulty;
+        game.ChooseCheats(cheats);
+        game.ChooseGenes(genes);
+        game.ChooseDisease(name, DiseaseType);
+        return game;
     }
 
     /// <summary>
@@ -461,6 +481,7 @@ public class StandardGame : IGame
                     player.SetCheatCompletion(cheat, disease.difficulty);
                 }
             }
+            UnlockNextGeneAndCheat(player, disease.isCure);
         }
 
         PlayerStats stats = player.playerStats;
@@ -480,6 +501,30 @@ public class StandardGame : IGame
             played.SetValue(stats, (int)played.GetValue(stats) + 1);
         }
         player.StorePlayerStats();
+    }
+
+    /// <summary>
+    /// A win unlocks the next gene still locked, in the genes data's order, and the next cheat
+    /// still locked, in their list's order, of its kind of game: the cure game's genes are of the
+    /// cure categories and its cheats come from Golden Handshake on. The gene screen tells of the
+    /// gene when it next opens.
+    /// </summary>
+    static void UnlockNextGeneAndCheat(IPlayerInfo player, bool cure)
+    {
+        List<Gene> allGenes = DataImporter.ImportGenes(CGameManager.LoadGameText("Genes/genes.txt")) ?? new List<Gene>();
+        Gene gene = allGenes.Find(g => (g.GetGameType() == IGame.GameType.Cure) == cure && !player.GetGeneUnlocked(g));
+        if (gene != null)
+        {
+            player.UnlockGene(gene);
+        }
+        foreach (Disease.ECheatType cheat in Enum.GetValues(typeof(Disease.ECheatType)))
+        {
+            if (cheat != Disease.ECheatType.NONE && (cheat >= Disease.ECheatType.GOLDEN_HANDSHAKE) == cure && !player.GetCheatUnlocked(cheat))
+            {
+                player.UnlockCheat(cheat);
+                break;
+            }
+        }
     }
     #endregion
 

@@ -61,6 +61,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            // Components the type requires come first, as the engine adds them.
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type required in new[] { r.m_Type0, r.m_Type1 })
+                    if (required != null && GetComponent(required) == null) AddComponent(required);
             var c = (Component)Activator.CreateInstance(componentType, nonPublic: true);
             c.m_GameObject = this;
             m_Components.Add(c);

@@ -93,6 +93,11 @@ namespace UnityEngine
         // A copy made by Instantiate gives itself its own collections (engine classes that hold some override this).
         internal virtual void UnshareCopiedState() { }
 
+        // Whether the engine copies a field: public or [SerializeField], not [NonSerialized], and not a dictionary or set.
+        static bool Serialized(FieldInfo f) =>
+            (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized
+            && !(f.FieldType.IsGenericType && (f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>) || f.FieldType.GetGenericTypeDefinition() == typeof(HashSet<>)));
+
         // Rewrites the fields the game's classes declare (engine bookkeeping fields are left alone).
         static void Remap(Component c, Dictionary<Object, Object> map)
         {
@@ -102,7 +107,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
                     object value = f.GetValue(c);
-                    if (value is Object o)
+                    if (value is ICollection && !(value is Array) && !Serialized(f))
+                        f.SetValue(c, Activator.CreateInstance(value.GetType())); // not serialized: the copy starts with its own, empty
+                    else if (value is Object o)
                     {
                         if (map.TryGetValue(o, out Object mapped)) f.SetValue(c, mapped);
                     }
