@@ -232,7 +232,7 @@ namespace Start
             Sc<IGameScreen>("PauseScreen", S<CPauseMainSubScreen>("Pause_Sub_Main", initial: true), S<CPauseSaveSubScreen>("Pause_Sub_Save", set: PauseSavePage), S<CMainLoadSubScreen>("Pause_Sub_Load"),
                 S<CPauseMPSubScreen>("Pause_Sub_MP"), S<CMainOptionsSubScreen>("Pause_Sub_Options", set: OptionsToggles)),
             Sc<CResultScreen>("ResultScreen"),
-            Sc<SinglePlayerGraphScreen>("EndScreen"),
+            Sc<CEndGameScreen>("EndScreen"),
             Sc<MultiplayerEndScreen>("MP_EndScreen"),
         };
 
@@ -284,6 +284,8 @@ namespace Start
                 Blanks.Counts["CGSOutbreakRewardsListSubScreen." + field] = 3;
             }
             Blanks.Counts["CGSOutbreakSubScreen.modButtons"] = 6;          // a mission's shown modifiers, its biosecurity level first
+            Blanks.Counts["CResultScreen.endingSprites"] = 2;                // won, lost
+            Blanks.Counts["GraphRenderer.fixedXAxisLabels"] = 5;            // the day labels along a graph
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.FieldCarries["UIScenarioDetails.tagLabelPrefab"] = new[] { typeof(UILabel) }; // a tag reads as its label
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too

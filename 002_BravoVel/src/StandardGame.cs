@@ -461,6 +461,7 @@ public class StandardGame : IGame
                     player.SetCheatCompletion(cheat, disease.difficulty);
                 }
             }
+            UnlockNextGeneAndCheat(player, disease.isCure);
         }
 
         PlayerStats stats = player.playerStats;
@@ -480,6 +481,30 @@ public class StandardGame : IGame
             played.SetValue(stats, (int)played.GetValue(stats) + 1);
         }
         player.StorePlayerStats();
+    }
+
+    /// <summary>
+    /// A win unlocks the next gene still locked, in the genes data's order, and the next cheat
+    /// still locked, in their list's order, of its kind of game: the cure game's genes are of the
+    /// cure categories and its cheats come from Golden Handshake on. The gene screen tells of the
+    /// gene when it next opens.
+    /// </summary>
+    static void UnlockNextGeneAndCheat(IPlayerInfo player, bool cure)
+    {
+        List<Gene> allGenes = DataImporter.ImportGenes(CGameManager.LoadGameText("Genes/genes.txt")) ?? new List<Gene>();
+        Gene gene = allGenes.Find(g => (g.GetGameType() == IGame.GameType.Cure) == cure && !player.GetGeneUnlocked(g));
+        if (gene != null)
+        {
+            player.UnlockGene(gene);
+        }
+        foreach (Disease.ECheatType cheat in Enum.GetValues(typeof(Disease.ECheatType)))
+        {
+            if (cheat != Disease.ECheatType.NONE && (cheat >= Disease.ECheatType.GOLDEN_HANDSHAKE) == cure && !player.GetCheatUnlocked(cheat))
+            {
+                player.UnlockCheat(cheat);
+                break;
+            }
+        }
     }
     #endregion
 
