@@ -60,10 +60,10 @@ namespace Start
             S<CMainOptionsSubScreen>("Main_Sub_Options"),
             S<CMainAboutSubScreen>("Main_Sub_About"),
             S<CMainHelpSubScreen>("Main_Sub_Help"),
-            S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay"),
+            S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay", set: HowToPlayPage),
             S<CMainCreditsSubScreen>("Menu_Sub_Credits"),
-            S<CMainPrivacySubScreen>("Menu_Sub_Licenses"),
-            S<CMainPrivacySubScreen>("Menu_Sub_Privacy"),
+            S<CMainPrivacySubScreen>("Menu_Sub_Licenses", set: p => PageLines(p.privacyPolicyTable.transform, "licences")),
+            S<CMainPrivacySubScreen>("Menu_Sub_Privacy", set: p => PageLines(p.privacyPolicyTable.transform, "privacy")),
             S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun"),
@@ -71,6 +71,45 @@ namespace Start
             S<CMainOfficialSubScreen>("Menu_Sub_Custom"),
             S<CScenarioReportSubScreen>("Menu_Sub_ScenarioReport"),
         };
+
+        /// <summary>The lines of a help page's text (Data/Help/name.txt), comments left out.</summary>
+        static IEnumerable<string> HelpLines(string name)
+        {
+            string file = Path.Combine(Resources.RootPath, "Data", "Help", name + ".txt");
+            if (!File.Exists(file)) return new string[0];
+            return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"));
+        }
+
+        /// <summary>A page's text as one label a line under parent.</summary>
+        static void PageLines(Transform parent, string name)
+        {
+            int i = 0;
+            foreach (string line in HelpLines(name))
+                Child("Line" + i++, parent).AddComponent<UILabel>().text = line;
+        }
+
+        /// <summary>How to play: its text in the scroll panel, and a button per "[Title]" section
+        /// that scrolls to it.</summary>
+        static void HowToPlayPage(CMainHowToPlaySubScreen h)
+        {
+            var lines = HelpLines("howtoplay").ToList();
+            var titles = lines.Where(l => l.StartsWith("[") && l.EndsWith("]")).ToList();
+            int i = 0;
+            foreach (string line in lines)
+            {
+                bool title = titles.Contains(line);
+                string text = title ? line.Substring(1, line.Length - 2) : line;
+                Child("Line" + i, h.dragPanel.transform).AddComponent<UILabel>().text = text;
+                if (title)
+                {
+                    GameObject button = Child("Section" + h.buttons.Count, h.transform);
+                    h.buttons.Add(button.AddComponent<UIButton>());
+                    Child("Label", button.transform).AddComponent<UILabel>().text = text;
+                    h.locations.Add(titles.Count > 1 ? (float)i / (lines.Count - 1) : 0f);
+                }
+                i++;
+            }
+        }
 
         // A new game's setup steps, in the order Continue goes through them.
         static Sub[] SetupSteps(bool cure, bool outbreak)
