@@ -62,8 +62,8 @@ namespace Start
             S<CMainHelpSubScreen>("Main_Sub_Help"),
             S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay", set: HowToPlayPage),
             S<CMainCreditsSubScreen>("Menu_Sub_Credits"),
-            S<CMainPrivacySubScreen>("Menu_Sub_Licenses", set: p => PageLines(p.privacyPolicyTable.transform, "licences")),
-            S<CMainPrivacySubScreen>("Menu_Sub_Privacy", set: p => PageLines(p.privacyPolicyTable.transform, "privacy")),
+            S<CMainPrivacySubScreen>("Menu_Sub_Licenses", set: p => PageLines(p, "licences")),
+            S<CMainPrivacySubScreen>("Menu_Sub_Privacy", set: p => PageLines(p, "privacy")),
             S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun"),
@@ -80,12 +80,13 @@ namespace Start
             return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"));
         }
 
-        /// <summary>A page's text as one label a line under parent.</summary>
-        static void PageLines(Transform parent, string name)
+        /// <summary>A page's text as one label a line in its table, and its Back button's caption.</summary>
+        static void PageLines(CMainPrivacySubScreen page, string name)
         {
             int i = 0;
             foreach (string line in HelpLines(name))
-                Child("Line" + i++, parent).AddComponent<UILabel>().text = line;
+                Child("Line" + i++, page.privacyPolicyTable.transform).AddComponent<UILabel>().text = line;
+            Child("Label", page.buttonBack.transform).AddComponent<UILabel>().text = "Back";
         }
 
         /// <summary>How to play: its text in the scroll panel, and a button per "[Title]" section
@@ -250,6 +251,7 @@ namespace Start
             Blanks.Counts["CGSGeneSubScreen.selectedGeneButtons"] = 5;
             Blanks.Counts["CGSGeneSubScreen.geneSelectButtons"] = 6;         // a category's genes
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
+            Blanks.FieldCarries["CMainOfficialSubScreen.scenarioTemplate"] = new[] { typeof(UIButton), typeof(UIToggle) }; // a scenario in the list is a toggle button
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }
 

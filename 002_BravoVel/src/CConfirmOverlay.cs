@@ -183,8 +183,8 @@ public class CConfirmOverlay : CGameOverlay
 
 	public void ShowLocalised(string title, string body, string buttonA = null, string buttonB = null, CConfirmOverlay.PressDelegate pressA = null, CConfirmOverlay.PressDelegate pressB = null, CConfirmOverlay.PressDelegate update = null, Dictionary<string, string> variables = null, bool isEscapeable = true, bool blockButtonA = false, bool blockButtonB = false, bool alreadyLocalisedTitle = false, bool alreadyLocalisedBody = false)
 	{
-		Accessibility.AccessibilityMgr.OnConfirmDialog(this, title, body, buttonA, buttonB);
 		this.SetupLocalised(title, body, buttonA, buttonB, pressA, pressB, update, variables, isEscapeable, blockButtonA, blockButtonB, alreadyLocalisedTitle, alreadyLocalisedBody);
+		Accessibility.AccessibilityMgr.OnConfirmDialog(this, this.Title, this.Body, (buttonA == null) ? null : this.ButtonTextA, (buttonB == null) ? null : this.ButtonTextB);
 		CUIManager.instance.ShowOverlay(this, -1f);
 	}
 

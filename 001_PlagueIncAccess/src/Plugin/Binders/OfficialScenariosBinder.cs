@@ -38,7 +38,14 @@ namespace PlagueIncAccess.Plugin.Binders
             // The handler is attached to the shared input source for the whole binding; Unbind
             // must detach it, or the arrows keep cycling a stale screen.
             core.Input.OnAction += OnAction;
+            core.SetActiveScreen(_screen);
+            // The screen makes its scenario list after it is shown, so the list is read a frame later.
+            Accessibility.AccessibilityMgr.RunAfterDelay(0f, ReadList);
+        }
 
+        private void ReadList()
+        {
+            if (_core == null) return;
             CacheScenarios();
             BuildItems();
 
@@ -49,11 +56,10 @@ namespace PlagueIncAccess.Plugin.Binders
                 SelectScenarioInGame(_scenarioButtons[0]);
             }
 
-            core.SetActiveScreen(_screen);
             string heading = _scenarioButtons.Count == 0
                 ? "Official Scenarios. None unlocked yet."
                 : "Official Scenarios. " + _scenarioButtons.Count + " available. Left and right arrows cycle. Enter plays. Space reads details.";
-            core.Output(heading, SpeechPriority.UI, null, false);
+            _core.Output(heading, SpeechPriority.UI, null, false);
         }
 
         /// <summary>
@@ -118,6 +124,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     // The fallback number counts only list entries that became buttons, so nulls
                     // and non-Component entries skipped above do not leave gaps in "Scenario N".
                     if (label == null) label = "Scenario " + (i + 1);
+                    if (IsLocked(comp)) label += ", locked";
                     _scenarioLabels.Add(label);
                     i++;
                 }
@@ -204,6 +211,12 @@ namespace PlagueIncAccess.Plugin.Binders
                 _core?.Output("No scenario selected.", SpeechPriority.UI, null, true);
                 return;
             }
+            // The game starts no locked scenario and says nothing; the open ones unlock the rest.
+            if (IsLocked(_scenarioButtons[_index]))
+            {
+                _core?.Output(_scenarioLabels[_index] + ". Win an unlocked scenario to unlock it.", SpeechPriority.UI, null, true);
+                return;
+            }
             try
             {
                 BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -230,6 +243,12 @@ namespace PlagueIncAccess.Plugin.Binders
                 _core?.Output("Scenario locked. Play unavailable.", SpeechPriority.UI, null, true);
             }
             catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
+        }
+
+        private static bool IsLocked(Component scenarioBtn)
+        {
+            try { return scenarioBtn.GetType().GetProperty("IsLocked")?.GetValue(scenarioBtn, null) as bool? == true; }
+            catch { return false; }
         }
 
         private string BuildDetailString()
