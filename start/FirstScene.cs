@@ -64,11 +64,11 @@ namespace Start
             S<CMainOptionsSubScreen>("Main_Sub_Options", set: OptionsToggles),
             S<CMainAboutSubScreen>("Main_Sub_About"),
             S<CMainHelpSubScreen>("Main_Sub_Help"),
-            S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay"),
+            S<CMainHowToPlaySubScreen>("Main_Sub_HowToPlay", set: HowToPlayPage),
             S<CMainCreditsSubScreen>("Menu_Sub_Credits", set: c => // the page's label templates, whose copies the credits binder reads
                 (c.h1Element.name, c.h2Element.name, c.textElement.name) = ("CreditsH1", "CreditsH2", "CreditsText")),
-            S<CMainPrivacySubScreen>("Menu_Sub_Licenses"),
-            S<CMainPrivacySubScreen>("Menu_Sub_Privacy"),
+            S<CMainPrivacySubScreen>("Menu_Sub_Licenses", set: p => PageLines(p, "licences")),
+            S<CMainPrivacySubScreen>("Menu_Sub_Privacy", set: p => PageLines(p, "privacy")),
             S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun", set: s =>
@@ -86,6 +86,46 @@ namespace Start
             }),
             S<CScenarioReportSubScreen>("Menu_Sub_ScenarioReport"),
         };
+
+        /// <summary>The lines of a help page's text (Data/Help/name.txt), comments left out.</summary>
+        static IEnumerable<string> HelpLines(string name)
+        {
+            string file = Path.Combine(Resources.RootPath, "Data", "Help", name + ".txt");
+            if (!File.Exists(file)) return new string[0];
+            return File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#"));
+        }
+
+        /// <summary>A page's text as one label a line in its table, and its Back button's caption.</summary>
+        static void PageLines(CMainPrivacySubScreen page, string name)
+        {
+            int i = 0;
+            foreach (string line in HelpLines(name))
+                Child("Line" + i++, page.privacyPolicyTable.transform).AddComponent<UILabel>().text = line;
+            Child("Label", page.buttonBack.transform).AddComponent<UILabel>().text = "Back";
+        }
+
+        /// <summary>How to play: its text in the scroll panel, and a button per "[Title]" section
+        /// that scrolls to it.</summary>
+        static void HowToPlayPage(CMainHowToPlaySubScreen h)
+        {
+            var lines = HelpLines("howtoplay").ToList();
+            var titles = lines.Where(l => l.StartsWith("[") && l.EndsWith("]")).ToList();
+            int i = 0;
+            foreach (string line in lines)
+            {
+                bool title = titles.Contains(line);
+                string text = title ? line.Substring(1, line.Length - 2) : line;
+                Child("Line" + i, h.dragPanel.transform).AddComponent<UILabel>().text = text;
+                if (title)
+                {
+                    GameObject button = Child("Section" + h.buttons.Count, h.transform);
+                    h.buttons.Add(button.AddComponent<UIButton>());
+                    Child("Label", button.transform).AddComponent<UILabel>().text = text;
+                    h.locations.Add(titles.Count > 1 ? (float)i / (lines.Count - 1) : 0f);
+                }
+                i++;
+            }
+        }
 
         // A new game's setup steps, in the order Continue goes through them.
         static Sub[] SetupSteps(bool cure, bool outbreak)
@@ -288,6 +328,7 @@ namespace Start
             Blanks.Counts["GraphRenderer.fixedXAxisLabels"] = 5;            // the day labels along a graph
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.FieldCarries["UIScenarioDetails.tagLabelPrefab"] = new[] { typeof(UILabel) }; // a tag reads as its label
+            Blanks.FieldCarries["CMainOfficialSubScreen.scenarioTemplate"] = new[] { typeof(UIButton), typeof(UIToggle) }; // a scenario in the list is a toggle button
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }
 
