@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -82,32 +81,13 @@ namespace Tests
 
     public class CustomScenariosTests
     {
-        /// <summary>The start program's own build, beside this test's.</summary>
-        static string StartProgram()
-        {
-            string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-            string dir = tfmDir;
-            while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfmDir)), Path.GetFileName(tfmDir), "start.dll");
-        }
-
         /// <summary>The start program on the keys, with a data folder that also holds the download
         /// cache: what was spoken, and what its web services stand-in received.</summary>
         static (string[] spoken, string[] received) Run(string data, string keys)
         {
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            psi.Environment["XDG_DATA_HOME"] = data;
-            psi.Environment.Remove(UnityWebRequest.ServerVariable);
-            using Process program = Process.Start(psi);
-            var errors = program.StandardError.ReadToEndAsync();
-            program.StandardInput.Write(keys.Replace(' ', '\n') + "\n");
-            program.StandardInput.Close();
-            string output = program.StandardOutput.ReadToEnd();
-            Assert.True(program.WaitForExit(120000), "the program did not end after its input");
-            return (output.Split('\n', StringSplitOptions.RemoveEmptyEntries),
-                errors.Result.Split('\n').Where(l => l.StartsWith("web stand-in: ")).Select(l => l.Substring(14)).ToArray());
+            var (spoken, errors) = StartProgramRun.Run(keys.Replace(' ', '\n') + "\n",
+                new Dictionary<string, string> { ["XDG_DATA_HOME"] = data, [UnityWebRequest.ServerVariable] = null }, data);
+            return (spoken, errors.Split('\n').Where(l => l.StartsWith("web stand-in: ")).Select(l => l.Substring(14)).ToArray());
         }
 
         const string OpenCustom = "Down Return Right Right Right Right Right Down Return wait 1 ";

@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -23,13 +23,11 @@ namespace Tests
         [Fact]
         public void After_the_end_Retry_starts_the_same_setup_again_and_Main_menu_leaves_the_game()
         {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-            string data = Path.Combine(Path.GetTempPath(), "game-end-test-" + Guid.NewGuid().ToString("N"));
+            string data = GameData.TempFolder();
             string resources = Path.Combine(data, "Resources");
-            foreach (string file in Directory.GetFiles(Path.Combine(dir, "002_BravoVel", "Resources"), "*", SearchOption.AllDirectories))
+            foreach (string file in Directory.GetFiles(GameData.Root, "*", SearchOption.AllDirectories))
             {
-                string to = Path.Combine(resources, Path.GetRelativePath(Path.Combine(dir, "002_BravoVel", "Resources"), file));
+                string to = Path.Combine(resources, Path.GetRelativePath(GameData.Root, file));
                 Directory.CreateDirectory(Path.GetDirectoryName(to));
                 File.Copy(file, to);
             }
@@ -37,34 +35,22 @@ namespace Tests
             File.WriteAllText(bacteria, Regex.Replace(Regex.Replace(File.ReadAllText(bacteria),
                 @"(?m)^ global_lethality(_max)?:\d+", " global_lethality$1:2000"), @"(?m)^ (air|sea|land)_transmission:[\d.]+", " $1_transmission:0"));
 
-            string tfm = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfm)), Path.GetFileName(tfm), "start.dll"));
-            psi.Environment["GAME_DATA_DIR"] = data;
-            psi.Environment["GAME_RESOURCES"] = resources;
             try
             {
-                using Process program = Process.Start(psi);
-                var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(Keys);
-                program.StandardInput.Close();
-                string output = program.StandardOutput.ReadToEnd();
-                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
-
-                string[] spoken = output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                var (spoken, errors) = StartProgramRun.Run(Keys, new Dictionary<string, string> { ["GAME_RESOURCES"] = resources }, data);
                 int at = 0;
                 foreach (string step in new[] { "Continue to stats, 2 of 2", "Defeat. Day ", "Retry, 12 of 22", "Select starting country.",
                     "Starting in Canada.", "Pest. Infectiousness", "Continue to stats, 2 of 2", "Defeat. Day ", "Main menu, 22 of 22", "Main Menu" })
                 {
                     int found = Array.FindIndex(spoken, at, l => l.StartsWith(step, StringComparison.Ordinal));
-                    Assert.True(found >= 0, "not spoken after line " + at + ": " + step + "\n" + output);
+                    Assert.True(found >= 0, "not spoken after line " + at + ": " + step + "\n" + string.Join("\n", spoken));
                     at = found + 1;
                 }
-                Assert.DoesNotContain("Exception", errors.Result);
+                Assert.DoesNotContain("Exception", errors);
             }
             finally
             {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
+                Directory.Delete(data, true);
             }
         }
 

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Accessibility;
 using UnityEngine;
@@ -52,7 +50,7 @@ namespace Tests
         [Fact]
         public void Enter_on_a_HUD_country_opens_its_panel_with_cure_funding_and_rank()
         {
-            string[] spoken = Run(NewGame + "Down\nReturn\n" + string.Concat(Enumerable.Repeat("Down\n", 9)));
+            string[] spoken = StartProgramRun.Run(NewGame + "Down\nReturn\n" + string.Concat(Enumerable.Repeat("Down\n", 9))).spoken;
             int panel = Array.IndexOf(spoken, "Country Panel");
             Assert.True(panel >= 0, string.Join("\n", spoken));
             Assert.Contains(spoken.Skip(panel), l => l.StartsWith("Cure funding, 0%", StringComparison.Ordinal));
@@ -62,40 +60,11 @@ namespace Tests
         [Fact]
         public void Number_keys_on_the_disease_screen_open_and_say_the_tabs_they_name()
         {
-            string[] spoken = Run(NewGame + "ctrl+Tab\nctrl+Tab\n3\n1\n");
+            string[] spoken = StartProgramRun.Run(NewGame + "ctrl+Tab\nctrl+Tab\n3\n1\n").spoken;
             int screen = Array.FindIndex(spoken, l => l.StartsWith("Disease evolution, Overview.", StringComparison.Ordinal));
             Assert.True(screen >= 0, string.Join("\n", spoken));
             Assert.Equal(new[] { "Abilities.", "Transmissions." }, spoken.Skip(screen).Where(l => l.EndsWith("s.") && !l.Contains(' ')));
         }
 
-        static string[] Run(string keys)
-        {
-            string data = Path.Combine(Path.GetTempPath(), "game-hud-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            try
-            {
-                using Process program = Process.Start(psi);
-                var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(keys);
-                program.StandardInput.Close();
-                string output = program.StandardOutput.ReadToEnd();
-                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
-                return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
-        }
-
-        static string StartProgram()
-        {
-            string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-            string dir = tfmDir;
-            while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfmDir)), Path.GetFileName(tfmDir), "start.dll");
-        }
     }
 }

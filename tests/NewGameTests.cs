@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using PlagueIncAccess;
@@ -32,55 +30,38 @@ namespace Tests
         [Fact]
         public void A_classic_game_set_up_from_the_keyboard_passes_its_days_on_the_HUD()
         {
-            string data = Path.Combine(Path.GetTempPath(), "game-newgame-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            try
+            List<string> spoken = StartProgramRun.Run(Keys).spoken.ToList();
+            string output = string.Join("\n", spoken);
+
+            // Each step's screen, in order.
+            int at = 0;
+            foreach (string step in new[] { "Game mode. ", "Disease type. 14 diseases.", "Bacteria selected.", "Genes screen.",
+                "Difficulty. 4 levels.", "Casual selected.", "Current name: Bacteria.", "Saved. Name is Pest.",
+                "Select starting country. 6 countries, grouped by continent.", "Canada picked.", "Starting in Canada.",
+                "Game world. 6 countries.", "Pest. Infectiousness" })
             {
-                using Process program = Process.Start(psi);
-                var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(Keys);
-                program.StandardInput.Close();
-                string output = program.StandardOutput.ReadToEnd();
-                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
-                List<string> spoken = output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
-
-                // Each step's screen, in order.
-                int at = 0;
-                foreach (string step in new[] { "Game mode. ", "Disease type. 14 diseases.", "Bacteria selected.", "Genes screen.",
-                    "Difficulty. 4 levels.", "Casual selected.", "Current name: Bacteria.", "Saved. Name is Pest.",
-                    "Select starting country. 6 countries, grouped by continent.", "Canada picked.", "Starting in Canada.",
-                    "Game world. 6 countries.", "Pest. Infectiousness" })
-                {
-                    int found = spoken.FindIndex(at, l => l.StartsWith(step, StringComparison.Ordinal));
-                    Assert.True(found >= 0, "not spoken after line " + at + ": " + step + "\n" + output);
-                    at = found + 1;
-                }
-
-                // The disease screen: the refused evolve is not spoken as done, and Tab lists the evolved (none).
-                Assert.Contains("Cannot evolve Air 1. 0 DNA available.", spoken);
-                Assert.DoesNotContain(spoken, l => l.StartsWith("Evolved Air 1", StringComparison.Ordinal));
-                Assert.Contains(spoken, l => l.StartsWith("Evolved Transmissions. 0 items.", StringComparison.Ordinal));
-
-                // F6 and F3 twice: the day moves on and more people are infected.
-                int hud = spoken.FindIndex(l => l.StartsWith("Game world.", StringComparison.Ordinal));
-                int[] days = spoken.Skip(hud).Select(l => Regex.Match(l, @"^Day (\d+)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
-                long[] infected = spoken.Select(l => Regex.Match(l, @"^[\d.]+ percent infected\. ([\d,]+) infected\.")).Where(m => m.Success)
-                    .Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToArray();
-                Assert.True(days.Length >= 2 && days.Last() > days.First(), "days: " + string.Join(", ", days));
-                Assert.Equal(2, infected.Length);
-                Assert.True(infected[1] > infected[0], "infected: " + string.Join(", ", infected));
-
-                // The countries are listed by continent: Tab goes from North America to South America.
-                Assert.Contains(spoken, l => Regex.IsMatch(l, @"^Canada, .*1 of 6$"));
-                Assert.Contains(spoken, l => Regex.IsMatch(l, @"^Argentina, .*3 of 6$"));
-                Assert.Equal(0, program.ExitCode);
+                int found = spoken.FindIndex(at, l => l.StartsWith(step, StringComparison.Ordinal));
+                Assert.True(found >= 0, "not spoken after line " + at + ": " + step + "\n" + output);
+                at = found + 1;
             }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+
+            // The disease screen: the refused evolve is not spoken as done, and Tab lists the evolved (none).
+            Assert.Contains("Cannot evolve Air 1. 0 DNA available.", spoken);
+            Assert.DoesNotContain(spoken, l => l.StartsWith("Evolved Air 1", StringComparison.Ordinal));
+            Assert.Contains(spoken, l => l.StartsWith("Evolved Transmissions. 0 items.", StringComparison.Ordinal));
+
+            // F6 and F3 twice: the day moves on and more people are infected.
+            int hud = spoken.FindIndex(l => l.StartsWith("Game world.", StringComparison.Ordinal));
+            int[] days = spoken.Skip(hud).Select(l => Regex.Match(l, @"^Day (\d+)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            long[] infected = spoken.Select(l => Regex.Match(l, @"^[\d.]+ percent infected\. ([\d,]+) infected\.")).Where(m => m.Success)
+                .Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToArray();
+            Assert.True(days.Length >= 2 && days.Last() > days.First(), "days: " + string.Join(", ", days));
+            Assert.Equal(2, infected.Length);
+            Assert.True(infected[1] > infected[0], "infected: " + string.Join(", ", infected));
+
+            // The countries are listed by continent: Tab goes from North America to South America.
+            Assert.Contains(spoken, l => Regex.IsMatch(l, @"^Canada, .*1 of 6$"));
+            Assert.Contains(spoken, l => Regex.IsMatch(l, @"^Argentina, .*3 of 6$"));
         }
 
         [Fact]
@@ -107,16 +88,6 @@ namespace Tests
             core.OnKey(new KeyChord(KeyCode.Return, false)); // opens the other screen
             Assert.Same(other, core.ActiveScreen);
             Assert.Equal(new[] { LogicalAction.NextLocalTab, LogicalAction.MoveNext, LogicalAction.MoveNext }, heard);
-        }
-
-        /// <summary>The start program's own build (start/bin/CONFIG/TFM/start.dll), beside this test's.</summary>
-        internal static string StartProgram()
-        {
-            string tfmDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-            string dir = tfmDir;
-            while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
-            Assert.NotNull(dir);
-            return Path.Combine(dir, "start", "bin", Path.GetFileName(Path.GetDirectoryName(tfmDir)), Path.GetFileName(tfmDir), "start.dll");
         }
     }
 }

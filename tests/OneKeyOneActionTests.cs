@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Accessibility;
 using UnityEngine;
@@ -36,26 +34,10 @@ namespace Tests
         [Fact]
         public void Space_on_the_mode_page_reads_the_details_and_the_game_does_not_start_the_mode()
         {
-            string data = Path.Combine(Path.GetTempPath(), "game-onekey-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(StartTests.StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            try
-            {
-                using Process program = Process.Start(psi);
-                _ = program.StandardError.ReadToEndAsync(); // read so the program never waits on it
-                program.StandardInput.Write("Down\nReturn\nSpace\nwait 1\n");
-                program.StandardInput.Close();
-                string[] spoken = program.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-                Assert.True(program.WaitForExit(60000), "the program did not end after its input");
+            string[] spoken = StartProgramRun.Run("Down\nReturn\nSpace\nwait 1\n", timeoutMs: 60000).spoken;
 
-                Assert.StartsWith("Game mode, Classic, slider. Classic. The standard game.", spoken.Last());
-                Assert.DoesNotContain(spoken, l => l.StartsWith("Disease type.", StringComparison.Ordinal));
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            Assert.StartsWith("Game mode, Classic, slider. Classic. The standard game.", spoken.Last());
+            Assert.DoesNotContain(spoken, l => l.StartsWith("Disease type.", StringComparison.Ordinal));
         }
     }
 }

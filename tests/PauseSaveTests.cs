@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -15,29 +13,6 @@ namespace Tests
             "Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
             "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\n" + "Down\nReturn\nReturn\n" + "alt+F3\nalt+F3\n";
 
-        /// <summary>The lines the start program speaks for the keys, from a fresh data folder.</summary>
-        static List<string> Run(string keys)
-        {
-            string data = Path.Combine(Path.GetTempPath(), "game-pause-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(NewGameTests.StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            try
-            {
-                using Process program = Process.Start(psi);
-                var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(keys);
-                program.StandardInput.Close();
-                string output = program.StandardOutput.ReadToEnd();
-                Assert.True(program.WaitForExit(120000), "the program did not end after its input");
-                return output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
-        }
-
         static int[] Days(IEnumerable<string> spoken) =>
             spoken.Select(l => Regex.Match(l, @"^Day (\d+)$")).Where(m => m.Success).Select(m => int.Parse(m.Groups[1].Value)).ToArray();
 
@@ -46,9 +21,9 @@ namespace Tests
         {
             // Evolve Air 1; Escape; Save, the new slot; Quit to menu, Yes; Continue a saved game,
             // slot 1; the day; the disease screen (on Overview), Transmissions and its evolved traits.
-            List<string> spoken = Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
+            List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
                 "Escape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
-                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n");
+                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n").spoken.ToList();
             string all = string.Join("\n", spoken);
             Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
             // The load page lists the save by the day it was made on.
@@ -69,7 +44,7 @@ namespace Tests
         public void Restart_from_the_pause_menu_starts_the_same_disease_afresh_from_the_start_country()
         {
             // Escape, the day; Restart, Yes; Canada; the day and the disease.
-            List<string> spoken = Run(ClassicGame + "wait 3\nEscape\nF6\nDown\nDown\nDown\nReturn\nEnd\nReturn\nDown\nReturn\nReturn\nF6\nF7\n");
+            List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 3\nEscape\nF6\nDown\nDown\nDown\nReturn\nEnd\nReturn\nDown\nReturn\nReturn\nF6\nF7\n").spoken.ToList();
             string all = string.Join("\n", spoken);
             int pause = spoken.IndexOf("Pause");
             Assert.True(Days(spoken.Skip(pause)).First() > 0, all);

@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 namespace Tests
@@ -11,25 +8,9 @@ namespace Tests
         /// <summary>What the program speaks for the keys, with a fresh data folder.</summary>
         internal static string Play(string keys)
         {
-            string data = Path.Combine(Path.GetTempPath(), "game-scene-test-" + Guid.NewGuid().ToString("N"));
-            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            psi.ArgumentList.Add(StartTests.StartProgram());
-            psi.Environment["GAME_DATA_DIR"] = data;
-            try
-            {
-                using Process program = Process.Start(psi);
-                var errors = program.StandardError.ReadToEndAsync();
-                program.StandardInput.Write(keys.Replace(' ', '\n').Replace("wait\n", "wait ") + "\n");
-                program.StandardInput.Close();
-                string output = program.StandardOutput.ReadToEnd();
-                Assert.True(program.WaitForExit(60000), "the program did not end after its input");
-                Assert.DoesNotContain("Exception", errors.Result);
-                return output;
-            }
-            finally
-            {
-                if (Directory.Exists(data)) Directory.Delete(data, true);
-            }
+            var (spoken, errors) = StartProgramRun.Run(keys.Replace(' ', '\n').Replace("wait\n", "wait ") + "\n", timeoutMs: 60000);
+            Assert.DoesNotContain("Exception", errors);
+            return string.Join("\n", spoken) + "\n";
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using PlagueIncAccess.ScreenReader;
 using Xunit;
@@ -18,6 +20,46 @@ namespace Tests
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
             System.IO.Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+        }
+    }
+
+    /// <summary>The start program's own build (start/bin/CONFIG/TFM/start.dll, beside this test's), run on keys.</summary>
+    static class StartProgramRun
+    {
+        internal static string Path()
+        {
+            string tfmDir = AppContext.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar);
+            string dir = tfmDir;
+            while (dir != null && !File.Exists(System.IO.Path.Combine(dir, "Game.sln"))) dir = System.IO.Path.GetDirectoryName(dir);
+            Assert.NotNull(dir);
+            return System.IO.Path.Combine(dir, "start", "bin", System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(tfmDir)), System.IO.Path.GetFileName(tfmDir), "start.dll");
+        }
+
+        /// <summary>What the program speaks for the keys (one a line) and writes to standard error, with a
+        /// fresh data folder deleted afterwards unless the caller gives its own; env adds (or, with null, removes) variables.</summary>
+        internal static (string[] spoken, string errors) Run(string keys, IDictionary<string, string> env = null, string dataFolder = null, int timeoutMs = 120000)
+        {
+            string data = dataFolder ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-run-test-" + Guid.NewGuid().ToString("N"));
+            var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            psi.ArgumentList.Add(Path());
+            psi.Environment["GAME_DATA_DIR"] = data;
+            foreach (var v in env ?? new Dictionary<string, string>())
+                if (v.Value == null) psi.Environment.Remove(v.Key); else psi.Environment[v.Key] = v.Value;
+            try
+            {
+                using Process program = Process.Start(psi);
+                var errors = program.StandardError.ReadToEndAsync();
+                program.StandardInput.Write(keys);
+                program.StandardInput.Close();
+                string output = program.StandardOutput.ReadToEnd();
+                Assert.True(program.WaitForExit(timeoutMs), "the program did not end after its input");
+                Assert.Equal(0, program.ExitCode);
+                return (output.Split('\n', StringSplitOptions.RemoveEmptyEntries), errors.Result);
+            }
+            finally
+            {
+                if (dataFolder == null && Directory.Exists(data)) Directory.Delete(data, true);
+            }
         }
     }
 
