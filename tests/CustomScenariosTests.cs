@@ -85,7 +85,7 @@ namespace Tests
         /// cache: what was spoken, and what its web services stand-in received.</summary>
         static (string[] spoken, string[] received) Run(string data, string keys)
         {
-            var (spoken, errors) = StartProgramRun.Run(keys.Replace(' ', '\n') + "\n",
+            var (spoken, errors) = StartProgramRun.Run(keys.Replace(' ', '\n').Replace("wait\n", "wait ") + "\n",
                 new Dictionary<string, string> { ["XDG_DATA_HOME"] = data, [UnityWebRequest.ServerVariable] = null }, data);
             return (spoken, errors.Split('\n').Where(l => l.StartsWith("web stand-in: ")).Select(l => l.Substring(14)).ToArray());
         }
