@@ -344,37 +344,11 @@ public static class CGameManager
     public static void RestartGame()
     {
         StandardGame old = game as StandardGame;
-        Disease disease = old != null ? old.GetMyDisease() : null;
-        if (disease == null)
+        if (old == null || old.GetMyDisease() == null)
         {
             return;
         }
-        List<Disease.ECheatType> cheats = new List<Disease.ECheatType>();
-        foreach (Disease.ECheatType cheat in Enum.GetValues(typeof(Disease.ECheatType)))
-        {
-            if (cheat != Disease.ECheatType.NONE && disease.HasCheat(cheat))
-            {
-                cheats.Add(cheat);
-            }
-        }
-        string[] geneIds = old.ReplayData.genes ?? new string[0];
-        List<Gene> genes = DataImporter.ImportGenes(LoadGameText("Genes/genes.txt")).FindAll(g => Array.IndexOf(geneIds, g.id) >= 0);
-        // A cure game's disease is the cure; its setup chose the pathogen its scenario fights.
-        Disease.EDiseaseType type = disease.isCure ? GetCureDiseaseType(GetCureScenarioType(disease.scenario)) : disease.diseaseType;
-        Scenario scenario = old.CurrentLoadedScenario;
-        Disease.EDiseaseType setupType = old.DiseaseType;
-        uint difficulty = old.Difficulty;
-        string name = disease.name;
-
-        InitialiseGame(gameType);
-        StandardGame fresh = (StandardGame)game;
-        fresh.CurrentLoadedScenario = scenario;
-        fresh.DiseaseType = setupType;
-        fresh.CreateGame();
-        fresh.Difficulty = difficulty;
-        fresh.ChooseCheats(cheats.ToArray());
-        fresh.ChooseGenes(genes.ToArray());
-        fresh.AddDisease(name, type);
+        old.Retry();
 
         CUIManager ui = CUIManager.instance;
         if (ui != null)
@@ -387,7 +361,7 @@ public static class CGameManager
 
     /// <summary>
     /// Leaves the running game for the main menu's start page, with no history to go back to. The
-    /// pause menu's Quit and the end screen's Exit use it.
+    /// pause menu's Quit uses it.
     /// </summary>
     public static void QuitToMainMenu()
     {

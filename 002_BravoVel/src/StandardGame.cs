@@ -260,6 +260,26 @@ public class StandardGame : IGame
     }
 
     /// <summary>
+    /// A new game of this one's setup (game type, scenario, difficulty, cheats, genes, disease type
+    /// and name) in its place, on new seeds, waiting for the start country.
+    /// </summary>
+    public void Retry()
+    {
+        Disease disease = GetMyDisease();
+        // A cure game's disease is the cure; its setup chose the pathogen its scenario fights.
+        Disease.EDiseaseType type = disease.isCure ? CGameManager.GetCureDiseaseType(CGameManager.GetCureScenarioType(disease.scenario)) : disease.diseaseType;
+        CGameManager.InitialiseGame(CGameManager.gameType);
+        StandardGame fresh = (StandardGame)CGameManager.game;
+        fresh.CurrentLoadedScenario = CurrentLoadedScenario;
+        fresh.DiseaseType = DiseaseType;
+        fresh.CreateGame();
+        fresh.Difficulty = Difficulty;
+        fresh.ChooseCheats(cheats);
+        fresh.ChooseGenes(genes);
+        fresh.AddDisease(disease.name, type);
+    }
+
+    /// <summary>
     /// The first choice sets where the disease starts; with the double strain cheat a second
     /// choice adds the second start. The days start once every start is placed, except for a
     /// xenolith, whose meteor starts them when it lands. A local game has no remote choices.
