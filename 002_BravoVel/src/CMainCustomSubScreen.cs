@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BravoVel.UGC;
 using SimpleJSON;
@@ -67,7 +68,6 @@ public class CMainCustomSubScreen : CMainSubScreen
 	private readonly Dictionary<long, int> votes = new Dictionary<long, int>();
 	private UICustomScenarioTableElement selected;
 	private SteamUGCHandler workshop;
-	private CConfirmOverlay mpConfirm;
 
 	/// <summary>The scenario of the selected row, or null.</summary>
 	public CustomScenarioMetadata SelectedScenario
@@ -140,7 +140,6 @@ public class CMainCustomSubScreen : CMainSubScreen
 		base.SetActive(b);
 		if (b)
 		{
-			mpConfirm = CUIManager.instance.redConfirmOverlay;
 			RefreshTable();
 		}
 		else
@@ -226,18 +225,18 @@ public class CMainCustomSubScreen : CMainSubScreen
 		ShowRows(found, total);
 	}
 
-	/// <summary>The scenarios in the download cache, read from their files.</summary>
+	/// <summary>The scenarios in the download cache, read from their scenario.txt.</summary>
 	private void ShowLocalFiles()
 	{
 		List<CustomScenarioMetadata> local = new List<CustomScenarioMetadata>();
 		foreach (long id in CustomScenarioCache.GetCachedIDs().OrderBy(i => i))
 		{
-			Scenario scenario = Scenario.LoadScenario(id.ToString(), false, true, CustomScenarioCache.GetPath(id));
-			if (scenario == null)
+			string file = Path.Combine(CustomScenarioCache.GetPath(id), "scenario.txt");
+			if (!File.Exists(file))
 			{
 				continue;
 			}
-			ScenarioInformation info = scenario.scenarioInformation;
+			ScenarioInformation info = DataImporter.ImportScenarioInformation(File.ReadAllText(file));
 			local.Add(new CustomScenarioMetadata { Id = id, Title = info.scenTitle, Description = info.scenDescription, Author = "", Tags = new string[0] });
 		}
 		int total = local.Count;
@@ -323,7 +322,7 @@ public class CMainCustomSubScreen : CMainSubScreen
 		loading = false;
 		if (scenario == null)
 		{
-			mpConfirm.ShowLocalised("FE_Custom_Download_Error_Title", "FE_Custom_Download_Error_Text", null, "OK");
+			CUIManager.instance.redConfirmOverlay.ShowLocalised("FE_Custom_Download_Error_Title", "FE_Custom_Download_Error_Text", null, "OK");
 			return;
 		}
 		CUIManager.instance.SaveBreadcrumbCurrent();
@@ -352,8 +351,15 @@ public class CMainCustomSubScreen : CMainSubScreen
 		}
 		searchInputField.value = SelectedScenario.Author;
 		search = SelectedScenario.Author;
-		allTabToggle.value = true;
-		ShowTab(ETab.All);
+		// Switching the toggle on shows the tab; an All tab already on is shown again.
+		if (allTabToggle.value)
+		{
+			ShowTab(ETab.All);
+		}
+		else
+		{
+			allTabToggle.value = true;
+		}
 	}
 
 	private void OnSettingsToggle()

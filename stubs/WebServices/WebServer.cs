@@ -185,21 +185,27 @@ namespace WebServices
             if (query["tab"] == "featured") found = found.Where(r => r.Featured);
             found = query["tab"] == "new" ? found.OrderByDescending(r => r.Created) : found.OrderBy(r => r.Id);
             List<Record> all = found.ToList();
+            ILookup<string, string[]> votes = Votes();
             int from = int.TryParse(query["from"], out int f) ? Math.Max(0, f) : 0;
             int count = int.TryParse(query["count"], out int c) ? Math.Max(1, c) : 10;
             return new Dictionary<string, object>
             {
                 ["total"] = all.Count,
                 ["from"] = from,
-                ["scenarios"] = all.Skip(from).Take(count).Select(Metadata).ToList(),
+                ["scenarios"] = all.Skip(from).Take(count).Select(r => Metadata(r, votes)).ToList(),
             };
         }
 
+        /// <summary>The votes sent, by scenario id.</summary>
+        ILookup<string, string[]> Votes() => Kept("votes.txt").ToLookup(v => v[0]);
+
+        Record Find(string id) => Records().FirstOrDefault(x => x.Id.ToString() == id);
+
         /// <summary>The fields the game reads for a scenario (CustomScenarioMetadata), votes from what was sent.</summary>
-        Dictionary<string, object> Metadata(Record r)
+        Dictionary<string, object> Metadata(Record r, ILookup<string, string[]> votes)
         {
             int up = 0, down = 0;
-            foreach (string[] vote in Kept("votes.txt").Where(v => v[0] == r.Id.ToString()))
+            foreach (string[] vote in votes[r.Id.ToString()])
             {
                 if (int.TryParse(vote[1], out int rating) && rating > 0) up++;
                 else if (rating < 0) down++;
@@ -227,7 +233,7 @@ namespace WebServices
         /// the copy the game holds (dateUpdated) is older than the served one.</summary>
         object Download(string id, string heldDate)
         {
-            Record r = Records().FirstOrDefault(x => x.Id.ToString() == id);
+            Record r = Find(id);
             if (r == null) return new Dictionary<string, object> { ["error"] = "no such scenario" };
             string updated = r.Updated.ToString(DateFormat, CultureInfo.InvariantCulture);
             var answer = new Dictionary<string, object> { ["dateUpdated"] = updated };
@@ -239,10 +245,10 @@ namespace WebServices
 
         object Rate(string id, string rating)
         {
-            Record r = Records().FirstOrDefault(x => x.Id.ToString() == id);
+            Record r = Find(id);
             if (r == null || !int.TryParse(rating, out int vote)) return new Dictionary<string, object> { ["error"] = "no such scenario" };
             Keep("votes.txt", r.Id + "|" + vote);
-            Dictionary<string, object> answer = Metadata(r);
+            Dictionary<string, object> answer = Metadata(r, Votes());
             answer["vote"] = vote;
             return answer;
         }
