@@ -454,10 +454,10 @@ namespace Start
             foreach (MonoBehaviour m in Blanks.SceneObjects.ToArray()) Blanks.Fill(m);
             SettingsOverlayParts("Red_Settings_Overlay");
             SettingsOverlayParts("Red_Settings_Overlay_Cure");
-            CheatToggles("Cheat_Overlay", false, Disease.ECheatType.UNLIMITED, Disease.ECheatType.IMMUNE, Disease.ECheatType.TURBO,
-                Disease.ECheatType.SHUFFLE, Disease.ECheatType.LUCKY_DIP, Disease.ECheatType.DOUBLE_STRAIN);
-            CheatToggles("Cheat_Overlay_Outbreak", false, Disease.ECheatType.UNLIMITED, Disease.ECheatType.IMMUNE, Disease.ECheatType.TURBO,
-                Disease.ECheatType.SHUFFLE, Disease.ECheatType.LUCKY_DIP, Disease.ECheatType.DOUBLE_STRAIN);
+            Disease.ECheatType[] diseaseCheats = { Disease.ECheatType.UNLIMITED, Disease.ECheatType.IMMUNE, Disease.ECheatType.TURBO,
+                Disease.ECheatType.SHUFFLE, Disease.ECheatType.LUCKY_DIP, Disease.ECheatType.DOUBLE_STRAIN };
+            CheatToggles("Cheat_Overlay", false, diseaseCheats);
+            CheatToggles("Cheat_Overlay_Outbreak", false, diseaseCheats);
             CheatToggles("Cheat_Overlay_Cure", true, Disease.ECheatType.GOLDEN_HANDSHAKE, Disease.ECheatType.ADVANCE_PLANNING, Disease.ECheatType.FULL_SUPPORT,
                 Disease.ECheatType.MAXIMUM_POWER, Disease.ECheatType.THE_AVENGERS, Disease.ECheatType.CURE_LUCKY_DIP, Disease.ECheatType.CURE_SHUFFLE);
             foreach ((IGameScreen screen, Screen sc, List<IGameSubScreen> subs) in screens)

@@ -93,10 +93,10 @@ namespace UnityEngine
         // A copy made by Instantiate gives itself its own collections (engine classes that hold some override this).
         internal virtual void UnshareCopiedState() { }
 
-        // Whether the engine copies a field: public or [SerializeField], not [NonSerialized], and not a dictionary or set.
+        // Whether the engine copies a field: public or [SerializeField], not [NonSerialized], and not a dictionary.
         static bool Serialized(FieldInfo f) =>
             (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized
-            && !(f.FieldType.IsGenericType && (f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>) || f.FieldType.GetGenericTypeDefinition() == typeof(HashSet<>)));
+            && !(f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>));
 
         // Rewrites the fields the game's classes declare (engine bookkeeping fields are left alone).
         static void Remap(Component c, Dictionary<Object, Object> map)

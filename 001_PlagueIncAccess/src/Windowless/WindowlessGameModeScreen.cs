@@ -735,6 +735,13 @@ namespace PlagueIncAccess.Windowless
         // --- the static field, by reflection -------------------------------------
 
         // CGameManager.gameType is public and static and holds the selected mode.
+        /// <summary>Whether the chosen mode is The Cure and the game's ownership check says no.</summary>
+        internal static bool CureChosenUnowned()
+        {
+            object mode = GameTypeField()?.GetValue(null);
+            return mode?.ToString() == "Cure" && HasCureMethod() && !CureGate().Ok;
+        }
+
         private static FieldInfo GameTypeField()
         {
             try

@@ -738,7 +738,7 @@ namespace PlagueIncAccess.Windowless
             if (setByValue != null)
                 setByValue.Invoke(widget, new object[] { next.ToString() });
             else
-                PlagueIncAccess.Plugin.NguiClick.Click(Fld(widget, dir >= 0 ? "optionNext" : "optionPrev"));
+                PlagueIncAccess.Plugin.Binders.OptionsBinder.StepSelector(widget, dir >= 0);
             return true;
         }
 

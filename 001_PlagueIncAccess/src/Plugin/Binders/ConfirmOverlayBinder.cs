@@ -92,7 +92,7 @@ namespace PlagueIncAccess.Plugin.Binders
             // without taking either answer (button A is OK on some dialogs).
             _screen.BackAction = () =>
             {
-                if (_overlay != null && _overlay.GetType().GetField("IsEscapeable")?.GetValue(_overlay) is bool esc && esc)
+                if (ReflCache.FieldValue<bool>(_overlay, "IsEscapeable"))
                     _overlay.GetType().GetMethod("Hide", Type.EmptyTypes)?.Invoke(_overlay, null);
             };
 

@@ -100,9 +100,8 @@ namespace PlagueIncAccess.Plugin.Binders
             {
                 var t = stack.Pop();
                 // Uses activeSelf, unlike activeInHierarchy, but since skipping a node also skips
-                // its subtree, a button under an inactive parent is never reached. The screen itself
-                // is bound as it shows, before it is switched on, so the root is not checked.
-                if (t != root && !t.gameObject.activeSelf) continue;
+                // its subtree, a button under an inactive parent is never reached.
+                if (!t.gameObject.activeSelf) continue;
                 var comps = t.GetComponents<Component>();
                 foreach (var c in comps)
                 {

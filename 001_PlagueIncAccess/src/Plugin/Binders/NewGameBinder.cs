@@ -320,10 +320,7 @@ namespace PlagueIncAccess.Plugin.Binders
         // is The Cure's: unowned, the row goes where Start goes, to the store page.
         private void StartTutorial()
         {
-            Type manager = _gameScreen?.GetType().Assembly.GetType("CGameManager");
-            object mode = manager?.GetField("gameType", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-            object owned = _gameScreen?.GetType().Assembly.GetType("Main")?.GetMethod("HasCureDLC", BindingFlags.Public | BindingFlags.Static)?.Invoke(null, null);
-            if (mode?.ToString() == "Cure" && owned is bool b && !b) { ClickActiveStart(); return; }
+            if (Windowless.WindowlessGameModeScreen.CureChosenUnowned()) { ClickActiveStart(); return; }
             MethodInfo press = _gameScreen?.GetType().GetMethod("PressTutorial", BindingFlags.NonPublic | BindingFlags.Instance);
             press?.Invoke(_gameScreen, new[] { Enum.ToObject(press.GetParameters()[0].ParameterType, 0) });
         }

@@ -696,7 +696,7 @@ namespace PlagueIncAccess.Plugin.Binders
             _screen.AddItem(item);
         }
 
-        private static void StepSelector(Component selector, bool next)
+        internal static void StepSelector(Component selector, bool next)
         {
             try
             {
@@ -829,8 +829,8 @@ namespace PlagueIncAccess.Plugin.Binders
         /// </summary>
         private void AddKeyItem(Component row)
         {
-            Component primary = FieldOf(row, "primaryInput"), alternate = FieldOf(row, "alternateInput");
-            string name = ReadLabelText(FieldOf(row, "actionName")) ?? CleanName(row.name);
+            Component primary = ReflCache.FieldValue<Component>(row, "primaryInput"), alternate = ReflCache.FieldValue<Component>(row, "alternateInput");
+            string name = ReadLabelText(ReflCache.FieldValue<Component>(row, "actionName")) ?? CleanName(row.name);
             AccessibleItem item = new AccessibleItem(name, ItemRole.Button,
                 // A frame later, so the Enter that chose the row is not taken as its new key.
                 () => AccessibilityHost.RunNextFrame(() =>
@@ -857,11 +857,6 @@ namespace PlagueIncAccess.Plugin.Binders
                 else
                     _core?.Output(name + ", " + InputValue(input), SpeechPriority.UI, interrupt: true);
             });
-        }
-
-        private static Component FieldOf(Component c, string field)
-        {
-            return c.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance)?.GetValue(c) as Component;
         }
 
         private static string InputValue(Component input)

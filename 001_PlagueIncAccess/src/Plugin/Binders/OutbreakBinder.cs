@@ -35,9 +35,6 @@ namespace PlagueIncAccess.Plugin.Binders
             // Activation happens after every item is added, so the first announcement covers the
             // complete list.
             core.SetActiveScreen(_screen);
-            // The screen is bound as it shows, before it lays out today's missions, so the list is
-            // built again a frame later.
-            Accessibility.AccessibilityHost.RunNextFrame(Refresh);
         }
 
         private void BuildItems()

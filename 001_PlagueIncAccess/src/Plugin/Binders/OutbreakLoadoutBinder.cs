@@ -22,9 +22,6 @@ namespace PlagueIncAccess.Plugin.Binders
             DefaultKeyMap.Apply(_screen, gameScreen);
             BuildItems();
             core.SetActiveScreen(_screen);
-            // The screen is bound as it shows, before it makes the mission's loadout buttons, so
-            // the list is built again a frame later.
-            Accessibility.AccessibilityHost.RunNextFrame(Refresh);
         }
 
         private void BuildItems()
