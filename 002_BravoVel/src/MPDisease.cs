@@ -3094,7 +3094,7 @@ public class MPDisease : Disease {
   /// keeps only the newer one.
   /// </summary>
   public override LocalDisease CreateLocalDisease(Country c) {
-    LocalDisease ld = new MPLocalDisease();
+    LocalDisease ld = NewLocalDisease();
     ld.disease = this;
     ld.country = c;
     ld.countryNumber = c.countryNumber;
@@ -3104,6 +3104,11 @@ public class MPDisease : Disease {
     countryData[c] = ld;
 
     return ld;
+  }
+
+  /// <summary>The local disease of this kind of game (a co-op disease makes a CoopLocalDisease).</summary>
+  protected virtual MPLocalDisease NewLocalDisease() {
+    return new MPLocalDisease();
   }
 
   public override long GetScore (bool won, bool scenario) {

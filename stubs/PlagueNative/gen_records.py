@@ -16,7 +16,8 @@ FIELD = re.compile(r'^\s*public\s+(?!static\b|const\b|readonly\b)([A-Za-z_][\w.]
 def fields(name):
     text = open(os.path.join(SRC, name + '.cs'), encoding='utf-8-sig').read()
     body = text[text.index('class ' + name):]
-    out = []
+    base = re.match(r'class \w+\s*:\s*(\w+)', body)  # a record that extends another starts with its fields
+    out = fields(base.group(1)) if base else []
     for line in body.splitlines():
         m = FIELD.match(line)
         if not m:

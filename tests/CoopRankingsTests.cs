@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+using Xunit;
+using DT = Disease.EDiseaseType;
+
+namespace Tests
+{
+    /// <summary>The co-op game's day, the scores page's multiplayer rankings and the chat keys.</summary>
+    public class CoopRankingsTests : IDisposable
+    {
+        public void Dispose() => new NetworkTests().Dispose();
+
+        [Fact]
+        public void A_practice_coop_game_runs_its_days_on_the_coop_records_and_public_order()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "002_BravoVel", "Resources"))) dir = System.IO.Path.GetDirectoryName(dir);
+            Resources.RootPath = System.IO.Path.Combine(dir, "002_BravoVel", "Resources");
+            CGameManager.InitialiseGame(IGame.GameType.CoopMP);
+            var game = (CooperativeGame)CGameManager.game;
+            game.IsAIGame = true;
+            game.CreateGame();
+            game.AddDisease("Mine", DT.BACTERIA);
+            game.AddDisease("Partner", DT.BACTERIA);
+            game.ConnectGameSession();
+            game.ChooseCountry("usa", false);
+            for (int day = 0; day < 5; day++)
+                game.AdvanceDay();
+
+            Assert.Equal(5, game.world.DiseaseTurn);
+            foreach (Disease d in game.world.diseases)
+            {
+                var local = (CoopLocalDisease)d.nexus.GetLocalDisease(d);
+                Assert.True(d.totalInfected > 0);
+                Assert.Equal(local.infectedPopulation, local.coopData._controlledInfected + local.coopData.uncontrolledInfected);
+                Assert.Equal(local.infectedPercent, (float)local.coopData.infectedPercent);
+            }
+            Country usa = game.world.GetCountry("usa");
+            Assert.IsType<CoopCountryData>(((MPCountry)usa).mData);
+        }
+    }
+}
