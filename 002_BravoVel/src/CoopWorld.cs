@@ -1,6 +1,7 @@
 /// <summary>
 /// The world of a co-op game: two CoopDiseases against humanity. The days run as in versus, on
-/// co-op country records (CoopCountryData) whose public order the partners set together; the game is won together once humanity is gone and lost together once both diseases are wiped out.
+/// co-op country records (CoopCountryData) whose public order the partners set together; the
+/// game is won together once humanity is gone and lost together once both diseases are wiped out.
 /// </summary>
 public class CoopWorld : MPWorld
 {
