@@ -58,7 +58,7 @@ namespace Start
                 Tab(s.leaderboards, s.leaderboards.name, CLocalisationManager.GetText("FE_Leaderboards"), 4);
                 Tab(s.stats, s.stats.name, CLocalisationManager.GetText("FE_Stats"), 4);
             }),
-            S<CMainScoresSubScreen>("Main_Sub_Highscore"),
+            S<CMainScoresSubScreen>("Main_Sub_Highscore", set: s => s.modeList.transform.SetParent(s.modeParent.transform, false)),
             S<CMainStatsSubScreen>("Main_Sub_Statistics", set: StatsToggles),
             S<CMainAchievementsSubScreen>("Main_Sub_Achievements"),
             S<CMainOptionsSubScreen>("Main_Sub_Options", set: OptionsToggles),

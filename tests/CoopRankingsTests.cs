@@ -38,5 +38,16 @@ namespace Tests
             Country usa = game.world.GetCountry("usa");
             Assert.IsType<CoopCountryData>(((MPCountry)usa).mData);
         }
+
+        [Fact]
+        public void The_scores_page_offers_its_mode_filter_and_asks_for_the_players_own_multiplayer_ranks()
+        {
+            string keys = string.Join("\n", "End Up Up Up Up Up Return End Return Home Down Return Down Down".Split(' ')) + "\n";
+            (string[] spoken, string errors) = StartProgramRun.Run(keys);
+
+            Assert.Contains("Mode, 2 of 16", spoken);
+            Assert.Contains("mpstats/ranktable", errors);
+            Assert.Contains("type=coop&difficulty=2", errors);
+        }
     }
 }

@@ -17,6 +17,7 @@ public class CMainScoresSubScreen : CMainSubScreen
     public UIDropdownPopupList rankList;
     public UIDropdownPopupList difficultyList;
 
+    public GameObject modeParent;
     public GameObject rankingParent;
     public GameObject plagueParent;
     public GameObject curePlagueParent;
@@ -200,6 +201,7 @@ public class CMainScoresSubScreen : CMainSubScreen
 
         if (b)
         {
+            MultiplayerRankings.instance.Init();
             if (IsMultiplayer())
             {
                 // The mode is set again to trigger SelectMode; this flag makes that first
