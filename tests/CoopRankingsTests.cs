@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using DT = Disease.EDiseaseType;
@@ -48,6 +49,14 @@ namespace Tests
             Assert.Contains("Mode, 2 of 16", spoken);
             Assert.Contains("mpstats/ranktable", errors);
             Assert.Contains("type=coop&difficulty=2", errors);
+        }
+        [Fact]
+        public void In_a_game_without_chat_F10_and_slash_both_say_so()
+        {
+            string game = "Down Return Return Down Return End Return End Return Down Return End Return Down Return shift+p e s t Return Down Down Return Down Return Return";
+            (string[] spoken, _) = StartProgramRun.Run(string.Join("\n", game.Split(' ')) + "\nwait 3\nF10\n/\n");
+
+            Assert.Equal(new[] { "Chat is only available in a match against another player." }, spoken[^2..].Distinct());
         }
     }
 }

@@ -342,14 +342,19 @@ namespace PlagueIncAccess.Plugin {
 
         // F10 / Slash: toggle the multiplayer chat overlay via
         // CChatOverlay.Toggle() and speak a hint so the user knows the
-        // chat is ready for typing. Outside a multiplayer match no
-        // overlay exists and a notice is spoken instead.
+        // chat is ready for typing. The game sets an overlay up (Init
+        // gives it its game) only in a match against another player, not
+        // against the computer; without one a notice is spoken instead.
         private void ToggleMpChat() {
             try {
                 Type t = TypeCache.Resolve("CChatOverlay");
-                UnityEngine.Object overlay = t != null ? UnityEngine.Object.FindObjectOfType(t) : null;
+                FieldInfo gameField = t != null ? t.GetField("game", BindingFlags.NonPublic | BindingFlags.Instance) : null;
+                UnityEngine.Object overlay = null;
+                if (gameField != null)
+                    foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(t))
+                        if (gameField.GetValue(o) != null) { overlay = o; break; }
                 if (overlay == null) {
-                    _core.Speech.Speak("Chat is only available during a multiplayer match.", SpeechPriority.UI);
+                    _core.Speech.Speak("Chat is only available in a match against another player.", SpeechPriority.UI);
                     return;
                 }
                 // The open state is read before Toggle runs, so the spoken line describes the new
