@@ -145,8 +145,8 @@ public class Country
 	#region Simulated state
 	public virtual long healthyPopulation { get; set; }
 	public virtual long deadPopulation { get; set; }
-	public virtual double healthyPopulationImmune { get; set; }
-	public virtual double healthyPopulationSusceptible { get; set; }
+	public virtual float healthyPopulationImmune { get; set; }
+	public virtual float healthyPopulationSusceptible { get; set; }
 	public virtual long healthyRecoveredPopulation { get; set; }
 
 	public virtual float healthyPercent { get; set; } = 1f;
@@ -607,7 +607,7 @@ public class Country
 				if (HasImmunitySplit())
 				{
 					// Susceptible people go first; the immune only once none are left.
-					double fromSusceptible = System.Math.Min(n, healthyPopulationSusceptible);
+					float fromSusceptible = System.Math.Min(n, healthyPopulationSusceptible);
 					healthyPopulationSusceptible -= fromSusceptible;
 					healthyPopulationImmune = System.Math.Max(0, healthyPopulationImmune - (n - fromSusceptible));
 				}

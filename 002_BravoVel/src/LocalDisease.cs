@@ -2067,8 +2067,8 @@ public abstract class LocalDisease
 
 		this.highestInfectedPercent = Mathf.Max(this.infectedPercent, this.highestInfectedPercent);
 
-		healthyImmunePercent = (float)(1f * country.healthyPopulationImmune / country.originalPopulation);
-		healthySusceptiblePercent = (float)(1f * country.healthyPopulationSusceptible / country.originalPopulation);
+		healthyImmunePercent = 1f * country.healthyPopulationImmune / country.originalPopulation;
+		healthySusceptiblePercent = 1f * country.healthyPopulationSusceptible / country.originalPopulation;
 
 		totalCPop = this.apeHealthyPopulation + this.apeInfectedPopulation + this.apeDeadPopulation;
 		// With less than one ape in total, the country is treated as all dead.

@@ -11,8 +11,8 @@ public class SPCountry : Country
     public override long originalPopulation { get => mData.originalPopulation; set => mData.originalPopulation = value; }
     public override long healthyPopulation { get => mData.healthyPopulation; set => mData.healthyPopulation = value; }
     public override long deadPopulation { get => mData.deadPopulation; set => mData.deadPopulation = value; }
-    public override double healthyPopulationImmune { get => mData.healthyPopulationImmune; set => mData.healthyPopulationImmune = value; }
-    public override double healthyPopulationSusceptible { get => mData.healthyPopulationSusceptible; set => mData.healthyPopulationSusceptible = value; }
+    public override float healthyPopulationImmune { get => mData.healthyPopulationImmune; set => mData.healthyPopulationImmune = value; }
+    public override float healthyPopulationSusceptible { get => mData.healthyPopulationSusceptible; set => mData.healthyPopulationSusceptible = value; }
     public override long healthyRecoveredPopulation { get => mData.healthyRecoveredPopulation; set => mData.healthyRecoveredPopulation = value; }
     public override long apeOriginalPopulation { get => mData.apeOriginalPopulation; set => mData.apeOriginalPopulation = value; }
     public override float healthyPercent { get => mData.healthyPercent; set => mData.healthyPercent = value; }

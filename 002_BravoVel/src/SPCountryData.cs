@@ -15,8 +15,8 @@ public class SPCountryData
     public long originalPopulation;
     public long healthyPopulation;
     public long deadPopulation;
-    public double healthyPopulationImmune;
-    public double healthyPopulationSusceptible;
+    public float healthyPopulationImmune;
+    public float healthyPopulationSusceptible;
     public long healthyRecoveredPopulation;
     public long apeOriginalPopulation;
     public float healthyPercent = 1f;

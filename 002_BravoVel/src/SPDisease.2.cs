@@ -10,7 +10,7 @@ public partial class SPDisease : Disease, ITutorial
     /// property must also get a matching field in the record, or its value will not survive a save.
     /// Each property's type must match its record field, so changing one means changing both.
     /// </summary>
-    public override float hiZombifiedPopulation { get => (float)diseaseData.hiZombifiedPopulation; set => diseaseData.hiZombifiedPopulation = value; }
+    public override float hiZombifiedPopulation { get => diseaseData.hiZombifiedPopulation; set => diseaseData.hiZombifiedPopulation = value; }
     public override float fortDifficultyModifier { get => diseaseData.fortDifficultyModifier; set => diseaseData.fortDifficultyModifier = value; }
     public override float globalDecayChance { get => diseaseData.globalDecayChance; set => diseaseData.globalDecayChance = value; }
     public override float globalBattleVictoryCount { get => diseaseData.globalBattleVictoryCount; set => diseaseData.globalBattleVictoryCount = value; }

@@ -368,14 +368,14 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
             this.globalPortClosedPerc = (float)this.globalPortClosedNum / (float)num5;
         }
         SPDiseaseExternal.DiseasePostCountryUpdate_Cure(this.diseaseData, World.instance.countries.Count, World.instance.totalPopulation);
-        this.diseaseData.hiZombifiedPopulation = (double)((float)0);
+        this.diseaseData.hiZombifiedPopulation = (float)((float)0);
         for (int l = 0; l < World.instance.countries.Count; l++)
         {
             Country country3 = World.instance.countries[l];
             LocalDisease localDisease5 = this.GetLocalDisease(country3);
             localDisease5.GameUpdate();
             World.instance.CheckGovernmentActions(country3);
-            this.diseaseData.hiZombifiedPopulation += (double)(localDisease5.H2Z + localDisease5.I2Z + localDisease5.D2Z);
+            this.diseaseData.hiZombifiedPopulation += (float)(localDisease5.H2Z + localDisease5.I2Z + localDisease5.D2Z);
         }
         SPDiseaseExternal.DiseasePostLocalUpdate_Cure(this.diseaseData, World.instance.countries.Count, World.instance.totalPopulation);
         if (this.diseaseNoticed)

@@ -119,7 +119,7 @@ public class SPDiseaseData
     public float zombieInfect;
     public float zombieDecayTechMultiplier;
     public float globalZombieDecayMultiplier;
-    public double hiZombifiedPopulation;
+    public float hiZombifiedPopulation;
     public float fortDifficultyModifier;
     public float globalDecayChance;
     public float globalBattleVictoryCount;

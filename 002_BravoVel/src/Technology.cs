@@ -410,7 +410,8 @@ public class Technology
 		transmission = 0,
 		ability,
 		symptom,
-		all, ESpread
+		all
+		, ESpread
 	};
 
     /// <summary>

@@ -8,7 +8,8 @@ public class Vampire
 {
 	public enum VampireType
     {
-        VT_VAMPIRE = 0, VT_REGULAR = VT_VAMPIRE,
+        VT_VAMPIRE = 0,
+        VT_REGULAR = VT_VAMPIRE,
 		VT_TEAM,
 		VT_XENOLITH_TEAM
     }

@@ -18,7 +18,8 @@ public class Vehicle
 
     public enum EVehicleSubType
     {
-        Normal = 0, NormalHorde = Normal,
+        Normal = 0,
+        NormalHorde = Normal,
         Cure = 1,
         Neurax = 2,
         Fort = 3,
@@ -31,7 +32,9 @@ public class Vehicle
         TargetingDrone_Linear = 10,
         FortEscapees = 11,
         VampireHordeFast = 12,
-        VampireHordeSlow = 13, VampireTravel = VampireHordeSlow, VampireReturn = VampireHordeFast,
+        VampireHordeSlow = 13,
+        VampireTravel = VampireHordeSlow,
+        VampireReturn = VampireHordeFast,
         TargetingDrone_Circular = 14,
         CureInvestigate = 15,
         Intel = 16,

@@ -116,7 +116,7 @@ typedef struct SPDiseaseData {
     float zombieInfect;
     float zombieDecayTechMultiplier;
     float globalZombieDecayMultiplier;
-    double hiZombifiedPopulation;
+    float hiZombifiedPopulation;
     float fortDifficultyModifier;
     float globalDecayChance;
     float globalBattleVictoryCount;
@@ -359,8 +359,8 @@ typedef struct SPCountryData {
     int64_t originalPopulation;
     int64_t healthyPopulation;
     int64_t deadPopulation;
-    double healthyPopulationImmune;
-    double healthyPopulationSusceptible;
+    float healthyPopulationImmune;
+    float healthyPopulationSusceptible;
     int64_t healthyRecoveredPopulation;
     int64_t apeOriginalPopulation;
     float healthyPercent;
