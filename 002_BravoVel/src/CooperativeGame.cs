@@ -71,12 +71,8 @@ public class CooperativeGame : MultiplayerGame
     protected override void RecordPlayerStats(IPlayerInfo me, Disease mine, bool won, CUIManager.Unlock unlock)
     {
         PlayerStats stats = me.playerStats;
-        stats.MP_Coop_Lifetime_Infected += mine.totalInfected + mine.totalKilled;
-        stats.MP_Coop_Lifetime_Killed += mine.totalKilled;
-        stats.MP_Coop_Lifetime_Cured += (long)mine.accumulatedCures;
-        stats.MP_Coop_Lifetime_DNA_Spent += mine.evoPointsSpent;
-        stats.MP_Coop_Lifetime_Bubbles_Popped += (long)mine.bubblesPopped;
-        RecordResult(won, ref stats.MP_Coop_Lifetime_Games_Won, ref stats.MP_Coop_Quickest_Win, ref stats.MP_Coop_Quickest_Loss);
+        RecordTotals(mine, won, ref stats.MP_Coop_Lifetime_Infected, ref stats.MP_Coop_Lifetime_Killed, ref stats.MP_Coop_Lifetime_Cured, ref stats.MP_Coop_Lifetime_DNA_Spent,
+            ref stats.MP_Coop_Lifetime_Bubbles_Popped, ref stats.MP_Coop_Lifetime_Games_Won, ref stats.MP_Coop_Quickest_Win, ref stats.MP_Coop_Quickest_Loss);
         int score = (int)Mathf.Min(int.MaxValue, mine.GetScore(won, false));
         switch ((int)Difficulty)
         {

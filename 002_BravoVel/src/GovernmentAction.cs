@@ -8,19 +8,6 @@ using System.Collections.Generic;
 /// </summary>
 public class GovernmentAction
 {
-	/// <summary>Kind of game the data is for; names follow Disease.EDiseaseType.</summary>
-	public enum EActionDiseaseType
-	{
-		STANDARD,
-		NEURAX,
-		NECROA,
-		SIMIAN_FLU,
-		VAMPIRE,
-		FAKE_NEWS,
-		XENOLITH_TYPE,
-		CURE
-	}
-
 	public string id;
 	public string actionName;
 

@@ -9,9 +9,9 @@ using UnityEngine;
 public class GovernmentActionManager
 {
 	public List<GovernmentAction> actions = new List<GovernmentAction>();
-	public GovernmentAction.EActionDiseaseType actionType;
+	public GameEvent.EEventDiseaseType actionType;
 
-	public void LoadActions(string actionData, GovernmentAction.EActionDiseaseType actionType)
+	public void LoadActions(string actionData, GameEvent.EEventDiseaseType actionType)
 	{
 		this.actionType = actionType;
 		actions = DataImporter.ImportGovernmentActions(actionData);

@@ -103,6 +103,9 @@ public abstract class IGame : MonoBehaviour
     /// <summary>At most this many days run in one frame, so a long frame cannot race ahead.</summary>
     protected const int MAX_DAYS_PER_FRAME = 4;
 
+    /// <summary>Game seconds toward the next day.</summary>
+    protected float dayTimer;
+
     public World world { get; protected set; }
     public ReplayData ReplayData { get; protected set; } = new ReplayData();
     public virtual bool IsReplayActive { get; set; }
@@ -209,6 +212,36 @@ public abstract class IGame : MonoBehaviour
         if (CUIManager.instance != null)
         {
             CUIManager.instance.OpenHUDScreen();
+        }
+        dayTimer = 0f;
+        RecordStart();
+        RecordHistory();
+    }
+
+    /// <summary>What a game keeps of its start before the first day's figures are recorded.</summary>
+    protected virtual void RecordStart()
+    {
+    }
+
+    /// <summary>
+    /// Adds delta to the day timer and runs runDay for each whole day due, at most
+    /// MAX_DAYS_PER_FRAME a frame and only while the game is in progress; at most one day is carried over.
+    /// </summary>
+    protected void RunDueDays(float delta, Action runDay)
+    {
+        dayTimer += delta;
+        for (int days = 0; dayTimer >= SECONDS_PER_DAY && days < MAX_DAYS_PER_FRAME; days++)
+        {
+            dayTimer -= SECONDS_PER_DAY;
+            runDay();
+            if (CurrentGameState != GameState.InProgress)
+            {
+                return;
+            }
+        }
+        if (dayTimer > SECONDS_PER_DAY)
+        {
+            dayTimer = SECONDS_PER_DAY;
         }
     }
 

@@ -222,34 +222,8 @@ public class MPWorld : World
                 }
                 break;
             case EAbilityType.zombie_horde:
-            {
-                Vehicle horde = Vehicle.Create();
-                horde.type = Vehicle.EVehicleType.ZombieHorde;
-                horde.subType = Vehicle.EVehicleSubType.Normal;
-                horde.actingDisease = disease;
-                horde.SetRoute(targetCountries[0], targetCountries[1], positions[0], positions[1]);
-                LocalDisease from = targetCountries[0].GetLocalDisease(disease);
-                long size = presetInt;
-                if (size < 0)
-                {
-                    // Half to twice the horde size, but never more than 45% of the zombies there
-                    // once it would take over 75% of them.
-                    float roll = disease.hordeSize * ModelUtils.FloatRand(0.5f, 2f);
-                    if (roll > from.zombie * 0.75f)
-                    {
-                        roll = Mathf.Max(1, from.zombie * 0.45f);
-                    }
-                    size = (long)Mathf.Floor(roll);
-                }
-                if (!CGameManager.game.IsReplayActive)
-                {
-                    CGameManager.game.ReplayData.AddEvent(ReplayData.ReplayEventType.ZOMBIE_HORDE, DiseaseTurn, eventTurn, disease, targetCountries[0].id + ":" + targetCountries[1].id + ":" + size);
-                }
-                horde.AddZombies(disease, size);
-                AddVehicle(horde);
-                TrackHorde(horde);
+                LaunchZombieHorde(disease, positions, targetCountries, presetInt).actingDisease = disease;
                 break;
-            }
             case EAbilityType.nuke:
             {
                 Vehicle missile = Vehicle.Create();

@@ -34,7 +34,6 @@ public class MultiplayerGame : IGame
     public Dictionary<string, GemAbility> gemAbilities { get; private set; } = new Dictionary<string, GemAbility>();
 
     protected INetworkView view;
-    private float dayTimer;
     private float disconnectedTime;
     /// <summary>The last day the host has announced (other machines only).</summary>
     private int hostTurn;
@@ -126,7 +125,7 @@ public class MultiplayerGame : IGame
         {
             eventsLoaded = true;
             world.LoadEvents(CGameManager.LoadGameText("Events/events.txt"), GameEvent.EEventDiseaseType.STANDARD, false);
-            GovernmentAction.EActionDiseaseType actionType;
+            GameEvent.EEventDiseaseType actionType;
             Enum.TryParse(diseaseType.ToString(), true, out actionType);
             world.LoadGovernmentActions(CGameManager.LoadGameText("GovActions/govactions_standard.txt"), actionType);
         }
@@ -291,17 +290,6 @@ public class MultiplayerGame : IGame
             StartGame();
         }
     }
-
-    public override void StartGame()
-    {
-        if (CurrentGameState == GameState.InProgress)
-        {
-            return;
-        }
-        base.StartGame();
-        dayTimer = 0f;
-        RecordHistory();
-    }
     #endregion
 
     #region Days
@@ -325,22 +313,12 @@ public class MultiplayerGame : IGame
         }
         if (RunsDays)
         {
-            dayTimer += delta;
-            for (int days = 0; dayTimer >= SECONDS_PER_DAY && days < MAX_DAYS_PER_FRAME; days++)
+            RunDueDays(delta, () =>
             {
-                dayTimer -= SECONDS_PER_DAY;
                 int seed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
                 Send("ReceiveDay", world.DiseaseTurn + 1, seed);
                 RunDay(seed);
-                if (CurrentGameState != GameState.InProgress)
-                {
-                    return;
-                }
-            }
-            if (dayTimer > SECONDS_PER_DAY)
-            {
-                dayTimer = SECONDS_PER_DAY;
-            }
+            });
         }
         else
         {
@@ -489,12 +467,8 @@ public class MultiplayerGame : IGame
     protected virtual void RecordPlayerStats(IPlayerInfo me, Disease mine, bool won, CUIManager.Unlock unlock)
     {
         PlayerStats stats = me.playerStats;
-        stats.MP_VS_Lifetime_Infected += mine.totalInfected + mine.totalKilled;
-        stats.MP_VS_Lifetime_Killed += mine.totalKilled;
-        stats.MP_VS_Lifetime_Cured += (long)mine.accumulatedCures;
-        stats.MP_VS_Lifetime_DNA_Spent += mine.evoPointsSpent;
-        stats.MP_VS_Lifetime_Bubbles_Popped += (long)mine.bubblesPopped;
-        RecordResult(won, ref stats.MP_VS_Lifetime_Games_Won, ref stats.MP_VS_Quickest_Win, ref stats.MP_VS_Quickest_Loss);
+        RecordTotals(mine, won, ref stats.MP_VS_Lifetime_Infected, ref stats.MP_VS_Lifetime_Killed, ref stats.MP_VS_Lifetime_Cured, ref stats.MP_VS_Lifetime_DNA_Spent,
+            ref stats.MP_VS_Lifetime_Bubbles_Popped, ref stats.MP_VS_Lifetime_Games_Won, ref stats.MP_VS_Quickest_Win, ref stats.MP_VS_Quickest_Loss);
         me.StorePlayerStats();
         me.IncrementStat("MP_GamesPlayed");
 
@@ -517,6 +491,18 @@ public class MultiplayerGame : IGame
         {
             UnlockNextDisease(me, mine.diseaseType, IGame.GameType.VersusMP, unlock);
         }
+    }
+
+    /// <summary>Adds the game to one mode's lifetime totals, games won and quickest times.</summary>
+    protected void RecordTotals(Disease mine, bool won, ref long infected, ref long killed, ref long cured, ref long dnaSpent,
+        ref long bubbles, ref long gamesWon, ref int quickestWin, ref int quickestLoss)
+    {
+        infected += mine.totalInfected + mine.totalKilled;
+        killed += mine.totalKilled;
+        cured += (long)mine.accumulatedCures;
+        dnaSpent += mine.evoPointsSpent;
+        bubbles += (long)mine.bubblesPopped;
+        RecordResult(won, ref gamesWon, ref quickestWin, ref quickestLoss);
     }
 
     protected static void UnlockNextDisease(IPlayerInfo me, Disease.EDiseaseType played, IGame.GameType gameType, CUIManager.Unlock unlock)

@@ -493,43 +493,7 @@ public class SPWorld : World, ITutorial
                 int _zombieAbilityCost = CGameManager.GetActiveAbilityCost(abilityType, disease);
                 disease.SpendEvoPoints(_zombieAbilityCost);
 
-                Vehicle _hordeV = Vehicle.Create();
-                _hordeV.type = Vehicle.EVehicleType.ZombieHorde;
-                _hordeV.subType = Vehicle.EVehicleSubType.Normal;
-
-                _hordeV.SetRoute(targetCountries[0], targetCountries[1], positions[0], positions[1]);
-
-                LocalDisease _hordeLD = targetCountries[0].GetLocalDisease(disease);
-                long _hordeSize = 0;
-                // A non-negative presetInt fixes the horde size, so replays reproduce the recorded
-                // amount.
-                if(presetInt >= 0)
-                {
-                    _hordeSize = presetInt;
-                }
-                else
-                {
-                    // The horde is 0.5 to 2 times the base size. If that exceeds 75% of the local
-                    // zombies, it drops to 45% of them, with a minimum of 1. For example, with 100
-                    // zombies a roll of 90 becomes 45.
-                    float _calcZombieHordeNew = disease.hordeSize * ModelUtils.FloatRand(0.5f, 2f);
-                    if (_calcZombieHordeNew > _hordeLD.zombie * 0.75f)
-                    {
-                        _calcZombieHordeNew = Mathf.Max(1, _hordeLD.zombie * 0.45f);
-                    }
-                    _hordeSize = (long)Mathf.Floor(_calcZombieHordeNew);
-                }
-
-                // The event is recorded only in live play, so replaying a recording does not add
-                // new events.
-                if(!CGameManager.game.IsReplayActive)
-                {
-                    CGameManager.game.ReplayData.AddEvent(ReplayData.ReplayEventType.ZOMBIE_HORDE, World.instance.DiseaseTurn, World.instance.eventTurn, disease, targetCountries[0].id + ":" + targetCountries[1].id + ":" + _hordeSize);
-                }
-                _hordeV.AddZombies(disease, _hordeSize);
-
-                AddVehicle(_hordeV);
-                TrackHorde(_hordeV);
+                LaunchZombieHorde(disease, positions, targetCountries, presetInt);
                 break;
             case EAbilityType.neurax:
                 Vehicle _planeV = Vehicle.Create();

@@ -19,7 +19,6 @@ public class StandardGame : IGame
     Gene[] genes = new Gene[0];
     Disease.ECheatType[] cheats = new Disease.ECheatType[0];
     bool genesApplied;
-    float dayTimer;
 
     #region Setup
     public override void CreateGame()
@@ -149,7 +148,7 @@ public class StandardGame : IGame
         }
         world.LoadEvents(scenario != null && !string.IsNullOrEmpty(scenario.eventData) ? scenario.eventData : CGameManager.LoadGameText("Events/events.txt"), eventType, allowAchievements);
 
-        GovernmentAction.EActionDiseaseType actionType;
+        GameEvent.EEventDiseaseType actionType;
         Enum.TryParse(disease.diseaseType.ToString(), true, out actionType);
         world.LoadGovernmentActions(GovernmentActionText(scenario, disease.diseaseType), actionType);
 
@@ -326,14 +325,8 @@ public class StandardGame : IGame
         }
     }
 
-    public override void StartGame()
+    protected override void RecordStart()
     {
-        if (CurrentGameState == GameState.InProgress)
-        {
-            return;
-        }
-        base.StartGame();
-        dayTimer = 0f;
         if (!IsReplayActive)
         {
             // From here on the seeds of every day and the player's actions are recorded.
@@ -344,7 +337,6 @@ public class StandardGame : IGame
                 ReplayData.AddDisease(disease);
             }
         }
-        RecordHistory();
     }
     #endregion
 
@@ -361,20 +353,7 @@ public class StandardGame : IGame
         {
             return;
         }
-        dayTimer += delta;
-        for (int days = 0; dayTimer >= SECONDS_PER_DAY && days < MAX_DAYS_PER_FRAME; days++)
-        {
-            dayTimer -= SECONDS_PER_DAY;
-            AdvanceDay();
-            if (CurrentGameState != GameState.InProgress)
-            {
-                return;
-            }
-        }
-        if (dayTimer > SECONDS_PER_DAY)
-        {
-            dayTimer = SECONDS_PER_DAY;
-        }
+        RunDueDays(delta, AdvanceDay);
     }
 
     /// <summary>
