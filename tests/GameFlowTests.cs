@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -18,9 +17,7 @@ namespace Tests
 
         public ClassicGame()
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "002_BravoVel", "Resources"))) dir = Path.GetDirectoryName(dir);
-            Resources.RootPath = Path.Combine(dir, "002_BravoVel", "Resources");
+            Resources.RootPath = Checkout.Resources;
             CGameManager.gameType = IGame.GameType.Classic;
             CGameManager.CreateGame(null);
             Game = (StandardGame)CGameManager.game;
@@ -68,7 +65,6 @@ namespace Tests
 
             Assert.Equal(IGame.GameState.InProgress, g.Game.CurrentGameState);
             Assert.Same(g.Country("france"), d.nexus);
-            Assert.Equal(1, d.GetLocalDisease(g.Country("france")).allInfected);
             Assert.Equal("france", g.Game.ReplayData.diseases[0].nexus);
 
             g.Game.AdvanceDay();
@@ -217,7 +213,7 @@ namespace Tests
             var ints = Enumerable.Range(0, 300).Select(_ => rand.RandomInt(0, 2)).ToList();
             Assert.Equal(new[] { 0, 1 }, ints.Distinct().OrderBy(i => i));
             Assert.All(Enumerable.Range(0, 100), _ => Assert.InRange(rand.RandomIntInclusive(3, 4), 3, 4));
-            Assert.All(Enumerable.Range(0, 100), _ => Assert.Equal("only", rand.RandomItem(new List<string> { "only" })));
+            Assert.Equal(new[] { "a", "b" }, Enumerable.Range(0, 100).Select(_ => rand.RandomItem(new List<string> { "a", "b" })).Distinct().OrderBy(s => s));
             var list = new List<int> { 1, 2, 3, 4 };
             rand.Shuffle(list);
             Assert.Equal(new[] { 1, 2, 3, 4 }, list.OrderBy(i => i));

@@ -27,9 +27,7 @@ namespace Tests
             {
                 if (!Directory.Exists(Path.Combine(oldRoot, "Data")))
                 {
-                    string dir = AppContext.BaseDirectory;
-                    while (!Directory.Exists(Path.Combine(dir, "002_BravoVel", "Resources"))) dir = Path.GetDirectoryName(dir);
-                    UnityEngine.Resources.RootPath = Path.Combine(dir, "002_BravoVel", "Resources");
+                    UnityEngine.Resources.RootPath = Checkout.Resources;
                 }
                 CGameManager.InitialiseGame(versus ? IGame.GameType.VersusMP : IGame.GameType.Classic);
                 Game = CGameManager.game;

@@ -128,9 +128,7 @@ namespace Tests
         /// <summary>A versus game set up as the game does: the world, then the two diseases in slot order.</summary>
         static MultiplayerGame VersusGame(bool practice)
         {
-            string dir = AppContext.BaseDirectory;
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "002_BravoVel", "Resources"))) dir = System.IO.Path.GetDirectoryName(dir);
-            Resources.RootPath = System.IO.Path.Combine(dir, "002_BravoVel", "Resources");
+            Resources.RootPath = Checkout.Resources;
             CGameManager.InitialiseGame(IGame.GameType.VersusMP);
             MultiplayerGame game = (MultiplayerGame)CGameManager.game;
             game.IsAIGame = practice;

@@ -16,13 +16,13 @@ namespace Tests
     public class NewGameTests
     {
         /// <summary>
-        /// Main menu → New game → Classic → Bacteria → genes → Casual → the name "Pest" → Canada,
+        /// Main menu (an unknown key skipped) → New game → Classic → Bacteria → genes → Casual → "Pest" → Canada,
         /// then the disease screen with no DNA: Enter on Air 1, Tab to the evolved list, back; then the
         /// HUD: the day, infected and dead, the disease; very fast for a few seconds; the same again;
         /// Tab to the next continent.
         /// </summary>
         const string Keys =
-            "Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
+            "Down\nno such key\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
             "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\n" +
             "Down\nReturn\nReturn\n" + "ctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nTab\nctrl+Tab\n" +
             "F6\nF3\nF7\nalt+F3\nalt+F3\nwait 5\nF6\nF3\nDown\nTab\n";
@@ -30,12 +30,14 @@ namespace Tests
         [Fact]
         public void A_classic_game_set_up_from_the_keyboard_passes_its_days_on_the_HUD()
         {
-            List<string> spoken = StartProgramRun.Run(Keys).spoken.ToList();
+            var (lines, errors) = StartProgramRun.Run(Keys);
+            List<string> spoken = lines.ToList();
             string output = string.Join("\n", spoken);
+            Assert.Contains("\"no such key\"; skipped", errors);
 
             // Each step's screen, in order.
             int at = 0;
-            foreach (string step in new[] { "Game mode. ", "Disease type. 14 diseases.", "Bacteria selected.", "Genes screen.",
+            foreach (string step in new[] { "Main menu. ", "New game, 1 of ", "Game mode. ", "Disease type. 14 diseases.", "Bacteria selected.", "Genes screen.",
                 "Difficulty. 4 levels.", "Casual selected.", "Current name: Bacteria.", "Saved. Name is Pest.",
                 "Select starting country. 6 countries, grouped by continent.", "Canada picked.", "Starting in Canada.",
                 "Game world. 6 countries.", "Pest. Infectiousness" })

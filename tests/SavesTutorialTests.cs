@@ -16,9 +16,7 @@ namespace Tests
     static class GameData
     {
         /// <summary>The shipped resources folder, which the game's loaders read from.</summary>
-        public static readonly string Root = Resources.RootPath = Path.Combine(Up(AppContext.BaseDirectory), "002_BravoVel", "Resources");
-
-        static string Up(string dir) => Directory.Exists(Path.Combine(dir, "002_BravoVel")) ? dir : Up(Path.GetDirectoryName(dir));
+        public static readonly string Root = Resources.RootPath = Checkout.Resources;
 
         /// <summary>The languages the program registers at start (with encoded resources in the scene).</summary>
         public static void StartLocalisation()

@@ -23,16 +23,22 @@ namespace Tests
         }
     }
 
+    /// <summary>This checkout's folders, found upward from the test's build.</summary>
+    static class Checkout
+    {
+        internal static readonly string Root = Up(AppContext.BaseDirectory);
+        /// <summary>The shipped resources folder, which the game's loaders read from.</summary>
+        internal static readonly string Resources = Path.Combine(Root, "002_BravoVel", "Resources");
+        static string Up(string dir) => File.Exists(Path.Combine(dir, "Game.sln")) ? dir : Up(Path.GetDirectoryName(dir));
+    }
+
     /// <summary>The start program's own build (start/bin/CONFIG/TFM/start.dll, beside this test's), run on keys.</summary>
     static class StartProgramRun
     {
         internal static string Path()
         {
             string tfmDir = AppContext.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar);
-            string dir = tfmDir;
-            while (dir != null && !File.Exists(System.IO.Path.Combine(dir, "Game.sln"))) dir = System.IO.Path.GetDirectoryName(dir);
-            Assert.NotNull(dir);
-            return System.IO.Path.Combine(dir, "start", "bin", System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(tfmDir)), System.IO.Path.GetFileName(tfmDir), "start.dll");
+            return System.IO.Path.Combine(Checkout.Root, "start", "bin", System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(tfmDir)), System.IO.Path.GetFileName(tfmDir), "start.dll");
         }
 
         /// <summary>What the program speaks for the keys (one a line) and writes to standard error, with a
