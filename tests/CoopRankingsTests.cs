@@ -14,16 +14,7 @@ namespace Tests
         [Fact]
         public void A_practice_coop_game_runs_its_days_on_the_coop_records_and_public_order()
         {
-            string dir = AppContext.BaseDirectory;
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(dir, "002_BravoVel", "Resources"))) dir = System.IO.Path.GetDirectoryName(dir);
-            Resources.RootPath = System.IO.Path.Combine(dir, "002_BravoVel", "Resources");
-            CGameManager.InitialiseGame(IGame.GameType.CoopMP);
-            var game = (CooperativeGame)CGameManager.game;
-            game.IsAIGame = true;
-            game.CreateGame();
-            game.AddDisease("Mine", DT.BACTERIA);
-            game.AddDisease("Partner", DT.BACTERIA);
-            game.ConnectGameSession();
+            var game = (CooperativeGame)NetworkTests.VersusGame(practice: true, IGame.GameType.CoopMP);
             game.ChooseCountry("usa", false);
             for (int day = 0; day < 5; day++)
                 game.AdvanceDay();

@@ -126,10 +126,10 @@ namespace Tests
         }
 
         /// <summary>A versus game set up as the game does: the world, then the two diseases in slot order.</summary>
-        static MultiplayerGame VersusGame(bool practice)
+        internal static MultiplayerGame VersusGame(bool practice, IGame.GameType type = IGame.GameType.VersusMP)
         {
             Resources.RootPath = Checkout.Resources;
-            CGameManager.InitialiseGame(IGame.GameType.VersusMP);
+            CGameManager.InitialiseGame(type);
             MultiplayerGame game = (MultiplayerGame)CGameManager.game;
             game.IsAIGame = practice;
             game.CreateGame();
