@@ -48,8 +48,7 @@ namespace Start
             S<CMainStartSubScreen>("Main_Sub_Main", "Start", initial: true),
             S<CMainNewSubScreen>("Main_Sub_NewGame"),
             S<CMainLoadSubScreen>("Menu_Sub_Load"),
-            S<CMainMultiSubScreen>("Main_Sub_Multi"),
-            S<MultiplayerGameModeScreen>("Main_Sub_MultiGameMode"),
+            S<MultiplayerGameModeScreen>("Main_Sub_Multi", set: m => m.quickMatch.group = m.coop.group = m.howToPlay.group = 6), // the mode page, one of its three entries on
             S<MultiplayerLobbyScreen>("MultiplayerLobby"),
             S<MultiplayerPrototypeScreen>("Main_Sub_MultiPrototype"),
             S<MultiplayerHowToPlaySubScreen>("Main_Sub_HowToPlay_MP"),
