@@ -9,7 +9,7 @@ namespace Tests
         public void Multiplayer_reaches_the_mode_page_and_its_lobby_where_a_quick_match_searches_until_cancelled_and_the_plague_editor_opens_and_closes()
         {
             string[] spoken = StartProgramRun.Run(string.Join("\n",
-                "Down Down Down Return", "wait 1", "Right Left Left Return", "wait 1",            // Multiplayer, co-op, versus and back
+                "Down Down Down Return", "wait 1", "Right", "wait 1", "Left", "wait 1", "Left Return", "wait 1", // Multiplayer, co-op, versus and back
                 "Down Down Down Down Down Down Down Return", "wait 1",                                // Find a quick match
                 "Down Down Down Down Return", "wait 1", "Home Return", "wait 1",                    // Edit my plague, Finish and close
                 "End Up Up Return", "wait 1", "Up Up Up Up Up Return", "wait 1",                   // Stop searching, Invite a friend
