@@ -39,5 +39,16 @@ namespace Tests
             Assert.StartsWith("Game mode, Classic, slider. Classic. The standard game.", spoken.Last());
             Assert.DoesNotContain(spoken, l => l.StartsWith("Disease type.", StringComparison.Ordinal));
         }
+
+        [Fact]
+        public void Backspace_in_the_cheats_overlay_closes_it_and_stays_on_the_difficulty_step()
+        {
+            string[] spoken = StartProgramRun.Run("Down\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
+                "Down\nDown\nDown\nDown\nDown\nReturn\nDown\nBackspace\nwait 1\nDown\nwait 1\n", timeoutMs: 60000).spoken;
+
+            string[] after = spoken.SkipWhile(l => l != "Cheats").ToArray();
+            Assert.Contains("Difficulty", after);
+            Assert.DoesNotContain("New Game", after);
+        }
     }
 }

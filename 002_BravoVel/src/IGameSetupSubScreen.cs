@@ -44,6 +44,18 @@ public class IGameSetupSubScreen : IGameSubScreen
         return true;
     }
 
+    /// <summary>Going back from a setup step goes to the step before it, as the Previous button does.</summary>
+    protected override void Back()
+    {
+        CGSScreen setup = gameScreen as CGSScreen;
+        if (setup != null)
+        {
+            setup.OnClickPrevious();
+            return;
+        }
+        base.Back();
+    }
+
     public virtual float GetProgress()
     {
         return 0.0f;
