@@ -456,7 +456,10 @@ public class MultiplayerGame : IGame
         return world.gameWon && world.winner == mine;
     }
 
-    /// <summary>Records the result and shows the end screen.</summary>
+    /// <summary>
+    /// Records the result and shows it on the result screen, whose Continue opens the end screen. A
+    /// won game shows the winning disease (in co-op, maybe the partner's).
+    /// </summary>
     private void EndGame()
     {
         CurrentGameState = GameState.EndGame;
@@ -473,11 +476,13 @@ public class MultiplayerGame : IGame
             me.RefreshPlayerStats();
         }
 
-        MultiplayerEndScreen endScreen = CUIManager.instance != null ? CUIManager.instance.gameScreens.Find(s => s is MultiplayerEndScreen) as MultiplayerEndScreen : null;
-        if (endScreen != null)
+        MultiplayerEndScreen endScreen = CUIManager.instance != null ? CUIManager.instance.GetScreen("MP_EndScreen") as MultiplayerEndScreen : null;
+        CResultScreen resultScreen = CUIManager.instance != null ? CUIManager.instance.GetScreen("ResultScreen") as CResultScreen : null;
+        if (endScreen != null && resultScreen != null && mine != null)
         {
             endScreen.Unlocked = unlock;
-            CUIManager.instance.SetActiveScreen(endScreen);
+            resultScreen.SetEnding(won ? world.winner : mine, won ? 0 : 1);
+            CUIManager.instance.SetActiveScreen(resultScreen);
         }
     }
 

@@ -62,4 +62,35 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 			currentUIState = UIState.Init;
 		}
 	}
+
+	/// <summary>Practice against the computer: the lobby waits for the player to start the match.</summary>
+	public void ClickPracticeMatch()
+	{
+		currentUIState = UIState.StartingPractice;
+	}
+
+	/// <summary>
+	/// Starts the practice game of the lobby's type offline, the player's disease in the first slot
+	/// and the computer's in the second, and opens the start country choice as single player does.
+	/// </summary>
+	public void StartPracticeMatch()
+	{
+		if (currentUIState != UIState.StartingPractice)
+		{
+			return;
+		}
+		currentUIState = UIState.StartingGame;
+		CNetworkManager.CreateNetwork().SetIsOfflineGame(true);
+		CGameManager.InitialiseGame(gameType);
+		IGame game = CGameManager.game;
+		game.CreateGame();
+		game.AddDisease(CLocalisationManager.GetText("MP_Practice_Your_Plague"), Disease.EDiseaseType.BACTERIA);
+		game.AddDisease(CLocalisationManager.GetText("MP_Practice_Computer_Plague"), Disease.EDiseaseType.BACTERIA);
+		game.ConnectGameSession();
+		CInterfaceManager.instance.SetupOnlineGame();
+		CUIManager ui = CUIManager.instance;
+		ui.SetupScreens();
+		ui.ClearHistory();
+		ui.SetActiveScreen(ui.GetModeScreen("CountrySelect"));
+	}
 }

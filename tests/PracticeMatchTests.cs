@@ -1,0 +1,56 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The start program's first scene, loaded here, with the lobby's practice match played through it.</summary>
+    public class PracticeMatchTests : IDisposable
+    {
+        public void Dispose()
+        {
+            CGameManager.ClearGame();
+            EngineLoop.Reset();
+        }
+
+        [Fact]
+        public void Practice_from_the_lobby_picks_a_start_runs_both_diseases_and_ends_on_the_multiplayer_end_screen()
+        {
+            Assembly.LoadFrom(StartProgramRun.Path()).GetType("Start.FirstScene").GetMethod("Load").Invoke(null, new object[] { GameData.Root });
+            EngineLoop.Step(2);
+            CUIManager ui = CUIManager.instance;
+            IGameScreen menu = ui.GetCurrentScreen();
+            var lobby = (MultiplayerLobbyScreen)menu.GetSubScreen("MultiplayerLobby");
+            ui.SetSubScreen(lobby);
+
+            lobby.ClickPracticeMatch();
+            lobby.StartPracticeMatch();
+
+            Assert.True(CGameManager.IsAIGame);
+            Assert.IsType<CCountrySelect>(ui.GetCurrentScreen());
+            MultiplayerGame game = (MultiplayerGame)CGameManager.game;
+            CCountrySelect.instance.CountrySelected(CInterfaceManager.instance.GetCountryView("canada"), Vector3.zero);
+            game.SetSpeed(3);
+            for (int frame = 0; frame < 5000 && game.world.DiseaseTurn <= 10; frame++)
+                EngineLoop.Step();
+
+            Assert.IsType<CHUDScreen>(ui.GetCurrentScreen());
+            Assert.True(game.world.DiseaseTurn > 10);
+            Disease theirs = game.GetTheirDisease();
+            Assert.All(game.world.diseases, d => Assert.True(d.totalInfected > 0, d.name));
+            Assert.NotSame(game.GetMyDisease().nexus, theirs.nexus);
+
+            foreach (Country c in game.world.countries)
+                c.TransferPopulation(c.GetLocalDisease(theirs).infectedPopulation, Country.EPopulationType.INFECTED, theirs, Country.EPopulationType.DEAD);
+            EngineLoop.Step(120);
+
+            Assert.Equal(IGame.EndGameResult.Won, game.world.gameEndResult);
+            UICamera.Notify(Assert.IsType<CResultScreen>(ui.GetCurrentScreen()).continueButton.gameObject, "OnClick", null);
+            var end = Assert.IsType<MultiplayerEndScreen>(ui.GetCurrentScreen());
+            UICamera.Notify(end.exit.gameObject, "OnClick", null);
+            Assert.Same(menu, ui.GetCurrentScreen());
+            Assert.Null(CGameManager.game);
+        }
+    }
+}
