@@ -90,7 +90,6 @@ namespace PlagueIncAccess.Windowless
 				Available = () =>
 				{
 					if (Phase() != SEntrance) return Gate.No("you are already in a match");
-					if (IsCoop()) return Gate.No("co-op has no practice mode");
 					return Gate.Yes();
 				},
 				Run = () => InvokeOnLobby("ClickPracticeMatch")
