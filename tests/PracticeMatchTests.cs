@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -8,10 +10,23 @@ namespace Tests
     /// <summary>The start program's first scene, loaded here, with the lobby's practice match played through it.</summary>
     public class PracticeMatchTests : IDisposable
     {
+        // The layer's own object stays for the other tests; what the scene made goes.
+        readonly Transform[] before;
+
+        static Transform[] Roots() => SceneManager.GetSceneAt(0).GetRootGameObjects().Select(g => g.transform)
+            .Concat(UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)).ToArray();
+
+        public PracticeMatchTests()
+        {
+            Accessibility.AccessibilityMgr.Initialize();
+            before = Roots();
+        }
+
         public void Dispose()
         {
             CGameManager.ClearGame();
-            EngineLoop.Reset();
+            foreach (Transform root in Roots().Except(before))
+                if (root != null) UnityEngine.Object.DestroyImmediate(root.gameObject);
         }
 
         [Fact]
