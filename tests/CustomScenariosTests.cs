@@ -121,21 +121,17 @@ namespace Tests
         [Fact]
         public void A_vote_on_the_selected_scenario_is_sent_and_its_new_count_read_back()
         {
-            using var s = new WebScene();
-            var page = s.Add<CMainCustomSubScreen>("Menu_Sub_Custom");
-            page.tableElementTemplate.gameObject.AddComponent<UILabel>();
-            page.categoryDropdown.prefabElement.gameObject.AddComponent<UIButton>();
-            page.languageTagDropdown.prefabElement.gameObject.AddComponent<UIButton>();
-            page.scenarioDetails.tagLabelPrefab.AddComponent<UILabel>();
-            page.Initialise();
-            page.RefreshTable();
-            WebScene.Until(() => page.SelectedScenario != null);
-
-            page.ShowDetails(false);
-            page.scenarioDetails.rateUpToggle.value = true;
-            WebScene.Until(() => page.SelectedScenario.VoteUps == 1);
-            Assert.Equal(new[] { "1001|1" }, s.Kept("votes.txt"));
-            Assert.Contains("Red Tide, by Ada Moss. 1 up, 0 down", page.customScenarioTable.GetComponentsInChildren<UILabel>().Select(l => l.text));
+            string data = GameData.TempFolder();
+            try
+            {
+                var (spoken, received) = Run(data, OpenCustom + "End Up Up Up Up Return wait 1 Down Return wait 1");
+                Assert.Contains("GET s.scenarios.example/plague/scenarios_rate?id=1001&rating=1", received);
+                Assert.Contains("Popup. Red Tide. By Ada Moss. Updated 2026-03-02 12:30. A toxic algae bloom spreads along the coasts. Votes: 1 up, 0 down. You voted it up.", spoken);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
         }
 
         [Fact]

@@ -370,10 +370,10 @@ public class CHUDScreen : BaseMapScreen
 		}
 	}
 
-	/// <summary>0 pauses; 1 to 3 run the game at that speed.</summary>
+	/// <summary>0 pauses; 1 to 3 run the game at that speed (a match with another player agrees its speed, see MultiplayerGame.SetSpeed).</summary>
 	public void SetSpeed(int speed)
 	{
-		if (CGameManager.game == null || CGameManager.IsMultiplayerGame)
+		if (CGameManager.game == null)
 		{
 			return;
 		}

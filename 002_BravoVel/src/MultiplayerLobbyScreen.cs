@@ -216,8 +216,9 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 	}
 
 	/// <summary>
-	/// Starts the practice game of the lobby's type offline, the player's disease in the first slot
-	/// and the computer's in the second, and opens the start country choice as single player does.
+	/// Starts the practice game of the lobby's type offline, the player's disease (as the plague editor
+	/// set it up) in the first slot and the computer's in the second, and opens the start country
+	/// choice as single player does.
 	/// </summary>
 	public void StartPracticeMatch()
 	{
@@ -230,9 +231,10 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 		CGameManager.InitialiseGame(gameType);
 		IGame game = CGameManager.game;
 		game.CreateGame();
-		game.AddDisease(CLocalisationManager.GetText("MP_Practice_Your_Plague"), Disease.EDiseaseType.BACTERIA);
+		game.AddDisease(GetDiseaseName(), plagueEditorUI.insertedDiseaseType);
 		game.AddDisease(CLocalisationManager.GetText("MP_Practice_Computer_Plague"), Disease.EDiseaseType.BACTERIA);
 		game.ConnectGameSession();
+		((MultiplayerGame)game).ChooseGenes(game.GetMyDisease(), System.Array.FindAll(plagueEditorUI.insertedGenes, g => g != null));
 		CInterfaceManager.instance.SetupOnlineGame();
 		CUIManager ui = CUIManager.instance;
 		ui.SetupScreens();

@@ -70,8 +70,10 @@ namespace Accessibility
             "CTechTreeSubScreen",
             // Upgrade panel host.
             "CUpgradeSubScreen",
-            // Tutorial popups are read and dismissed through OnTutorialPopupShown.
+            // Tutorial popups are read and dismissed through OnTutorialPopupShown, the others
+            // through OnPopupMessage.
             "TutorialPopupOverlay",
+            "CPopupOverlay",
         };
 
         /// <summary>

@@ -63,7 +63,11 @@ namespace PlagueIncAccess.Plugin.Binders
             // the next header.
             if (rows == 0) _screen.AddItem(new AccessibleItem("No scenarios in this view.", ItemRole.StaticText));
             _screen.AddItem(new AccessibleItem("Selected scenario", ItemRole.GroupHeader));
-            AddButtonItem("More information", "moreInformationButton");
+            // The details it shows hold the vote toggles, so the list is rebuilt to offer them.
+            AddButtonItem("More information", "moreInformationButton", rebuild: true);
+            object details = _gameScreen.GetType().GetField("scenarioDetails", BindingFlags.Public | BindingFlags.Instance)?.GetValue(_gameScreen);
+            AddToggleItem("Vote up", "rateUpToggle", details);
+            AddToggleItem("Vote down", "rateDownToggle", details);
             AddButtonItem("Show more from author", "showMoreFromAuthorButton");
             AddButtonItem("Subscribe", "subscribeButton");
             AddButtonItem("Unsubscribe", "unsubscribeButton");
@@ -75,11 +79,12 @@ namespace PlagueIncAccess.Plugin.Binders
         /// Inactive or missing toggles are skipped, so the tab list only holds tabs the game
         /// currently shows.
         /// </summary>
-        private void AddToggleItem(string label, string fieldName)
+        private void AddToggleItem(string label, string fieldName, object owner = null)
         {
-            FieldInfo f = _gameScreen.GetType().GetField(fieldName,
+            owner = owner ?? _gameScreen;
+            FieldInfo f = owner.GetType().GetField(fieldName,
                 BindingFlags.Public | BindingFlags.Instance);
-            var toggle = f != null ? f.GetValue(_gameScreen) as Component : null;
+            var toggle = f != null ? f.GetValue(owner) as Component : null;
             if (toggle == null || !toggle.gameObject.activeInHierarchy) return;
             var item = new AccessibleItem(label, ItemRole.Button, () =>
             {
@@ -220,14 +225,14 @@ namespace PlagueIncAccess.Plugin.Binders
             });
         }
 
-        private void AddButtonItem(string label, string fieldName)
+        private void AddButtonItem(string label, string fieldName, bool rebuild = false)
         {
             FieldInfo f = _gameScreen.GetType().GetField(fieldName,
                 BindingFlags.Public | BindingFlags.Instance);
             var btn = f != null ? f.GetValue(_gameScreen) as Component : null;
             if (btn == null || !btn.gameObject.activeInHierarchy) return;
             _screen.AddItem(new AccessibleItem(label, ItemRole.Button,
-                () => PlagueIncAccess.Plugin.NguiClick.Click(btn)));
+                () => { PlagueIncAccess.Plugin.NguiClick.Click(btn); if (rebuild) Rebuild(); }));
         }
 
         /// <summary>
