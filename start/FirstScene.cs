@@ -57,7 +57,16 @@ namespace Start
                 Tab(s.leaderboards, s.leaderboards.name, CLocalisationManager.GetText("FE_Leaderboards"), 4);
                 Tab(s.stats, s.stats.name, CLocalisationManager.GetText("FE_Stats"), 4);
             }),
-            S<CMainScoresSubScreen>("Main_Sub_Highscore", set: s => s.modeList.transform.SetParent(s.modeParent.transform, false)),
+            S<CMainScoresSubScreen>("Main_Sub_Highscore", set: s =>
+            {
+                s.modeList.transform.SetParent(s.modeParent.transform, false);
+                // The filters list text keys, shown in the player's language.
+                foreach (UIDropdownPopupList l in new[] { s.modeList, s.plagueList, s.curePlagueList, s.scenarioList, s.rankList, s.difficultyList })
+                {
+                    l.autoTranslate = true;
+                    l.titleLabelTranslate = l.titleLabel.gameObject.AddComponent<UILabelAutotranslate>();
+                }
+            }),
             S<CMainStatsSubScreen>("Main_Sub_Statistics", set: StatsToggles),
             S<CMainAchievementsSubScreen>("Main_Sub_Achievements"),
             S<CMainOptionsSubScreen>("Main_Sub_Options", set: OptionsToggles),

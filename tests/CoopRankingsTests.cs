@@ -32,15 +32,17 @@ namespace Tests
         }
 
         [Fact]
-        public void The_scores_page_offers_its_mode_filter_and_asks_for_the_players_own_multiplayer_ranks()
+        public void The_scores_page_steps_its_mode_filter_with_the_arrows_and_asks_for_the_players_own_multiplayer_ranks()
         {
-            string keys = string.Join("\n", "End Up Up Up Up Up Return End Return Home Down Return Down Down".Split(' ')) + "\n";
+            string keys = string.Join("\n", "End Up Up Up Up Up Return End Return Home Down Return Down Down Right Right Left".Split(' ')) + "\n";
             (string[] spoken, string errors) = StartProgramRun.Run(keys);
 
             Assert.Contains("Mode, 2 of 16", spoken);
+            Assert.Equal(new[] { "Mode, Speed Run", "Mode, Official scenarios", "Mode, Speed Run" }, spoken[^3..]);
             Assert.Contains("mpstats/ranktable", errors);
             Assert.Contains("type=coop&difficulty=2", errors);
         }
+
         [Fact]
         public void In_a_game_without_chat_F10_and_slash_both_say_so()
         {

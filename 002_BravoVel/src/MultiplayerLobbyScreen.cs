@@ -40,6 +40,9 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 
 	private bool hasMeReadied;
 
+	/// <summary>Whether the match waiting to start is a practice against the computer.</summary>
+	private bool isAIGame;
+
 	private DateTime startEditingCountdownTimeStamp = DateTime.MaxValue;
 
 	/// <summary>Versus or co-op, as picked on the mode page.</summary>
@@ -170,6 +173,7 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 	private void SetUIState(UIState state)
 	{
 		currentUIState = state;
+		isAIGame = state == UIState.StartingPractice;
 		bool entrance = state == UIState.LobbyEntrance;
 		LobbyGameModeStatusUI status = gameModeStatusUI;
 		status.quickMatchButton.gameObject.SetActive(entrance);
@@ -212,7 +216,7 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 	/// <summary>Practice against the computer: the lobby waits for the player to start the match.</summary>
 	public void ClickPracticeMatch()
 	{
-		currentUIState = UIState.StartingPractice;
+		SetUIState(UIState.StartingPractice);
 	}
 
 	/// <summary>

@@ -21,7 +21,7 @@ namespace PlagueIncAccess.Plugin.Binders
         {
             _gameScreen = gameScreen;
             _screen = new AccessibleScreen("Custom Scenarios", core.Speech, core.Input);
-            DefaultKeyMap.Apply(_screen, gameScreen);
+            DefaultKeyMap.Apply(_screen, gameScreen, hasDropdowns: true);
             Rebuild();
             core.SetActiveScreen(_screen);
         }
@@ -143,7 +143,7 @@ namespace PlagueIncAccess.Plugin.Binders
                 BindingFlags.Public | BindingFlags.Instance);
             var dropdown = f != null ? f.GetValue(_gameScreen) as Component : null;
             if (dropdown == null) return;
-            _screen.AddItem(new AccessibleItem(label, ItemRole.Button, () =>
+            var item = new AccessibleItem(label, ItemRole.Button, () =>
             {
                 try
                 {
@@ -171,7 +171,9 @@ namespace PlagueIncAccess.Plugin.Binders
                     }
                     catch { return ""; }
                 }
-            });
+            };
+            OptionsBinder.StepDropdownRow(_screen, item, dropdown);
+            _screen.AddItem(item);
         }
 
         /// <summary>

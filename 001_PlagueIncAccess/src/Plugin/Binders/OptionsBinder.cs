@@ -732,13 +732,20 @@ namespace PlagueIncAccess.Plugin.Binders
             _screen.AddItem(item);
         }
 
+        /// <summary>Left and Right on another page's dropdown row step it and say the row again.</summary>
+        internal static void StepDropdownRow(AccessibleScreen screen, AccessibleItem item, Component dropdown)
+        {
+            item.OnLeft = () => { StepDropdown(dropdown, false); screen.Speech.Speak(item.ToSpeech(), SpeechPriority.UI, null, true); };
+            item.OnRight = () => { StepDropdown(dropdown, true); screen.Speech.Speak(item.ToSpeech(), SpeechPriority.UI, null, true); };
+        }
+
         /// <summary>
         /// Steps a UIDropdownPopupList one option forward or back, wrapping at
         /// either end. The current element is found by matching its
         /// elementText against the title label, and the chosen element's
         /// `value` is passed to SetByValue(string).
         /// </summary>
-        private static void StepDropdown(Component dropdown, bool next)
+        internal static void StepDropdown(Component dropdown, bool next)
         {
             try
             {
@@ -765,10 +772,11 @@ namespace PlagueIncAccess.Plugin.Binders
                         break;
                     }
                 }
-                // When the title matches no element, the step counts from the first element. Next
-                // then selects element 1, and Previous wraps to the last.
+                // A translated title matches no element's text; the list's last selected element
+                // is the current one then. With neither, the step counts from the first element:
+                // Next then selects element 1, and Previous wraps to the last.
                 if (index < 0)
-                    index = 0;
+                    index = Math.Max(0, elements.IndexOf(dt.GetField("lastSelected", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dropdown)));
 
                 int target = next ? index + 1 : index - 1;
                 // Stepping wraps at both ends. With 3 elements, Previous from 0 goes to 2, and

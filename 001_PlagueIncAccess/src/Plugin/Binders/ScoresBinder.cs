@@ -28,7 +28,7 @@ namespace PlagueIncAccess.Plugin.Binders
         {
             _gameScreen = gameScreen;
             _screen = new AccessibleScreen("Leaderboards", core.Speech, core.Input);
-            DefaultKeyMap.Apply(_screen, gameScreen, false, false);
+            DefaultKeyMap.Apply(_screen, gameScreen, false, false, hasDropdowns: true);
 
             Rebuild();
 
@@ -148,7 +148,8 @@ namespace PlagueIncAccess.Plugin.Binders
                 }
                 catch { return ""; }
             };
-            item.Description = "Opens the dropdown — use the dropdown's own up/down keys or click an entry.";
+            item.Description = "Left and Right arrows change this filter.";
+            OptionsBinder.StepDropdownRow(_screen, item, dropdown);
             _screen.AddItem(item);
         }
 
