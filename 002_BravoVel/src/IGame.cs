@@ -310,6 +310,18 @@ public abstract class IGame : MonoBehaviour
         return history;
     }
 
+    /// <summary>The end of a day's step: vehicles sent off, history, achievements awarded.</summary>
+    protected void FinishDay()
+    {
+        ForceSpawnVehicles();
+        RecordHistory();
+        foreach (EAchievement achievement in world.achievements)
+        {
+            CGameManager.AwardAchievement(achievement);
+        }
+        world.ClearAchievements();
+    }
+
     /// <summary>
     /// Adds today's figures of every disease (NewGameStats), and of every country for the diseases
     /// that GraphsCountries names.

@@ -354,13 +354,7 @@ public class MultiplayerGame : IGame
     {
         world.GameUpdate();
         world.EventUpdate();
-        ForceSpawnVehicles();
-        RecordHistory();
-        foreach (EAchievement achievement in world.achievements)
-        {
-            CGameManager.AwardAchievement(achievement);
-        }
-        world.ClearAchievements();
+        FinishDay();
         if (!IsOnline)
         {
             ComputerTurn();

@@ -370,13 +370,7 @@ public class StandardGame : IGame
         UnityEngine.Random.InitState(seed);
         ReplayData.EventTurn(seed);
         world.EventUpdate();
-        ForceSpawnVehicles();
-        RecordHistory();
-        foreach (EAchievement achievement in world.achievements)
-        {
-            CGameManager.AwardAchievement(achievement);
-        }
-        world.ClearAchievements();
+        FinishDay();
 
         if (world.gameEnded && world.turnsUntilGameEnd <= 0)
         {
