@@ -34,6 +34,7 @@ public class CPlayerInfoSteam : IPlayerInfo
     {
         this.steamID = steamID;
         isLocal = steamID == SteamUser.GetSteamID();
+        name = isLocal ? SteamFriends.GetPersonaName() : SteamFriends.GetFriendPersonaName(steamID);
         if (isLocal)
         {
             RestoreKeptStats();
@@ -42,11 +43,6 @@ public class CPlayerInfoSteam : IPlayerInfo
             RefreshPlayerStats();
             SteamUserStats.RequestCurrentStats();
         }
-    }
-
-    public override string name
-    {
-        get { return isLocal ? SteamFriends.GetPersonaName() : SteamFriends.GetFriendPersonaName(steamID); }
     }
 
     public override string PlayerID

@@ -44,7 +44,8 @@ public abstract class IPlayerInfo
     /// <summary>The game speed this player asks for in a networked game (0 paused to 3).</summary>
     public int gameSpeed = 1;
 
-    public abstract string name { get; }
+    /// <summary>The player's name, as their backend gives it when they are met (a field the lobby's reader reads).</summary>
+    public string name;
     public abstract string PlayerID { get; }
     public abstract Texture2D avatar { get; }
     public abstract Texture2D largeAvatar { get; }
