@@ -48,9 +48,13 @@ namespace Tests
         }
 
         [Fact]
-        public void Enter_on_a_HUD_country_opens_its_panel_with_cure_funding_and_rank()
+        public void A_HUD_country_row_follows_the_days_and_Enter_opens_its_panel_with_cure_funding_and_rank()
         {
-            string[] spoken = StartProgramRun.Run(NewGame + "Down\nReturn\n" + string.Concat(Enumerable.Repeat("Down\n", 9))).spoken;
+            string[] spoken = StartProgramRun.Run(NewGame + "Down\nalt+F3\nalt+F3\nwait 20\nDown\nUp\nReturn\n" + string.Concat(Enumerable.Repeat("Down\n", 9))).spoken;
+            string[] canada = spoken.SkipWhile(l => l != "Starting in Canada.").Where(l => l.StartsWith("Canada, ", StringComparison.Ordinal) && l.EndsWith(", 1 of 6", StringComparison.Ordinal)).ToArray();
+            Assert.Equal(2, canada.Length);
+            Assert.Equal("Canada, clean, 1 of 6", canada[0]);
+            Assert.Matches(@"^Canada, [\d.]+% infected, 1 of 6$", canada[1]);
             int panel = Array.IndexOf(spoken, "Country Panel");
             Assert.True(panel >= 0, string.Join("\n", spoken));
             Assert.Contains(spoken.Skip(panel), l => l.StartsWith("Cure funding, 0%", StringComparison.Ordinal));

@@ -181,13 +181,7 @@ namespace PlagueIncAccess.Windowless
                 object captured = kv.Key;
                 string display = kv.Value;
 
-                string suffix = null;
-                if (cat.Annotate != null)
-                {
-                    // A throwing Annotate leaves the row with just its name. Null or empty
-                    // suffixes also add nothing.
-                    try { suffix = cat.Annotate(captured); } catch { }
-                }
+                string suffix = Annotation(captured);
                 if (!string.IsNullOrEmpty(suffix))
                     display = display + ", " + suffix;
 
@@ -199,6 +193,16 @@ namespace PlagueIncAccess.Windowless
                     Detail = () => Dossier(captured),
                 });
             }
+        }
+
+        /// <summary>
+        /// The current category's note on a country ("12% infected", "clean"), read when asked so
+        /// it follows the days. A throwing Annotate gives null, and the row is just its name.
+        /// </summary>
+        internal string Annotation(object country)
+        {
+            ScannerCategory cat = CurrentCategory();
+            try { return cat.Annotate != null ? cat.Annotate(country) : null; } catch { return null; }
         }
 
         private static IEnumerable GetCountries()

@@ -441,20 +441,22 @@ namespace PlagueIncAccess.Plugin.Binders
                             rowGroup = CountryContinentMap.ContinentOf(
                                 WindowlessCountryScanner.NameOf(captured));
                         }
+                        // The name is the label and the category's note its value, read as it
+                        // is spoken, so the figures follow the days.
+                        string name = WindowlessCountryScanner.DisplayNameOf(captured);
                         AccessibleItem item = new AccessibleItem(
-                            row.Label,
+                            name,
                             ItemRole.ListItem,
                             () => OpenCountryPanel(captured))
                             {
+                                ValueProvider = () => Scanner.Annotation(captured),
                                 Group = rowGroup,
-                                TypeAheadText =
-                                    WindowlessCountryScanner.DisplayNameOf(
-                                        captured),
+                                TypeAheadText = name,
                                 DescriptionProvider = () => detail != null
                                     ? detail() : null
                             };
                         _countryItems.Add(
-                            new KeyValuePair<AccessibleItem, string>(item, row.Label));
+                            new KeyValuePair<AccessibleItem, string>(item, name));
                         _screen.AddItem(item);
                     }
                 }
