@@ -23,7 +23,7 @@ namespace Tests
             public readonly IGame Game;
             public World World => World.instance;
 
-            public TestGame(bool versus = false)
+            public TestGame(bool versus = false, Disease.EDiseaseType type = Disease.EDiseaseType.BACTERIA, string country = null)
             {
                 if (!Directory.Exists(Path.Combine(oldRoot, "Data")))
                 {
@@ -41,8 +41,8 @@ namespace Tests
                 }
                 else
                 {
-                    ((StandardGame)Game).ChooseDisease("Test", Disease.EDiseaseType.BACTERIA);
-                    Game.ChooseCountry(World.countries[0].id, false);
+                    ((StandardGame)Game).ChooseDisease("Test", type);
+                    Game.ChooseCountry(country ?? World.countries[0].id, false);
                 }
             }
 
@@ -122,6 +122,21 @@ namespace Tests
             Assert.Equal(d.nexus.deadPopulation, d.totalDead);
             Assert.True(d.diseaseNoticed);
             AssertPeopleAddUp(game.World);
+        }
+
+        [Fact]
+        public void In_simian_flu_the_apes_catch_it_from_the_people_and_the_world_totals_count_them()
+        {
+            using var game = new TestGame(type: Disease.EDiseaseType.SIMIAN_FLU, country: "brazil");
+            SPDisease d = game.MyDisease;
+            d.nexus.TransferPopulation(100000, PopType.HEALTHY_SUSCEPTIBLE, d, PopType.INFECTED);
+            for (int i = 0; i < 5; i++) game.Day();
+
+            LocalDisease brazil = d.GetLocalDisease(d.nexus);
+            Assert.True(brazil.apeInfectedPopulation > 0);
+            Assert.Equal(200000, brazil.apeHealthyPopulation + brazil.apeInfectedPopulation + brazil.apeDeadPopulation);
+            Assert.Equal(brazil.apeInfectedPopulation, (long)d.apeTotalInfected);
+            Assert.Equal(brazil.apeInfectedPopulation / 200000f, d.apeTotalInfectedPerc, 5);
         }
 
         [Fact]

@@ -33,6 +33,9 @@ enum { MODE_STANDARD, MODE_CURE, MODE_VAMPIRE };
 
 /* People infected per infected person per day at infectiousness 100 and full density. */
 #define GROWTH 12.0
+/* Apes infected per day by one infected ape at ape infectiousness 1, and the share of the healthy
+ * apes infected per day at cross-species infectiousness 1 where every person is infected. */
+#define APE_GROWTH 0.2
 /* Share of the infected who die per day at lethality 100. */
 #define DEATH_RATE 0.15
 /* Share of the infected who get well per day in cure mode (about a fortnight of illness). */
@@ -48,8 +51,9 @@ static int64_t max64(int64_t a, int64_t b) { return a > b ? a : b; }
 /* ------------------------------------------------------------------ population groups */
 /* The same pools and rules as Country.TransferPopulation: a fractional amount moves one more
  * person with that chance, a source that runs short moves what it has, and the unmoved part is
- * returned. Removing healthy people takes the susceptible first when the country is split. */
-enum { P_NONE, P_HEALTHY, P_SUSCEPTIBLE, P_INFECTED, P_DEAD, P_ZOMBIE };
+ * returned. Removing healthy people takes the susceptible first when the country is split. The
+ * country's apes are three more pools. */
+enum { P_NONE, P_HEALTHY, P_SUSCEPTIBLE, P_INFECTED, P_DEAD, P_ZOMBIE, P_APE_HEALTHY, P_APE_INFECTED, P_APE_DEAD };
 
 static int64_t infected_of(const LREC *ld) { return ld->_controlledInfected + ld->uncontrolledInfected; }
 static int immunity_split(const CREC *c) { return c->healthyPopulationImmune > 0 || c->healthyPopulationSusceptible > 0; }
@@ -63,6 +67,9 @@ static int64_t pool_available(const CREC *c, const LREC *ld, int pool)
     case P_INFECTED: return infected_of(ld);
     case P_DEAD: return c->deadPopulation;
     case P_ZOMBIE: return ld->zombie;
+    case P_APE_HEALTHY: return ld->apeHealthyPopulation;
+    case P_APE_INFECTED: return ld->apeInfectedPopulation;
+    case P_APE_DEAD: return ld->apeDeadPopulation;
     }
     return 0;
 }
@@ -93,6 +100,9 @@ static void pool_remove(CREC *c, LREC *ld, int pool, int64_t n)
         ld->killedPopulation = max64(0, ld->killedPopulation - n);
         break;
     case P_ZOMBIE: ld->zombie -= n; break;
+    case P_APE_HEALTHY: ld->apeHealthyPopulation -= n; break;
+    case P_APE_INFECTED: ld->apeInfectedPopulation -= n; break;
+    case P_APE_DEAD: ld->apeDeadPopulation -= n; break;
     }
 }
 
@@ -111,6 +121,9 @@ static void pool_add(CREC *c, LREC *ld, int pool, int64_t n, int from)
         ld->killedPopulation += n;
         break;
     case P_ZOMBIE: ld->zombie += n; break;
+    case P_APE_HEALTHY: ld->apeHealthyPopulation += n; break;
+    case P_APE_INFECTED: ld->apeInfectedPopulation += n; break;
+    case P_APE_DEAD: ld->apeDeadPopulation += n; break;
     }
 }
 
@@ -161,6 +174,7 @@ static void prepare_totals(DREC *d)
     d->totalInfected = d->totalControlledInfected = d->totalDead = d->totalKilled = 0;
     d->totalZombie = d->totalHealthy = d->totalUninfected = 0;
     d->infectedThisTurn = d->deadThisTurn = d->zombiesThisTurn = d->infectedApesThisTurn = 0;
+    d->apeTotalHealthy = d->apeTotalInfected = d->apeTotalDead = 0;
     d->globalPriority = 0;
     d->globalCureResearchThisTurn = 0;
     d->cureResearchAllocationAverage = d->publicOrderAverage = 0;
@@ -243,6 +257,28 @@ static void local_research(DREC *d, CREC *c, LREC *ld, double minAllocation)
     double order = fmax((double)c->publicOrder, M_RESEARCH_FLOOR(d, ld));
     double unit = fmax(1.0, d->cureRequirementBase * (d->cureBaseMultiplier > 0 ? d->cureBaseMultiplier : 1)) * RESEARCH_SHARE;
     ld->localCureResearch = c->medicalBudget * use * order * unit;
+}
+
+/* The apes of a country that has any: they catch the disease from its infected people
+ * (cross-species infectiousness) and from each other (ape infectiousness), and the infected die of
+ * the ape lethality; the shares are of all its apes, the dead included. */
+static void move_apes(DREC *d, CREC *c, LREC *ld)
+{
+    double apes = (double)(ld->apeHealthyPopulation + ld->apeInfectedPopulation + ld->apeDeadPopulation);
+    ld->apeH2I = ld->apeI2D = ld->apeH2D = 0;
+    if (apes < 0.5) return;
+    double healthy = (double)ld->apeHealthyPopulation, infected = (double)ld->apeInfectedPopulation;
+    ld->localApeInfectiousness = d->apeInfectiousness;
+    ld->localApeLethality = d->apeLethality;
+    double chance = d->apeXSpeciesInfectiousness * ld->infectedPercent + ld->localApeInfectiousness * infected / apes;
+    ld->apeH2I = fmin(healthy, healthy * fmax(0.0, chance) * APE_GROWTH * rnd(0.5, 1.5));
+    ld->apeI2D = infected * fmax(0.0, ld->localApeLethality) / 100.0 * DEATH_RATE * rnd(0.5, 1.5);
+    transfer(c, ld, ld->apeH2I, P_APE_HEALTHY, P_APE_INFECTED);
+    transfer(c, ld, ld->apeI2D, P_APE_INFECTED, P_APE_DEAD);
+    ld->apeHealthyPercent = ld->apeHealthyPopulation / apes;
+    ld->apeInfectedPercent = ld->apeInfectedPopulation / apes;
+    ld->apeDeadPercent = ld->apeDeadPopulation / apes;
+    ld->apeTotalAlivePopulation = ld->apeHealthyPopulation + ld->apeInfectedPopulation;
 }
 
 /* The day's movements between the population groups. Flows are worked out from the morning's
@@ -339,6 +375,7 @@ static int64_t move_people(DREC *d, CREC *c, LREC *ld, int mode)
     transfer(c, ld, ld->H2D + ld->H2DOverride, P_HEALTHY, P_DEAD);
     ld->infectedPopulationOverride = ld->deadPopulationOverride = 0;
     ld->D2ZOverride = ld->I2ZOverride = ld->H2ZOverride = ld->Z2DOverride = ld->H2DOverride = 0;
+    move_apes(d, c, ld);
     return spread;
 }
 
@@ -364,6 +401,9 @@ static void account(DREC *d, CREC *c, LREC *ld, int64_t spread)
     d->totalZombie += ld->zombie;
     d->totalHealthy += c->healthyPopulation;
     d->totalUninfected += ld->uninfectedPopulation;
+    d->apeTotalHealthy += ld->apeHealthyPopulation;
+    d->apeTotalInfected += ld->apeInfectedPopulation;
+    d->apeTotalDead += ld->apeDeadPopulation;
 
     d->globalPriority += ld->localPriority / M_LOCAL_PRIORITY_MULT(d) * c->importance * 1.1;
     d->globalCureResearchThisTurn += ld->localCureResearch;
@@ -394,6 +434,10 @@ static void post_country(DREC *d, int countryCount, int64_t totalPop)
         d->globalInfectedPercent = d->globalDeadPercent = d->globalHealthyPercent = 0;
         d->globalUninfectedPercent = d->globalKilledPercent = d->globalZombiePercent = 0;
     }
+    double apes = d->apeTotalHealthy + d->apeTotalInfected + d->apeTotalDead;
+    d->apeTotalHealthyPercent = apes > 0 ? d->apeTotalHealthy / apes : 0;
+    d->apeTotalInfectedPercent = apes > 0 ? d->apeTotalInfected / apes : 0;
+    d->apeTotalDeadPercent = apes > 0 ? d->apeTotalDead / apes : 0;
     double mean = d->globalPriority / countryCount;
     double priority = d->bonusPriority;
     if (mean > 0) priority += d->infectedCountryCount + mean * M_GLOBAL_PRIORITY_MULT(d);
