@@ -19,11 +19,12 @@ namespace Tests
         [Fact]
         public void A_game_saved_from_the_pause_menu_continues_from_the_main_menu_on_its_day_with_its_disease_and_trait()
         {
-            // Evolve Air 1; Escape; Save, the new slot; Quit to menu, Yes; Continue a saved game,
-            // slot 1; the day; the disease screen (on Overview), Transmissions and its evolved traits.
+            // Evolve Air 1; pause, DNA and stats; Escape; Save, the new slot; Quit to menu, Yes;
+            // Continue a saved game, slot 1; DNA and stats (still paused); the day; the disease
+            // screen (on Overview), Transmissions and its evolved traits.
             List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
-                "Escape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
-                "Down\nDown\nReturn\nDown\nReturn\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n").spoken.ToList();
+                "alt+F1\nF2\nF3\nEscape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
+                "Down\nDown\nReturn\nDown\nReturn\nF2\nF3\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n").spoken.ToList();
             string all = string.Join("\n", spoken);
             Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
             // The load page lists the save by the day it was made on.
@@ -32,8 +33,11 @@ namespace Tests
             Assert.True(menu > spoken.IndexOf("Evolved Air 1. Cost 9 DNA.") && loaded > menu, all);
             int saved = int.Parse(Regex.Match(spoken[loaded], @"day (\d+),").Groups[1].Value);
 
-            // The loaded game: the same day (or the one after, while the key is read), Pest, Air 1 evolved.
+            // The loaded game: the same day, DNA and figures (the bubbles that faded or were popped
+            // replayed too), Pest, Air 1 evolved.
             List<string> after = spoken.Skip(loaded).ToList();
+            string[] Figures(IEnumerable<string> lines) => lines.Where(l => Regex.IsMatch(l, @"^\d+ DNA$|percent infected\.")).Take(2).ToArray();
+            Assert.Equal(Figures(spoken.Skip(spoken.LastIndexOf("Game paused."))), Figures(after));
             Assert.InRange(Days(after).First(), saved, saved + 1);
             Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
             Assert.Contains(after, l => l.StartsWith("Evolved Transmissions. 1 items", StringComparison.Ordinal));

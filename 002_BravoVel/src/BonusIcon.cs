@@ -56,8 +56,13 @@ public class BonusIcon
 		this.type = type;
 	}
 
-	public static void ResetCounter()
+	public static void ResetCounter(int to = 0)
 	{
-		idCounter = 0;
+		idCounter = to;
+	}
+
+	public static int GetCounter()
+	{
+		return idCounter;
 	}
 }

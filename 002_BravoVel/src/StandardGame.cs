@@ -336,6 +336,12 @@ public class StandardGame : IGame
             {
                 ReplayData.AddDisease(disease);
             }
+            ReplayData.initialBonusIcon = BonusIcon.GetCounter();
+        }
+        else
+        {
+            // The start country's bubbles took bubble ids in the live game; recorded bubbles are found by id.
+            BonusIcon.ResetCounter(ReplayData.initialBonusIcon);
         }
     }
     #endregion
@@ -623,6 +629,29 @@ public class StandardGame : IGame
                 break;
             case ReplayData.ReplayEventType.EVO_POINTS:
                 disease.evoPoints += e.id;
+                break;
+            case ReplayData.ReplayEventType.DNA_POINTS_GAINED:
+                disease.dnaPointsGained += e.id;
+                break;
+            case ReplayData.ReplayEventType.BONUS_ICON_PRESSED:
+            case ReplayData.ReplayEventType.BONUS_ICON_FADED:
+                {
+                    // The bubble never reached the map; it is taken from the world's list and popped
+                    // (its recorded points follow) or let fade.
+                    BonusIcon icon = world.bonusIcons.Find(b => b.id == e.id);
+                    if (icon != null)
+                    {
+                        world.bonusIcons.Remove(icon);
+                        if (e.type == ReplayData.ReplayEventType.BONUS_ICON_PRESSED)
+                        {
+                            world.ClickBonusIcon(icon, disease);
+                        }
+                        else
+                        {
+                            world.HideBonusIcon(icon);
+                        }
+                    }
+                }
                 break;
             case ReplayData.ReplayEventType.VACCINE_RESEARCH:
                 if (float.TryParse(e.param, out amount))

@@ -698,6 +698,10 @@ public abstract class World
 
     public bool ClickBonusIcon(BonusIcon bonusIcon, Disease clicker)
     {
+        if (!CGameManager.game.IsReplayActive)
+        {
+            CGameManager.game.ReplayData.AddEvent(ReplayData.ReplayEventType.BONUS_ICON_PRESSED, DiseaseTurn, eventTurn, clicker, bonusIcon.id);
+        }
         // Owner clicks always succeed. In co-op, any click counts for the owner. Otherwise a click
         // by someone else only counts if it can steal the icon.
         if (clicker != bonusIcon.disease)
@@ -727,6 +731,10 @@ public abstract class World
 
     public void HideBonusIcon(BonusIcon bonusIcon)
     {
+        if (!CGameManager.game.IsReplayActive)
+        {
+            CGameManager.game.ReplayData.AddEvent(ReplayData.ReplayEventType.BONUS_ICON_FADED, DiseaseTurn, eventTurn, bonusIcon.disease, bonusIcon.id);
+        }
         bonusIcon.disease.OnBonusIconHidden(bonusIcon);
     }
 
