@@ -70,5 +70,16 @@ namespace Tests
             Assert.Equal(new[] { "Abilities.", "Transmissions." }, spoken.Skip(screen).Where(l => l.EndsWith("s.") && !l.Contains(' ')));
         }
 
+        [Fact]
+        public void On_the_graphs_Backspace_returns_from_a_series_to_the_series_list_and_then_leaves()
+        {
+            // q for the world screen, Space for its graphs, Enter on the second series, Backspace twice.
+            string[] spoken = StartProgramRun.Run(NewGame + "wait 5\nq\nwait 1\nSpace\nwait 1\nDown\nReturn\nBackspace\nBackspace\nwait 1\n").spoken;
+            int series = Array.FindIndex(spoken, l => l.EndsWith(". Backspace returns to the series list.", StringComparison.Ordinal));
+            Assert.True(series >= 0, string.Join("\n", spoken));
+            int list = Array.FindIndex(spoken, series, l => l.StartsWith("Graphs. 7 series", StringComparison.Ordinal));
+            Assert.True(list > series, string.Join("\n", spoken));
+            Assert.Contains("World map. 6 countries.", spoken.Skip(list));
+        }
     }
 }

@@ -47,6 +47,21 @@ namespace Tests
         }
 
         [Fact]
+        public void A_move_after_the_list_is_rebuilt_shorter_than_the_focus_lands_in_the_list()
+        {
+            var core = NewCore();
+            var screen = ListScreen(core, new AccessibleItem("A"), new AccessibleItem("B"), new AccessibleItem("C"));
+            core.OnKey(Key(KeyCode.End));
+            screen.ClearItems();
+            screen.AddItem(new AccessibleItem("D"));
+            screen.AddItem(new AccessibleItem("E"));
+
+            core.OnKey(Key(KeyCode.DownArrow));
+
+            Assert.Equal("D", screen.Current?.Label);
+        }
+
+        [Fact]
         public void A_context_without_fall_through_blocks_keys_it_does_not_bind()
         {
             var core = NewCore();

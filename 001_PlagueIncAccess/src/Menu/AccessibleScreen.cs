@@ -34,7 +34,8 @@ namespace PlagueIncAccess.Menu
 
         public int ItemCount => _items.Count;
 
-        // The cursor survives ClearItems, so a rebuilt list keeps its focus position.
+        // The cursor survives ClearItems, so a rebuilt list keeps its focus position; one left past a
+        // shorter list's end counts as nothing focused.
         public AccessibleItem Current => _cursor >= 0 && _cursor < _items.Count ? _items[_cursor] : null;
 
         public void AddItem(AccessibleItem item)
@@ -61,6 +62,7 @@ namespace PlagueIncAccess.Menu
         public virtual void HandleAction(LogicalAction action)
         {
             if (Input != null && Input.IsBlocked && !IsOverlay) return;
+            if (_cursor >= _items.Count) _cursor = -1;
             AccessibleItem cur = Current;
             switch (action)
             {

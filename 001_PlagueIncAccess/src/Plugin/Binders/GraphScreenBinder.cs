@@ -22,6 +22,7 @@ namespace PlagueIncAccess.Plugin.Binders
         private MonoBehaviour _target_mb;
         private AccessibilityCore _core;
         private Action _exit;
+        private readonly CActionMgrGuard _guard = new CActionMgrGuard();
 
         public GraphScreenBinder(string targetTypeName = "CGraphScreen", string screenName = "Graphs")
         {
@@ -55,6 +56,8 @@ namespace PlagueIncAccess.Plugin.Binders
             // The screen's own exit control is preferred. The CUIManager GoBack fallback is used
             // only when no exit field holds a value.
             _exit = BackButtonHelper.ResolveClickBack(gameScreen) ?? GoBackFallback();
+            // The screen's own Backspace would leave the graphs from a series as well; Unbind restores it.
+            _guard.Detach(new[] { "INPUT_GOBACK" }, gameScreen.gameObject);
 
             _model.Attach(core);
             // Each bind opens on the series list, whatever view the shared model was last left in.
@@ -69,6 +72,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
         public void Unbind()
         {
+            _guard.Restore();
             _screen = null;
             _target_mb = null;
             _core = null;
