@@ -77,7 +77,7 @@ namespace Start
                 (c.h1Element.name, c.h2Element.name, c.textElement.name) = ("CreditsH1", "CreditsH2", "CreditsText")),
             S<CMainPrivacySubScreen>("Menu_Sub_Licenses", set: p => PageLines(p, "licences")),
             S<CMainPrivacySubScreen>("Menu_Sub_Privacy", set: p => PageLines(p, "privacy")),
-            S<CMainReportSubScreen>("Menu_Sub_ReportBug"),
+            S<CMainReportSubScreen>("Menu_Sub_ReportBug", set: ReportPage),
             S<CMainSubScreen>("Menu_Sub_Merchandise"),
             S<CMainSpeedSubScreen>("Menu_Sub_Speedrun", set: s =>
             {
@@ -213,6 +213,21 @@ namespace Start
             o.videoVSync.options = Enum.GetNames(typeof(EVSync));
             o.videoAnisotropic.options = Enum.GetNames(typeof(AnisotropicFiltering));
             o.videoDynamics.options = o.videoParticles.options = Enum.GetNames(typeof(EState));
+        }
+
+        // The bug report page: its categories and first texts, the subject label showing the category picked,
+        // each input showing its value on the label the page watches, and its two toggles labelled.
+        static void ReportPage(CMainReportSubScreen r)
+        {
+            r.catagories = new[] { "Bug", "Crash", "Other" };
+            (r.defaultEmail, r.defaultCatagoryTag, r.defaultDescriptionTag) = ("Your e-mail", "Category", "Description");
+            r.reportCatagoryList.titleLabel = r.reportSubject;
+            r.reportCatagoryList.titleLabelTranslate = r.reportSubjectAuto = r.reportSubject.gameObject.AddComponent<UILabelAutotranslate>();
+            r.reportCatagoryList.autoTranslate = true;
+            (r.inputFrom.label = r.reportFrom).transform.SetParent(r.inputFrom.transform, false);
+            (r.inputBody.label = r.reportBody).transform.SetParent(r.inputBody.transform, false);
+            Child("Label", r.reportSystem.transform).AddComponent<UILabel>().text = "Send system information";
+            Child("Label", r.reportNewsletter.transform).AddComponent<UILabel>().text = "Newsletter";
         }
 
         // The statistics tabs, named as SetCategory tells them apart.
@@ -367,7 +382,7 @@ namespace Start
             Make<CSteamControllerManager>("SteamControllerManager");
             Make<CSocialShare>("SocialShare");
             Make<DynamicMusic>("DynamicMusic");
-            Make<MultiplayerRankings>("MultiplayerRankings");
+            Make<MultiplayerRankings>("MultiplayerRankings", r => r.entriesPerPage = 100); // a rank table page, as long as the code's test page
             Make<PNGLoader>("PNGLoader");
             Make<RandomNameGenerator>("RandomNameGenerator");
             Make<Camera_Zoom>("WorldCamera", z => z.gameObject.AddComponent<Camera>());
@@ -440,6 +455,7 @@ namespace Start
                 foreach (Sub s in sc.Subs)
                 {
                     var sub = (IGameSubScreen)Child(s.Name, screen.transform).AddComponent(s.Type);
+                    sub.gameObject.SetActive(false); // a sub-screen is first enabled when it is shown, after its Initialise
                     sub.gameObject.AddComponent<UIPanel>();
                     sub.category = s.Category;
                     if (sub is IGameSetupSubScreen step) step.screenIndex = s.Index;

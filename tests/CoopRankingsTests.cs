@@ -37,10 +37,12 @@ namespace Tests
             string keys = string.Join("\n", "End Up Up Up Up Up Return End Return Home Down Return Down Down Right Right Left".Split(' ')) + "\n";
             (string[] spoken, string errors) = StartProgramRun.Run(keys);
 
-            Assert.Contains("Mode, 2 of 16", spoken);
+            Assert.Contains("Mode, Classic, 2 of 16", spoken);
             Assert.Equal(new[] { "Mode, Speed Run", "Mode, Official scenarios", "Mode, Speed Run" }, spoken[^3..]);
             Assert.Contains("mpstats/ranktable", errors);
             Assert.Contains("type=coop&difficulty=2", errors);
+            Assert.Contains("&count=100&", errors);
+            Assert.DoesNotContain("&count=0&", errors);
         }
 
         [Fact]

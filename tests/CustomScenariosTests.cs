@@ -137,25 +137,20 @@ namespace Tests
         [Fact]
         public void A_bug_report_is_only_sent_once_its_fields_are_filled_and_then_reported_as_sent()
         {
-            using var s = new WebScene();
-            var report = s.Add<CMainReportSubScreen>("Menu_Sub_ReportBug");
-            report.mpConfirm = s.Add<CConfirmOverlay>("Red_Confirm_Overlay");
-            report.mpConfirm.Initialise();
-            report.inputFrom.label = report.reportFrom;
-            report.inputBody.label = report.reportBody;
-            report.Initialise();
-
-            UICamera.Notify(report.reportButtonSend.gameObject, "OnClick", null);
-            EngineLoop.Step(5);
-            Assert.Empty(s.Kept("bug-reports.txt"));
-
-            report.inputFrom.value = "ann@mail.org";
-            report.reportSubject.text = "Crash";
-            report.inputBody.value = "The game stops";
-            UICamera.Notify(report.reportButtonSend.gameObject, "OnClick", null);
-            WebScene.Until(() => report.mpConfirm.Title == "Report sent");
-            Assert.Equal(new[] { "email=ann@mail.org | news=0 | cat=Crash | desc=The game stops" }, s.Kept("bug-reports.txt"));
-            Assert.Equal("", report.inputBody.value);
+            string data = GameData.TempFolder();
+            try
+            {
+                // Help and info, Report; Send while empty; then the e-mail, the description, the category Crash, and Send.
+                var (spoken, received) = Run(data, "Down Down Down Down Down Down Down Down Down Return wait 1 Down Down Down Return wait 1 Down Return wait 1 " +
+                    "End Return a n n At m a i l . o r g Return Up Return i t Space s t o p s Return Up Up Up Up Return Home Return wait 3");
+                Assert.Contains("Confirmation. Report sent. Thank you. Your report has been sent.. Choices: OK.", spoken);
+                string sent = Assert.Single(received, r => r.StartsWith("POST www.support.example/gamesupport.php "));
+                Assert.StartsWith("POST www.support.example/gamesupport.php email=ann%40mail.org&news=0&cat=Crash&desc=it+stops", sent);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
         }
 
         [Fact]

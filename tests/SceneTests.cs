@@ -24,6 +24,14 @@ namespace Tests
         }
 
         [Fact]
+        public void The_statistics_page_lists_the_single_player_rows_at_its_first_open()
+        {
+            // Leaderboards and statistics, the Statistics tab, Show, then down to the first row.
+            string spoken = Play("Down Down Down Down Down Down Return wait 1 Down Down Down Down Return wait 1 Up Up Return wait 1 Down Down Down Down Down Down Down");
+            Assert.Contains("\nPeople infected, 0, 7 of 23\n", spoken);
+        }
+
+        [Fact]
         public void Outbreak_lists_todays_missions_and_a_chosen_one_goes_on_to_its_loadouts()
         {
             // New game, Outbreak, the last mission listed, Continue.

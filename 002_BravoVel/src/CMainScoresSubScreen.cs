@@ -52,7 +52,7 @@ public class CMainScoresSubScreen : CMainSubScreen
     List<ScoreObject> scores = new List<ScoreObject>();
     List<ScoreObject> cureScores = new List<ScoreObject>();
     ERank rankType = ERank.Friends;
-    IGame.GameType modeType;
+    IGame.GameType modeType = IGame.GameType.Classic;
     Disease.EDiseaseType plagueType;
     string scenarioType = "black_death";
     /// <summary>

@@ -368,8 +368,9 @@ namespace Accessibility
                 {
                     if (k == KeyCode.Return || k == KeyCode.KeypadEnter)
                     {
-                        // Enter and Escape are consumed by text entry and never reach core.OnKey.
-                        CloseTextEntry("Saved");
+                        // Enter and Escape are consumed by text entry and never reach core.OnKey. Enter
+                        // closes next frame, so the input still sees it (its submit) whichever updates first.
+                        RunNextFrame(() => CloseTextEntry("Saved"));
                         continue;
                     }
                     if (k == KeyCode.Escape)

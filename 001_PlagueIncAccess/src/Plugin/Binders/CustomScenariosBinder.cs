@@ -127,8 +127,8 @@ namespace PlagueIncAccess.Plugin.Binders
                 },
                 OnActivate = () =>
                 {
-                    // UIInput: selected = true (guarded).
-                    try { input.GetType().GetProperty("selected")?.SetValue(input, true, null); } catch { }
+                    // UIInput: selected = true (guarded), next frame, so the Enter that chose it does not submit it.
+                    Accessibility.AccessibilityHost.RunNextFrame(() => { try { input.GetType().GetProperty("selected")?.SetValue(input, true, null); } catch { } });
                 }
             });
         }

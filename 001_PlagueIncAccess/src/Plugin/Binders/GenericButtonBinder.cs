@@ -60,7 +60,7 @@ namespace PlagueIncAccess.Plugin.Binders
                 AddButton(label, btn);
             }
 
-            // Pass 2: any UIButton or UIImageButton component attached to a descendant GameObject of the
+            // Pass 2: any UIButton, UIImageButton or UIInput component attached to a descendant GameObject of the
             // MonoBehaviour's transform. Catches screens that don't expose their buttons as fields.
             CollectButtonsBeneath(gameScreen.transform, seen);
 
@@ -107,7 +107,7 @@ namespace PlagueIncAccess.Plugin.Binders
                 {
                     if (c == null) continue;
                     var cn = c.GetType().Name;
-                    if (cn != "UIButton" && cn != "UIImageButton") continue;
+                    if (cn != "UIButton" && cn != "UIImageButton" && cn != "UIInput") continue;
                     if (seen.Contains(c)) continue;
                     seen.Add(c);
                     var labelText = ExtractLabelText(t);
@@ -118,7 +118,9 @@ namespace PlagueIncAccess.Plugin.Binders
                         PIALog.Info("GenericButtonBinder: skipping unlabelled button '" + c.gameObject.name + "' on " + _displayName);
                         continue;
                     }
-                    AddButton(labelText, c);
+                    // A text field (read by its label) is selected for typing next frame, past the Enter that chose it; Enter ends it.
+                    if (cn == "UIInput") _screen.AddItem(new AccessibleItem(labelText, ItemRole.TextInput, () => AccessibilityHost.RunNextFrame(() => c.GetType().GetProperty("isSelected")?.SetValue(c, true, null))));
+                    else AddButton(labelText, c);
                 }
                 for (int i = 0; i < t.childCount; i++) stack.Push(t.GetChild(i));
             }
