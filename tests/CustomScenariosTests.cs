@@ -188,7 +188,7 @@ namespace Tests
         }
 
         [Fact]
-        public void An_outbreak_win_posts_its_score_and_the_rank_table_answers_from_it()
+        public void An_outbreak_win_posts_its_score_and_the_multiplayer_rank_table_does_not_rank_it()
         {
             using var s = new WebScene();
             using var g = new ClassicGame();
@@ -212,8 +212,8 @@ namespace Tests
             MultiplayerRankingsPage page = null;
             rankings.LoadMultiplayerRankings(IGame.GameType.VersusMP, 0, posted[1], -1, (p, e) => (page, mine) = (p, e));
             WebScene.Until(() => mine != null);
-            Assert.Equal((1, int.Parse(posted[2])), (mine.rank, mine.rating));
-            Assert.Equal(posted[1], page.entries.Single().name);
+            Assert.Equal((-1, 0), (mine.rank, mine.rating));
+            Assert.Empty(page.entries);
         }
     }
 }

@@ -180,7 +180,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Winning_a_practice_game_counts_for_the_player_not_the_rating_and_unlocks_the_next_versus_disease()
+        public void Winning_a_practice_game_counts_for_the_player_not_the_rating_and_unlocks_the_next_versus_disease_and_gene()
         {
             IPlayerInfo me = FreshPlayer();
             MultiplayerGame game = VersusGame(practice: true);
@@ -198,7 +198,9 @@ namespace Tests
             Assert.Equal(1, me.GetIntStat("MP_GamesPlayed"));
             Assert.Equal(1, me.playerStats.MP_VS_Lifetime_Games_Won);
             Assert.Equal(0, me.GetIntStat("MP_Rating"));
-            Assert.True(Restart().GetMP_VS_DiseaseUnlocked(DT.VIRUS));
+            IPlayerInfo after = Restart();
+            Assert.True(after.GetMP_VS_DiseaseUnlocked(DT.VIRUS));
+            Assert.True(after.GetGeneUnlocked(DataImporter.ImportGenes(CGameManager.LoadGameText("Genes/genes.txt"))[0]));
         }
 
         [Fact]

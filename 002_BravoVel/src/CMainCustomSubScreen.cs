@@ -190,7 +190,7 @@ public class CMainCustomSubScreen : CMainSubScreen
 				}
 				StartCoroutine(QueryCo(query, CustomScenarioClient.MakeFixedListRequest(currentPage, pageSize, ids.Select(id => (long)id))));
 			};
-			workshop.QueryFilteredUGCContent(EUserUGCList.k_EUserUGCList_Subscribed, EUserUGCListSortOrder.k_EUserUGCListSortOrder_SubscriptionDateDesc, search ?? "", null, (uint)currentPage);
+			workshop.QueryFilteredUGCContent(EUserUGCList.k_EUserUGCList_Subscribed, EUserUGCListSortOrder.k_EUserUGCListSortOrder_SubscriptionDateDesc, search ?? "", null, 1);
 			break;
 		default:
 			CustomScenarioBrowserMode mode = tab == ETab.Featured ? CustomScenarioBrowserMode.Featured : tab == ETab.New ? CustomScenarioBrowserMode.New : CustomScenarioBrowserMode.All;

@@ -66,7 +66,7 @@ public class CooperativeGame : MultiplayerGame
 
     /// <summary>
     /// Co-op totals, quickest games and the best score on this difficulty (PlayerStats, stored
-    /// first), then games played and, after a win, the next disease of the unlock order.
+    /// first), then games played and, after a win, the next co-op gene and disease.
     /// </summary>
     protected override void RecordPlayerStats(IPlayerInfo me, Disease mine, bool won, CUIManager.Unlock unlock)
     {

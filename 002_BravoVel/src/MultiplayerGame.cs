@@ -461,7 +461,7 @@ public class MultiplayerGame : IGame
     /// <summary>
     /// Versus totals and quickest games (PlayerStats, stored first), then games played, the rating
     /// (online games only, Elo against the opponent's lobby rating) and, after a win, the next
-    /// disease of the unlock order.
+    /// gene and disease.
     /// </summary>
     protected virtual void RecordPlayerStats(IPlayerInfo me, Disease mine, bool won, CUIManager.Unlock unlock)
     {
@@ -504,8 +504,15 @@ public class MultiplayerGame : IGame
         RecordResult(won, ref gamesWon, ref quickestWin, ref quickestLoss);
     }
 
+    /// <summary>A win unlocks the mode's next gene still locked, in the genes data's order, and the next disease of the unlock order.</summary>
     protected static void UnlockNextDisease(IPlayerInfo me, Disease.EDiseaseType played, IGame.GameType gameType, CUIManager.Unlock unlock)
     {
+        bool coop = gameType == IGame.GameType.CoopMP;
+        unlock.gene = (DataImporter.ImportGenes(CGameManager.LoadGameText("Genes/genes.txt")) ?? new List<Gene>()).Find(g => g.GetGameType() == IGame.GameType.Classic && !(coop ? me.GetMP_Coop_GeneUnlocked(g) : me.GetGeneUnlocked(g)));
+        if (unlock.gene != null)
+        {
+            me.UnlockGene(unlock.gene, coop);
+        }
         int index = Array.IndexOf(CGameManager.DiseaseUnlockOrder, played);
         if (index < 0 || index + 1 >= CGameManager.DiseaseUnlockOrder.Length)
         {

@@ -267,13 +267,12 @@ namespace WebServices
 
         // ---- Scores and the rank table
 
-        /// <summary>Players ranked by their best posted score: a page of [player, score] rows ([player,
-        /// "", score] for co-op), and the rank and score of the player asked about (steamID).</summary>
+        /// <summary>A multiplayer table (versus, or co-op on a difficulty): a page of [player, score] rows ([player,
+        /// "", score] for co-op), and the rank and score of the player asked about (steamID). The game posts no
+        /// multiplayer results (the outbreak scores are another mode's), so no table holds any players yet.</summary>
         object RankTable(NameValueCollection query)
         {
-            var best = Kept("scores.txt").Where(s => s.Length >= 3 && int.TryParse(s[2], out _))
-                .GroupBy(s => s[1]).Select(g => (player: g.Key, score: g.Max(s => int.Parse(s[2]))))
-                .OrderByDescending(p => p.score).ThenBy(p => p.player, StringComparer.Ordinal).ToList();
+            var best = new List<(string player, int score)>();
             int count = int.TryParse(query["count"], out int c) && c > 0 ? c : 100;
             int at = best.FindIndex(p => p.player == query["steamID"]);
             int page = int.TryParse(query["page"], out int p) ? p : at >= 0 ? at / count : 0;
