@@ -19,7 +19,7 @@ namespace WebServices
     /// every request here, the host first in the path). Scenarios are the folders of the served folder
     /// (scenario.txt and the other files of the scenario editor's form), with the server's own records
     /// of them in its index.txt. What the game sends (votes, bug reports, scores) is kept in the state
-    /// folder, one line each, and answered from there. Each request is written to standard error.
+    /// folder, one line each; the votes are answered from there. Each request is written to standard error.
     /// </summary>
     public sealed class WebServer : IDisposable
     {
