@@ -336,6 +336,8 @@ namespace Start
             Blanks.Counts["GraphRenderer.fixedXAxisLabels"] = 5;            // the day labels along a graph
             Blanks.FieldCarries["CMainOptionsSubScreen.controlsActionTemplate"] = new[] { typeof(ActionLabel) };
             Blanks.FieldCarries["UIScenarioDetails.tagLabelPrefab"] = new[] { typeof(UILabel) }; // a tag reads as its label
+            Blanks.FieldCarries["MultiplayerEndScreen.techHistoryItemPrefab"] = new[] { typeof(MPEndscreenTechHex) }; // an evolution history item is a hex
+            Blanks.FieldCarries["MultiplayerEndScreen.abilityHistoryItemPrefab"] = new[] { typeof(MPEndscreenTechHex) };
             Blanks.FieldCarries["CMainOfficialSubScreen.scenarioTemplate"] = new[] { typeof(UIButton), typeof(UIToggle) }; // a scenario in the list is a toggle button
             Blanks.Companions[typeof(UIToggle)] = new[] { typeof(UIImageButton) }; // the game's toggles are image buttons too
         }

@@ -179,6 +179,11 @@ namespace Tests
             }
             Assert.Equal(game.World.diseases.Sum(d => d.totalKilled), game.World.countries[0].deadPopulation);
             AssertPeopleAddUp(game.World);
+
+            // Later a disease's own patients run short and those it shares with the other die too.
+            for (int day = 0; day < 100; day++)
+                game.Day();
+            AssertPeopleAddUp(game.World);
         }
     }
 }

@@ -43,6 +43,22 @@ namespace Tests
             lobby.StartPracticeMatch();
 
             Assert.True(CGameManager.IsAIGame);
+            MultiplayerEndScreen end = PlayToEndScreen(ui);
+            EngineLoop.Step();
+            Assert.NotEmpty(end.historyGrid.GetComponentInChildren<MPEndscreenTechHex>().techName.text); // the evolution history names what was evolved
+
+            // Retry plays the match again from the start country choice.
+            UICamera.Notify(end.retry.gameObject, "OnClick", null);
+            for (int frame = 0; frame < 200 && !(ui.GetCurrentScreen() is CCountrySelect); frame++)
+                EngineLoop.Step();
+            end = PlayToEndScreen(ui);
+            UICamera.Notify(end.exit.gameObject, "OnClick", null);
+            Assert.Same(menu, ui.GetCurrentScreen());
+            Assert.Null(CGameManager.game);
+        }
+
+        static MultiplayerEndScreen PlayToEndScreen(CUIManager ui)
+        {
             Assert.IsType<CCountrySelect>(ui.GetCurrentScreen());
             MultiplayerGame game = (MultiplayerGame)CGameManager.game;
             CCountrySelect.instance.CountrySelected(CInterfaceManager.instance.GetCountryView("canada"), Vector3.zero);
@@ -55,17 +71,17 @@ namespace Tests
             Disease theirs = game.GetTheirDisease();
             Assert.All(game.world.diseases, d => Assert.True(d.totalInfected > 0, d.name));
             Assert.NotSame(game.GetMyDisease().nexus, theirs.nexus);
+            theirs.EvolveTech(theirs.technologies.Find(theirs.CanEvolve), true); // for the end screen's evolution history
 
             foreach (Country c in game.world.countries)
                 c.TransferPopulation(c.GetLocalDisease(theirs).infectedPopulation, Country.EPopulationType.INFECTED, theirs, Country.EPopulationType.DEAD);
             EngineLoop.Step(120);
 
             Assert.Equal(IGame.EndGameResult.Won, game.world.gameEndResult);
-            UICamera.Notify(Assert.IsType<CResultScreen>(ui.GetCurrentScreen()).continueButton.gameObject, "OnClick", null);
-            var end = Assert.IsType<MultiplayerEndScreen>(ui.GetCurrentScreen());
-            UICamera.Notify(end.exit.gameObject, "OnClick", null);
-            Assert.Same(menu, ui.GetCurrentScreen());
-            Assert.Null(CGameManager.game);
+            var result = Assert.IsType<CResultScreen>(ui.GetCurrentScreen());
+            Assert.Contains(theirs.name, result.resultDescription.text); // the rival was wiped out, humanity lives
+            UICamera.Notify(result.continueButton.gameObject, "OnClick", null);
+            return Assert.IsType<MultiplayerEndScreen>(ui.GetCurrentScreen());
         }
     }
 }

@@ -925,6 +925,7 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 		uint existingDifficulty = CGameManager.game.Difficulty;
 		Disease p1Disease = playerDiseases[0];
 		Disease p2Disease = playerDiseases[1];
+		ResetGraphs(); // the graphs are the finished match's; the new game has no stats for them
 		CGameManager.ClearGame();
 		CGameManager.InitialiseGame(CGameManager.gameType);
 		yield return null;
@@ -940,9 +941,11 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 		CInterfaceManager.instance.SetupOnlineGame();
 		CInterfaceManager.instance.InitialiseCountryViews();
 		yield return null;
-		// Nexus is set last, after the country views exist.
-		World.instance.SetNexus(p1Disease, p1Disease.nexus);
-		World.instance.SetNexus(p2Disease, p2Disease.nexus);
+		// The match starts again at the start country choice, as the practice start opens it.
+		CUIManager ui = CUIManager.instance;
+		ui.SetupScreens();
+		ui.ClearHistory();
+		ui.SetActiveScreen(ui.GetModeScreen("CountrySelect"));
 	}
 
 	private string GetSocialText(string toLocalise)

@@ -429,8 +429,7 @@ public class MultiplayerGame : IGame
     }
 
     /// <summary>
-    /// Records the result and shows it on the result screen, whose Continue opens the end screen. A
-    /// won game shows the winning disease (in co-op, maybe the partner's).
+    /// Records the result and shows it on the result screen, whose Continue opens the end screen.
     /// </summary>
     private void EndGame()
     {
@@ -453,7 +452,8 @@ public class MultiplayerGame : IGame
         if (endScreen != null && resultScreen != null && mine != null)
         {
             endScreen.Unlocked = unlock;
-            resultScreen.SetEnding(won ? world.winner : mine, won ? 0 : 1);
+            // Humanity gone: the winner's victory, named; else the ending of the disease wiped out.
+            resultScreen.SetEnding(world.GetTotalHealthy() < 1 && world.winner != null ? world.winner : won ? world.diseases.Find(d => d != mine) : mine, won ? 0 : 1);
             CUIManager.instance.SetActiveScreen(resultScreen);
         }
     }

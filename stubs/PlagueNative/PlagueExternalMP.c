@@ -102,7 +102,12 @@ EXPORT void DiseaseCountryUpdate(MPDiseaseData *d, MPCountryData *c, MPLocalDise
     ld->diseaseSpecificLocalLethality = ld->localLethality;
     c->publicOrder = public_order_from(public_order_effect(ld) + (otherLd ? public_order_effect(otherLd) : 0), c, d->difficultyVariable);
     local_research(d, c, ld, 0);
+    /* This disease's uncontrolled infected are the opponent's patients too: no more of them than
+     * the opponent still has, and those of them who die or recover leave the opponent as well. */
+    if (otherLd) ld->uncontrolledInfected = min64(ld->uncontrolledInfected, max64(0, otherLd->_controlledInfected));
+    int64_t shared = ld->uncontrolledInfected;
     int64_t spread = move_people(d, c, ld, MODE_STANDARD);
+    if (otherLd) otherLd->_controlledInfected -= shared - ld->uncontrolledInfected;
 
     if (otherLd) {
         MPDiseaseData *other = registered(otherLd->diseaseID);
