@@ -76,5 +76,23 @@ namespace Tests
                 Assert.Equal(game == 1, player.GetCheatUnlocked(cheat));
             }
         }
+
+        [Fact]
+        public void A_won_speed_run_puts_its_days_on_its_disease_board_where_the_speed_run_page_reads_them()
+        {
+            using var g = new ClassicGame(IGame.GameType.SpeedRun);
+            Disease d = g.ChooseBacteria();
+            g.Game.ChooseCountry("france", false);
+            for (int day = 0; day < 3; day++) g.Game.AdvanceDay();
+            g.World.gameEnded = g.World.gameWon = true;
+            g.World.winner = d;
+            typeof(StandardGame).GetMethod("EndGame", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(g.Game, null);
+            CGameManager.gameType = IGame.GameType.Classic;
+
+            List<IScores.Score> best = null;
+            new IScores().LoadPersonalData(IGame.GameType.SpeedRun, new[] { Disease.EDiseaseType.BACTERIA }, s => best = s);
+            Steamworks.SteamAPI.RunCallbacks();
+            Assert.Equal(3, Assert.Single(best).score);
+        }
     }
 }

@@ -15,10 +15,10 @@ namespace Tests
         public readonly StandardGame Game;
         public World World => Game.world;
 
-        public ClassicGame()
+        public ClassicGame(IGame.GameType type = IGame.GameType.Classic)
         {
             Resources.RootPath = Checkout.Resources;
-            CGameManager.gameType = IGame.GameType.Classic;
+            CGameManager.gameType = type;
             CGameManager.CreateGame(null);
             Game = (StandardGame)CGameManager.game;
         }

@@ -29,6 +29,7 @@ public class StandardGame : IGame
             CGameManager.LoadGameText("World/routes.txt"),
             CGameManager.LoadGameText("World/countryorder.txt", true),
             CGameManager.LoadGameText("World/petridish.txt", true));
+        world.isSpeedRun = CGameManager.gameType == IGame.GameType.SpeedRun;
         world.startDate = DateTime.Today.Ticks;
         world.LoadDynamicNews(CGameManager.LoadGameText("News/dynamicnews.txt"));
         Abilities = ImportAbilities(scenario != null && !string.IsNullOrEmpty(scenario.aaData) ? scenario.aaData : CGameManager.LoadGameText("Disease/aa.txt"));
@@ -455,6 +456,12 @@ public class StandardGame : IGame
                 }
             }
             UnlockNextGeneAndCheat(player, disease.isCure);
+            // A speed run's score is its days, on its disease's board; the fewest days are kept.
+            string board = IScores.LeaderboardName(IGame.GameType.SpeedRun, disease.diseaseType.ToString());
+            if (disease.isSpeedRun && (player.GetIntStat(board) <= 0 || disease.turnNumber < player.GetIntStat(board)))
+            {
+                player.SetIntStat(board, disease.turnNumber);
+            }
         }
 
         PlayerStats stats = player.playerStats;
