@@ -182,6 +182,19 @@ namespace Start
             S<CHUDMPPopupSubScreen>("mpPopupSubscreen", "popup"),
         };
 
+        // The HUD's screen buttons, Disease and World, each opening its screen; the tutorial waits for their clicks.
+        static void HudButtons(CHUDScreen h)
+        {
+            foreach (string name in new[] { "DiseaseScreen", "WorldScreen" })
+            {
+                GameObject button = Child("Button_" + name, h.transform);
+                button.AddComponent<UIButton>();
+                ButtonChooseScreen choose = button.AddComponent<ButtonChooseScreen>();
+                choose.screenName = name;
+                choose.saveBreadcrumb = true;
+            }
+        }
+
         static Sub[] DiseasePages() => new[]
         {
             S<CDiseaseBodySubScreen>("Disease_Sub_Body", "body", initial: true),
@@ -264,7 +277,7 @@ namespace Start
             Sc<CGSScreen>("GameSetupScreen_Outbreak", SetupSteps(cure: false, outbreak: true)),
             Sc<CCountrySelect>("CountrySelect", S<CHUDPopupSubScreen>("popupSubscreen", "popup"), S<CHUDMPPopupSubScreen>("mpPopupSubscreen", "popup")),
             Sc<CCountrySelectCure>("CountrySelect_Cure", S<CHUDPopupSubScreen>("popupSubscreen", "popup")),
-            Sc<CHUDScreen>("HUDScreen", HudPages(cure: false)),
+            Sc<CHUDScreen>("HUDScreen", HudButtons, HudPages(cure: false)),
             Sc<CWorldScreen>("WorldScreen"),
             Sc<CWorldScreenCure>("WorldScreen_Cure"),
             Sc<CWorldScreenMP>("WorldScreenMP"),

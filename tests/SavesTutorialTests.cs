@@ -208,6 +208,30 @@ namespace Tests
         }
 
         [Fact]
+        public void In_the_tutorial_the_layers_way_to_the_disease_screen_clicks_the_huds_disease_button_and_the_step_goes_on()
+        {
+            using var t = new TutorialScene();
+            using var scene = new MenuScene();
+            CHUDScreen hud = MenuScene.Screen<CHUDScreen>(scene.Root, "HUDScreen");
+            MenuScene.Add<UIButton>(hud.gameObject, "Disease").gameObject.AddComponent<ButtonChooseScreen>().screenName = "DiseaseScreen";
+            IGameScreen disease = MenuScene.Screen<IGameScreen>(scene.Root, "DiseaseScreen");
+            CHUDScreen.instance = hud;
+            CGameManager.gameType = IGame.GameType.Tutorial;
+            try
+            {
+                TutorialSystem.CheckModule(() => true, "6A", true);
+                Assert.True(PlagueIncAccess.Plugin.GameplayCycle.OpenDiseaseScreen());
+                EngineLoop.Step(3);
+                Assert.Equal((true, disease), (TutorialSystem.IsModuleComplete("6A"), scene.Current));
+            }
+            finally
+            {
+                CHUDScreen.instance = null;
+                CGameManager.gameType = IGame.GameType.Classic;
+            }
+        }
+
+        [Fact]
         public void Leaving_a_chain_part_way_rewinds_it_and_a_tutorial_game_turns_tutorials_back_on_afresh()
         {
             using var t = new TutorialScene();

@@ -7,9 +7,9 @@ using UnityEngine;
 namespace PlagueIncAccess.Plugin
 {
     /// <summary>
-    /// Gameplay-phase HUD controls: opens the disease screen through CHUDScreen's own GoToDisease and
-    /// closes it through the disease screen's GoToWorld, then schedules a fallback rebind so the
-    /// accessible screen follows the transition.
+    /// Gameplay-phase HUD controls: opens the disease screen through the HUD's Disease button (where
+    /// the scene has none, CHUDScreen's own GoToDisease) and closes it through the disease screen's
+    /// GoToWorld, then schedules a fallback rebind so the accessible screen follows the transition.
     /// </summary>
     public static class GameplayCycle
     {
@@ -47,6 +47,16 @@ namespace PlagueIncAccess.Plugin
                 MonoBehaviour hud = s_hudInstanceField?.GetValue(null) as MonoBehaviour;
                 if (hud == null) return false;
 
+                // The HUD's button for this game's disease screen, where the scene has one, opens it
+                // as a click does, so the tutorial steps that wait for that click go on.
+                Component button = DiseaseButton(hud);
+                if (button != null)
+                {
+                    bool clicked = NguiClick.Click(button);
+                    if (clicked) ScheduleFallbackRebind();
+                    return clicked;
+                }
+
                 if (s_goToDiseaseMethod == null)
                 {
                     s_goToDiseaseMethod = s_hudType.GetMethod("GoToDisease",
@@ -65,6 +75,18 @@ namespace PlagueIncAccess.Plugin
                 UnityEngine.Debug.LogWarning("[PIA] OpenDiseaseScreen: " + e.Message);
                 return false;
             }
+        }
+
+        /// <summary>The HUD's ButtonChooseScreen that opens the screen GoToDisease would open, or null.</summary>
+        private static Component DiseaseButton(MonoBehaviour hud)
+        {
+            Type chooser = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("ButtonChooseScreen");
+            object ui = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("CUIManager")?.GetField("instance")?.GetValue(null);
+            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { s_hudType.GetField("diseaseScreenName")?.GetValue(hud) }) as Component;
+            if (chooser == null || screen == null) return null;
+            foreach (Component b in hud.GetComponentsInChildren(chooser))
+                if (chooser.GetField("screenName")?.GetValue(b) as string == screen.name) return b;
+            return null;
         }
 
         public static bool CloseDiseaseScreen(MonoBehaviour diseaseScreen)
