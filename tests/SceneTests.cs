@@ -24,6 +24,15 @@ namespace Tests
         }
 
         [Fact]
+        public void Space_in_the_cheats_overlay_explains_the_cheat_and_leaves_the_overlay_open()
+        {
+            // New game, Classic, Bacteria, genes, the difficulty's Cheats row, the second cheat, Space, the next cheat.
+            string spoken = Play("Down Return Return Down Return End Return wait 1 End Return wait 1 End Up Return wait 1 Down Space Down");
+            Assert.Contains("Immune, locked, toggle. Immune. Humans struggle to research a cure.", spoken);
+            Assert.EndsWith("Turbo, locked, toggle, 3 of 7\n", spoken);
+        }
+
+        [Fact]
         public void Outbreak_lists_todays_missions_and_a_chosen_one_goes_on_to_its_loadouts()
         {
             // New game, Outbreak, the last mission listed, Continue.

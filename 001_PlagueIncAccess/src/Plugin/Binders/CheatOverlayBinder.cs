@@ -36,6 +36,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
         private UnityEngine.MonoBehaviour _overlay;
         private AccessibilityCore _core;
+        private readonly CActionMgrGuard _guard = new CActionMgrGuard();
 
         public void Bind(AccessibilityCore core, UnityEngine.MonoBehaviour gameScreen)
         {
@@ -44,6 +45,10 @@ namespace PlagueIncAccess.Plugin.Binders
 
             _screen = new AccessibleScreen("Cheats", core.Speech, core.Input);
             DefaultKeyMap.Apply(_screen, gameScreen, allowTabCycle: true, hasSlider: false);
+            // Space explains the cheat; the overlay's own Continue (Space) would save and close it,
+            // so it is held until Unbind restores it.
+            _screen.Context.Bind(UnityEngine.KeyCode.Space, PlagueIncAccess.Input.LogicalAction.ReadCurrent);
+            _guard.Detach(new[] { "INPUT_CONTINUE" }, gameScreen.gameObject);
 
             _model.Attach(core);
             _model.Overlay = gameScreen;
@@ -76,6 +81,7 @@ namespace PlagueIncAccess.Plugin.Binders
             // Clearing the model's overlay first stops it from reading a destroyed screen; a
             // failure here must not keep the remaining fields from being reset.
             try { _model.Overlay = null; } catch { }
+            try { _guard.Restore(); } catch { }
             _screen = null;
             _overlay = null;
             _core = null;
