@@ -33,6 +33,21 @@ namespace Tests
         }
 
         [Fact]
+        public void The_outbreak_notice_after_a_first_win_keeps_the_keys_until_it_is_closed()
+        {
+            // Virus unlocked (a first win on Normal) in the kept progress; Enter with nothing chosen, Escape, Space, Down.
+            string data = GameData.TempFolder();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(data, "PlayerPrefs.json"),
+                "{\"ints\": {\"SteamStat_I_UNLOCK_VIRUS\": 1}, \"strings\": {\"SteamStatNames_I\": \"UNLOCK_VIRUS\"}}");
+            string spoken = string.Join("\n", StartProgramRun.Run("wait 1\nReturn\nEscape\nwait 1\nSpace\nwait 1\nDown\n", dataFolder: data).spoken) + "\n";
+            System.IO.Directory.Delete(data, true);
+            Assert.Contains("Confirm. Outbreak Mode. ", spoken);
+            Assert.Contains("Confirm. 3 items.\nMain Menu\n", spoken);
+            Assert.DoesNotContain("Outbreak Missions", spoken);
+            Assert.EndsWith("New game, 1 of 11\n", spoken);
+        }
+
+        [Fact]
         public void Outbreak_lists_todays_missions_and_a_chosen_one_goes_on_to_its_loadouts()
         {
             // New game, Outbreak, the last mission listed, Continue.

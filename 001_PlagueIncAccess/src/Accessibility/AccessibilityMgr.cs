@@ -1090,6 +1090,9 @@ namespace Accessibility
             catch (Exception ex) { AccessibilityUtils.LogFatalError(ex); }
         }
 
+        /// <summary>True while a confirm dialog is bound and showing.</summary>
+        static bool DialogOpen() => s_activeBinder is ConfirmOverlayBinder && s_activeInstance != null && s_activeInstance.gameObject.activeInHierarchy;
+
         /// <summary>
         /// True if the binder reports it is an overlay binder (one that reads a transient modal
         /// on top of the background screen).
@@ -1300,10 +1303,11 @@ namespace Accessibility
             if (s_core == null) return;
             if (screen == null) return;
             // Screens call this before their own base.SetActive(true); a show is bound once the
-            // screen is active, so rows that check activeInHierarchy are there.
+            // screen is active, so rows that check activeInHierarchy are there. A dialog that the
+            // screen opened meanwhile keeps the focus; closing it binds the screen again.
             if (active && !screen.gameObject.activeInHierarchy)
             {
-                AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy) OnScreenSetActive(screen, true); });
+                AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy && !DialogOpen()) OnScreenSetActive(screen, true); });
                 return;
             }
             try
