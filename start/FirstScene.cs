@@ -269,6 +269,9 @@ namespace Start
             d.diseaseToggles[0].value = true;
         }
 
+        // The disease screen's Back button to the HUD; the tutorial's "Back to the world" step waits for its click.
+        static void BackButton(IGameScreen s) => Child("Button_HUDScreen", s.transform).AddComponent<UIButton>().gameObject.AddComponent<ButtonChooseScreen>().screenName = "HUDScreen";
+
         // The country panel's rows for the government actions taken, a label each; SetActions hides those left over.
         static void ActionRows(CCountryScreen c)
         {
@@ -299,7 +302,7 @@ namespace Start
             Sc<CCountryScreen>("CountryScreen", ActionRows, S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CCountryScreenCure>("CountryScreen_Cure", S<CCountryGraphSubScreen>("Country_Sub_Graph", set: g => g.isCure = true)),
             Sc<CCountryScreenMP>("CountryScreenMP", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
-            Sc<CDiseaseScreen>("DiseaseScreen", DiseaseTabs, DiseasePages()),
+            Sc<CDiseaseScreen>("DiseaseScreen", d => { DiseaseTabs(d); BackButton(d); }, DiseasePages()),
             Sc<CDiseaseScreen>("DiseaseScreen_Cure", DiseaseTabs, DiseasePages()),
             Sc<CDiseaseScreen>("DiseaseScreenMP", DiseaseTabs, DiseasePages()),
             Sc<CGraphScreen>("GraphScreen"),

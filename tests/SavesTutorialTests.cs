@@ -181,6 +181,13 @@ namespace Tests
 
             t.ActionDone();
             Assert.Equal((true, false, false), (TutorialSystem.IsModuleComplete("1B"), TutorialSystem.IsModuleComplete("2A"), t.Popup.gameObject.activeSelf));
+
+            // Patient zero closed before the start country is confirmed: the game's world, made but
+            // not started, moves the tutorial on to Time passes.
+            _ = new SPWorld();
+            TutorialSystem.CheckModule(() => true, "2A");
+            t.ClickOk();
+            Assert.True(TutorialSystem.IsModuleActive("3A"));
         }
 
         [Fact]
@@ -208,7 +215,7 @@ namespace Tests
         }
 
         [Fact]
-        public void In_the_tutorial_the_layers_way_to_the_disease_screen_clicks_the_huds_disease_button_and_the_step_goes_on()
+        public void In_the_tutorial_the_layers_ways_to_and_from_the_disease_screen_click_its_buttons_and_the_steps_go_on()
         {
             using var t = new TutorialScene();
             using var scene = new MenuScene();
@@ -223,6 +230,12 @@ namespace Tests
                 Assert.True(PlagueIncAccess.Plugin.GameplayCycle.OpenDiseaseScreen());
                 EngineLoop.Step(3);
                 Assert.Equal((true, disease), (TutorialSystem.IsModuleComplete("6A"), scene.Current));
+                // The way back clicks the disease screen's Back button, which Back to the world waits for.
+                MenuScene.Add<UIButton>(disease.gameObject, "Back").gameObject.AddComponent<ButtonChooseScreen>().screenName = "HUDScreen";
+                TutorialSystem.CheckModule(() => true, "14B", true);
+                Assert.True(PlagueIncAccess.Plugin.GameplayCycle.CloseDiseaseScreen(disease));
+                EngineLoop.Step(3);
+                Assert.Equal((true, (IGameScreen)hud), (TutorialSystem.IsModuleComplete("14B"), scene.Current));
             }
             finally
             {

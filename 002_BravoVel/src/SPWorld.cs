@@ -19,6 +19,9 @@ public class SPWorld : World, ITutorial
 	int turnsToTrigger25A;
 	int turnsToTrigger27A;
 
+    // Listens to the tutorial from the start: "Patient zero" (2A), whose close starts 3A, can be closed on the country screen before StartSimulation.
+    public SPWorld() { TutorialSystem.RegisterInterface(this); }
+
     /// <summary>
     /// Factory overrides so the base World builds the game-specific disease and country subclasses.
     /// </summary>
@@ -681,9 +684,6 @@ public class SPWorld : World, ITutorial
         disease.fortDamageBonus = -5f + disease.difficulty * 0.5f;
         disease.maxVampLabs = 10 + disease.difficulty + ModelUtils.IntRand(0, 2);
         disease.unrestVisual = 18 + ModelUtils.IntRand(0, 12);
-
-        //tutorial start
-        TutorialSystem.RegisterInterface(this);
 
         // Every tutorial trigger starts unscheduled (-1).
         turnsToTrigger3B = -1;

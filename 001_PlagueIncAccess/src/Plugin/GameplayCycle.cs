@@ -8,8 +8,9 @@ namespace PlagueIncAccess.Plugin
 {
     /// <summary>
     /// Gameplay-phase HUD controls: opens the disease screen through the HUD's Disease button (where
-    /// the scene has none, CHUDScreen's own GoToDisease) and closes it through the disease screen's
-    /// GoToWorld, then schedules a fallback rebind so the accessible screen follows the transition.
+    /// the scene has none, CHUDScreen's own GoToDisease) and closes it through its Back button to the
+    /// HUD (where none, the disease screen's GoToWorld), then schedules a fallback rebind so the
+    /// accessible screen follows the transition.
     /// </summary>
     public static class GameplayCycle
     {
@@ -49,7 +50,7 @@ namespace PlagueIncAccess.Plugin
 
                 // The HUD's button for this game's disease screen, where the scene has one, opens it
                 // as a click does, so the tutorial steps that wait for that click go on.
-                Component button = DiseaseButton(hud);
+                Component button = ChooseButton(hud, s_hudType.GetField("diseaseScreenName")?.GetValue(hud));
                 if (button != null)
                 {
                     bool clicked = NguiClick.Click(button);
@@ -77,14 +78,14 @@ namespace PlagueIncAccess.Plugin
             }
         }
 
-        /// <summary>The HUD's ButtonChooseScreen that opens the screen GoToDisease would open, or null.</summary>
-        private static Component DiseaseButton(MonoBehaviour hud)
+        /// <summary>The ButtonChooseScreen on owner that opens this game's screen of the name (CUIManager's HUD where null), or null.</summary>
+        private static Component ChooseButton(MonoBehaviour owner, object name)
         {
             Type chooser = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("ButtonChooseScreen");
             object ui = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("CUIManager")?.GetField("instance")?.GetValue(null);
-            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { s_hudType.GetField("diseaseScreenName")?.GetValue(hud) }) as Component;
+            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { name ?? ui.GetType().GetField("hudScreenName")?.GetValue(ui) }) as Component;
             if (chooser == null || screen == null) return null;
-            foreach (Component b in hud.GetComponentsInChildren(chooser))
+            foreach (Component b in owner.GetComponentsInChildren(chooser))
                 if (chooser.GetField("screenName")?.GetValue(b) as string == screen.name) return b;
             return null;
         }
@@ -94,6 +95,15 @@ namespace PlagueIncAccess.Plugin
             try
             {
                 if (diseaseScreen == null) return false;
+                // The disease screen's Back button to the HUD, where the scene has one, is clicked,
+                // so the tutorial steps that wait for that click go on.
+                Component button = ChooseButton(diseaseScreen, null);
+                if (button != null)
+                {
+                    bool clicked = NguiClick.Click(button);
+                    if (clicked) ScheduleFallbackRebind();
+                    return clicked;
+                }
                 Type dsType = diseaseScreen.GetType();
                 MethodInfo m;
                 // Cached per concrete type because different disease screen classes may each
