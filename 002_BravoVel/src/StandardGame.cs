@@ -464,7 +464,8 @@ public class StandardGame : IGame
             UnlockNextGeneAndCheat(player, disease.isCure);
             // A speed run's score is its days, on its disease's board; the fewest days are kept.
             string board = IScores.LeaderboardName(IGame.GameType.SpeedRun, disease.diseaseType.ToString());
-            if (disease.isSpeedRun && (player.GetIntStat(board) <= 0 || disease.turnNumber < player.GetIntStat(board)))
+            int best = player.GetIntStat(board);
+            if (disease.isSpeedRun && (best <= 0 || disease.turnNumber < best))
             {
                 player.SetIntStat(board, disease.turnNumber);
             }

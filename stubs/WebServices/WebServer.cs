@@ -267,27 +267,21 @@ namespace WebServices
 
         // ---- Scores and the rank table
 
-        /// <summary>A multiplayer table (versus, or co-op on a difficulty): a page of [player, score] rows ([player,
-        /// "", score] for co-op), and the rank and score of the player asked about (steamID). The game posts no
-        /// multiplayer results (the outbreak scores are another mode's), so no table holds any players yet.</summary>
+        /// <summary>A multiplayer table (versus, or co-op on a difficulty): the page asked for, its rows, and the rank
+        /// and score of the player asked about (steamID). The game posts no multiplayer results (the outbreak scores
+        /// are another mode's), so every table is empty: one page, no rows, the player unranked.</summary>
         object RankTable(NameValueCollection query)
         {
-            var best = new List<(string player, int score)>();
-            int count = int.TryParse(query["count"], out int c) && c > 0 ? c : 100;
-            int at = best.FindIndex(p => p.player == query["steamID"]);
-            int page = int.TryParse(query["page"], out int p) ? p : at >= 0 ? at / count : 0;
-            bool coop = query["type"] == "coop";
             var answer = new Dictionary<string, object>
             {
-                ["page"] = page,
-                ["totalPages"] = Math.Max(1, (best.Count + count - 1) / count),
-                ["scores"] = best.Skip(page * count).Take(count)
-                    .Select(e => coop ? new object[] { e.player, "", e.score.ToString() } : new object[] { e.player, e.score.ToString() }).ToList(),
+                ["page"] = int.TryParse(query["page"], out int p) ? p : 0,
+                ["totalPages"] = 1,
+                ["scores"] = new List<object[]>(),
             };
             if (!string.IsNullOrEmpty(query["steamID"]))
             {
-                answer["rank"] = at + 1;
-                answer["score"] = at >= 0 ? best[at].score : 0;
+                answer["rank"] = 0;
+                answer["score"] = 0;
             }
             return answer;
         }

@@ -50,13 +50,8 @@ namespace PlagueIncAccess.Plugin
 
                 // The HUD's button for this game's disease screen, where the scene has one, opens it
                 // as a click does, so the tutorial steps that wait for that click go on.
-                Component button = ChooseButton(hud, s_hudType.GetField("diseaseScreenName")?.GetValue(hud));
-                if (button != null)
-                {
-                    bool clicked = NguiClick.Click(button);
-                    if (clicked) ScheduleFallbackRebind();
-                    return clicked;
-                }
+                bool? clicked = ClickChooseButton(hud, s_hudType.GetField("diseaseScreenName")?.GetValue(hud));
+                if (clicked.HasValue) return clicked.Value;
 
                 if (s_goToDiseaseMethod == null)
                 {
@@ -78,15 +73,21 @@ namespace PlagueIncAccess.Plugin
             }
         }
 
-        /// <summary>The ButtonChooseScreen on owner that opens this game's screen of the name (CUIManager's HUD where null), or null.</summary>
-        private static Component ChooseButton(MonoBehaviour owner, object name)
+        /// <summary>Clicks the ButtonChooseScreen on owner that opens this game's screen of the name (CUIManager's
+        /// HUD where null) and, once clicked, schedules the fallback rebind; null where owner has no such button.</summary>
+        private static bool? ClickChooseButton(MonoBehaviour owner, object name)
         {
             Type chooser = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("ButtonChooseScreen");
             object ui = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("CUIManager")?.GetField("instance")?.GetValue(null);
             Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { name ?? ui.GetType().GetField("hudScreenName")?.GetValue(ui) }) as Component;
             if (chooser == null || screen == null) return null;
             foreach (Component b in owner.GetComponentsInChildren(chooser))
-                if (chooser.GetField("screenName")?.GetValue(b) as string == screen.name) return b;
+            {
+                if (chooser.GetField("screenName")?.GetValue(b) as string != screen.name) continue;
+                bool clicked = NguiClick.Click(b);
+                if (clicked) ScheduleFallbackRebind();
+                return clicked;
+            }
             return null;
         }
 
@@ -97,13 +98,8 @@ namespace PlagueIncAccess.Plugin
                 if (diseaseScreen == null) return false;
                 // The disease screen's Back button to the HUD, where the scene has one, is clicked,
                 // so the tutorial steps that wait for that click go on.
-                Component button = ChooseButton(diseaseScreen, null);
-                if (button != null)
-                {
-                    bool clicked = NguiClick.Click(button);
-                    if (clicked) ScheduleFallbackRebind();
-                    return clicked;
-                }
+                bool? clicked = ClickChooseButton(diseaseScreen, null);
+                if (clicked.HasValue) return clicked.Value;
                 Type dsType = diseaseScreen.GetType();
                 MethodInfo m;
                 // Cached per concrete type because different disease screen classes may each
