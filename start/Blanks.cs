@@ -11,7 +11,8 @@ namespace Start
     /// placeholders: a field of a component type gets a child GameObject named after the field,
     /// carrying that component (a GameObject field gets the child itself, a Transform field its
     /// transform); a field of a screen, sub-screen or overlay type is pointed at the one the scene
-    /// holds (the one named like the field first, then one of that very type, then any that fits),
+    /// holds, one of the field's own screen first (so a screen that stands more than once gets its own
+    /// parts), then any (the one named like the field first, then one of that very type, then any that fits),
     /// or left empty when there is none. Arrays and lists start empty, strings empty, and classes
     /// marked [Serializable] as new objects, as Unity hands them over. The game's own components
     /// made this way are filled in turn, down to MaxDepth; engine and NGUI widgets keep their
@@ -81,7 +82,7 @@ namespace Start
                 if (type == typeof(Transform)) return Child(name, parent).transform;
                 if (type == typeof(Material)) return new Material((Shader)null) { name = name };
                 if (!typeof(Component).IsAssignableFrom(type)) return value; // other assets: textures, clips, fonts
-                if (IsSceneObjectType(type)) return Linked(type, name);
+                if (IsSceneObjectType(type)) return Linked(type, name, parent);
                 if (type.IsAbstract || type == typeof(MonoBehaviour) || type == typeof(Behaviour) || type == typeof(Component)) return value;
                 Component made = Child(name, parent).AddComponent(type);
                 if (Companions.TryGetValue(type, out Type[] more))
@@ -185,10 +186,16 @@ namespace Start
             return go;
         }
 
-        static MonoBehaviour Linked(Type type, string fieldName)
+        static MonoBehaviour Linked(Type type, string fieldName, Transform from)
         {
-            MonoBehaviour byName = SceneObjects.Find(s => type.IsInstanceOfType(s) && string.Equals(s.name, fieldName, StringComparison.OrdinalIgnoreCase));
-            return byName ?? SceneObjects.Find(s => s.GetType() == type) ?? SceneObjects.Find(type.IsInstanceOfType);
+            while (from.parent != null && from.parent.parent != null) from = from.parent; // the screen or overlay the field is on
+            return Linked(type, fieldName, SceneObjects.FindAll(s => s.transform.IsChildOf(from))) ?? Linked(type, fieldName, SceneObjects);
+        }
+
+        static MonoBehaviour Linked(Type type, string fieldName, List<MonoBehaviour> among)
+        {
+            MonoBehaviour byName = among.Find(s => type.IsInstanceOfType(s) && string.Equals(s.name, fieldName, StringComparison.OrdinalIgnoreCase));
+            return byName ?? among.Find(s => s.GetType() == type) ?? among.Find(type.IsInstanceOfType);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -55,6 +56,30 @@ namespace Tests
             UICamera.Notify(end.exit.gameObject, "OnClick", null);
             Assert.Same(menu, ui.GetCurrentScreen());
             Assert.Null(CGameManager.game);
+        }
+
+        [Fact]
+        public void In_a_practice_match_Enter_on_the_disease_screen_evolves_an_affordable_trait_and_refuses_one_too_dear()
+        {
+            // The lobby's practice versus match, started in Canada, very fast; paused, the disease screen's
+            // Transmissions, Enter on a trait and the DNA after it, four times.
+            string[] spoken = StartProgramRun.Run(string.Join("\n",
+                "Down Down Down Return", "wait 1", "Right Left Right Left Down Return", "wait 1", "Down Down Down Down Down Down Down Down Down Down Return", "wait 1",
+                "Up Up Up Up Return", "wait 1", "Return Return Down Return Return", "wait 2", "ctrl+F1 alt+F3 alt+F3", "wait 10",
+                "alt+F2 alt+F2 alt+F2 ctrl+F1 ctrl+Tab ctrl+Tab", "wait 1", "Right", "wait 1", "Down Return F2 Down Return F2 Down Return F2 Down Return F2")
+                .Replace(' ', '\n').Replace("wait\n", "wait ") + "\n").spoken;
+            string all = string.Join("\n", spoken);
+            int at = Array.FindIndex(spoken, l => l.StartsWith("Available, 3 options. ", StringComparison.Ordinal));
+            Assert.True(at > 0, all);
+            int dna = int.Parse(Regex.Match(spoken[at], @"(\d+) DNA available").Groups[1].Value), evolved = 0, refused = 0;
+            foreach (string line in spoken.Skip(at))
+            {
+                Match cost = Regex.Match(line, @"^Evolved .+\. Cost (\d+) DNA\.$"), held = Regex.Match(line, @"^(\d+) DNA$");
+                if (cost.Success) { dna -= int.Parse(cost.Groups[1].Value); evolved++; }
+                else if (line.StartsWith("Cannot evolve ", StringComparison.Ordinal)) { Assert.EndsWith(". " + dna + " DNA available.", line); refused++; }
+                else if (held.Success) Assert.Equal(dna, int.Parse(held.Groups[1].Value)); // the DNA drops by the cost, and stays when refused
+            }
+            Assert.True(evolved > 0 && refused > 0 && dna >= 0, all);
         }
 
         static MultiplayerEndScreen PlayToEndScreen(CUIManager ui)

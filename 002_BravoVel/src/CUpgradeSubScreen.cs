@@ -94,6 +94,11 @@ public class CUpgradeSubScreen : IGameSubScreen
 			return;
 		}
 		int cost = mDisease.GetEvolveCost(mTech);
+		if (!mDisease.CanEvolve(mTech) || mTech.padlocked || cost > mDisease.evoPoints)
+		{
+			Sfx("aafail");
+			return;
+		}
 		mDisease.EvolveTech(mTech, false);
 		if (!mDisease.IsTechEvolved(mTech))
 		{
