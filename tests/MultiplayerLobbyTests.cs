@@ -25,5 +25,22 @@ namespace Tests
                 Assert.True(at > 0, "not spoken in this order: " + line);
             }
         }
+
+        [Fact]
+        public void The_plague_editors_empty_choice_empties_a_gene_slot_and_the_count_names_the_genes_listed()
+        {
+            // One gene unlocked in the kept progress; practice lobby, Edit my plague, Gene slot 1, DNA Surge, Leave this slot empty, Finish.
+            string data = GameData.TempFolder();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(data, "PlayerPrefs.json"),
+                "{\"ints\": {\"SteamStat_I_GENE_gene_dna_surge\": 1}, \"strings\": {\"SteamStatNames_I\": \"GENE_gene_dna_surge\"}}");
+            string spoken = string.Join("\n", StartProgramRun.Run(string.Join("\n",
+                "Down Down Down Return", "wait 1", "Right Left Right Left Down Return", "wait 1", "Down Down Down Down Down Down Down Down Down Down Return", "wait 1",
+                "Down Return", "wait 1", "Down Down Down Return", "wait 1", "Down Down Down Down Return", "wait 1", "Up Return", "wait 1", "End", "Home Return", "wait 1")
+                .Replace(' ', '\n').Replace("wait\n", "wait ") + "\n", dataFolder: data).spoken) + "\n";
+            System.IO.Directory.Delete(data, true);
+            Assert.Contains("DNA Surge is now in gene slot 1.\nLeave this slot empty, 6 of 12\nGene slot 1 is now empty.\n", spoken);
+            Assert.Contains("Unlocked, 1 of 5 genes, 12 of 12\n", spoken);
+            Assert.Contains("Plague editor closed. Bacteria, no genes chosen yet. You can ready up now.", spoken);
+        }
     }
 }

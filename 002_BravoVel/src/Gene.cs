@@ -4,6 +4,10 @@
 /// </summary>
 public class Gene
 {
+	/// <summary>Ids no genes file uses: the editor's "no gene" choice, and a gene still in development.</summary>
+	public const string ID_EMPTY = "_empty";
+	public const string ID_INDEV = "_indev";
+
 	public enum EGeneCategory
 	{
 		NONE,

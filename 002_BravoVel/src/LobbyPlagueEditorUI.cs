@@ -26,12 +26,12 @@ public class LobbyPlagueEditorUI : MonoBehaviour
 
     public List<Disease.EDiseaseType> availableDiseaseTypes = new List<Disease.EDiseaseType>(CGameManager.DiseaseUnlockOrder);
 
-    /// <summary>The genes of the classic game, read when the editor first shows.</summary>
+    /// <summary>The genes of the classic game, read when the editor first shows, after the empty choice.</summary>
     public List<Gene> availableGenes = new List<Gene>();
 
     public Disease.EDiseaseType insertedDiseaseType { get; private set; } = IPlayerInfo.DefaultMPDiseases[0];
 
-    /// <summary>The three gene slots; an empty slot holds null.</summary>
+    /// <summary>The three gene slots; an empty slot holds null or the empty choice.</summary>
     public Gene[] insertedGenes = new Gene[3];
 
     public void UpdateState(EState newState)
@@ -45,6 +45,7 @@ public class LobbyPlagueEditorUI : MonoBehaviour
         if (b && availableGenes.Count == 0)
         {
             availableGenes = (DataImporter.ImportGenes(CGameManager.LoadGameText("Genes/genes.txt")) ?? new List<Gene>()).FindAll(g => g.GetGameType() == IGame.GameType.Classic);
+            availableGenes.Insert(0, new Gene { id = Gene.ID_EMPTY });
         }
         isActive = b;
         gameObject.SetActive(b);

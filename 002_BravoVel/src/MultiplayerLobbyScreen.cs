@@ -238,7 +238,7 @@ public class MultiplayerLobbyScreen : IGameSubScreen
 		game.AddDisease(GetDiseaseName(), plagueEditorUI.insertedDiseaseType);
 		game.AddDisease(CLocalisationManager.GetText("MP_Practice_Computer_Plague"), Disease.EDiseaseType.BACTERIA);
 		game.ConnectGameSession();
-		((MultiplayerGame)game).ChooseGenes(game.GetMyDisease(), System.Array.FindAll(plagueEditorUI.insertedGenes, g => g != null));
+		((MultiplayerGame)game).ChooseGenes(game.GetMyDisease(), System.Array.FindAll(plagueEditorUI.insertedGenes, g => g != null && g.id != Gene.ID_EMPTY));
 		CInterfaceManager.instance.SetupOnlineGame();
 		CUIManager ui = CUIManager.instance;
 		ui.SetupScreens();
