@@ -377,6 +377,8 @@ public class CHUDScreen : BaseMapScreen
 		{
 			return;
 		}
+		// A speed picked while a popup holds the pause is the player's; closing the popup keeps it.
+		mPausedForPopup = false;
 		CGameManager.game.SetSpeed(Mathf.Clamp(speed, 0, 3));
 	}
 

@@ -582,8 +582,9 @@ public class StandardGame : IGame
             }
             ApplyReplayEvents(turn, turn);
             ForceSpawnVehicles();
-            // Vehicles whose arrival is not recorded land after their travel time.
-            UpdateJourneys(SECONDS_PER_DAY);
+            // Vehicles whose arrival is not recorded land after their travel time. The last day
+            // was saved part way through; its vehicles travel on from its start once play resumes.
+            UpdateJourneys(turn < replay.gameSeeds.Count ? SECONDS_PER_DAY : 0f);
             RecordHistory();
             world.ClearAchievements();
             if (world.gameEnded && world.turnsUntilGameEnd <= 0)
