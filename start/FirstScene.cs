@@ -269,7 +269,7 @@ namespace Start
             d.diseaseToggles[0].value = true;
         }
 
-        // The disease screen's Back button to the HUD; the tutorial's "Back to the world" step waits for its click.
+        // The disease, country and world screens' Back button to the HUD; the tutorial's "Back to the world" steps wait for its click.
         static void BackButton(IGameScreen s) => Child("Button_HUDScreen", s.transform).AddComponent<UIButton>().gameObject.AddComponent<ButtonChooseScreen>().screenName = "HUDScreen";
 
         // The country panel's rows for the government actions taken, a label each; SetActions hides those left over.
@@ -296,10 +296,10 @@ namespace Start
             Sc<CCountrySelect>("CountrySelect", S<CHUDPopupSubScreen>("popupSubscreen", "popup"), S<CHUDMPPopupSubScreen>("mpPopupSubscreen", "popup")),
             Sc<CCountrySelectCure>("CountrySelect_Cure", S<CHUDPopupSubScreen>("popupSubscreen", "popup")),
             Sc<CHUDScreen>("HUDScreen", HudButtons, HudPages(cure: false)),
-            Sc<CWorldScreen>("WorldScreen"),
+            Sc<CWorldScreen>("WorldScreen", BackButton),
             Sc<CWorldScreenCure>("WorldScreen_Cure"),
             Sc<CWorldScreenMP>("WorldScreenMP"),
-            Sc<CCountryScreen>("CountryScreen", ActionRows, S<CCountryGraphSubScreen>("Country_Sub_Graph")),
+            Sc<CCountryScreen>("CountryScreen", c => { ActionRows(c); BackButton(c); }, S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CCountryScreenCure>("CountryScreen_Cure", S<CCountryGraphSubScreen>("Country_Sub_Graph", set: g => g.isCure = true)),
             Sc<CCountryScreenMP>("CountryScreenMP", S<CCountryGraphSubScreen>("Country_Sub_Graph")),
             Sc<CDiseaseScreen>("DiseaseScreen", d => { DiseaseTabs(d); BackButton(d); }, DiseasePages()),

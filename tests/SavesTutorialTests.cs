@@ -245,6 +245,45 @@ namespace Tests
         }
 
         [Fact]
+        public void In_the_tutorial_the_games_keys_to_and_from_the_country_and_world_screens_click_their_buttons_and_the_steps_go_on()
+        {
+            using var t = new TutorialScene();
+            using var scene = new MenuScene();
+            CHUDScreen hud = MenuScene.Screen<CHUDScreen>(scene.Root, "HUDScreen");
+            ButtonChooseScreen world = MenuScene.Add<UIButton>(hud.gameObject, "World").gameObject.AddComponent<ButtonChooseScreen>();
+            world.screenName = "WorldScreen";
+            world.saveBreadcrumb = true;
+            CCountryScreen country = MenuScene.Screen<CCountryScreen>(scene.Root, "CountryScreen");
+            country.buttonMap = MenuScene.Add<UIButton>(country.gameObject, "Map");
+            foreach (IGameScreen s in new IGameScreen[] { country, scene.World })
+                MenuScene.Add<UIButton>(s.gameObject, "Back").gameObject.AddComponent<ButtonChooseScreen>().screenName = "HUDScreen";
+            CGameManager.gameType = IGame.GameType.Tutorial;
+            try
+            {
+                scene.UI.SetActiveScreen(hud);
+                scene.UI.SaveBreadcrumbCurrent();
+                scene.UI.SetActiveScreen(country);
+                // Back to map, which the layer clicks, and the World key there and back.
+                TutorialSystem.CheckModule(() => true, "18F", true);
+                UICamera.Notify(country.buttonMap.gameObject, "OnClick", null);
+                EngineLoop.Step(3);
+                Assert.Equal((true, (IGameScreen)hud), (TutorialSystem.IsModuleComplete("18F"), scene.Current));
+                TutorialSystem.CheckModule(() => true, "19B", true);
+                scene.Actions.Trigger("INPUT_WORLD", CActionManager.ActionType.START);
+                EngineLoop.Step(3);
+                Assert.Equal((true, (IGameScreen)scene.World), (TutorialSystem.IsModuleComplete("19B"), scene.Current));
+                TutorialSystem.CheckModule(() => true, "21D", true);
+                scene.Actions.Trigger("INPUT_WORLD", CActionManager.ActionType.START);
+                EngineLoop.Step(3);
+                Assert.Equal((true, (IGameScreen)hud), (TutorialSystem.IsModuleComplete("21D"), scene.Current));
+            }
+            finally
+            {
+                CGameManager.gameType = IGame.GameType.Classic;
+            }
+        }
+
+        [Fact]
         public void Leaving_a_chain_part_way_rewinds_it_and_a_tutorial_game_turns_tutorials_back_on_afresh()
         {
             using var t = new TutorialScene();

@@ -269,6 +269,7 @@ public class CCountryScreen : IGameScreen
 
 	private void GoBack()
 	{
-		CUIManager.instance.GoBack();
+		// Through the screen's button back, where the scene has one: Back to the world (18F) waits for its click.
+		CUIManager.instance.GoBack(this);
 	}
 }

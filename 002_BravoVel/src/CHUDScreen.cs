@@ -426,7 +426,11 @@ public class CHUDScreen : BaseMapScreen
 		if (type == CActionManager.ActionType.START && CUIManager.instance != null)
 		{
 			Default();
-			CUIManager.instance.OpenWorldScreen();
+			// The HUD's World button, where the scene has one, is clicked: World screen (19B) waits for it.
+			if (!CUIManager.instance.ClickChooseButton(this, CUIManager.instance.GetModeScreen(CUIManager.instance.worldScreenName)))
+			{
+				CUIManager.instance.OpenWorldScreen();
+			}
 		}
 	}
 

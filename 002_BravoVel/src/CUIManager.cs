@@ -550,6 +550,29 @@ public class CUIManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Clicks owner's button (ButtonChooseScreen) to the screen, so the tutorial steps that wait for
+	/// that click go on; false where owner has no such button.
+	/// </summary>
+	public bool ClickChooseButton(Component owner, IGameScreen screen)
+	{
+		ButtonChooseScreen button = screen == null ? null : System.Array.Find(owner.GetComponentsInChildren<ButtonChooseScreen>(), b => b.screenName == screen.name);
+		if (button != null)
+		{
+			button.OnClick();
+		}
+		return button != null;
+	}
+
+	/// <summary>Goes back through owner's button to the newest breadcrumb's screen where owner has one, else as GoBack does.</summary>
+	public void GoBack(Component owner)
+	{
+		if (mHistory.Count == 0 || !ClickChooseButton(owner, mHistory[mHistory.Count - 1].screen))
+		{
+			GoBack();
+		}
+	}
+
+	/// <summary>
 	/// Shows the country's figures for the disease. A null country means the selected one; a null
 	/// disease means the local player's.
 	/// </summary>

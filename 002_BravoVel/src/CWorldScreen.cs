@@ -393,7 +393,8 @@ public class CWorldScreen : IGameScreen
 	{
 		if (type == CActionManager.ActionType.START)
 		{
-			CUIManager.instance.GoBack();
+			// Through the screen's button back, where the scene has one: Back to the world (21D) waits for its click.
+			CUIManager.instance.GoBack(this);
 		}
 	}
 }
