@@ -220,17 +220,19 @@ namespace Tests
             using var t = new TutorialScene();
             using var scene = new MenuScene();
             CHUDScreen hud = MenuScene.Screen<CHUDScreen>(scene.Root, "HUDScreen");
-            MenuScene.Add<UIButton>(hud.gameObject, "Disease").gameObject.AddComponent<ButtonChooseScreen>().screenName = "DiseaseScreen";
-            IGameScreen disease = MenuScene.Screen<IGameScreen>(scene.Root, "DiseaseScreen");
+            ButtonChooseScreen toDisease = MenuScene.Add<UIButton>(hud.gameObject, "Disease").gameObject.AddComponent<ButtonChooseScreen>();
+            (toDisease.screenName, toDisease.saveBreadcrumb) = ("DiseaseScreen", true);
+            IGameScreen disease = MenuScene.Screen<CDiseaseScreen>(scene.Root, "DiseaseScreen");
             CHUDScreen.instance = hud;
             CGameManager.gameType = IGame.GameType.Tutorial;
             try
             {
+                scene.UI.SetActiveScreen(hud);
                 TutorialSystem.CheckModule(() => true, "6A", true);
                 Assert.True(PlagueIncAccess.Plugin.GameplayCycle.OpenDiseaseScreen());
                 EngineLoop.Step(3);
                 Assert.Equal((true, disease), (TutorialSystem.IsModuleComplete("6A"), scene.Current));
-                // The way back clicks the disease screen's Back button, which Back to the world waits for.
+                // The way back (back to the HUD it came from) clicks the disease screen's Back button, which Back to the world waits for.
                 MenuScene.Add<UIButton>(disease.gameObject, "Back").gameObject.AddComponent<ButtonChooseScreen>().screenName = "HUDScreen";
                 TutorialSystem.CheckModule(() => true, "14B", true);
                 Assert.True(PlagueIncAccess.Plugin.GameplayCycle.CloseDiseaseScreen(disease));

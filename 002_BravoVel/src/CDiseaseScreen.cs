@@ -137,7 +137,8 @@ public class CDiseaseScreen : IGameScreen
 	{
 		if (type == CActionManager.ActionType.START)
 		{
-			CUIManager.instance.GoBack();
+			// Through the screen's Back button, where the scene has one: Back to the world (14B) waits for its click.
+			CUIManager.instance.GoBack(this);
 		}
 	}
 }

@@ -73,13 +73,13 @@ namespace PlagueIncAccess.Plugin
             }
         }
 
-        /// <summary>Clicks the ButtonChooseScreen on owner that opens this game's screen of the name (CUIManager's
-        /// HUD where null) and, once clicked, schedules the fallback rebind; null where owner has no such button.</summary>
+        /// <summary>Clicks the ButtonChooseScreen on owner that opens this game's screen of the name and, once
+        /// clicked, schedules the fallback rebind; null where owner has no such button.</summary>
         private static bool? ClickChooseButton(MonoBehaviour owner, object name)
         {
             Type chooser = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("ButtonChooseScreen");
             object ui = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("CUIManager")?.GetField("instance")?.GetValue(null);
-            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { name ?? ui.GetType().GetField("hudScreenName")?.GetValue(ui) }) as Component;
+            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { name }) as Component;
             if (chooser == null || screen == null) return null;
             foreach (Component b in owner.GetComponentsInChildren(chooser))
             {
@@ -96,10 +96,6 @@ namespace PlagueIncAccess.Plugin
             try
             {
                 if (diseaseScreen == null) return false;
-                // The disease screen's Back button to the HUD, where the scene has one, is clicked,
-                // so the tutorial steps that wait for that click go on.
-                bool? clicked = ClickChooseButton(diseaseScreen, null);
-                if (clicked.HasValue) return clicked.Value;
                 Type dsType = diseaseScreen.GetType();
                 MethodInfo m;
                 // Cached per concrete type because different disease screen classes may each
