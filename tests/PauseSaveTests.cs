@@ -19,11 +19,12 @@ namespace Tests
         [Fact]
         public void A_game_saved_from_the_pause_menu_continues_from_the_main_menu_on_its_day_with_its_disease_and_trait()
         {
-            // Evolve Air 1; slow down to a pause (a popup may have paused the game already), DNA and stats; Escape; Save, the new slot; Quit to menu, Yes;
+            // Evolve Air 1; slow down to a pause (a popup may have paused the game already), DNA and stats,
+            // a wait for a mutation popup to close (it would take the Escape); Escape; Save, the new slot; Quit to menu, Yes;
             // Continue a saved game, slot 1; DNA and stats (still paused); the day; the disease
             // screen (on Overview), Transmissions and its evolved traits.
             List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 25\nctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nctrl+Tab\n" +
-                "alt+F2\nalt+F2\nalt+F2\nF2\nF3\nEscape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
+                "alt+F2\nalt+F2\nalt+F2\nF2\nF3\nwait 3\nEscape\nDown\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\n" +
                 "Down\nDown\nReturn\nDown\nReturn\nF2\nF3\nF6\nF7\nctrl+Tab\nctrl+Tab\nRight\nTab\nDown\n").spoken.ToList();
             string all = string.Join("\n", spoken);
             Assert.Contains("Evolved Air 1. Cost 9 DNA.", spoken);
