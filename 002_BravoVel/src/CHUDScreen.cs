@@ -418,8 +418,12 @@ public class CHUDScreen : BaseMapScreen
 		if (screen != null)
 		{
 			Default();
-			CUIManager.instance.SaveBreadcrumbCurrent();
-			CUIManager.instance.SetActiveScreen(screen);
+			// The HUD's Disease button, where the scene has one, is clicked: the Disease screen steps (6A, 11B) wait for it.
+			if (!CUIManager.instance.ClickChooseButton(this, screen))
+			{
+				CUIManager.instance.SaveBreadcrumbCurrent();
+				CUIManager.instance.SetActiveScreen(screen);
+			}
 		}
 	}
 

@@ -7,9 +7,8 @@ using UnityEngine;
 namespace PlagueIncAccess.Plugin
 {
     /// <summary>
-    /// Gameplay-phase HUD controls: opens the disease screen through the HUD's Disease button (where
-    /// the scene has none, CHUDScreen's own GoToDisease) and closes it through its Back button to the
-    /// HUD (where none, the disease screen's GoToWorld), then schedules a fallback rebind so the
+    /// Gameplay-phase HUD controls: opens the disease screen through CHUDScreen's own GoToDisease and
+    /// closes it through the disease screen's GoToWorld, then schedules a fallback rebind so the
     /// accessible screen follows the transition.
     /// </summary>
     public static class GameplayCycle
@@ -48,11 +47,6 @@ namespace PlagueIncAccess.Plugin
                 MonoBehaviour hud = s_hudInstanceField?.GetValue(null) as MonoBehaviour;
                 if (hud == null) return false;
 
-                // The HUD's button for this game's disease screen, where the scene has one, opens it
-                // as a click does, so the tutorial steps that wait for that click go on.
-                bool? clicked = ClickChooseButton(hud, s_hudType.GetField("diseaseScreenName")?.GetValue(hud));
-                if (clicked.HasValue) return clicked.Value;
-
                 if (s_goToDiseaseMethod == null)
                 {
                     s_goToDiseaseMethod = s_hudType.GetMethod("GoToDisease",
@@ -71,24 +65,6 @@ namespace PlagueIncAccess.Plugin
                 UnityEngine.Debug.LogWarning("[PIA] OpenDiseaseScreen: " + e.Message);
                 return false;
             }
-        }
-
-        /// <summary>Clicks the ButtonChooseScreen on owner that opens this game's screen of the name and, once
-        /// clicked, schedules the fallback rebind; null where owner has no such button.</summary>
-        private static bool? ClickChooseButton(MonoBehaviour owner, object name)
-        {
-            Type chooser = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("ButtonChooseScreen");
-            object ui = PlagueIncAccess.Plugin.Binders.TypeCache.Resolve("CUIManager")?.GetField("instance")?.GetValue(null);
-            Component screen = ui?.GetType().GetMethod("GetModeScreen")?.Invoke(ui, new[] { name }) as Component;
-            if (chooser == null || screen == null) return null;
-            foreach (Component b in owner.GetComponentsInChildren(chooser))
-            {
-                if (chooser.GetField("screenName")?.GetValue(b) as string != screen.name) continue;
-                bool clicked = NguiClick.Click(b);
-                if (clicked) ScheduleFallbackRebind();
-                return clicked;
-            }
-            return null;
         }
 
         public static bool CloseDiseaseScreen(MonoBehaviour diseaseScreen)
