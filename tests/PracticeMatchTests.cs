@@ -46,6 +46,11 @@ namespace Tests
             Assert.True(CGameManager.IsAIGame);
             MultiplayerEndScreen end = PlayToEndScreen(ui);
             EngineLoop.Step();
+            // The first win's unlock notice keeps the keys over the end screen; Enter on its OK closes it and hands them back.
+            Assert.True(Accessibility.AccessibilityMgr.Core.ActiveScreen.TryFocusLabel("OK"));
+            Input.PressKey(KeyCode.Return);
+            EngineLoop.Step(30);
+            Assert.Equal("Multiplayer Game Over", Accessibility.AccessibilityMgr.Core.ActiveScreen.Name);
             Assert.NotEmpty(end.historyGrid.GetComponentInChildren<MPEndscreenTechHex>().techName.text); // the evolution history names what was evolved
 
             // Retry plays the match again from the start country choice.

@@ -1310,6 +1310,9 @@ namespace Accessibility
                 AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy && !DialogOpen()) OnScreenSetActive(screen, true); });
                 return;
             }
+            // A screen's own SetActive is reported after its base's, so a dialog it opened in between
+            // (the end screen's unlock notice) keeps the focus the same way.
+            if (active && DialogOpen() && !(ResolveBinderForInstance(screen) is ConfirmOverlayBinder)) return;
             try
             {
                 // Dedupe: one call per (screen, state) within 50 ms.
