@@ -51,7 +51,8 @@ namespace Tests
             string game = "Down Return Return Down Return End Return End Return Down Return End Return Down Return shift+p e s t Return Down Down Return Down Return Return";
             (string[] spoken, _) = StartProgramRun.Run(string.Join("\n", game.Split(' ')) + "\nwait 3\nF10\n/\n");
 
-            Assert.Equal(new[] { "Chat is only available in a match against another player." }, spoken[^2..].Distinct());
+            // Each key says it (a DNA bubble may be spoken between them).
+            Assert.Equal(2, spoken.Count(l => l == "Chat is only available in a match against another player."));
         }
     }
 }
