@@ -49,7 +49,7 @@ namespace Tests
             // The first win's unlock notice keeps the keys over the end screen; Enter on its OK closes it and hands them back.
             Assert.True(Accessibility.AccessibilityMgr.Core.ActiveScreen.TryFocusLabel("OK"));
             Input.PressKey(KeyCode.Return);
-            EngineLoop.Step(30);
+            EngineLoop.Step(70); // the layer binds the screen left without a binder within a second
             Assert.Equal("Multiplayer Game Over", Accessibility.AccessibilityMgr.Core.ActiveScreen.Name);
             Assert.NotEmpty(end.historyGrid.GetComponentInChildren<MPEndscreenTechHex>().techName.text); // the evolution history names what was evolved
 
