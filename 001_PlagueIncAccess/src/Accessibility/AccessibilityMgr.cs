@@ -1303,15 +1303,14 @@ namespace Accessibility
             if (s_core == null) return;
             if (screen == null) return;
             // Screens call this before their own base.SetActive(true); a show is bound once the
-            // screen is active, so rows that check activeInHierarchy are there. A dialog that the
-            // screen opened meanwhile keeps the focus; closing it binds the screen again.
+            // screen is active, so rows that check activeInHierarchy are there.
             if (active && !screen.gameObject.activeInHierarchy)
             {
-                AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy && !DialogOpen()) OnScreenSetActive(screen, true); });
+                AccessibilityHost.RunNextFrame(() => { if (screen != null && screen.gameObject.activeInHierarchy) OnScreenSetActive(screen, true); });
                 return;
             }
-            // A screen's own SetActive is reported after its base's, so a dialog it opened in between
-            // (the end screen's unlock notice) keeps the focus the same way.
+            // A dialog that the screen opened meanwhile (before the deferred bind, or before its own
+            // SetActive is reported after its base's) keeps the focus; closing it binds the screen again.
             if (active && DialogOpen() && !(ResolveBinderForInstance(screen) is ConfirmOverlayBinder)) return;
             try
             {
