@@ -25,7 +25,7 @@ namespace Tests
             "Down\nno such key\nReturn\nReturn\nDown\nReturn\nEnd\nReturn\nEnd\nReturn\nDown\nReturn\nEnd\nReturn\n" +
             "Down\nReturn\nshift+p\ne\ns\nt\nReturn\nDown\nDown\nReturn\n" +
             "Down\nReturn\nReturn\n" + "ctrl+Tab\nctrl+Tab\nRight\nDown\nReturn\nTab\nctrl+Tab\n" +
-            "F6\nF3\nF7\nalt+F3\nalt+F3\nwait 5\nF6\nF3\nDown\nTab\n";
+            "F6\nF3\nF7\nalt+F3\nalt+F3\nwait 10\nF6\nF3\nDown\nTab\n";
 
         [Fact]
         public void A_classic_game_set_up_from_the_keyboard_passes_its_days_on_the_HUD()
