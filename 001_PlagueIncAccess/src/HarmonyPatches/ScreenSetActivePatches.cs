@@ -101,6 +101,8 @@ namespace PlagueIncAccess.HarmonyPatches
                 // method has no body to patch, so it only matters if IGameScreen is a class.
                 var bt = FindGameType(baseName);
                 if (bt == null) continue;
+                // A base that is also in the screen list was already yielded by the loop above.
+                if (Array.IndexOf(s_screenTypeNames, baseName) >= 0) continue;
                 var bm = bt.GetMethod("SetActive", BindingFlags.Public | BindingFlags.Instance,
                                        null, new Type[]{ typeof(bool) }, null);
                 // The DeclaringType check keeps this from patching an inherited method under the
