@@ -45,11 +45,10 @@ namespace PlagueIncAccess.Notifications
         /// </summary>
         public void RegisterModalNotification(string text, Action onDismiss)
         {
-            // Both lines share the "notification" coalesce key, so the prompt can replace the text
-            // before it is spoken and the text may never be read.
-            ReadNotification(text);
+            // The text and the prompt are spoken as one message under the "notification" coalesce
+            // key, so the prompt cannot replace the text.
             // SetNotification takes a callback that runs on Enter.
-            ReadNotification("Press Enter to continue.");
+            ReadNotification(string.IsNullOrEmpty(text) ? "Press Enter to continue." : text + " Press Enter to continue.");
             _core.SetNotification(onDismiss);
         }
 
