@@ -46,9 +46,9 @@ namespace PlagueIncAccess.Plugin
         }
 
         /// <summary>
-        /// A left press left pending by ClickLeftMouseButton is dispatched again one frame later.
-        /// Each simulated left click therefore reaches the hovered object twice, once at once and
-        /// once here. Right presses are cleared without a dispatch.
+        /// A left press left pending by ClickLeftMouseButton (nothing hovered yet) is dispatched one
+        /// frame later. Each simulated left click therefore reaches the hovered object at most
+        /// once. Right presses are cleared without a dispatch.
         /// </summary>
         private void LateUpdate()
         {
@@ -149,8 +149,9 @@ namespace PlagueIncAccess.Plugin
             // Returns false when nothing is hovered. The pending flag is still set, so LateUpdate
             // will try again.
             _buttonIsDown[0] = true;
-            _buttonPendingPress[0] = true;
-            return DispatchLeftClickToHovered();
+            bool sent = DispatchLeftClickToHovered();
+            _buttonPendingPress[0] = !sent;
+            return sent;
         }
 
         /// <summary>Simulate a right-click (1).</summary>
