@@ -182,7 +182,7 @@ namespace PlagueIncAccess.Plugin.Binders
 
             Type worldType = TypeCache.Resolve("World");
             object world = worldType?.GetField("instance", BindingFlags.Static | BindingFlags.Public)?.GetValue(null);
-            IList countries = worldType?.GetField("countries", BindingFlags.Instance | BindingFlags.Public)?.GetValue(world) as IList;
+            IList countries = world == null ? null : worldType.GetField("countries", BindingFlags.Instance | BindingFlags.Public)?.GetValue(world) as IList;
 
             // A missing World type, instance or country list counts as zero countries.
             int count = countries != null ? countries.Count : 0;
