@@ -47,6 +47,8 @@ namespace PlagueIncAccess.Windowless
         };
 
         private int _category;
+        // The category the player last chose, so its position can be found again after Live() changes.
+        private ScannerCategory _selected;
         public override string Title { get { return "Countries"; } }
 
         // ---- filtered category list ---------------------------------------
@@ -87,6 +89,8 @@ namespace PlagueIncAccess.Windowless
             // Defensive fallback. With the current table Live() always keeps at least "All
             // countries".
             if (list.Count == 0) return Categories[0];
+            int idx = _selected == null ? -1 : list.IndexOf(_selected);
+            if (idx >= 0) _category = idx;
             // Clamp rather than trust the stored index. Live() drops "Valid targets" when
             // targeting disarms, so an index that was valid before can point past the end of a now
             // shorter list.
@@ -99,12 +103,15 @@ namespace PlagueIncAccess.Windowless
 
         public bool CycleCategory(bool forward)
         {
-            int n = Live().Count;
+            CurrentCategory();
+            List<ScannerCategory> list = Live();
+            int n = list.Count;
             int next = _category + (forward ? 1 : -1);
             // No wrap-around. The caller gets false at either end and can announce the boundary;
             // the index is left unchanged.
             if (next < 0 || next >= n) return false;
             _category = next;
+            _selected = list[next];
             Refresh();
             return true;
         }
