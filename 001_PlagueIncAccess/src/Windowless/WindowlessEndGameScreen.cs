@@ -446,7 +446,7 @@ namespace PlagueIncAccess.Windowless
         static void CaptureScore(Result r, object world, object d)
         {
             string kind = EnumName(GameTypeValue());
-            bool won = Flag(world, "gameWon");
+            bool won = r.Won;
             object scenario = CurrentScenario();
 
             // Outbreak scores come from the mission's cached score; a missing one leaves the score
