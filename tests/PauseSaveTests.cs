@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -43,6 +44,27 @@ namespace Tests
             Assert.Contains(after, l => l.StartsWith("Pest. Infectiousness", StringComparison.Ordinal));
             Assert.Contains(after, l => l.StartsWith("Evolved Transmissions. 1 items", StringComparison.Ordinal));
             Assert.Contains(after, l => l.StartsWith("Air 1, evolved", StringComparison.Ordinal));
+        }
+
+        [Fact]
+        public void A_save_that_fails_to_load_over_a_running_game_is_not_announced_as_loaded()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "game-run-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(data, "Saves"));
+            // A save of this version with its header alone: it is listed, and the load finds no disease.
+            var save = new DataSerializer();
+            save.Put(ISaves.SaveVersion); save.Put(new[] { "diseaseName", "Old Pox" });
+            File.WriteAllBytes(Path.Combine(data, "Saves", "save4.sav"), save.GetBytes());
+            try
+            {
+                // Escape; Load; the slot, Enter to arm it and Enter again to abandon the running game.
+                List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 3\nEscape\nDown\nDown\nReturn\nEnd\nReturn\nReturn\n", dataFolder: data).spoken.ToList();
+                Assert.Contains("Loading slot 4, Old Pox failed. The game did not start.", spoken);
+            }
+            finally
+            {
+                Directory.Delete(data, true);
+            }
         }
 
         [Fact]

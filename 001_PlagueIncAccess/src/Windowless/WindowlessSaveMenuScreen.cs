@@ -343,6 +343,7 @@ namespace PlagueIncAccess.Windowless
 
             bool customGame;
             bool reachable;
+            object previousGame = StaticValue("CGameManager", "game");
             bool ok = InvokeLoadGame(slot, out customGame, out reachable);
 
             if (!reachable)
@@ -351,12 +352,12 @@ namespace PlagueIncAccess.Windowless
                 return;
             }
 
-            // When CGameManager.game is set the load is confirmed. Otherwise, if the load call
+            // When CGameManager.game is set to a new game the load is confirmed. Otherwise, if the load call
             // reported success or a custom game, it may still be finishing in the background.
             object game = StaticValue("CGameManager", "game");
             // The disease is read from the live game where possible, falling back to the save's
             // metadata when it is absent.
-            if (game != null)
+            if (game != null && !ReferenceEquals(game, previousGame))
             {
                 object disease = LiveDisease();
                 string diseaseName = disease != null
