@@ -104,7 +104,7 @@ public class AbilityButton : MonoBehaviour
 
     /// <summary>
     /// Refreshes first. If there is a cooldown, the button is disabled for cooldownTime seconds.
-    /// When the cooldown ends the button is re-enabled without checking cost or charges.
+    /// When the cooldown ends the button is refreshed again against cost and charges.
     /// </summary>
     public void DoAbility()
     {
@@ -133,7 +133,7 @@ public class AbilityButton : MonoBehaviour
         yield return new WaitForSeconds(cooldownTime);
 
         cooldown.gameObject.SetActive(false);
-        button.isEnabled = true;
+        Refresh();
     }
 
     public void Refresh()
