@@ -93,6 +93,7 @@ namespace BravoVel.Tutorial
         // States
         public ButtonType ButtonType { get; set; }
         public bool hasButton => okButton.gameObject.activeSelf;
+        private bool okButtonWanted = true;
 
         //Controller
         public GameObject glyphsGameObject;
@@ -156,10 +157,10 @@ namespace BravoVel.Tutorial
                 }
             }
             
-            // Runs every frame when no glyph was found, so any hidden OK button is shown again
-            // here, including one hidden by SetButtonState.
+            // Runs every frame when no glyph was found, so the OK button is restored here to the
+            // state last chosen by SetButtonState.
             controllerClose.SetActive(false);
-            okButton.gameObject.SetActive(true);
+            okButton.gameObject.SetActive(okButtonWanted);
         }
 
 
@@ -167,6 +168,7 @@ namespace BravoVel.Tutorial
 
         public void SetButtonState(bool state)
         {
+            okButtonWanted = state;
             if (okButton != null)
                 okButton.gameObject.SetActive(state);
             else
