@@ -143,7 +143,7 @@ namespace BravoVel
             
             // Applied after the saved-state handling, so it overrides whatever that branch set. It
             // uses modules, which is only filled when the data loaded.
-            if (StandaloneTutorialMode) // we force tutorial on
+            if (StandaloneTutorialMode && modules != null) // we force tutorial on
             {
                 TutorialState = 1;
                 PlayerPrefs.SetInt(tutorialActivePrefKey, TutorialState);
@@ -413,7 +413,7 @@ namespace BravoVel
             // Unlike the other helpers, this marks a module done even when tutorials are off. An
             // unknown name does nothing and no listener is called.
             TutorialSystem instance = Instance;
-            if (instance == null)
+            if (instance == null || instance.modules == null)
                 return;
             foreach (KeyValuePair<string, Module> item in instance.modules)
             {
