@@ -1133,8 +1133,8 @@ namespace BravoVel.UGC
 
 							string metaData = String.Empty;
 							// Metadata is read into a buffer of at most 5000 characters. Items
-							// without metadata get no entry, so metaDatas may be shorter than
-							// publishFileIds.
+							// without metadata get no cache entry; the array handed to callbacks
+							// still lines up with publishFileIds.
 							if (SteamUGC.GetQueryUGCMetadata (result.m_handle, i, out metaData, 5000)) {
 								this.ugcMetaDatas.Add (new UGCMetaData (details.m_nPublishedFileId.m_PublishedFileId, metaData));
 							}
@@ -1164,7 +1164,7 @@ namespace BravoVel.UGC
 				var voteUps = this.ugcSteamDetails.Select (x => x.m_unVotesUp).ToArray ();
 				var voteDowns = this.ugcSteamDetails.Select (x => x.m_unVotesDown).ToArray ();
 				var scores = this.ugcSteamDetails.Select (x => x.m_flScore).ToArray ();
-				var metaDatas = this.ugcMetaDatas.Select (x => x.metaData).ToArray ();
+				var metaDatas = publishFileIds.Select (x => GetCachedUGCMetaData (x)).ToArray ();
 
 
 
@@ -1261,6 +1261,7 @@ namespace BravoVel.UGC
 
 		private void SteamUGCItemUpdated(SubmitItemUpdateResult_t result, bool ioFailure)
 		{
+			var completedDescriptor = currentFileUpdateDescriptor;
 			if (!ioFailure && result.m_eResult == EResult.k_EResultOK) {
 				if (onUGCWorshopLegalAgreement != null) {
 					onUGCWorshopLegalAgreement (result.m_bUserNeedsToAcceptWorkshopLegalAgreement);
@@ -1281,7 +1282,9 @@ namespace BravoVel.UGC
 				Debug.LogError (result.m_eResult.ToString ());
 			}
 		
-			currentFileUpdateDescriptor = null;
+			if (currentFileUpdateDescriptor == completedDescriptor) {
+				currentFileUpdateDescriptor = null;
+			}
 		}
 
 		void OnDeleteItemCallback(RemoteStoragePublishedFileDeleted_t pCallback) 
@@ -1294,7 +1297,7 @@ namespace BravoVel.UGC
 			if (!ioFailure)
 			{
 				if (this.onUGCDeleteItem != null) {
-					this.onUGCDeleteItem(result.m_nPublishedFileId.m_PublishedFileId,!ioFailure);
+					this.onUGCDeleteItem(result.m_nPublishedFileId.m_PublishedFileId,result.m_eResult == EResult.k_EResultOK);
 				}
 			} else if (this.onUGCQueryError != null)
 			{
@@ -1304,16 +1307,16 @@ namespace BravoVel.UGC
 
 		private void SteamPersonaDownloadCompleted(PersonaStateChange_t result)
 		{
-			var personaDescriptor = this.ugcPersonaDownloadDescriptors.SingleOrDefault (x => x.steamUserID.m_SteamID == result.m_ulSteamID);
-			if (personaDescriptor != null) {
+			var personaDescriptors = this.ugcPersonaDownloadDescriptors.Where (x => x.steamUserID.m_SteamID == result.m_ulSteamID).ToList ();
+			foreach (var personaDescriptor in personaDescriptors) {
 				var authorName = SteamFriends.GetFriendPersonaName (new CSteamID (result.m_ulSteamID));
 				if(personaDescriptor.onPersonaDetailsDownloaded != null)
 				{
 					personaDescriptor.onPersonaDetailsDownloaded(authorName,personaDescriptor.publishFileID);
 				}
+				// The descriptor is dropped once handled.
+				this.ugcPersonaDownloadDescriptors.Remove (personaDescriptor);
 			}
-			// The descriptor is dropped once handled. Remove with a null entry changes nothing.
-			this.ugcPersonaDownloadDescriptors.Remove (personaDescriptor);
 		}
 
 		private void SteamUGCSubscribeCompleted(RemoteStorageSubscribePublishedFileResult_t result, bool ioFailure)
