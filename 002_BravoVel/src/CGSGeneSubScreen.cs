@@ -160,7 +160,7 @@ public class CGSGeneSubScreen : IGameSetupSubScreen, ITutorial {
 			if(pieTutorial != null && pieTutorial.JustPlayedTutorial && !pieTutorial.CompletedGeneTutorial) {
 				geneListPanel.SetActive(false);
 				TutorialSystem.CheckModule(() => { return true; }, "34A", true);
-				pieTutorial.CompletedGeneTutorial = false;
+				pieTutorial.CompletedGeneTutorial = true;
 			}
 
 			selectedGene = null;
