@@ -347,11 +347,11 @@ public class CGSOutbreakSubScreen : IGameSetupSubScreen
                 Mission m = MissionController.Instance.GetMission(dailyMissions[i]);
                 if (m.ShouldMissionShow())
                 {
-                    // Pool lookup is by i, the index in dailyMissions, but leftover buttons are
-                    // hidden from missionIt, the count of shown missions.
-                    if (missionButtons.Count > i)
+                    // Pool lookup and hiding of leftover buttons both use missionIt, the count of
+                    // shown missions.
+                    if (missionButtons.Count > missionIt)
                     {
-                        mw = missionButtons[i];
+                        mw = missionButtons[missionIt];
                     }
                     else
                     {
