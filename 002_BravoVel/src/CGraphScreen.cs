@@ -661,9 +661,12 @@ public class CGraphScreen : SinglePlayerGraphScreen
     graph5.Valid = graph5.Refresh();
     graph6.Valid = graph6.Refresh();
     // The X axis span is taken from P1's first and last turn only.
-    int turn1 = array1[array1.Length - 1].turn;
-    int turn2 = array1[0].turn;
-    UpdateAxisLabels(turn2, turn1, xAxisLabels, fixedXAxisLabels);
+    if (array1.Length > 0)
+    {
+      int turn1 = array1[array1.Length - 1].turn;
+      int turn2 = array1[0].turn;
+      UpdateAxisLabels(turn2, turn1, xAxisLabels, fixedXAxisLabels);
+    }
     // The no-data overlay stays up only when no graph in the renderer is valid. Graphs not
     // refreshed here keep their earlier Valid flag.
     bool flag2 = false;
