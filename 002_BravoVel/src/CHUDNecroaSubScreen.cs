@@ -149,6 +149,7 @@ public class CHUDNecroaSubScreen : CHUDContextSubScreen
 			if (!mbZombie)
 			{
 				mbZombie = true;
+				mbCustom = false;
 				currentHumanText.SetInfectedSprite("Necroa_Small");
 				currentHumanText.SetInfectedText("IG_Zombies");
 			}
