@@ -1053,6 +1053,8 @@ public static class CLocalisationManager
                 return "Polish";
             case SystemLanguage.Turkish:
                 return "Turkish";
+            case SystemLanguage.Korean:
+                return "Korean";
             default:
                 return string.Empty;
         }

@@ -69,6 +69,6 @@ namespace UnityEngine
     public enum SystemLanguage
     {
         English, French, German, Italian, Japanese, Norwegian, Polish, Portuguese, Russian, Spanish, Turkish,
-        ChineseSimplified, ChineseTraditional, Unknown,
+        ChineseSimplified, ChineseTraditional, Korean, Unknown,
     }
 }
