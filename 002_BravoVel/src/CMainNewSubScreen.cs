@@ -258,9 +258,8 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 			if (CSteamControllerManager.instance.controllerNavActive)
 			{
 				// With controller navigation, a saved type is kept and Invalid falls back to
-				// Classic, or to Cure in cureTheWorld. Because the second call runs after the
-				// first has set the type, it never changes it again.
-				SetGameType((CGameManager.gameType == IGame.GameType.Invalid) ? IGame.GameType.Classic : CGameManager.gameType);
+				// Classic, or to Cure in cureTheWorld.
+				SetGameType((CGameManager.gameType == IGame.GameType.Invalid) ? (cureTheWorld ? IGame.GameType.Cure : IGame.GameType.Classic) : CGameManager.gameType);
 				if (cureTheWorld)
 				{
 					SetGameType((CGameManager.gameType == IGame.GameType.Invalid) ? IGame.GameType.Cure : CGameManager.gameType);
