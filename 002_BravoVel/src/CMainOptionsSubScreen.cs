@@ -693,7 +693,7 @@ public class CMainOptionsSubScreen : CMainSubScreen
 		for (int i = 0; i < actions.Count; i++)
 		{
 			// The list is indexed like mAction, so action i's pending remap replaces entry i.
-			if (controlsMapped.TryGetValue(CActionManager.instance.mAction[i], out var value) && value.isPrimary == isPrimary)
+			if (controlsMapped.TryGetValue(CActionManager.instance.mAction[i] + ":" + isPrimary, out var value) && value.isPrimary == isPrimary)
 			{
 				actions[i] = value.keyCode;
 			}
@@ -737,9 +737,9 @@ public class CMainOptionsSubScreen : CMainSubScreen
 				obj.alpha = 1f;
 			}
 		}
-		// A later remap of the same action replaces the earlier one, even if it targets the other
-		// slot. The dictionary is keyed by action name only, not by primary or alternate.
-		controlsMapped[actionName] = controlMap;
+		// A later remap of the same action slot replaces the earlier one. The dictionary is keyed
+		// by action name and by primary or alternate.
+		controlsMapped[actionName + ":" + controlMap.isPrimary] = controlMap;
 	}
 
 	private void ClearLocalControlMaps()
