@@ -138,7 +138,7 @@ public class CMainReportSubScreen : CMainSubScreen
                 
                 // The body is cleared first, so when the cooldown ends CheckSend sees an empty
                 // description and keeps Send disabled until new text is typed.
-                StartCoroutine(Cooldown());
+                CUIManager.instance.StartCoroutine(Cooldown());
             }
         }
     }
