@@ -159,7 +159,7 @@ public class CMainSpeedSubScreen : CMainSubScreen
             SetCurrentDisease(curButton);
             // With a controller, picking a scenario starts the run at once; with a mouse it only
             // selects it and Continue must be pressed.
-            if (CSteamControllerManager.instance.controllerActive)
+            if (CSteamControllerManager.instance.controllerActive && !curButton.locked)
             {
                 Continue();
             }
