@@ -86,6 +86,7 @@ public class COptionsManager : MonoBehaviour
         set
         {
             this.meInterfaceType = value;
+            this.interfaceObjects.RemoveWhere(o => (UnityEngine.Object)o == (UnityEngine.Object)null);
             foreach (GameObject current in this.interfaceObjects)
                 current.SetActive(this.meInterfaceType == EInterfaceType.Full);
         }
@@ -515,10 +516,11 @@ public class COptionsManager : MonoBehaviour
 
     /// <summary>
     /// Interface objects are shown only for the Full interface type; no unregister exists here, so
-    /// the set keeps destroyed objects.
+    /// destroyed objects are dropped from the set on register and on interface type change.
     /// </summary>
     public void RegisterInterface(GameObject interface_)
     {
+        this.interfaceObjects.RemoveWhere(o => (UnityEngine.Object)o == (UnityEngine.Object)null);
         this.interfaceObjects.Add(interface_);
         interface_.SetActive(this.InterfaceType == EInterfaceType.Full);
     }
