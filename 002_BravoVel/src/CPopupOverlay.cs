@@ -165,7 +165,7 @@ public class CPopupOverlay : CGameOverlay
     public void OnMessageAction()
     {
         // onNext has priority over onClose, and onClose is not run when onNext exists. Each
-        // callback is cleared after it runs, so it fires only once.
+        // callback is cleared as it runs, so it fires only once.
         SetActive(false);
 
         if (onNext != null)
@@ -173,15 +173,17 @@ public class CPopupOverlay : CGameOverlay
             // The screen context is kept for onNext, so a chained message stays tied to the same
             // screens.
             isActive = false;
-            onNext(this);
+            OnNext next = onNext;
             onNext = null;
+            next(this);
         }
         else if (onClose != null)
         {
             screenContext = null;
             isActive = false;
-            onClose();
+            OnClose close = onClose;
             onClose = null;
+            close();
         }
     }
 
