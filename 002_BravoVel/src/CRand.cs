@@ -74,7 +74,7 @@ public class CRand : IRand
 		for (int i = list.Count - 1; i > 0; --i)
         {
 			var value = list[i];
-			int j = RandomInt(0, i);
+			int j = RandomInt(0, i + 1);
 			list[i] = list[j];
 			list[j] = value;
 		}
