@@ -19,6 +19,8 @@ public class CSoundManager : MonoBehaviour
 	/// Active sources
 	private List<AudioSource> mpSourceActive = new List<AudioSource>();
     private Dictionary<string, int> mSourceNums = new Dictionary<string, int>();
+    // The pending timed Recycle of each source, stopped when the source is recycled early.
+    private Dictionary<AudioSource, Coroutine> mpRecycleTimers = new Dictionary<AudioSource, Coroutine>();
 
     #region Accessors
 
@@ -120,11 +122,11 @@ public class CSoundManager : MonoBehaviour
         // stopLoopAfter is positive.
         if (!loop)
         {
-            StartCoroutine(Recycle(source, source.clip.length));
+            mpRecycleTimers[source] = StartCoroutine(Recycle(source, source.clip.length));
         }
         else if(stopLoopAfter > 0)
         {
-            StartCoroutine(Recycle(source, stopLoopAfter));
+            mpRecycleTimers[source] = StartCoroutine(Recycle(source, stopLoopAfter));
         }
 
 		return true;
@@ -139,7 +141,7 @@ public class CSoundManager : MonoBehaviour
         {
             if (mpSourceActive[i] != null && mpSourceActive[i].clip == mSFX[soundName])
             {
-                Recycle(mpSourceActive[i], 0);
+                RecycleNow(mpSourceActive[i]);
                 return true;
             }
         }
@@ -173,13 +175,13 @@ public class CSoundManager : MonoBehaviour
     {
         AudioSource source;
 
-        for (int i = 0; i < mpSourceActive.Count; ++i)
+        for (int i = mpSourceActive.Count - 1; i >= 0; --i)
         {
             source = mpSourceActive[i];
 
             if (source != null && mSFX.ContainsKey(source.clip.name))
             {
-                Recycle(source, 0);
+                RecycleNow(source);
             }
         }
     }
@@ -211,6 +213,16 @@ public class CSoundManager : MonoBehaviour
 		this.mpSourceActive.Add(audioSource);
 		return audioSource;
 	}
+
+    private void RecycleNow(AudioSource source)
+    {
+        Coroutine timer;
+        if (mpRecycleTimers.TryGetValue(source, out timer) && timer != null)
+        {
+            StopCoroutine(timer);
+        }
+        StartCoroutine(Recycle(source, 0));
+    }
 
     public IEnumerator Recycle(AudioSource source, float time)
     {
