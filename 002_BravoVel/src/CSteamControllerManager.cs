@@ -865,8 +865,11 @@ public class CSteamControllerManager : MonoBehaviour
 		if (info.m_bSubmitted)
 		{
 			if (debugTextInput) textInputDebugString += "...text submitted, retrieving...\n";
-			// The character limit from the open call is reused as the buffer size here.
-			SteamUtils.GetEnteredGamepadTextInput(out input, textInputCharacterLimit);
+			// The buffer is sized from the entered text's length, with room for the terminator.
+			if (!SteamUtils.GetEnteredGamepadTextInput(out input, SteamUtils.GetEnteredGamepadTextLength() + 1))
+			{
+				input = "";
+			}
 			if (debugTextInput) textInputDebugString += "...text: '" + input + "'\n";
 		}
 

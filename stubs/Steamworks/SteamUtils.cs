@@ -21,6 +21,12 @@ namespace Steamworks
             return false;
         }
 
+        /// <summary>Zero: no text is ever entered.</summary>
+        public static uint GetEnteredGamepadTextLength()
+        {
+            return 0;
+        }
+
         public static bool GetEnteredGamepadTextInput(out string text, uint maxLength)
         {
             text = string.Empty;
