@@ -191,12 +191,12 @@ public class CWorldScreenApe : CWorldScreen
     for (int index = 0; index < count; ++index)
     {
       // A country goes in the infected column if it has infected apes, otherwise healthy if it has
-      // healthy apes, otherwise dead. The else branches read localDisease again after the null
-      // test.
+      // healthy apes, otherwise dead. A country with no local disease yet goes in the dead
+      // column.
       LocalDisease localDisease = countries[index].GetLocalDisease(disease);
       if (localDisease != null && localDisease.apeInfectedPopulation > 0L)
         infectedCountries.Add(countries[index]);
-      else if (localDisease.apeHealthyPopulation > 0L)
+      else if (localDisease != null && localDisease.apeHealthyPopulation > 0L)
         healthyCountries.Add(countries[index]);
       else
         deadCountries.Add(countries[index]);

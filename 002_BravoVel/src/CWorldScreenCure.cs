@@ -60,7 +60,7 @@ public class CWorldScreenCure : CWorldScreen
       Country country = countries[index];
       // Only countries with intel report their real border, airport and port state. Countries
       // without intel count as open for all three, even if they have no airport or ports.
-      if (country.GetLocalDisease(disease).hasIntel)
+      if (country.GetLocalDisease(disease) != null && country.GetLocalDisease(disease).hasIntel)
       {
         if (country.borderStatus)
           ++borderOpen;
