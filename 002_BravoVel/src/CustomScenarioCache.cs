@@ -30,6 +30,7 @@ public static class CustomScenarioCache
 	public static void Delete(long scenarioId)
 	{
 		Directory.Delete(GetPath(scenarioId), true);
+		_Cache.Remove(scenarioId);
 	}
 
 	public static IEnumerator Load(long scenarioId, Action<Scenario> onLoaded)
