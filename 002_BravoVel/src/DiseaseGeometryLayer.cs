@@ -59,7 +59,8 @@ public class DiseaseGeometryLayer : MonoBehaviour
 				}
 			}
 		}
-		// Skips the fade; alpha is not reset, so a later Show may not fade in again.
+		// Skips the fade; alpha is reset, so a later Show fades in from hidden.
+		alpha = 0f;
 		gameObject.SetActive(false);
 	}
 	
