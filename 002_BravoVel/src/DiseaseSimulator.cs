@@ -170,7 +170,7 @@ public class DiseaseSimulator
                             {
                                 float valueFloat = 0;
                                 // Values that fail to parse are skipped silently.
-                                if (float.TryParse(valueString, out valueFloat))
+                                if (float.TryParse(valueString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out valueFloat))
                                 {
                                     // Unknown tags are ignored. Rows 2, 14 and 15 have no tag, so
                                     // they keep their current values.
