@@ -101,7 +101,7 @@ public class ExportData : IDisposable
 		}
 		else
 		{
-			imageCounter[name]++;
+			imageCounter[name] = (imageCounter.ContainsKey(name) ? imageCounter[name] : 1) + 1;
 		}
 		iconsLoading--;
 		if (iconsLoading < 1 && this.onIconsLoaded != null)
@@ -114,6 +114,14 @@ public class ExportData : IDisposable
 	{
 		if (!string.IsNullOrEmpty(name) && m_userUploadedIcons.ContainsKey(name))
 		{
+			if (imageCounter == null)
+			{
+				imageCounter = new Dictionary<string, int>();
+			}
+			if (!imageCounter.ContainsKey(name))
+			{
+				imageCounter[name] = 1;
+			}
 			imageCounter[name]--;
 			if (imageCounter[name] <= 0)
 			{
