@@ -1,8 +1,8 @@
 public class FixedSeedRand : CRand
 {
     /// <summary>
-    /// Next masks with m-1, which equals a modulo only when m is a power of two; the default 2^31
-    /// meets this.
+    /// Next reduces modulo m in 64-bit arithmetic, so m need not be a power of two; the default
+    /// is 2^31.
     /// </summary>
     private uint a = 1103515245, m = 2147483648, c = 12345;
 
@@ -68,11 +68,11 @@ public class FixedSeedRand : CRand
 
     private uint Next() {
         // This next expression is equivalent to 
-        //     (x * a + c) % 2^31
+        //     (x * a + c) % m
         // except that it won't overflow when doing it.
-        // It uses the property that (a % n) == (a & (n-1))
-        // when n is a power of two.
-        state = (a * state + c) & (m-1);
+        // It computes the product and sum in 64 bits
+        // before reducing.
+        state = (uint)(((ulong)a * state + c) % m);
         return state;
     }
 }
