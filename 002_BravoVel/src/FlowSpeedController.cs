@@ -15,6 +15,11 @@ public class FlowSpeedController : MonoBehaviour
         this.UpdateSpeed();
     }
 
+    private void OnDestroy()
+    {
+        CGameManager.onGameSpeedChange -= this.UpdateSpeed;
+    }
+
     public void UpdateSpeed()
     {
         // The small floor keeps the flow speed above zero even when the game is paused.
