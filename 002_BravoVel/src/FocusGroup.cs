@@ -131,7 +131,7 @@ public class FocusGroup
     }
 
     /// <summary>
-    /// Mirror of FocusNext going backwards, except null entries are not checked here.
+    /// Mirror of FocusNext going backwards.
     /// </summary>
     public void FocusPrev()
     {
@@ -164,7 +164,7 @@ public class FocusGroup
                     }
                 }
 
-                if (Widgets[FocusedIndex].isActiveAndEnabled)
+                if (Widgets[FocusedIndex] != null && Widgets[FocusedIndex].isActiveAndEnabled)
                 {
                     foundValidWidget = true;
                 }
@@ -196,7 +196,7 @@ public class FocusGroup
     {
         for (int i = 0; i < Widgets.Count; ++i)
         {
-            if (Widgets[i].isActiveAndEnabled)
+            if (Widgets[i] != null && Widgets[i].isActiveAndEnabled)
             {
                 return true;
             }
@@ -218,7 +218,7 @@ public class FocusGroup
             {
                 for(int i = 0; i < Widgets.Count; ++i)
                 {
-                    if(Widgets[i].isActiveAndEnabled)
+                    if(Widgets[i] != null && Widgets[i].isActiveAndEnabled)
                     {
                         FocusedIndex = i;
                         break;
