@@ -254,7 +254,10 @@ public class GamepadCursorController : MonoBehaviour
                 currentAbilityIcon = invalidAbilityIcon;
                 // If only the valid icon was found in SetCursorMode, invalidAbilityIcon can be
                 // null here.
-                currentAbilityIcon.SetActive(true);
+                if (currentAbilityIcon != null)
+                {
+                    currentAbilityIcon.SetActive(true);
+                }
             }
         }
     }
