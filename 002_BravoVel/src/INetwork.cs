@@ -22,6 +22,7 @@ public abstract class INetwork : MonoBehaviour
 	}
 	
     protected IPlayerInfo localPlayerInfo;
+    private IPlayerInfo opponentPlayerInfo;
     protected List<IPlayerInfo> connectedPlayerInfos;
 	protected INetworkView networkView;
     protected bool initialised;
@@ -78,8 +79,10 @@ public abstract class INetwork : MonoBehaviour
     {
         get
         {
-            // Returns the first player whose ID differs from the local one, or null when alone;
-            // throws if called before Initialize or with no local player set.
+            // Returns the assigned opponent, else the first player whose ID differs from the local one,
+            // or null when alone; throws if called before Initialize or with no local player set.
+            if(opponentPlayerInfo != null)
+                return opponentPlayerInfo;
             List<IPlayerInfo> opponents = connectedPlayerInfos.FindAll((IPlayerInfo playerInfo) =>
                                                                        {
                 return (playerInfo.PlayerID != localPlayerInfo.PlayerID);
@@ -88,8 +91,8 @@ public abstract class INetwork : MonoBehaviour
                 return opponents[0];
             return null;
         }
-        // The setter writes the local player, not an opponent.
-        set { localPlayerInfo = value; }
+        // The setter records the opponent explicitly.
+        set { opponentPlayerInfo = value; }
     }
 	
     /// <summary>
@@ -135,6 +138,7 @@ public abstract class INetwork : MonoBehaviour
 		if(viewCache != null)
 			viewCache.Clear();
 		networkView = null;
+		opponentPlayerInfo = null;
         initialised = false;
     }
 
