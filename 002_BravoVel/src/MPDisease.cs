@@ -2924,15 +2924,18 @@ public class MPDisease : Disease {
       nukeTimer--;
 
       if (nukeTimer == 0 && nukeArmed) {
+        nuclearCountry = null;
         for (int i = 0; i < infectedCountries.Count; i++) {
           if (infectedCountries[i].isNuclear) {
             nuclearCountry = infectedCountries[i];
             break;
           }
         }
-        var icon = new BonusIcon(this, nuclearCountry, BonusIcon.EBonusIconType.NUKE);
-        icon.disableAutoHide = true;
-        World.instance.AddBonusIcon(icon);
+        if (nuclearCountry != null) {
+          var icon = new BonusIcon(this, nuclearCountry, BonusIcon.EBonusIconType.NUKE);
+          icon.disableAutoHide = true;
+          World.instance.AddBonusIcon(icon);
+        }
       }
     }
 
