@@ -215,6 +215,7 @@ public class MPVehicleDiseaseTrail : MonoBehaviour {
                         // transparent.
                         colourSet = CGameManager.game.GetColourSet(playerID);
                         fadingIn = true;
+                        fadingOut = false;
                         Color c = colourSet.infectedColour;
                         c.a = 0f;
                         UpdateColour(c);
