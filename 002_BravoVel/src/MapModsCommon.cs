@@ -669,6 +669,7 @@ public class MapModsCommon
 		bool flag = false;
 		int num3 = 0;
 		bool flag2 = false;
+		bool flag3 = false;
 		// The factor is rolled once and applied to every tech below. A value of 0 means the
 		// modifier is absent.
 		if (MapModsCommon.HasMapModifier("ontechsloaded_randomise_cost"))
@@ -755,10 +756,11 @@ public class MapModsCommon
 				technology2.devolveCostMultipler = -1f;
 				technology2.cantDevolve = true;
 			}
-			// The per-type devolve costs are shared, yet they are bumped once per qualifying tech.
-			// With 10 devolvable techs and +4, each total rises by 40.
-			if (num3 != 0 && technology2.devolveCostMultipler > 0f && !technology2.cantDevolve && !isSaveGame)
+			// The per-type devolve costs are shared, so they are bumped only once, at the first
+			// qualifying tech.
+			if (num3 != 0 && technology2.devolveCostMultipler > 0f && !technology2.cantDevolve && !isSaveGame && !flag3)
 			{
+				flag3 = true;
 				w.symptomDevolveCost += num3;
 				w.abilityDevolveCost += num3;
 				w.transmissionDevolveCost += num3;
