@@ -47,7 +47,7 @@ public class MapObject : ScaleObject
 
         if (stateOff != null)
         {
-            stateOff.SetActive(!state);
+            stateOff.SetActive(!state && !(isFaded && !isOn));
         }
 
         // Switching on, or setting any state while on, restarts the fade timer. Off-to-off keeps

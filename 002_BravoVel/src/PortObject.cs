@@ -17,7 +17,7 @@ public class PortObject : ScaleObject
     public void SetState(bool isOn)
     {
         on.SetActive(isOn);
-        off.SetActive(!isOn);
+        off.SetActive(!isOn && !(!this.isOn && faded.activeSelf));
 
         // Opening a port, or closing an open one, restarts the fade delay. Closing an already
         // closed port leaves the countdown running.
