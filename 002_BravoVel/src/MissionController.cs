@@ -898,7 +898,7 @@ public class MissionController {
     #endregion
 
     /// <summary>
-    /// The seed modulo 6 (computed on (seed + 7) * 8) gives an odd value half the time, which
+    /// The seed modulo 6 (computed on seed + 7) gives an odd value half the time, which
     /// strongly favours bar 0, 1 or 2. Bars with no choices left are never added, so the bias
     /// cannot select a full bar.
     /// </summary>
@@ -907,7 +907,7 @@ public class MissionController {
         IRand rand = new FixedSeedRand(seed);
         float[] bias = new float[3];
 
-        int xpTypePicked = seed % 6;
+        int xpTypePicked = (mission.seed + 7) % 6;
         switch (xpTypePicked) {
         case 1:
             bias[0] += 100000000;
