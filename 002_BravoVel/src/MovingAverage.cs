@@ -26,11 +26,10 @@ public class MovingAverage
 		}
 		if (index < 0)
 		{
-			// Handles negative offsets down to -count, counting back from the end of the filled
-			// slots.
-			return (count + index) % count;
+			// Handles negative offsets, counting back from the end of the buffer.
+			return (DAYS + index % DAYS) % DAYS;
 		}
-		return index % count;
+		return index % DAYS;
 	}
 
 	public MovingAverage(int days, float initial)
@@ -93,9 +92,9 @@ public class MovingAverage
 		{
 			return 0f;
 		}
-		// The first push lands in slot 1, so wrapping by count finds the oldest entry while
-		// filling and once full.
-		return this.entries[this.WrapIndex(this.index + 1)];
+		// The first push lands in slot 1, so stepping back count - 1 slots from the newest finds
+		// the oldest entry while filling and once full.
+		return this.entries[this.WrapIndex(this.index - this.count + 1)];
 	}
 
 	public float Sum()
