@@ -640,6 +640,7 @@ public class CGraphScreen : SinglePlayerGraphScreen
     graph4.Datasets["Player"].YData = p1Processed.geneticDomination.ToArray();
     graph4.Datasets["Enemy"].XData = p2Processed.scale.ToArray();
     graph4.Datasets["Enemy"].YData = p2Processed.geneticDomination.ToArray();
+    graph4.Valid = graph4.Refresh();
     Graph graph5 = graphRenderer.Graphs["MP_Cure"];
     graph5.Datasets["P1_Cure_Progress"].XData = p1Processed.scale.ToArray();
     graph5.Datasets["P1_Cure_Progress"].YData = p1Processed.cureProgressValues.ToArray();

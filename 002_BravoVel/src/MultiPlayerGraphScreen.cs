@@ -233,11 +233,11 @@ public class MultiPlayerGraphScreen : BaseGraphScreen
         }
         else if (name == "Toggle_Graph_GenDom_Player")
         {
-            SetDatasetHidden("MP_GeneticDomination", "Player", !value);
+            SetDatasetHidden("MP_GeneticDominance", "Player", !value);
         }
         else if (name == "Toggle_Graph_GenDom_Enemy")
         {
-            SetDatasetHidden("MP_GeneticDomination", "Enemy", !value);
+            SetDatasetHidden("MP_GeneticDominance", "Enemy", !value);
         }
         else if (grandparentName == "5MP_Graph_P1_Cure_Data")
         {
@@ -245,7 +245,7 @@ public class MultiPlayerGraphScreen : BaseGraphScreen
         }
         else if (grandparentName == "6MP_Graph_P2_Cure_Data")
         {
-            SetWholeGraphVisible("MP_P2_Cure", value, cureToggles);
+            SetWholeGraphVisible("MP_P2_Cure", value, cureP2Toggles);
         }
 
 
@@ -440,6 +440,8 @@ public class MultiPlayerGraphScreen : BaseGraphScreen
         geneticDomination.Datasets["Enemy"].XData = p2Processed.scale.ToArray();
         geneticDomination.Datasets["Enemy"].YData = p2Processed.geneticDomination.ToArray();
 
+        geneticDomination.Valid = geneticDomination.Refresh();
+
         //  MP Cure
         LineGraph mpCure = (LineGraph)graphRenderer.Graphs["MP_Cure"];
 
@@ -476,6 +478,7 @@ public class MultiPlayerGraphScreen : BaseGraphScreen
         mpP2Cure.Valid = mpP2Cure.Refresh();
 
         //  Update x-axis labels
+        if (p1stats.Count == 0) return;
         int rangeEnd = p1stats[p1stats.Count - 1].turn;
         int rangeStart = p1stats[0].turn;
 
