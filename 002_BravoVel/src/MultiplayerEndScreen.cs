@@ -217,8 +217,11 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 		base.SetActive(b);
 		if (b)
 		{
-			chatOverlay.Init(CGameManager.game);
-			chatOverlay.Clear();
+			if (chatOverlay != null)
+			{
+				chatOverlay.Init(CGameManager.game);
+				chatOverlay.Clear();
+			}
 			playerDiseases = GetPlayerDiseases();
 			disease_p1 = playerDiseases[0];
 			disease_p2 = playerDiseases[1];
@@ -327,7 +330,7 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 				{
 					if (item.type == ReplayData.ReplayEventType.TECH_EVOLVED || item.type == ReplayData.ReplayEventType.TECH_DEEVOLVED)
 					{
-						string techName = GetDiseaseForCurrentPlayer().GetTechnology(item.param).name;
+						string techName = ((item.diseaseID == playerDiseases[0].id) ? playerDiseases[0] : playerDiseases[1]).GetTechnology(item.param).name;
 						string logKey = ((item.type != ReplayData.ReplayEventType.TECH_EVOLVED) ? "MP_Replay_Tech_Devolved" : "MP_Replay_Tech_Evolved");
 						// Log routing follows the fixed slot, not the current view, so an event
 						// from playerDiseases[0] always lands in p1LogOverlay.
@@ -687,7 +690,7 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 		Disease diseaseForCurrentPlayer = GetDiseaseForCurrentPlayer();
 		GetDiseaseForOtherPlayer();
 		replayTurnLabel.text = CLocalisationManager.GetText("FE_EndGame_Days").Replace("%days", "0");
-		bool flag = currentPlayerViewing == dominantPlayer;
+		bool flag = diseaseForCurrentPlayer.id == dominantPlayer;
 		// Victory when the viewed disease is the world winner, or when both diseases were cured
 		// and the viewed player is dominant.
 		if ((bothDiseasesCured && flag) || diseaseForCurrentPlayer.id == winningPlayer)
@@ -898,8 +901,8 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 			History history = allHistory[i];
 			MPEndscreenTechHex techHex = null;
 			techHex = ((!(history is TechHistory)) ? NGUITools.AddChild(historyGrid.gameObject, abilityHistoryItemPrefab).GetComponent<MPEndscreenTechHex>() : NGUITools.AddChild(historyGrid.gameObject, techHistoryItemPrefab).GetComponent<MPEndscreenTechHex>());
-			// An item is drawn as player one's when its disease is disease_p1.
-			techHex.SetHistory(history, history.disease == disease_p1);
+			// An item is drawn as player one's when its disease is the viewed disease.
+			techHex.SetHistory(history, history.disease == GetDiseaseForCurrentPlayer());
 			techHex.name = i.ToString();
 		}
 		historyGrid.Reposition();
