@@ -11,7 +11,7 @@ using UnityEngine;
 public class MultiplayerPrototypeScreen : IGameSubScreen {
 
     private CUIManager  uiManager;
-    private GameParameters gameParameters;
+    private GameParameters gameParameters = new GameParameters();
 
     [Header("Buttons")]
     public UIButton         createLobbyButton;
