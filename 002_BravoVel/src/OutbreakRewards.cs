@@ -472,6 +472,7 @@ public class RewardController
         {
             MissionController.Instance.OutbreakSettings.DeleteKey(KeyXpEarned[i]);
         }
+        meta = new MetaVariables();
         chosen.Clear();
         MissionController.Instance.OutbreakSettings.DeleteKey(KeyRewardsChosen);
     }
