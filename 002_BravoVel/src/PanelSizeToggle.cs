@@ -96,6 +96,11 @@ public class PanelSizeToggle : MonoBehaviour {
             NGUITools.SetActive(buttonClose[i].gameObject, b);
         }
         SpringPanelSize.Begin(panelResize.gameObject, b ? openClip : initialClip, 10.0f);
+        if (!b) {
+            panelResize.GetComponent<SpringPanelSize>().onFinished = () => {
+                panelResize.gameObject.SetActive(false);
+            };
+        }
         // Forces the panel to redraw immediately after the size change.
         panelResize.Refresh(true);
     }
