@@ -8,6 +8,11 @@ public class ParticleSystemSpeedController : MonoBehaviour
         CGameManager.onGameSpeedChange += this.UpdateSpeed;
     }
 
+    private void OnDestroy()
+    {
+        CGameManager.onGameSpeedChange -= this.UpdateSpeed;
+    }
+
     private void Start()
     {
         this.UpdateSpeed();
