@@ -278,11 +278,11 @@ public class RouteBoat : MonoBehaviour
     {
         if (fDistance <= 0)
         {
-            return mpWaypoints[0].transform.position;
+            return Vector3.Normalize(mpWaypoints[1].transform.position - mpWaypoints[0].transform.position);
         }
         else if (fDistance >= mfDistanceTotal)
         {
-            return mpWaypoints[mpWaypoints.Length - 1].transform.position;
+            return Vector3.Normalize(mpWaypoints[mpWaypoints.Length - 1].transform.position - mpWaypoints[mpWaypoints.Length - 2].transform.position);
         }
         float fTotalPrev = 0f;
         float fPrev = 0f;
@@ -303,11 +303,11 @@ public class RouteBoat : MonoBehaviour
     {
         if (fDistance <= 0)
         {
-            return mpWaypoints[mpWaypoints.Length - 1].transform.position;
+            return Vector3.Normalize(mpWaypoints[mpWaypoints.Length - 2].transform.position - mpWaypoints[mpWaypoints.Length - 1].transform.position);
         }
         else if (fDistance >= mfDistanceTotal)
         {
-            return mpWaypoints[0].transform.position;
+            return Vector3.Normalize(mpWaypoints[0].transform.position - mpWaypoints[1].transform.position);
         }
         float fTotalPrev = 0f;
         float fPrev = 0f;
