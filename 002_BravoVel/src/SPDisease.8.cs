@@ -19,9 +19,9 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 			{
 				globalCureResearch *= 0.8f;
 			}
-			else if (xenolithResearchStage == EResearchStage.Deployment)
+			else if (xenolithResearchStage == EResearchStage.Deployment && v.currentCountry != null)
 			{
-				// This stage reads v.currentCountry before the null check below.
+				// This stage only applies when the vampire has a country.
 				v.currentCountry.medicalBudget *= 0.8f;
 			}
 		}
