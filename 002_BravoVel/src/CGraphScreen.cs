@@ -294,9 +294,8 @@ public class CGraphScreen : SinglePlayerGraphScreen
       if (authorityGroupToggle != null)
         authorityGroupToggle.SetOpen(true);
       SetWholeGraphVisible("Population", graph == "Population", populationToggles);
-      // The Lockdown graph shares the population toggles.
       if (isCure)
-        SetWholeGraphVisible("Lockdown", graph == "Lockdown", populationToggles);
+        SetWholeGraphVisible("Lockdown", graph == "Lockdown", lockdownToggles);
       if (xenolithToggles != null && xenolithToggles.Length != 0)
       {
         xenolithToggleSet.SetOpen(true);

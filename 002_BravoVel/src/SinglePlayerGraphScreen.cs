@@ -93,7 +93,7 @@ public class SinglePlayerGraphScreen : BaseGraphScreen
         }
 
         SetWholeGraphVisible("Population", graph == "Population", this.populationToggles);
-        SetWholeGraphVisible("Lockdown", graph == "Lockdown", this.populationToggles);
+        SetWholeGraphVisible("Lockdown", graph == "Lockdown", this.lockdownToggles);
 
         if (this.xenolithToggles != null && this.xenolithToggles.Length != 0)
         {
