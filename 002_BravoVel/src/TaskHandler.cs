@@ -59,14 +59,18 @@ public class TaskHandler : MonoBehaviour {
     /// A repeating task never leaves this loop, so only CancelTask or OnDisable ends it.
     /// </summary>
     private IEnumerator InvokeWithDelay(string actionName, Action invokeAction, float withDelay, bool repeating = false) {
+        IEnumerator self = null;
         do {
             yield return new WaitForSeconds(withDelay);
+            if (self == null) {
+                tasks.TryGetValue(actionName, out self);
+            }
             invokeAction();
         }
         while (repeating);
 
         // A one-shot task drops its own entry after it has run.
-        if (tasks.ContainsKey(actionName)) {
+        if (tasks.ContainsKey(actionName) && tasks[actionName] == self) {
             tasks.Remove(actionName);
         }
     }
