@@ -741,6 +741,7 @@ public class TooltipHUDContextExpand : TooltipActionKeyObject
 		{
 			screen.StateChanged -= StateChanged;
 		}
+		COptionsManager.instance.UnregisterTooltip(this);
 	}
 
 	public void StateChanged(CHUDContextSubScreen.ContextState state)
