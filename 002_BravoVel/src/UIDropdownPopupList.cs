@@ -239,12 +239,17 @@ public class UIDropdownPopupList : UIWidgetContainer
 
 	public void Clear()
 	{
-		// The contents list is left unchanged, so later rows are named from the old count and ids
-		// keep counting.
+		// ids keep counting, so later rows still sort after the removed ones.
+		Init();
 		for (int i = 0; i < contents.Count; i++)
 		{
 			UnityEngine.Object.Destroy(contents[i].gameObject);
 		}
+		contents.Clear();
+		elements.Clear();
+		headers.Clear();
+		focusGroup.Widgets.Clear();
+		lastSelected = null;
 	}
 
 	public void Reposition()
@@ -300,11 +305,20 @@ public class UIDropdownPopupList : UIWidgetContainer
 	}
 
 	/// <summary>
-	/// Lists are only ever added, never removed, so destroyed lists stay in the registry.
+	/// Lists are added during Init and removed from the registry when destroyed.
 	/// </summary>
 	public static void AddToList(UIDropdownPopupList list)
 	{
 		popups.Add(list);
+	}
+
+	private void OnDestroy()
+	{
+		popups.Remove(this);
+		if (activeList == this)
+		{
+			activeList = null;
+		}
 	}
 
 	public static void CloseLists()
