@@ -82,6 +82,7 @@ public class UIDynamicGrid : UIWidgetContainer
 		}
 		else
 		{
+			GetChildWidgets();
 			Reposition();
 		}
 	}
