@@ -76,8 +76,8 @@ public class Vehicle
     private Country _currentCountry;
     /// <summary>
     /// The setter keeps country counters in step. It adjusts the ape horde flag for ape hordes, and
-    /// numHordesFrom for any vehicle. The decrement happens only for zombie hordes, so for other
-    /// vehicle types the count only rises.
+    /// numHordesFrom for zombie hordes. Both the increment and the decrement happen only for zombie
+    /// hordes.
     /// </summary>
     public Country currentCountry
     {
@@ -100,7 +100,7 @@ public class Vehicle
                 _currentCountry.numHordesFrom--;
             }
             _currentCountry = value;
-            if (_currentCountry != null)
+            if (type == EVehicleType.ZombieHorde && _currentCountry != null)
             {
                 _currentCountry.numHordesFrom++;
             }
@@ -312,9 +312,8 @@ public class Vehicle
         if (horde != null && horde.currentPosition.HasValue && currentPosition.HasValue)
         {
             float hordeRange = circleRadius * BASE_SPEED_MULTIPLIER;
-            // Distance is measured from sourcePosition, while the guard checks currentPosition, so
-            // sourcePosition must also be set before calling.
-            if ((horde.currentPosition.Value - sourcePosition.Value).sqrMagnitude < (hordeRange * hordeRange))
+            // Distance is measured from currentPosition, which the guard checks.
+            if ((horde.currentPosition.Value - currentPosition.Value).sqrMagnitude < (hordeRange * hordeRange))
             {
                 return true;
             }
