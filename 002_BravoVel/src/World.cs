@@ -124,9 +124,10 @@ public abstract class World
             world.InitialiseMission(world.missionGenerationSeed, world.chosenLoadout);
         }
 
-        // Totals are rebuilt from scratch here; totalLandArea is not reset, so it accumulates if
-        // Initialise runs twice on the same world.
+        // Totals are rebuilt from scratch here, including totalLandArea, so running Initialise
+        // twice on the same world gives the same totals.
         world.totalPopulation = 0;
+        world.totalLandArea = 0;
         world.apeTotalPopulation = 0;
         // Every country is initialised before any is summed, so originalPopulation is read only
         // after Initialise has run.
