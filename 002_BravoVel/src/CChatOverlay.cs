@@ -194,11 +194,11 @@ public class CChatOverlay : MonoBehaviour
 				Vector3 localPosition = chatMessageItem.transform.localPosition;
 				localPosition.y = offsetY;
 				chatMessageItem.transform.localPosition = localPosition;
-				offsetY += 3f;
+				offsetY += ENTRY_GAP;
 			}
 			itemIndex++;
 		}
-		offsetY -= 3f;
+		offsetY -= ENTRY_GAP;
 		Vector3 localPosition2 = this.logContainer.transform.localPosition;
 		// The container is pinned to the bottom edge of the clip panel, half its clip height below
 		// centre.

@@ -424,13 +424,13 @@ public class CGSOutbreakSubScreen : IGameSetupSubScreen
 
             if (DisplayRewardPopup)
             {
-                int xpBarIndex = MissionController.Instance.OutbreakSettings.GetInt("nc_last_mission_xp_bar", 0);
+                int xpBarIndex = MissionController.Instance.OutbreakSettings.GetInt(RewardController.KeyLastMissionXpBar, 0);
 
                 // The stored bar is reset to -1 before the popup opens, so it is only ever shown
                 // once per earned reward.
                 if (xpBarIndex != -1)
                 {
-                    MissionController.Instance.OutbreakSettings.SetInt("nc_last_mission_xp_bar", -1);
+                    MissionController.Instance.OutbreakSettings.SetInt(RewardController.KeyLastMissionXpBar, -1);
                     popupRewardSprite.spriteName = rewardBarIcons[xpBarIndex];
 
                     popupRewardOverlay.SetupLocalised(

@@ -964,8 +964,8 @@ public class CMainOptionsSubScreen : CMainSubScreen
 		savingAnimator.SetTrigger("Show");
 		yield return null;
 		// Clamps the target to at least 800x600, so 640x480 becomes 800x600.
-		mnTargetResWidth = Mathf.Max(mnTargetResWidth, 800);
-		mnTargetResHeight = Mathf.Max(mnTargetResHeight, 600);
+		mnTargetResWidth = Mathf.Max(mnTargetResWidth, MIN_WIDTH);
+		mnTargetResHeight = Mathf.Max(mnTargetResHeight, MIN_HEIGHT);
 		Debug.Log("Setting screen resolution for vid: " + mnTargetResWidth + "x" + mnTargetResHeight);
 		// Only the Fullscreen mode requests fullscreen. Every other window type is applied as
 		// windowed.
@@ -1015,8 +1015,8 @@ public class CMainOptionsSubScreen : CMainSubScreen
 		videoWindowed.SetByName(meTargetWindowed.ToString());
 		videoAnisotropic.SetByName(meAnisotropic.ToString());
 		videoVSync.SetByName(meVSync.ToString());
-		mnTargetResWidth = Mathf.Max(mnTargetResWidth, 800);
-		mnTargetResHeight = Mathf.Max(mnTargetResHeight, 600);
+		mnTargetResWidth = Mathf.Max(mnTargetResWidth, MIN_WIDTH);
+		mnTargetResHeight = Mathf.Max(mnTargetResHeight, MIN_HEIGHT);
 		Debug.Log("Setting screen resolution: " + mnTargetResWidth + "x" + mnTargetResHeight);
 		Screen.SetResolution(mnTargetResWidth, mnTargetResHeight, meTargetWindowed == EWindowedType.Fullscreen);
 		QualitySettings.antiAliasing = (int)meTargetAA;
@@ -1073,7 +1073,7 @@ public class CMainOptionsSubScreen : CMainSubScreen
 		{
 			// Modes smaller than 800x600 are never listed. This matches the clamp applied in
 			// DoApplyVideo and DoCancelApply.
-			if (Screen.resolutions[j].height < 600 || Screen.resolutions[j].width < 800)
+			if (Screen.resolutions[j].height < MIN_HEIGHT || Screen.resolutions[j].width < MIN_WIDTH)
 			{
 				continue;
 			}

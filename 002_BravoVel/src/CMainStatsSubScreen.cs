@@ -224,7 +224,7 @@ public class CMainStatsSubScreen : CMainSubScreen
           numGenes++;
           // The unlock key is built from the suffix, e.g. field SP_GENE_ABC checks stat GENE_ABC
           // == 1.
-          if(player.GetIntStat("GENE_" + field.Name.Substring(geneString.Length)) == 1) {
+          if(player.GetIntStat(IPlayerInfo.GENE_PREFIX + field.Name.Substring(geneString.Length)) == 1) {
             unlockedGenes++;
           }
           if(value > favoriteGenes) {
@@ -237,7 +237,7 @@ public class CMainStatsSubScreen : CMainSubScreen
           string disease = field.Name.Substring(diseaseString.Length);
           // The two starting diseases are skipped here because unlockedDiseases already starts at
           // 2 to count them.
-          if(disease != "BACTERIA" && disease != "SIMIAN_FLU" && player.GetIntStat("UNLOCK_" + disease) == 1) {
+          if(disease != "BACTERIA" && disease != "SIMIAN_FLU" && player.GetIntStat(IPlayerInfo.UNLOCK_PREFIX + disease) == 1) {
             unlockedDiseases++;
           }
 
@@ -380,7 +380,7 @@ public class CMainStatsSubScreen : CMainSubScreen
       }
       // Gene
       else if(field.Name.Contains(geneString)) {
-        if(player.GetIntStat("GENE_" + field.Name.Substring(geneString.Length)) == 1) {
+        if(player.GetIntStat(IPlayerInfo.GENE_PREFIX + field.Name.Substring(geneString.Length)) == 1) {
           unlockedGenes++;
         }
         if(value > favoriteGenes) {
@@ -392,7 +392,7 @@ public class CMainStatsSubScreen : CMainSubScreen
       else if(field.Name.Contains(diseaseString)) {
         string disease = field.Name.Substring(diseaseString.Length);
         // Versus disease unlocks are read from UNLOCK_MP_ followed by the suffix.
-        if(disease != "BACTERIA" && player.GetIntStat("UNLOCK_MP_" + disease) == 1) {
+        if(disease != "BACTERIA" && player.GetIntStat(IPlayerInfo.UNLOCK_MP_PREFIX + disease) == 1) {
           unlockedDiseases++;
         }
 
@@ -494,7 +494,7 @@ public class CMainStatsSubScreen : CMainSubScreen
       // Gene
       else if(field.Name.Contains(geneString)) {
         // Co-op gene unlocks use their own key, GENE_Coop_ followed by the suffix.
-        if(player.GetIntStat("GENE_Coop_" + field.Name.Substring(geneString.Length)) == 1) {
+        if(player.GetIntStat(IPlayerInfo.GENE_COOP_PREFIX + field.Name.Substring(geneString.Length)) == 1) {
           unlockedGenes++;
         }
         if(value > favoriteGenes) {
@@ -506,7 +506,7 @@ public class CMainStatsSubScreen : CMainSubScreen
       else if(field.Name.Contains(diseaseString)) {
         string disease = field.Name.Substring(diseaseString.Length);
         // Co-op disease unlocks use UNLOCK_MP_Coop_ followed by the suffix.
-        if(disease != "BACTERIA" && player.GetIntStat("UNLOCK_MP_Coop_" + disease) == 1) {
+        if(disease != "BACTERIA" && player.GetIntStat(IPlayerInfo.UNLOCK_MP_COOP_PREFIX + disease) == 1) {
           unlockedDiseases++;
         }
 
