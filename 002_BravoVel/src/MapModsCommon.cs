@@ -54,9 +54,9 @@ public class MapModsCommon
 		}
 	}
 
-	public static void OnDiseaseLoaded(Disease w)
+	public static void OnDiseaseLoaded(Disease d)
 	{
-		if (w.Mission != null)
+		if (d.Mission != null)
 		{
 			// Any disease loaded with a mission sets this world-wide flag. It is set here and
 			// never cleared in this method.
@@ -66,118 +66,118 @@ public class MapModsCommon
 		// stat unchanged.
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_wealth_up"))
 		{
-			w.wealthy += 1f;
+			d.wealthy += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_wealth_down"))
 		{
-			w.wealthy += -1f;
+			d.wealthy += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_poverty_up"))
 		{
-			w.poverty += 1f;
+			d.poverty += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_poverty_down"))
 		{
-			w.poverty += -1f;
+			d.poverty += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_urban_up"))
 		{
-			w.urban += 1f;
+			d.urban += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_urban_down"))
 		{
-			w.urban += -1f;
+			d.urban += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_rural_up"))
 		{
-			w.rural += 1f;
+			d.rural += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_rural_down"))
 		{
-			w.rural += -1f;
+			d.rural += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_hot_up"))
 		{
-			w.hot += 1f;
+			d.hot += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_hot_down"))
 		{
-			w.hot += -1f;
+			d.hot += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_cold_up"))
 		{
-			w.cold += 1f;
+			d.cold += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_cold_down"))
 		{
-			w.cold += -1f;
+			d.cold += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_humid_up"))
 		{
-			w.humid += 1f;
+			d.humid += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_humid_down"))
 		{
-			w.humid += -1f;
+			d.humid += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_arid_up"))
 		{
-			w.arid += 1f;
+			d.arid += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_arid_down"))
 		{
-			w.arid += -1f;
+			d.arid += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_mutation_up"))
 		{
-			w.mutation += 1f;
+			d.mutation += 1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_mutation_down"))
 		{
-			w.mutation += -1f;
+			d.mutation += -1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_air_transmission_up"))
 		{
 			// Doubling runs before halving, so having both up and down modifiers returns the
 			// original rate.
-			w.air_transmission *= 2f;
+			d.air_transmission *= 2f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_water_transmission_up"))
 		{
-			w.sea_transmission *= 2f;
+			d.sea_transmission *= 2f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_land_transmission_up"))
 		{
-			w.land_transmission *= 2f;
+			d.land_transmission *= 2f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_air_transmission_down"))
 		{
-			w.air_transmission *= 0.5f;
+			d.air_transmission *= 0.5f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_water_transmission_down"))
 		{
-			w.sea_transmission *= 0.5f;
+			d.sea_transmission *= 0.5f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_land_transmission_down"))
 		{
-			w.land_transmission *= 0.5f;
+			d.land_transmission *= 0.5f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_lethality_top_zero"))
 		{
 			// Zeroing this multiplier happens at load time only.
-			w.global_lethality_top_multipler = 0f;
+			d.global_lethality_top_multipler = 0f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_threat_prediction"))
 		{
-			w.minResearchAllocation = 0.1f;
+			d.minResearchAllocation = 0.1f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_ai_assistants"))
 		{
-			w.globalResearchAiAssistMod = 0.5f;
+			d.globalResearchAiAssistMod = 0.5f;
 		}
 		if (MapModsCommon.HasMapModifier("ondiseaseloaded_agi"))
 		{
-			w.globalResearchAgiMod = 0.5f;
+			d.globalResearchAgiMod = 0.5f;
 		}
 	}
 
@@ -185,16 +185,16 @@ public class MapModsCommon
 	{
 		World instance = World.instance;
 		int iRandSeed = (int)d.cureCompletePerc * 26540;
-		bool flag = false;
+		bool thresholdCrossed = false;
 		// Each of the three cure thresholds latches once it is crossed and unlatches when cure
-		// progress falls back below it. flag is only true on a tick where some latch newly closed,
+		// progress falls back below it. thresholdCrossed is only true on a tick where some latch newly closed,
 		// so the effects below fire once per crossing, not on every tick above the threshold.
 		if (d.cureCompletePerc >= 0.7f)
 		{
 			if (!d.cureCompletePercOn70)
 			{
 				d.cureCompletePercOn70 = true;
-				flag = true;
+				thresholdCrossed = true;
 			}
 		}
 		else
@@ -206,7 +206,7 @@ public class MapModsCommon
 			if (!d.cureCompletePercOn40)
 			{
 				d.cureCompletePercOn40 = true;
-				flag = true;
+				thresholdCrossed = true;
 			}
 		}
 		else
@@ -218,7 +218,7 @@ public class MapModsCommon
 			if (!d.cureCompletePercOn10)
 			{
 				d.cureCompletePercOn10 = true;
-				flag = true;
+				thresholdCrossed = true;
 			}
 		}
 		else
@@ -227,12 +227,12 @@ public class MapModsCommon
 		}
 		// If progress jumps from 0.05 to 0.75 in one tick, all three latches close together but
 		// this block still runs only once.
-		if (flag)
+		if (thresholdCrossed)
 		{
-			int num = 0;
+			int matchedModCount = 0;
 			if (MapModsCommon.HasMapModifier("on_cure_%_mutate"))
 			{
-				num++;
+				matchedModCount++;
 				// The tier comes from the highest latched threshold. Once 0.7 is reached all three
 				// flags are true, so the else-if chain picks 70 first. Keep the checks in the
 				// order 70, 40, 10.
@@ -254,27 +254,27 @@ public class MapModsCommon
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_global_infectivity_up"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.ChangeGlobalInfectiousness(d, 0.2f, 0.5f);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_global_infectivity_down"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.ChangeGlobalInfectiousness(d, -0.2f, 0.5f);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_global_lethality_up"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.ChangeGlobalLethality(d, 0.2f, 0.5f);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_global_lethality_down"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.ChangeGlobalLethality(d, -0.2f, 0.5f);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_kill_random_country"))
 			{
-				num++;
+				matchedModCount++;
 				if (d.cureCompletePercOn70)
 				{
 					MapModsCommon.KillRandomCountry(d);
@@ -293,91 +293,91 @@ public class MapModsCommon
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_open_airport"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.OpenRandomCountryAirport(instance, 2, null);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_open_port"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.OpenRandomCountryPort(instance, 2, null);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_open_land"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.OpenRandomCountryLandBorder(instance, 2, null);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_close_airport"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.CloseRandomCountryAirport(instance, 2, null);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_close_port"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.CloseRandomCountryPort(instance, 2, null);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_close_land"))
 			{
-				num++;
+				matchedModCount++;
 				MapModsCommon.CloseRandomCountryLandBorder(instance, 2, null);
 			}
-			// num2 stays 0 unless the randomise modifier is present, and 0 means no rescale. num3
+			// costFactor stays 0 unless the randomise modifier is present, and 0 means no rescale. costOffset
 			// is a flat offset subtracted from every tech's cost mod after any rescale.
-			float num2 = 0f;
-			int num3 = 0;
+			float costFactor = 0f;
+			int costOffset = 0;
 			if (MapModsCommon.HasMapModifier("on_cure_%_randomise_cost"))
 			{
-				num++;
-				num2 = new FixedSeedRand(d.Mission.seed + 6521 + iRandSeed).RandomFloat(0.5f, 2f);
+				matchedModCount++;
+				costFactor = new FixedSeedRand(d.Mission.seed + 6521 + iRandSeed).RandomFloat(0.5f, 2f);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_tech_costs_up"))
 			{
-				num++;
+				matchedModCount++;
 				if (d.cureCompletePercOn70)
 				{
-					num3 += 3;
+					costOffset += 3;
 				}
 				else if (d.cureCompletePercOn40)
 				{
-					num3 += 2;
+					costOffset += 2;
 				}
 				else if (d.cureCompletePercOn10)
 				{
-					num3++;
+					costOffset++;
 				}
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_tech_costs_down"))
 			{
-				num++;
+				matchedModCount++;
 				if (d.cureCompletePercOn70)
 				{
-					num3 -= 3;
+					costOffset -= 3;
 				}
 				else if (d.cureCompletePercOn40)
 				{
-					num3 -= 2;
+					costOffset -= 2;
 				}
 				else if (d.cureCompletePercOn10)
 				{
-					num3--;
+					costOffset--;
 				}
 			}
 			// The rescale is written first, then the offset is read back and adjusted, so the two
-			// effects stack. For example, cost 10 with factor 1.5 gives a mod of 5, and num3 = 2
+			// effects stack. For example, cost 10 with factor 1.5 gives a mod of 5, and costOffset = 2
 			// then leaves a mod of 3.
 			foreach (Technology technology in d.technologies)
 			{
-				if (num2 > 0f)
+				if (costFactor > 0f)
 				{
 					// The mod is the scaled cost minus the base cost, truncated toward zero. Cost
 					// 10 with factor 1.5 gives 5; factor 0.55 gives (int)5.5 - 10 = -5.
-					d.SetTechCostMod(technology, (int)((float)technology.cost * num2) - technology.cost);
+					d.SetTechCostMod(technology, (int)((float)technology.cost * costFactor) - technology.cost);
 				}
-				d.SetTechCostMod(technology, d.GetTechCostMod(technology) - num3);
+				d.SetTechCostMod(technology, d.GetTechCostMod(technology) - costOffset);
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_tech_lock_random"))
 			{
-				num++;
+				matchedModCount++;
 				if (d.cureCompletePercOn70)
 				{
 					MapModsCommon.LockRandomTech(d, 3, false, new Technology.ETechType[0]);
@@ -393,20 +393,20 @@ public class MapModsCommon
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_dna"))
 			{
-				num++;
+				matchedModCount++;
 				d.evo_points += 8;
 			}
 			if (MapModsCommon.HasMapModifier("on_cure_%_scale_dna_up"))
 			{
-				num++;
+				matchedModCount++;
 				// This adds half the current DNA, rounded, and always at least 1. Mathf.RoundToInt
 				// rounds halves to even, so 9 points gives RoundToInt(4.5) = 4 and ends at 13,
 				// while 0 points gives 1.
 				d.evo_points += Mathf.Max(1, Mathf.RoundToInt((float)d.evo_points * 0.5f));
 			}
-			// num counts how many cure modifiers matched. The bubble only spawns when at least one
+			// matchedModCount counts how many cure modifiers matched. The bubble only spawns when at least one
 			// of them applied.
-			if (d.Mission != null && d.nexus != null && num > 0)
+			if (d.Mission != null && d.nexus != null && matchedModCount > 0)
 			{
 				d.nexus.SpawnOutbreakCureBubble(d);
 			}
@@ -453,28 +453,28 @@ public class MapModsCommon
 				// The first choice is an unevolved, unlocked, available tech in the same tab and
 				// level. If there is none, any such tech in the tab is used. If both lists are
 				// empty, nothing changes.
-				List<Technology> list = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && tech.level == t.level && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
-				if (list.Count <= 0)
+				List<Technology> candidates = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && tech.level == t.level && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
+				if (candidates.Count <= 0)
 				{
-					list = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
+					candidates = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
 				}
 				// This seed has no per-event offset, so the same candidate list shuffles into the
 				// same order every time.
 				FixedSeedRand fixedSeedRand = new FixedSeedRand(d.Mission.seed + 31415);
 				fixedSeedRand.SetStdRandParameters();
-				fixedSeedRand.Shuffle<Technology>(list);
-				int num = 1;
-				int num2 = 0;
-				foreach (Technology technology2 in list)
+				fixedSeedRand.Shuffle<Technology>(candidates);
+				int numToChange = 1;
+				int numChanged = 0;
+				foreach (Technology candidate in candidates)
 				{
-					if (technology2.gridType == t.gridType)
+					if (candidate.gridType == t.gridType)
 					{
 						// The mod is -30% of the evolve cost and at least -1. An evolve cost of 10
 						// gives (int)-3 = -3, and an evolve cost of 2 gives -1.
-						d.SetTechCostMod(technology2, (int)Mathf.Min(-1f, 0.3f * (float)(-(float)d.GetEvolveCost(technology2))));
-						num2++;
+						d.SetTechCostMod(candidate, (int)Mathf.Min(-1f, 0.3f * -(float)d.GetEvolveCost(candidate)));
+						numChanged++;
 					}
-					if (num2 >= num)
+					if (numChanged >= numToChange)
 					{
 						break;
 					}
@@ -530,34 +530,34 @@ public class MapModsCommon
 			}
 			if (MapModsCommon.HasMapModifier("ontechdevolved_randomise_cost_tab"))
 			{
-				IRand rand2 = new FixedSeedRand(d.Mission.seed + 1367 + iRandSeed);
-				foreach (Technology technology3 in d.technologies)
+				IRand rand = new FixedSeedRand(d.Mission.seed + 1367 + iRandSeed);
+				foreach (Technology technology in d.technologies)
 				{
-					if (technology3.gridType == t.gridType)
+					if (technology.gridType == t.gridType)
 					{
-						d.SetTechCostMod(technology3, (int)((float)technology3.cost * rand2.RandomFloat(0.5f, 2f) - (float)technology3.cost));
+						d.SetTechCostMod(technology, (int)((float)technology.cost * rand.RandomFloat(0.5f, 2f) - (float)technology.cost));
 					}
 				}
 			}
 			if (MapModsCommon.HasMapModifier("ontechdevolved_double_cost_tab"))
 			{
-				List<Technology> list2 = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && tech.level == t.level && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
-				if (list2.Count <= 0)
+				List<Technology> candidates = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && tech.level == t.level && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
+				if (candidates.Count <= 0)
 				{
-					list2 = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
+					candidates = d.technologies.FindAll((Technology tech) => tech.gridType == t.gridType && !d.IsTechEvolved(tech) && !tech.padlocked && d.IsTechAvailable(tech));
 				}
-				FixedSeedRand fixedSeedRand2 = new FixedSeedRand(d.Mission.seed + 31415);
-				fixedSeedRand2.SetStdRandParameters();
-				fixedSeedRand2.Shuffle<Technology>(list2);
-				int num3 = 1;
-				int num4 = 0;
-				foreach (Technology technology4 in list2)
+				FixedSeedRand fixedSeedRand = new FixedSeedRand(d.Mission.seed + 31415);
+				fixedSeedRand.SetStdRandParameters();
+				fixedSeedRand.Shuffle<Technology>(candidates);
+				int numToChange = 1;
+				int numChanged = 0;
+				foreach (Technology candidate in candidates)
 				{
 					// Here the same product is floored at 1 instead. For a positive evolve cost
 					// such as 10, Max(1, -3) gives 1.
-					d.SetTechCostMod(technology4, (int)Mathf.Max(1f, 0.3f * (float)(-(float)d.GetEvolveCost(technology4))));
-					num4++;
-					if (num4 >= num3)
+					d.SetTechCostMod(candidate, (int)Mathf.Max(1f, 0.3f * -(float)d.GetEvolveCost(candidate)));
+					numChanged++;
+					if (numChanged >= numToChange)
 					{
 						break;
 					}
@@ -625,66 +625,66 @@ public class MapModsCommon
 		}
 	}
 
-	public static void OnTechLoaded(Disease w, Technology t)
+	public static void OnTechLoaded(Disease d, Technology t)
 	{
 	}
 
-	public static void OnTechsLoaded(Disease w, List<Technology> techs, bool isSaveGame = false)
+	public static void OnTechsLoaded(Disease d, List<Technology> techs, bool isSaveGame = false)
 	{
-		if (w.Mission != null)
+		if (d.Mission != null)
 		{
-			Mission mission = w.Mission;
-			Dictionary<string, List<Reward>> dictionary = new Dictionary<string, List<Reward>>();
+			Mission mission = d.Mission;
+			Dictionary<string, List<Reward>> rewardsByTechId = new Dictionary<string, List<Reward>>();
 			// Rewards are grouped by tech id first, so each tech then looks up only its own
 			// rewards. A reward listing several ids is applied to each of those techs.
 			foreach (Reward reward in MissionController.Instance.rewards.GetChosen())
 			{
-				if (reward.techIdentVec.Count > 0 && reward.IsApplicable(mission, w))
+				if (reward.techIdentVec.Count > 0 && reward.IsApplicable(mission, d))
 				{
-					foreach (string key in reward.techIdentVec)
+					foreach (string techId in reward.techIdentVec)
 					{
-						List<Reward> list;
-						if (!dictionary.TryGetValue(key, out list))
+						List<Reward> techRewards;
+						if (!rewardsByTechId.TryGetValue(techId, out techRewards))
 						{
-							dictionary[key] = (list = new List<Reward>());
+							rewardsByTechId[techId] = (techRewards = new List<Reward>());
 						}
-						list.Add(reward);
+						techRewards.Add(reward);
 					}
 				}
 			}
 			foreach (Technology technology in techs)
 			{
-				List<Reward> list2;
-				if (dictionary.TryGetValue(technology.id, out list2))
+				List<Reward> techRewards;
+				if (rewardsByTechId.TryGetValue(technology.id, out techRewards))
 				{
-					foreach (Reward reward2 in list2)
+					foreach (Reward techReward in techRewards)
 					{
-						technology.Apply(reward2);
+						technology.Apply(techReward);
 					}
 				}
 			}
 		}
-		float num = 0f;
-		int num2 = 0;
-		bool flag = false;
-		int num3 = 0;
-		bool flag2 = false;
-		bool flag3 = false;
+		float costFactor = 0f;
+		int costOffset = 0;
+		bool lockDevolve = false;
+		int devolveCostChange = 0;
+		bool refundOnDevolve = false;
+		bool devolveCostsApplied = false;
 		// The factor is rolled once and applied to every tech below. A value of 0 means the
 		// modifier is absent.
 		if (MapModsCommon.HasMapModifier("ontechsloaded_randomise_cost"))
 		{
 			// With no mission the seed falls back to -1, so the roll is still deterministic.
-			int num4 = -1;
-			if (w.Mission != null)
+			int seed = -1;
+			if (d.Mission != null)
 			{
-				num4 = w.Mission.seed;
+				seed = d.Mission.seed;
 			}
-			num = new FixedSeedRand(num4 + 4855).RandomFloat(0.5f, 2f);
+			costFactor = new FixedSeedRand(seed + 4855).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_up"))
 		{
-			num2 += 2;
+			costOffset += 2;
 		}
 		// These extra costs accumulate on the disease itself. They are skipped for save games
 		// because the loaded values already include them, and adding them again would stack on
@@ -693,87 +693,87 @@ public class MapModsCommon
 		{
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_up_transmission"))
 			{
-				w.transmissionExtraCost += 4;
+				d.transmissionExtraCost += 4;
 			}
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_up_symptom"))
 			{
-				w.symptomExtraCost += 3;
+				d.symptomExtraCost += 3;
 			}
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_up_ability"))
 			{
-				w.abilityExtraCost += 4;
+				d.abilityExtraCost += 4;
 			}
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_down_transmission"))
 			{
-				w.transmissionExtraCost -= 3;
+				d.transmissionExtraCost -= 3;
 			}
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_down_symptom"))
 			{
-				w.symptomExtraCost -= 4;
+				d.symptomExtraCost -= 4;
 			}
 			if (MapModsCommon.HasMapModifier("ontechsloaded_tech_costs_down_ability"))
 			{
-				w.abilityExtraCost -= 2;
+				d.abilityExtraCost -= 2;
 			}
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_devolve_lock"))
 		{
-			flag = true;
+			lockDevolve = true;
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_devolve_cost_up"))
 		{
-			num3 += 4;
+			devolveCostChange += 4;
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_devolve_cost_down"))
 		{
-			num3 -= 3;
+			devolveCostChange -= 3;
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_devolve_give_dna"))
 		{
-			flag2 = true;
+			refundOnDevolve = true;
 		}
-		foreach (Technology technology2 in techs)
+		foreach (Technology technology in techs)
 		{
-			if (num > 0f)
+			if (costFactor > 0f)
 			{
-				technology2.cost = (int)((float)technology2.cost * num);
+				technology.cost = (int)((float)technology.cost * costFactor);
 			}
-			technology2.cost -= num2;
+			technology.cost -= costOffset;
 			// Subtracting a flat amount must not flip a cost's sign relative to original_cost. An
 			// original cost of 1 reduced by 2 would be -1 and is clamped to 0 instead.
-			if (technology2.original_cost > 0 && technology2.cost < 0)
+			if (technology.original_cost > 0 && technology.cost < 0)
 			{
-				technology2.cost = 0;
+				technology.cost = 0;
 			}
-			else if (technology2.original_cost < 0 && technology2.cost > 0)
+			else if (technology.original_cost < 0 && technology.cost > 0)
 			{
-				technology2.cost = 0;
+				technology.cost = 0;
 			}
 			// The lock runs before the devolve-cost step and sets cantDevolve, so when both
 			// modifiers are on, no tech passes the check below.
-			if (flag)
+			if (lockDevolve)
 			{
-				technology2.devolveCostMultipler = -1f;
-				technology2.cantDevolve = true;
+				technology.devolveCostMultipler = -1f;
+				technology.cantDevolve = true;
 			}
 			// The per-type devolve costs are shared, so they are bumped only once, at the first
 			// qualifying tech.
-			if (num3 != 0 && technology2.devolveCostMultipler > 0f && !technology2.cantDevolve && !isSaveGame && !flag3)
+			if (devolveCostChange != 0 && technology.devolveCostMultipler > 0f && !technology.cantDevolve && !isSaveGame && !devolveCostsApplied)
 			{
-				flag3 = true;
-				w.symptomDevolveCost += num3;
-				w.abilityDevolveCost += num3;
-				w.transmissionDevolveCost += num3;
+				devolveCostsApplied = true;
+				d.symptomDevolveCost += devolveCostChange;
+				d.abilityDevolveCost += devolveCostChange;
+				d.transmissionDevolveCost += devolveCostChange;
 			}
-			if (flag2)
+			if (refundOnDevolve)
 			{
 				// A refund percentage of 1 returns the full price on devolve.
-				technology2.refundPerc = 1f;
+				technology.refundPerc = 1f;
 			}
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_tech_lock_random"))
 		{
-			MapModsCommon.LockRandomTech(w, 3, true, new Technology.ETechType[]
+			MapModsCommon.LockRandomTech(d, 3, true, new Technology.ETechType[]
 			{
 				Technology.ETechType.symptom
 			});
@@ -782,20 +782,20 @@ public class MapModsCommon
 		{
 			// Only the first tech with the id "transcendence" is locked. The loop stops at the
 			// first match.
-			foreach (Technology technology3 in techs)
+			foreach (Technology technology in techs)
 			{
-				if (technology3.id == "transcendence")
+				if (technology.id == "transcendence")
 				{
-					technology3.padlocked = true;
+					technology.padlocked = true;
 					break;
 				}
 			}
 		}
 		if (MapModsCommon.HasMapModifier("ontechsloaded_severity_zero"))
 		{
-			foreach (Technology technology4 in techs)
+			foreach (Technology technology in techs)
 			{
-				technology4.changeToSeverity = 0f;
+				technology.changeToSeverity = 0f;
 			}
 		}
 	}
@@ -838,16 +838,16 @@ public class MapModsCommon
 				c.poverty = !c.poverty;
 				c.wealthy = !c.wealthy;
 				c.countryDescription = "";
-				string actionName2 = "";
+				string actionName = "";
 				if (c.wealthy)
 				{
-					actionName2 = "Wealth Shift: Rich";
+					actionName = "Wealth Shift: Rich";
 				}
 				else if (c.poverty)
 				{
-					actionName2 = "Wealth Shift: Poor";
+					actionName = "Wealth Shift: Poor";
 				}
-				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_wealth_stat_swap", actionName2, c);
+				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_wealth_stat_swap", actionName, c);
 			}
 		}
 		if (c.humid || c.arid)
@@ -857,16 +857,16 @@ public class MapModsCommon
 				c.humid = !c.humid;
 				c.arid = !c.arid;
 				c.countryDescription = "";
-				string actionName3 = "";
+				string actionName = "";
 				if (c.humid)
 				{
-					actionName3 = "Climate Shift: Humid";
+					actionName = "Climate Shift: Humid";
 				}
 				else if (c.arid)
 				{
-					actionName3 = "Climate Shift: Arid";
+					actionName = "Climate Shift: Arid";
 				}
-				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_humid_stat_swap", actionName3, c);
+				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_humid_stat_swap", actionName, c);
 			}
 		}
 		if (c.urban || c.rural)
@@ -876,16 +876,16 @@ public class MapModsCommon
 				c.urban = !c.urban;
 				c.rural = !c.rural;
 				c.countryDescription = "";
-				string actionName4 = "";
+				string actionName = "";
 				if (c.urban)
 				{
-					actionName4 = "Development Shift: Urban";
+					actionName = "Development Shift: Urban";
 				}
 				else if (c.rural)
 				{
-					actionName4 = "Development Shift: Rural";
+					actionName = "Development Shift: Rural";
 				}
-				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_urban_stat_swap", actionName4, c);
+				MapModsCommon.CreateFakeGovernmentAction("mapmodifier_oncountryloaded_urban_stat_swap", actionName, c);
 			}
 		}
 		if (MapModsCommon.HasMapModifier("oncountryloaded_medical_budget_up"))
@@ -902,13 +902,13 @@ public class MapModsCommon
 	{
 		if (MapModsCommon.HasMapModifier("oncountriesloaded_smallest_gain_pop"))
 		{
-			List<Country> list = new List<Country>(countries);
+			List<Country> sorted = new List<Country>(countries);
 			// The list is sorted ascending on a copy, so the caller's list order is untouched. At
 			// most three countries are changed, or fewer when the list is shorter.
-			list.Sort((Country a, Country b) => a.originalPopulation.CompareTo(b.originalPopulation));
-			for (int i = 0; i < 3 && i < list.Count; i++)
+			sorted.Sort((Country a, Country b) => a.originalPopulation.CompareTo(b.originalPopulation));
+			for (int i = 0; i < 3 && i < sorted.Count; i++)
 			{
-				Country country = list[i];
+				Country country = sorted[i];
 				// For example, a population of 100,000 becomes 100,000 × 11 + 1,000,000 =
 				// 2,100,000. healthyPopulation is reset to match, so any earlier split between
 				// healthy, infected and dead is overwritten.
@@ -922,37 +922,37 @@ public class MapModsCommon
 		}
 		if (MapModsCommon.HasMapModifier("oncountriesloaded_largest_lose_pop"))
 		{
-			List<Country> list2 = new List<Country>(countries);
+			List<Country> sorted = new List<Country>(countries);
 			// This sort is descending, so the three largest countries come first.
-			list2.Sort((Country a, Country b) => b.originalPopulation.CompareTo(a.originalPopulation));
-			for (int j = 0; j < 3 && j < list2.Count; j++)
+			sorted.Sort((Country a, Country b) => b.originalPopulation.CompareTo(a.originalPopulation));
+			for (int j = 0; j < 3 && j < sorted.Count; j++)
 			{
-				Country country2 = list2[j];
+				Country country = sorted[j];
 				// The long is cast to float before flooring, so very large populations lose low
 				// digits. 1,000,000,000 becomes 100,000,000.
-				long num = (long)Mathf.Floor((float)country2.originalPopulation * 0.1f);
-				country2.originalPopulation = num;
-				country2.healthyPopulation = country2.originalPopulation;
-				Debug.Log(string.Format("Set {0} population to {1}", country2.name, country2.healthyPopulation));
-				country2.actionsTaken.Add("gov_trigger_oncountriesloaded_largest_lose_pop");
+				long newPopulation = (long)Mathf.Floor((float)country.originalPopulation * 0.1f);
+				country.originalPopulation = newPopulation;
+				country.healthyPopulation = country.originalPopulation;
+				Debug.Log(string.Format("Set {0} population to {1}", country.name, country.healthyPopulation));
+				country.actionsTaken.Add("gov_trigger_oncountriesloaded_largest_lose_pop");
 			}
 		}
 		if (MapModsCommon.HasMapModifier("oncountriesloaded_rand_one_pop"))
 		{
-			List<Country> list3 = new List<Country>(countries);
+			List<Country> shuffled = new List<Country>(countries);
 			// This needs w.Mission to be set. The shuffle picks three countries that repeat for
 			// the same mission seed.
 			FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 41612);
 			fixedSeedRand.SetStdRandParameters();
-			fixedSeedRand.Shuffle<Country>(list3);
-			for (int k = 0; k < 3 && k < list3.Count; k++)
+			fixedSeedRand.Shuffle<Country>(shuffled);
+			for (int k = 0; k < 3 && k < shuffled.Count; k++)
 			{
-				Country country3 = list3[k];
-				country3.originalPopulation = 1L;
-				country3.healthyPopulation = country3.originalPopulation;
-				country3.medicalBudget *= 0.1f;
-				Debug.Log(string.Format("Set {0} population to {1}", country3.name, country3.healthyPopulation));
-				country3.actionsTaken.Add("gov_trigger_oncountriesloaded_rand_one_pop");
+				Country country = shuffled[k];
+				country.originalPopulation = 1L;
+				country.healthyPopulation = country.originalPopulation;
+				country.medicalBudget *= 0.1f;
+				Debug.Log(string.Format("Set {0} population to {1}", country.name, country.healthyPopulation));
+				country.actionsTaken.Add("gov_trigger_oncountriesloaded_rand_one_pop");
 			}
 		}
 	}
@@ -1107,37 +1107,37 @@ public class MapModsCommon
 		{
 			d.mutationCounter = d.mutationTrigger;
 		}
-		// The three tab factors and num5 follow the same 0-means-off rule as the global factor.
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		float num4 = 0f;
-		int num5 = 0;
+		// The three tab factors and costOffset follow the same 0-means-off rule as the global factor.
+		float costFactor = 0f;
+		float transmissionCostFactor = 0f;
+		float symptomCostFactor = 0f;
+		float abilityCostFactor = 0f;
+		int costOffset = 0;
 		// Each factor is 0 when its modifier is absent. Each uses its own seed offset, so the tab
 		// factors are rolled independently.
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_randomise_cost"))
 		{
-			num = new FixedSeedRand(d.Mission.seed + 6165 + iRandSeed).RandomFloat(0.5f, 2f);
+			costFactor = new FixedSeedRand(d.Mission.seed + 6165 + iRandSeed).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_randomise_transmission_cost"))
 		{
-			num2 = new FixedSeedRand(d.Mission.seed + 7518 + iRandSeed).RandomFloat(0.5f, 2f);
+			transmissionCostFactor = new FixedSeedRand(d.Mission.seed + 7518 + iRandSeed).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_randomise_symptom_cost"))
 		{
-			num3 = new FixedSeedRand(d.Mission.seed + 3426 + iRandSeed).RandomFloat(0.5f, 2f);
+			symptomCostFactor = new FixedSeedRand(d.Mission.seed + 3426 + iRandSeed).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_randomise_ability_cost"))
 		{
-			num4 = new FixedSeedRand(d.Mission.seed + 1298 + iRandSeed).RandomFloat(0.5f, 2f);
+			abilityCostFactor = new FixedSeedRand(d.Mission.seed + 1298 + iRandSeed).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_tech_costs_up"))
 		{
-			num5++;
+			costOffset++;
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_tech_costs_down"))
 		{
-			num5--;
+			costOffset--;
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_tech_costs_up_transmission"))
 		{
@@ -1164,27 +1164,27 @@ public class MapModsCommon
 			d.abilityExtraCost -= 1;
 		}
 		// For one tech, several rescales can match: the global one and its tab's one. Each writes
-		// the mod from the base cost, so the last matching rescale wins before num5 is applied.
+		// the mod from the base cost, so the last matching rescale wins before costOffset is applied.
 		foreach (Technology technology in d.technologies)
 		{
-			if (num > 0f)
+			if (costFactor > 0f)
 			{
-				d.SetTechCostMod(technology, (int)((float)technology.cost * num) - technology.cost);
+				d.SetTechCostMod(technology, (int)((float)technology.cost * costFactor) - technology.cost);
 			}
-			if (num2 > 0f && technology.gridType == Technology.ETechType.transmission)
+			if (transmissionCostFactor > 0f && technology.gridType == Technology.ETechType.transmission)
 			{
-				d.SetTechCostMod(technology, (int)((float)technology.cost * num2) - technology.cost);
+				d.SetTechCostMod(technology, (int)((float)technology.cost * transmissionCostFactor) - technology.cost);
 			}
-			if (num3 > 0f && technology.gridType == Technology.ETechType.symptom)
+			if (symptomCostFactor > 0f && technology.gridType == Technology.ETechType.symptom)
 			{
-				d.SetTechCostMod(technology, (int)((float)technology.cost * num3) - technology.cost);
+				d.SetTechCostMod(technology, (int)((float)technology.cost * symptomCostFactor) - technology.cost);
 			}
-			if (num4 > 0f && technology.gridType == Technology.ETechType.ability)
+			if (abilityCostFactor > 0f && technology.gridType == Technology.ETechType.ability)
 			{
-				d.SetTechCostMod(technology, (int)((float)technology.cost * num4) - technology.cost);
+				d.SetTechCostMod(technology, (int)((float)technology.cost * abilityCostFactor) - technology.cost);
 			}
-			// num5 is subtracted after any rescale, so it stacks on the rescaled mod.
-			d.SetTechCostMod(technology, d.GetTechCostMod(technology) - num5);
+			// costOffset is subtracted after any rescale, so it stacks on the rescaled mod.
+			d.SetTechCostMod(technology, d.GetTechCostMod(technology) - costOffset);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubblepopped_tech_lock_random"))
 		{
@@ -1202,17 +1202,17 @@ public class MapModsCommon
 		}
 	}
 
-	public static void OnNexusPopped(Disease w, Country c, int nexus)
+	public static void OnNexusPopped(Disease d, Country c, int nexus)
 	{
 		if (MapModsCommon.HasMapModifier("onnexuspopped_starting_infected"))
 		{
 			// Ten thousand healthy people are moved to infected for each person already infected.
 			// With 3 infected, 30,000 are moved.
-			c.TransferPopulation((double)(c.GetLocalDisease(w).infectedPopulation * 10000L), Country.EPopulationType.HEALTHY, w, Country.EPopulationType.INFECTED, 0.0);
+			c.TransferPopulation((double)(c.GetLocalDisease(d).infectedPopulation * 10000L), Country.EPopulationType.HEALTHY, d, Country.EPopulationType.INFECTED, 0.0);
 		}
 		if (MapModsCommon.HasMapModifier("onnexuspopped_starting_dna"))
 		{
-			w.evo_points += 12;
+			d.evo_points += 12;
 		}
 		// These effects run only on the first nexus pop. Some of them are keyed by idents that use
 		// other hook prefixes.
@@ -1220,20 +1220,20 @@ public class MapModsCommon
 		{
 			if (MapModsCommon.HasMapModifier("onnexuspopped_bubbles_down"))
 			{
-				w.bubbleShowTimeMulti = 0.1f;
+				d.bubbleShowTimeMulti = 0.1f;
 			}
 			if (MapModsCommon.HasMapModifier("onnexuspopped_genetic_drift"))
 			{
-				w.geneticDrift += 1f;
-				w.geneticDriftMulti += 0.1f;
+				d.geneticDrift += 1f;
+				d.geneticDriftMulti += 0.1f;
 			}
 			if (MapModsCommon.HasMapModifier("onnexuspopped_win_infected_world"))
 			{
-				w.winInfectWorld = true;
+				d.winInfectWorld = true;
 			}
 			if (MapModsCommon.HasMapModifier("ondnabubblepopped_double_dna"))
 			{
-				w.bonusIconDnaMulti = 2f;
+				d.bonusIconDnaMulti = 2f;
 			}
 			if (MapModsCommon.HasMapModifier("oncountriesloaded_rand_borders_shut"))
 			{
@@ -1320,24 +1320,24 @@ public class MapModsCommon
 		{
 			d.cureBaseMultiplier += 0.05f;
 		}
-		float num = 0f;
-		int num2 = 0;
+		float costFactor = 0f;
+		int costOffset = 0;
 		if (MapModsCommon.HasMapModifier("ondnabubbleexpired_randomise_cost"))
 		{
-			num = new FixedSeedRand(d.Mission.seed + 6165 + iRandSeed).RandomFloat(0.5f, 2f);
+			costFactor = new FixedSeedRand(d.Mission.seed + 6165 + iRandSeed).RandomFloat(0.5f, 2f);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubbleexpired_tech_costs_down"))
 		{
-			num2--;
+			costOffset--;
 		}
 		foreach (Technology technology in d.technologies)
 		{
-			if (num > 0f)
+			if (costFactor > 0f)
 			{
-				d.SetTechCostMod(technology, (int)((float)technology.cost * num) - technology.cost);
+				d.SetTechCostMod(technology, (int)((float)technology.cost * costFactor) - technology.cost);
 			}
-			// num2 is only ever 0 or -1, so this step adds 1 to the mod or leaves it unchanged.
-			d.SetTechCostMod(technology, d.GetTechCostMod(technology) - num2);
+			// costOffset is only ever 0 or -1, so this step adds 1 to the mod or leaves it unchanged.
+			d.SetTechCostMod(technology, d.GetTechCostMod(technology) - costOffset);
 		}
 		if (MapModsCommon.HasMapModifier("ondnabubbleexpired_gain_dna"))
 		{
@@ -1429,20 +1429,20 @@ public class MapModsCommon
 		if (MapModsCommon.HasMapModifier("oncureflaskbubbleexpired_randomise_cure"))
 		{
 			IRand rand = new FixedSeedRand(instance.Mission.seed + 2890 + iRandSeed);
-			float globalCureResearch = d.globalCureResearch;
+			float oldCureResearch = d.globalCureResearch;
 			// This replaces cure research with a fraction of the requirement between 0.02 and 0.9.
 			// The old value only decides whether the headline says setback or advance.
 			d.globalCureResearch = d.cureRequirements * rand.RandomFloat(0.02f, 0.9f);
-			string text;
-			if (globalCureResearch > d.globalCureResearch)
+			string headline;
+			if (oldCureResearch > d.globalCureResearch)
 			{
-				text = "Cure research setback";
+				headline = "Cure research setback";
 			}
 			else
 			{
-				text = "Cure research advances";
+				headline = "Cure research advances";
 			}
-			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString(text), d, c, 3));
+			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString(headline), d, c, 3));
 		}
 		if (MapModsCommon.HasMapModifier("oncureflaskbubbleexpired_mutate"))
 		{
@@ -1454,48 +1454,48 @@ public class MapModsCommon
 		}
 	}
 
-	public static void KillRandomCountry(Disease w)
+	public static void KillRandomCountry(Disease d)
 	{
-		List<Country> list = new List<Country>();
+		List<Country> candidates = new List<Country>();
 		foreach (Country country in World.instance.countries)
 		{
 			if (country.deadPopulation < country.originalPopulation)
 			{
-				list.Add(country);
+				candidates.Add(country);
 			}
 		}
 		// This offset is fixed, so within one mission the shuffle order depends only on which
 		// countries are still alive.
-		FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 726);
+		FixedSeedRand fixedSeedRand = new FixedSeedRand(d.Mission.seed + 726);
 		fixedSeedRand.SetStdRandParameters();
-		fixedSeedRand.Shuffle<Country>(list);
-		int num = 1;
+		fixedSeedRand.Shuffle<Country>(candidates);
+		int numToKill = 1;
 		// Only one country is picked per call. Callers repeat the call for more.
-		for (int i = 0; i < num && i < list.Count; i++)
+		for (int i = 0; i < numToKill && i < candidates.Count; i++)
 		{
-			Country country2 = list[i];
-			country2.TransferPopulation((double)country2.healthyPopulation, Country.EPopulationType.HEALTHY, w, Country.EPopulationType.DEAD, 0.0);
-			country2.TransferPopulation((double)country2.healthyPopulationImmune, Country.EPopulationType.HEALTHY_IMMUNE, w, Country.EPopulationType.DEAD, 0.0);
-			country2.TransferPopulation((double)country2.healthyPopulationSusceptible, Country.EPopulationType.HEALTHY_SUSCEPTIBLE, w, Country.EPopulationType.DEAD, 0.0);
-			country2.TransferPopulation((double)country2.GetLocalDisease(w).infectedPopulation, Country.EPopulationType.INFECTED, w, Country.EPopulationType.DEAD, 0.0);
-			if (country2.deadPopulation >= country2.originalPopulation)
+			Country target = candidates[i];
+			target.TransferPopulation((double)target.healthyPopulation, Country.EPopulationType.HEALTHY, d, Country.EPopulationType.DEAD, 0.0);
+			target.TransferPopulation((double)target.healthyPopulationImmune, Country.EPopulationType.HEALTHY_IMMUNE, d, Country.EPopulationType.DEAD, 0.0);
+			target.TransferPopulation((double)target.healthyPopulationSusceptible, Country.EPopulationType.HEALTHY_SUSCEPTIBLE, d, Country.EPopulationType.DEAD, 0.0);
+			target.TransferPopulation((double)target.GetLocalDisease(d).infectedPopulation, Country.EPopulationType.INFECTED, d, Country.EPopulationType.DEAD, 0.0);
+			if (target.deadPopulation >= target.originalPopulation)
 			{
-				country2.govActionsAllowed = false;
-				country2.airportStatus = false;
-				country2.portStatus = false;
-				country2.borderStatus = false;
+				target.govActionsAllowed = false;
+				target.airportStatus = false;
+				target.portStatus = false;
+				target.borderStatus = false;
 			}
-			MapModsCommon.CreateFakeGovernmentAction("mod_kill_random_country_" + country2.id, "Destroyed", country2);
+			MapModsCommon.CreateFakeGovernmentAction("mod_kill_random_country_" + target.id, "Destroyed", target);
 			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s has been destroyed", new string[]
 			{
 				"country.name"
-			}), w, country2, 3));
+			}), d, target, 3));
 		}
 	}
 
-	public static void KillRandomCountryInfected(Disease w)
+	public static void KillRandomCountryInfected(Disease d)
 	{
-		string[] array = new string[]
+		string[] excludedIds = new string[]
 		{
 			"greenland",
 			"caribbean",
@@ -1503,46 +1503,46 @@ public class MapModsCommon
 			"papua",
 			"philipines"
 		};
-		List<Country> list = new List<Country>();
+		List<Country> candidates = new List<Country>();
 		foreach (Country country in World.instance.countries)
 		{
 			// The listed ids are excluded only while they still have healthy people. Once healthy
 			// reaches zero, they can be picked.
-			if (country.healthyPopulation <= 0L || !array.Contains(country.id))
+			if (country.healthyPopulation <= 0L || !excludedIds.Contains(country.id))
 			{
 				// A country needs more than 10 infected to be picked.
-				if (country.GetLocalDisease(w).infectedPopulation > 10L && country.deadPopulation < country.originalPopulation)
+				if (country.GetLocalDisease(d).infectedPopulation > 10L && country.deadPopulation < country.originalPopulation)
 				{
-					list.Add(country);
+					candidates.Add(country);
 				}
 			}
 		}
-		FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 5852);
+		FixedSeedRand fixedSeedRand = new FixedSeedRand(d.Mission.seed + 5852);
 		fixedSeedRand.SetStdRandParameters();
-		fixedSeedRand.Shuffle<Country>(list);
-		int num = 1;
-		for (int j = 0; j < num && j < list.Count; j++)
+		fixedSeedRand.Shuffle<Country>(candidates);
+		int numToKill = 1;
+		for (int j = 0; j < numToKill && j < candidates.Count; j++)
 		{
-			Country country2 = list[j];
-			country2.TransferPopulation((double)country2.GetLocalDisease(w).infectedPopulation, Country.EPopulationType.INFECTED, w, Country.EPopulationType.DEAD, 0.0);
-			if (country2.deadPopulation >= country2.originalPopulation)
+			Country target = candidates[j];
+			target.TransferPopulation((double)target.GetLocalDisease(d).infectedPopulation, Country.EPopulationType.INFECTED, d, Country.EPopulationType.DEAD, 0.0);
+			if (target.deadPopulation >= target.originalPopulation)
 			{
-				country2.govActionsAllowed = false;
-				country2.airportStatus = false;
-				country2.portStatus = false;
-				country2.borderStatus = false;
+				target.govActionsAllowed = false;
+				target.airportStatus = false;
+				target.portStatus = false;
+				target.borderStatus = false;
 			}
-			MapModsCommon.CreateFakeGovernmentAction("mod_kill_random_country_infected_" + country2.id, "All Infected executed", country2);
+			MapModsCommon.CreateFakeGovernmentAction("mod_kill_random_country_infected_" + target.id, "All Infected executed", target);
 			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s executes all infected", new string[]
 			{
 				"country.name"
-			}), w, country2, 3));
+			}), d, target, 3));
 		}
 	}
 
 	public static void OpenRandomCountryAirport(World w, int numCountries = 1, Country onlyThisCountry = null)
 	{
-		List<ValueTuple<Country, float>> list = new List<ValueTuple<Country, float>>();
+		List<ValueTuple<Country, float>> candidates = new List<ValueTuple<Country, float>>();
 		if (w.diseases.Count == 0)
 		{
 			Debug.LogError("Cannot open airports, no diseases set yet");
@@ -1558,36 +1558,36 @@ public class MapModsCommon
 				// The score is not random. It adds a weight for how infected the country is, plus
 				// one term per route for the other end's healthy share. That term is doubled when
 				// the neighbour's ports are open. The highest score opens first.
-				float num = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
+				float score = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
 				foreach (TravelRoute travelRoute in country.airRoutes)
 				{
-					Country country2 = travelRoute.source;
-					if (country2 == country)
+					Country neighbour = travelRoute.source;
+					if (neighbour == country)
 					{
-						country2 = travelRoute.destination;
+						neighbour = travelRoute.destination;
 					}
-					float num2 = 1f - country2.infectedPercent;
-					if (country2.GetLocalDisease(d).ArePortsOpen())
+					float routeScore = 1f - neighbour.infectedPercent;
+					if (neighbour.GetLocalDisease(d).ArePortsOpen())
 					{
-						num2 *= 2f;
+						routeScore *= 2f;
 					}
-					num += num2;
+					score += routeScore;
 				}
-				list.Add(new ValueTuple<Country, float>(country, num));
+				candidates.Add(new ValueTuple<Country, float>(country, score));
 			}
 		}
 		// The sort is descending by score.
-		list.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
-		for (int j = 0; j < numCountries && j < list.Count; j++)
+		candidates.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
+		for (int j = 0; j < numCountries && j < candidates.Count; j++)
 		{
-			Country country3 = list[j].Item1;
-			country3.GetLocalDisease(d).forceCloseAirBorders = false;
-			country3.airportStatus = true;
-			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountryairport_" + country3.id, "Airports reopened", country3);
+			Country target = candidates[j].Item1;
+			target.GetLocalDisease(d).forceCloseAirBorders = false;
+			target.airportStatus = true;
+			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountryairport_" + target.id, "Airports reopened", target);
 			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s restarts all flights", new string[]
 			{
 				"country.name"
-			}), d, country3, 3));
+			}), d, target, 3));
 		}
 	}
 
@@ -1599,40 +1599,40 @@ public class MapModsCommon
 			return;
 		}
 		Disease d = w.diseases[0];
-		List<ValueTuple<Country, float>> list = new List<ValueTuple<Country, float>>();
+		List<ValueTuple<Country, float>> candidates = new List<ValueTuple<Country, float>>();
 		foreach (Country country in World.instance.countries)
 		{
 			if ((onlyThisCountry == null || country == onlyThisCountry) && country.hasPorts && !country.GetLocalDisease(d).ArePortsOpen())
 			{
-				float num = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
+				float score = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
 				foreach (TravelRoute travelRoute in country.seaRoutes)
 				{
-					Country country2 = travelRoute.source;
-					if (country2 == country)
+					Country neighbour = travelRoute.source;
+					if (neighbour == country)
 					{
-						country2 = travelRoute.destination;
+						neighbour = travelRoute.destination;
 					}
-					float num2 = 1f - country2.infectedPercent;
-					if (country2.GetLocalDisease(d).ArePortsOpen())
+					float routeScore = 1f - neighbour.infectedPercent;
+					if (neighbour.GetLocalDisease(d).ArePortsOpen())
 					{
-						num2 *= 2f;
+						routeScore *= 2f;
 					}
-					num += num2;
+					score += routeScore;
 				}
-				list.Add(new ValueTuple<Country, float>(country, num));
+				candidates.Add(new ValueTuple<Country, float>(country, score));
 			}
 		}
-		list.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
-		for (int j = 0; j < numCountries && j < list.Count; j++)
+		candidates.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
+		for (int j = 0; j < numCountries && j < candidates.Count; j++)
 		{
-			Country country3 = list[j].Item1;
-			country3.GetLocalDisease(d).forceClosePortBorders = false;
-			country3.portStatus = true;
-			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountryport_" + country3.id, "Ports reopened", country3);
+			Country target = candidates[j].Item1;
+			target.GetLocalDisease(d).forceClosePortBorders = false;
+			target.portStatus = true;
+			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountryport_" + target.id, "Ports reopened", target);
 			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s reopens all ports", new string[]
 			{
 				"country.name"
-			}), d, country3, 3));
+			}), d, target, 3));
 		}
 	}
 
@@ -1644,60 +1644,60 @@ public class MapModsCommon
 			return;
 		}
 		Disease d = w.diseases[0];
-		List<ValueTuple<Country, float>> list = new List<ValueTuple<Country, float>>();
+		List<ValueTuple<Country, float>> candidates = new List<ValueTuple<Country, float>>();
 		foreach (Country country in World.instance.countries)
 		{
 			if ((onlyThisCountry == null || country == onlyThisCountry) && !country.GetLocalDisease(d).AreBordersOpen())
 			{
-				float num = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
+				float score = country.infectedPercent * (country.originalPopulation / World.instance.totalPopulation);
 				// Sea routes feed the land-border score, and neighbours count double when their
 				// land borders are open.
 				foreach (TravelRoute travelRoute in country.seaRoutes)
 				{
-					Country country2 = travelRoute.source;
-					if (country2 == country)
+					Country neighbour = travelRoute.source;
+					if (neighbour == country)
 					{
-						country2 = travelRoute.destination;
+						neighbour = travelRoute.destination;
 					}
-					float num2 = 1f - country2.infectedPercent;
-					if (country2.GetLocalDisease(d).AreBordersOpen())
+					float routeScore = 1f - neighbour.infectedPercent;
+					if (neighbour.GetLocalDisease(d).AreBordersOpen())
 					{
-						num2 *= 2f;
+						routeScore *= 2f;
 					}
-					num += num2;
+					score += routeScore;
 				}
 				// Islands score 0, so they sort last and are only reopened when nothing else
 				// qualifies.
 				if (country.IsIsland())
 				{
-					num = 0f;
+					score = 0f;
 				}
-				list.Add(new ValueTuple<Country, float>(country, num));
+				candidates.Add(new ValueTuple<Country, float>(country, score));
 			}
 		}
-		list.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
-		for (int j = 0; j < numCountries && j < list.Count; j++)
+		candidates.Sort((ValueTuple<Country, float> a, ValueTuple<Country, float> b) => b.Item2.CompareTo(a.Item2));
+		for (int j = 0; j < numCountries && j < candidates.Count; j++)
 		{
-			Country country3 = list[j].Item1;
-			country3.GetLocalDisease(d).forceCloseLandBorders = false;
-			country3.borderStatus = true;
-			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountrylandborder_" + country3.id, "Land Borders reopened", country3);
+			Country target = candidates[j].Item1;
+			target.GetLocalDisease(d).forceCloseLandBorders = false;
+			target.borderStatus = true;
+			MapModsCommon.CreateFakeGovernmentAction("mod_openrandomcountrylandborder_" + target.id, "Land Borders reopened", target);
 			World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s reopens land borders", new string[]
 			{
 				"country.name"
-			}), d, country3, 3));
+			}), d, target, 3));
 		}
 	}
 
 	public static void CloseRandomCountryAirport(World w, int numCountries = 1, Country onlyThisCountry = null)
 	{
-		List<Country> list = new List<Country>();
+		List<Country> candidates = new List<Country>();
 		Disease disease = null;
 		if (w.diseases.Count > 0)
 		{
 			disease = w.diseases[0];
 		}
-		string[] array = new string[]
+		string[] excludedIds = new string[]
 		{
 			"greenland",
 			"caribbean",
@@ -1710,41 +1710,41 @@ public class MapModsCommon
 			// The excluded ids are skipped only when choosing among all countries. A named target
 			// is always eligible. With no disease loaded, the plain status flag is checked
 			// instead.
-			if ((onlyThisCountry == null || country == onlyThisCountry) && (onlyThisCountry != null || !array.Contains(country.id)) && country.hasAirports && ((disease == null) ? country.airportStatus : country.GetLocalDisease(disease).AreAirportsOpen()))
+			if ((onlyThisCountry == null || country == onlyThisCountry) && (onlyThisCountry != null || !excludedIds.Contains(country.id)) && country.hasAirports && ((disease == null) ? country.airportStatus : country.GetLocalDisease(disease).AreAirportsOpen()))
 			{
-				list.Add(country);
+				candidates.Add(country);
 			}
 		}
 		// Because this offset is fixed, repeated calls with unchanged candidates close the same
 		// countries.
 		FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 2256);
 		fixedSeedRand.SetStdRandParameters();
-		fixedSeedRand.Shuffle<Country>(list);
-		for (int i = 0; i < numCountries && i < list.Count; i++)
+		fixedSeedRand.Shuffle<Country>(candidates);
+		for (int i = 0; i < numCountries && i < candidates.Count; i++)
 		{
-			Country country2 = list[i];
-			country2.airportStatus = false;
+			Country target = candidates[i];
+			target.airportStatus = false;
 			// Before the first disease turn there is nothing to report, so a trigger id is
 			// recorded instead of a news item.
 			if (w.DiseaseTurn <= 0)
 			{
-				country2.actionsTaken.Add("gov_trigger_close_random_airport");
+				target.actionsTaken.Add("gov_trigger_close_random_airport");
 			}
 			else
 			{
-				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountryairport_" + country2.id, "Airports Closed", country2);
+				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountryairport_" + target.id, "Airports Closed", target);
 				World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s bans all flights", new string[]
 				{
 					"country.name"
-				}), disease, country2, 3));
+				}), disease, target, 3));
 			}
 		}
 	}
 
 	private static void CloseRandomCountryPort(World w, int numCountries = 1, Country onlyThisCountry = null)
 	{
-		List<Country> list = new List<Country>();
-		string[] array = new string[]
+		List<Country> candidates = new List<Country>();
+		string[] excludedIds = new string[]
 		{
 			"greenland",
 			"caribbean",
@@ -1759,36 +1759,36 @@ public class MapModsCommon
 		}
 		foreach (Country country in World.instance.countries)
 		{
-			if ((onlyThisCountry == null || country == onlyThisCountry) && (onlyThisCountry != null || !array.Contains(country.id)) && country.hasPorts && ((disease == null) ? country.portStatus : country.GetLocalDisease(disease).ArePortsOpen()))
+			if ((onlyThisCountry == null || country == onlyThisCountry) && (onlyThisCountry != null || !excludedIds.Contains(country.id)) && country.hasPorts && ((disease == null) ? country.portStatus : country.GetLocalDisease(disease).ArePortsOpen()))
 			{
-				list.Add(country);
+				candidates.Add(country);
 			}
 		}
 		FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 73322);
 		fixedSeedRand.SetStdRandParameters();
-		fixedSeedRand.Shuffle<Country>(list);
-		for (int i = 0; i < numCountries && i < list.Count; i++)
+		fixedSeedRand.Shuffle<Country>(candidates);
+		for (int i = 0; i < numCountries && i < candidates.Count; i++)
 		{
-			Country country2 = list[i];
-			country2.portStatus = false;
+			Country target = candidates[i];
+			target.portStatus = false;
 			if (w.DiseaseTurn <= 0)
 			{
-				country2.actionsTaken.Add("gov_trigger_close_random_port");
+				target.actionsTaken.Add("gov_trigger_close_random_port");
 			}
 			else
 			{
-				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountryport_" + country2.id, "Ports Closed", country2);
+				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountryport_" + target.id, "Ports Closed", target);
 				World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s closes all ports", new string[]
 				{
 					"country.name"
-				}), disease, country2, 3));
+				}), disease, target, 3));
 			}
 		}
 	}
 
 	private static void CloseRandomCountryLandBorder(World w, int numCountries = 1, Country onlyThisCountry = null)
 	{
-		List<Country> list = new List<Country>();
+		List<Country> candidates = new List<Country>();
 		Disease disease = null;
 		if (w.diseases.Count > 0)
 		{
@@ -1800,67 +1800,65 @@ public class MapModsCommon
 			// is checked.
 			if ((onlyThisCountry == null || country == onlyThisCountry) && ((disease == null) ? country.borderStatus : (country.GetLocalDisease(disease).AreBordersOpen() && !country.IsIsland())))
 			{
-				list.Add(country);
+				candidates.Add(country);
 			}
 		}
 		FixedSeedRand fixedSeedRand = new FixedSeedRand(w.Mission.seed + 314);
 		fixedSeedRand.SetStdRandParameters();
-		fixedSeedRand.Shuffle<Country>(list);
-		for (int i = 0; i < numCountries && i < list.Count; i++)
+		fixedSeedRand.Shuffle<Country>(candidates);
+		for (int i = 0; i < numCountries && i < candidates.Count; i++)
 		{
-			Country country2 = list[i];
-			country2.borderStatus = false;
+			Country target = candidates[i];
+			target.borderStatus = false;
 			if (w.DiseaseTurn <= 0)
 			{
-				country2.actionsTaken.Add("gov_trigger_close_random_land_border");
+				target.actionsTaken.Add("gov_trigger_close_random_land_border");
 			}
 			else
 			{
-				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountrylandborder_" + country2.id, "Land Borders Closed", country2);
+				MapModsCommon.CreateFakeGovernmentAction("mod_closerandomcountrylandborder_" + target.id, "Land Borders Closed", target);
 				World.instance.AddNewsItem(new IGame.NewsItem(new ParameterisedString("%s shuts land borders", new string[]
 				{
 					"country.name"
-				}), disease, country2, 3));
+				}), disease, target, 3));
 			}
 		}
 	}
 
-	private static void LockRandomTech(Disease w, int numToLock = 1, bool starterTechsOnly = false, params Technology.ETechType[] techTypes)
+	private static void LockRandomTech(Disease d, int numToLock = 1, bool starterTechsOnly = false, params Technology.ETechType[] techTypes)
 	{
-		List<Technology> list = new List<Technology>();
-		list.AddRange(w.technologies.FindAll((Technology t) => !w.IsTechEvolved(t) && !t.padlocked && w.IsTechAvailable(t)));
+		List<Technology> candidates = new List<Technology>();
+		candidates.AddRange(d.technologies.FindAll((Technology t) => !d.IsTechEvolved(t) && !t.padlocked && d.IsTechAvailable(t)));
 		// Lowest techLevel comes first, so early techs are locked before later ones.
-		list.Sort((Technology a, Technology b) => a.techLevel.CompareTo(b.techLevel));
+		candidates.Sort((Technology a, Technology b) => a.techLevel.CompareTo(b.techLevel));
 		// An empty or null techTypes array means any type may be locked.
-		bool flag = techTypes != null && techTypes.Length != 0;
+		bool filterByType = techTypes != null && techTypes.Length != 0;
 		// These ids are never padlocked by this helper.
-		HashSet<string> hashSet = new HashSet<string>();
-		hashSet.Add("air_1");
-		hashSet.Add("water_1");
-		hashSet.Add("cytopathic_reanimation");
-		hashSet.Add("anaerobic_resuscitation");
-		hashSet.Add("genetic_swap");
-		hashSet.Add("eggs_1");
-		hashSet.Add("adoration");
-		hashSet.Add("devotion");
-		hashSet.Add("transcendence");
-		HashSet<string> hashSet2 = hashSet;
-		int num = numToLock;
-		int num2 = 0;
-		foreach (Technology technology in list)
+		HashSet<string> protectedIds = new HashSet<string>();
+		protectedIds.Add("air_1");
+		protectedIds.Add("water_1");
+		protectedIds.Add("cytopathic_reanimation");
+		protectedIds.Add("anaerobic_resuscitation");
+		protectedIds.Add("genetic_swap");
+		protectedIds.Add("eggs_1");
+		protectedIds.Add("adoration");
+		protectedIds.Add("devotion");
+		protectedIds.Add("transcendence");
+		int numLocked = 0;
+		foreach (Technology technology in candidates)
 		{
-			if (!hashSet2.Contains(technology.id))
+			if (!protectedIds.Contains(technology.id))
 			{
 				// With starterTechsOnly set, only techs with startPoint 1 are locked. Otherwise
 				// only techs with startPoint 0 are locked.
-				if (technology.startPoint == (starterTechsOnly ? 1 : 0) && (!flag || techTypes.Contains(technology.gridType)))
+				if (technology.startPoint == (starterTechsOnly ? 1 : 0) && (!filterByType || techTypes.Contains(technology.gridType)))
 				{
 					technology.padlocked = true;
-					num2++;
+					numLocked++;
 				}
 				// The stop check only runs for techs outside the protected set. A protected tech
 				// never ends the loop.
-				if (num2 >= num)
+				if (numLocked >= numToLock)
 				{
 					break;
 				}
@@ -1868,85 +1866,85 @@ public class MapModsCommon
 		}
 	}
 
-	public static void MutateRandomTech(Disease w, Technology evolvedTech = null)
+	public static void MutateRandomTech(Disease d, Technology evolvedTech = null)
 	{
 		if (evolvedTech != null)
 		{
 			// The evolved tech itself is excluded. The fallback widens from the same level to the
 			// whole tab. An empty list evolves nothing.
-			List<Technology> list = w.technologies.FindAll((Technology a) => a != evolvedTech && a.gridType == evolvedTech.gridType && a.level == evolvedTech.level && !w.IsTechEvolved(a) && !a.padlocked && w.IsTechAvailable(a));
-			if (list.Count == 0)
+			List<Technology> candidates = d.technologies.FindAll((Technology a) => a != evolvedTech && a.gridType == evolvedTech.gridType && a.level == evolvedTech.level && !d.IsTechEvolved(a) && !a.padlocked && d.IsTechAvailable(a));
+			if (candidates.Count == 0)
 			{
-				list = w.technologies.FindAll((Technology a) => a != evolvedTech && a.gridType == evolvedTech.gridType && !w.IsTechEvolved(a) && !a.padlocked && w.IsTechAvailable(a));
+				candidates = d.technologies.FindAll((Technology a) => a != evolvedTech && a.gridType == evolvedTech.gridType && !d.IsTechEvolved(a) && !a.padlocked && d.IsTechAvailable(a));
 			}
 			IRand rand;
 			// The seed is constant, so the same candidate list always yields the same pick.
-			rand = new FixedSeedRand(w.Mission.seed + 9861 + 36971);
-			rand.Shuffle<Technology>(list);
-			int num = 1;
-			int num2 = 0;
-			foreach (Technology technology in list)
+			rand = new FixedSeedRand(d.Mission.seed + 9861 + 36971);
+			rand.Shuffle<Technology>(candidates);
+			int numToEvolve = 1;
+			int numEvolved = 0;
+			foreach (Technology technology in candidates)
 			{
 				// The true argument passes the evolution through as free, which matters because
 				// the hooks skip their mutate and lock effects for free evolutions.
-				w.EvolveTech(technology, true);
-				num2++;
-				if (num2 >= num)
+				d.EvolveTech(technology, true);
+				numEvolved++;
+				if (numEvolved >= numToEvolve)
 				{
 					break;
 				}
 			}
 			return;
 		}
-		int iRandSeed = w.evoPointsSpent * 67;
-		float num3 = new FixedSeedRand(w.Mission.seed + 9861 + iRandSeed).RandomFloat();
+		int iRandSeed = d.evoPointsSpent * 67;
+		float roll = new FixedSeedRand(d.Mission.seed + 9861 + iRandSeed).RandomFloat();
 		// Rolls up to 0.3 pick transmission, above 0.3 up to 0.8 pick symptom, and anything higher
 		// picks ability.
-		if (num3 <= 0.3f)
+		if (roll <= 0.3f)
 		{
-			w.EvolveRandomTech(Technology.ETechType.transmission);
+			d.EvolveRandomTech(Technology.ETechType.transmission);
 			return;
 		}
-		if (num3 <= 0.8f)
+		if (roll <= 0.8f)
 		{
-			w.EvolveRandomTech(Technology.ETechType.symptom);
+			d.EvolveRandomTech(Technology.ETechType.symptom);
 			return;
 		}
-		w.EvolveRandomTech(Technology.ETechType.ability);
+		d.EvolveRandomTech(Technology.ETechType.ability);
 	}
 
-	public static void ChangeGlobalInfectiousness(Disease w, float percentage, float minChange = 0.5f)
+	public static void ChangeGlobalInfectiousness(Disease d, float percentage, float minChange = 0.5f)
 	{
 		// The step is a percentage of the current value but never smaller than minChange in
 		// magnitude. At 10, +0.2 gives +2; at 1 it gives +0.5. The value is floored at 0, and the
 		// max moves by the same step.
-		float num = minChange;
+		float step = minChange;
 		if (percentage > 0f)
 		{
-			num = Mathf.Max(minChange, w.globalInfectiousness * percentage);
+			step = Mathf.Max(minChange, d.globalInfectiousness * percentage);
 		}
 		else
 		{
-			num = Mathf.Min(-minChange, w.globalInfectiousness * percentage);
+			step = Mathf.Min(-minChange, d.globalInfectiousness * percentage);
 		}
-		w.globalInfectiousness = Mathf.Max(0f, w.globalInfectiousness + num);
-		w.global_infectiousness_max = Mathf.Max(0f, w.global_infectiousness_max + num);
+		d.globalInfectiousness = Mathf.Max(0f, d.globalInfectiousness + step);
+		d.global_infectiousness_max = Mathf.Max(0f, d.global_infectiousness_max + step);
 	}
 
-	private static void ChangeGlobalLethality(Disease w, float percentage, float minChange = 0.5f)
+	private static void ChangeGlobalLethality(Disease d, float percentage, float minChange = 0.5f)
 	{
 		// This follows the same rule as ChangeGlobalInfectiousness. At 4, -0.2 gives Min(-0.5,
 		// -0.8) = -0.8, and the result is clamped at 0.
-		float num = minChange;
+		float step = minChange;
 		if (percentage > 0f)
 		{
-			num = Mathf.Max(minChange, w.globalLethality * percentage);
+			step = Mathf.Max(minChange, d.globalLethality * percentage);
 		}
 		else
 		{
-			num = Mathf.Min(-minChange, w.globalLethality * percentage);
+			step = Mathf.Min(-minChange, d.globalLethality * percentage);
 		}
-		w.globalLethality = Mathf.Max(0f, w.globalLethality + num);
-		w.global_lethality_max = Mathf.Max(0f, w.global_lethality_max + num);
+		d.globalLethality = Mathf.Max(0f, d.globalLethality + step);
+		d.global_lethality_max = Mathf.Max(0f, d.global_lethality_max + step);
 	}
 }

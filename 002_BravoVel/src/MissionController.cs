@@ -317,22 +317,22 @@ public class MissionController {
 
     // New Score stuff
 
-    public void OnGameEnd(Disease world, Mission mission, bool win) {
+    public void OnGameEnd(Disease disease, Mission mission, bool win) {
         if (win) {
-            int score = ComputeScore(win, world, mission).Item1;
+            int score = ComputeScore(win, disease, mission).Item1;
 
             // Total score across ever mission
             string keyTotalScore = "mission_total_score";
-            int ts = OutbreakSettings.GetInt(keyTotalScore, 0);
-            OutbreakSettings.SetInt(keyTotalScore, ts + score);
+            int totalScore = OutbreakSettings.GetInt(keyTotalScore, 0);
+            OutbreakSettings.SetInt(keyTotalScore, totalScore + score);
 
             // Wins are counted from the cached value, and the XP transaction and achievements
             // below run only on the first win of each mission.
             int numWins = mission.GetCachedWins() + 1;
 
             bool firstMissionWin = numWins == 1;
-            OutbreakSettings.SetInt(mission.MakeKey("num_wins"), numWins);
-            OutbreakSettings.SetInt(mission.MakeKey("score"), Mathf.Max(mission.GetCachedScore(), score));
+            OutbreakSettings.SetInt(mission.MakeKey(Mission.KeyNumWins), numWins);
+            OutbreakSettings.SetInt(mission.MakeKey(Mission.KeyScore), Mathf.Max(mission.GetCachedScore(), score));
 
             if (firstMissionWin) {
                 rewards.TransactXP(mission);
@@ -353,7 +353,7 @@ public class MissionController {
             // Remember the last XP bar that has unchoosen rewards
             for (int i = 0; i < mission.xp.Length; ++i) {
                 if (mission.xp[i] > 0 && rewards.CalculateAvailable(i) > 0) {
-                    OutbreakSettings.SetInt("nc_last_mission_xp_bar", i);
+                    OutbreakSettings.SetInt(RewardController.KeyLastMissionXpBar, i);
                     break;
                 }
             }
@@ -363,20 +363,20 @@ public class MissionController {
             // Per-difficulty tallies keep each mission counted once, at its highest difficulty
             // won. Raising it moves one count off the old difficulty; -1 means no win was recorded
             // before.
-            if (world.difficulty > dwin) {
+            if (disease.difficulty > dwin) {
                 // shift down 1 tally and recalculate
                 if (dwin != -1) {
                     OutbreakSettings.SetInt(KeyPerDifficulty + dwin, OutbreakSettings.GetInt(KeyPerDifficulty + dwin, 1) - 1);
                 }
-                OutbreakSettings.SetInt(KeyPerDifficulty + world.difficulty, OutbreakSettings.GetInt(KeyPerDifficulty + world.difficulty, 0) + 1);
+                OutbreakSettings.SetInt(KeyPerDifficulty + disease.difficulty, OutbreakSettings.GetInt(KeyPerDifficulty + disease.difficulty, 0) + 1);
             }
             // Stored after the tally update so that GetCachedDifficulty above still returned the
             // previous difficulty.
-            OutbreakSettings.SetInt(mission.MakeKey("difficulty"), Mathf.Max(mission.GetCachedDifficulty(), world.difficulty));
+            OutbreakSettings.SetInt(mission.MakeKey(Mission.KeyDifficulty), Mathf.Max(mission.GetCachedDifficulty(), disease.difficulty));
             PostData("http://scores.example/plague/scores/post", mission.seed, score);
         } else {
-            int nl = OutbreakSettings.GetInt(mission.MakeKey("num_loss"), 0) + 1;
-            OutbreakSettings.SetInt(mission.MakeKey("num_loss"), nl);
+            int numLosses = OutbreakSettings.GetInt(mission.MakeKey(Mission.KeyNumLoss), 0) + 1;
+            OutbreakSettings.SetInt(mission.MakeKey(Mission.KeyNumLoss), numLosses);
         }
     }
 
@@ -385,26 +385,26 @@ public class MissionController {
     /// 150 * ln(days) - 100 * cure fraction * multiplier, clamped to at least 1. For example
     /// difficulty 1 (1.3) over 100 days with the cure half done: 1950 - 690.8 - 65 = 1194.
     /// </summary>
-    private (int, int) ComputeScore(bool isWin, Disease w, Mission mission) {
-        if (w.numCheats > 0 || !isWin) {
+    private (int, int) ComputeScore(bool isWin, Disease disease, Mission mission) {
+        if (disease.numCheats > 0 || !isWin) {
             return (0, 0);
         } else {
             float diff;
-            if (w.difficulty == 3) {
+            if (disease.difficulty == 3) {
                 diff = 1.9f;
-            } else if (w.difficulty == 2) {
+            } else if (disease.difficulty == 2) {
                 diff = 1.6f;
-            } else if (w.difficulty == 1) {
+            } else if (disease.difficulty == 1) {
                 diff = 1.3f;
             } else {
                 diff = 1f;
             }
             float cure_percent = 0f;
-            if (w.cureRequirements > 0) {
-                cure_percent = (w.globalCureResearch / (float)w.cureRequirements);
+            if (disease.cureRequirements > 0) {
+                cure_percent = (disease.globalCureResearch / (float)disease.cureRequirements);
             }
             float cure_bonus = 100 * cure_percent * diff;
-            int day = w.turnNumber;
+            int day = disease.turnNumber;
             // Log(0) is negative infinity, so the day count is clamped to 1, which also makes the
             // time penalty 0 on the first day.
             if (day < 1) {
@@ -419,9 +419,9 @@ public class MissionController {
             int grade = 0;
             // The grade thresholds are in turns: fewer than 548 gives 3, fewer than 913 gives 2,
             // anything longer gives 1.
-            if (w.turnNumber < 548) {
+            if (disease.turnNumber < 548) {
                 grade = 3;
-            } else if (w.turnNumber < 913) {
+            } else if (disease.turnNumber < 913) {
                 grade = 2;
             } else {
                 grade = 1;
@@ -468,7 +468,7 @@ public class MissionController {
                         int thisKey = keys.First();
                         thisKey += 1; //index into this entry+1 as everything is stored in pairs and drawn down
                                       // now that we have two candidates, since we go down we want above, since we go up we want below
-                        int dir = 3;
+                        int linesLeft = 3;
                         // Chooses the first pair to list below the player: the matched pair itself
                         // if the player scored less than it, otherwise the pair before it (two
                         // slots back).
@@ -482,11 +482,11 @@ public class MissionController {
                             int i;
                             // Walks back up to three pairs; they are gathered first and printed in
                             // reverse so the report runs in list order down to the player's line.
-                            for (i = rangeStart; dir > 0; i -= 2) {
+                            for (i = rangeStart; linesLeft > 0; i -= 2) {
                                 if (i < 0)
                                     break;
                                 entriesTocheck.Add((percentiles[i - 1], percentiles[i]));
-                                dir--;
+                                linesLeft--;
                             }
                             for (i = entriesTocheck.Count() - 1; i >= 0; i--) {
                                 PrintGlobalPercentage(CLocalisationManager.GetText("%s %dpts", CLocalisationManager.ETextType.EAllText, null), Mathf.Abs(entriesTocheck[i].Item1 - 100), entriesTocheck[i].Item2, ss);
@@ -499,14 +499,14 @@ public class MissionController {
                         // Starting pair for the entries after the player's line: the matched pair
                         // if the player beat its score, otherwise the next pair.
                         rangeStart = score > percentiles[thisKey] ? thisKey : thisKey + 2;
-                        dir = 3;
-                        for (int j = rangeStart; dir > 0; j += 2) {
+                        linesLeft = 3;
+                        for (int j = rangeStart; linesLeft > 0; j += 2) {
                             // Stops at the end of the list or at the first score above the
                             // player's, with at most three lines shown.
                             if (j >= percentiles.Count() || score < percentiles[j])
                                 break;
                             PrintGlobalPercentage(CLocalisationManager.GetText("%s %dpts", CLocalisationManager.ETextType.EAllText, null), Mathf.Abs(percentiles[j - 1] - 100), percentiles[j], ss);
-                            dir--;
+                            linesLeft--;
                         }
                     }
                 } else {
@@ -648,15 +648,15 @@ public class MissionController {
         float posx = 0;
         float posy = 0;
         // Position
-        posx = OutbreakSettings.GetFloat(m.MakeKey("po") + "_x", posx);
-        posy = OutbreakSettings.GetFloat(m.MakeKey("po") + "_y", posy);
+        posx = OutbreakSettings.GetFloat(m.MakeKey(Mission.KeyPosition) + "_x", posx);
+        posy = OutbreakSettings.GetFloat(m.MakeKey(Mission.KeyPosition) + "_y", posy);
         m.position = new Vector2(posx, posy);
         // A stored (0, 0) counts as having no saved pin, so a new position is generated and saved;
         // this keeps a mission's pin the same after it is regenerated.
         if (m.position == testVector) {
             m.position = GenerateRandomPosition(seed);
-            OutbreakSettings.SetFloat(m.MakeKey("po") + "_x", m.position.x);
-            OutbreakSettings.SetFloat(m.MakeKey("po") + "_y", m.position.y);
+            OutbreakSettings.SetFloat(m.MakeKey(Mission.KeyPosition) + "_x", m.position.x);
+            OutbreakSettings.SetFloat(m.MakeKey(Mission.KeyPosition) + "_y", m.position.y);
         }
 
         string[] icons;
@@ -930,8 +930,8 @@ public class MissionController {
         }
         if (xpRewardChooser.Count() > 0) {
             //pick a XP type
-            int rw = xpRewardChooser.Pick();
-            mission.xp[rw] += 1;
+            int xpBar = xpRewardChooser.Pick();
+            mission.xp[xpBar] += 1;
         }
     }
 }
