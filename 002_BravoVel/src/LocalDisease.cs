@@ -936,16 +936,16 @@ public abstract class LocalDisease
 	{
 		float clampedInfected = 0;
 		// The clamp keeps the log's numerator above zero and 1 - x above zero. With the upper
-		// limit at 0.99, up1 is never zero.
+		// limit at 0.99, ratioDenominator is never zero.
 		clampedInfected = Mathf.Clamp(this.apeInfectedPopulation / 50000f, 0.001f, 0.99f);
 		// The score is log10(x^8 / (1-x)^2) × 0.6 + 10, rounded and kept between 1 and 10. For
 		// 25000 apes, x = 0.5 gives a ratio of 0.0156, a log of -1.81, and a score of 8.92, which
 		// rounds to 9.
-		float down1 = clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected;
-		float up1 = (1f - clampedInfected) * (1f - clampedInfected);
-		if (up1 != 0)
+		float ratioNumerator = clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected * clampedInfected;
+		float ratioDenominator = (1f - clampedInfected) * (1f - clampedInfected);
+		if (ratioDenominator != 0)
 		{
-			float logresult = Mathf.Log10(down1 / up1);
+			float logresult = Mathf.Log10(ratioNumerator / ratioDenominator);
 			logresult *= 0.6f;
 			logresult = logresult + 10;
 			logresult = Mathf.Round(logresult);
@@ -1149,9 +1149,9 @@ public abstract class LocalDisease
 				float prevDist = 1;
 
 				//Iterate through ordered list of countries to migrate to
-				foreach (PathFindingDijkstra.NodeDistance a in shortestPath)
+				foreach (PathFindingDijkstra.NodeDistance hop in shortestPath)
 				{
-					Country destinationC = countries[a.node];
+					Country destinationC = countries[hop.node];
 					if (sourceCountry != null)
 					{
 						//Cannot migrate to a country with an established ape colony
@@ -1169,7 +1169,7 @@ public abstract class LocalDisease
 					}
 					//roll next
 					sourceCountry = destinationC;
-					prevDist = a.distance;
+					prevDist = hop.distance;
 				}
 			}
 		}
@@ -1247,16 +1247,16 @@ public abstract class LocalDisease
 						Country sourceCountry = null;
 
 						//Iterate through ordered list of countries to migrate to
-						foreach (PathFindingDijkstra.NodeDistance a in shortestPath)
+						foreach (PathFindingDijkstra.NodeDistance hop in shortestPath)
 						{
-							Country destinationC = countries[a.node];
+							Country destinationC = countries[hop.node];
 							if (sourceCountry != null)
 							{
 								if (sourceCountry.HasZombieSummon())
 									break;
 
-								LocalDisease destinationLocal = sourceCountry.GetLocalDisease(this.disease);
-								long zomPop = destinationLocal.zombiePopulation;
+								LocalDisease sourceLocal = sourceCountry.GetLocalDisease(this.disease);
+								long zomPop = sourceLocal.zombiePopulation;
 								if (zomPop > 0)
 								{
 									Vehicle v = Vehicle.Create();
@@ -1267,18 +1267,18 @@ public abstract class LocalDisease
 									CountryView cvDestination = CInterfaceManager.instance.GetCountryView(destinationC.id);
 									if (cvSource != null && cvDestination != null)
 									{
-										Vector3 source2 = cvSource.mpLabLocation.transform.position;
-										Vector3 destination2;
+										Vector3 fromPosition = cvSource.mpLabLocation.transform.position;
+										Vector3 toPosition;
 										// The arrival point is chosen in this order: the summon
 										// colony, then the fort, then the lab.
 										if (destinationC.HasZombieSummon() && cvDestination.mpColonyLocation != null)
-											destination2 = cvDestination.mpColonyLocation.transform.position;
+											toPosition = cvDestination.mpColonyLocation.transform.position;
 										else if (destinationC.HasFort())
-											destination2 = cvDestination.mpFortLocation.transform.position;
+											toPosition = cvDestination.mpFortLocation.transform.position;
 										else
-											destination2 = cvDestination.mpLabLocation.transform.position;
+											toPosition = cvDestination.mpLabLocation.transform.position;
 
-										v.SetRoute(sourceCountry, destinationC, source2, destination2);
+										v.SetRoute(sourceCountry, destinationC, fromPosition, toPosition);
 									}
 									else
 										v.SetRoute(sourceCountry, destinationC);
@@ -1288,7 +1288,7 @@ public abstract class LocalDisease
 									v.AddZombies(this.disease, zomPop);
 									World.instance.AddVehicle(v);
 									World.instance.TrackHorde(v);
-									destinationLocal.zombieInactivityCounter = 0;
+									sourceLocal.zombieInactivityCounter = 0;
 
 									// a zombie horde can't go anywhere else this turn if it was spawned here
 									break;
@@ -1317,22 +1317,22 @@ public abstract class LocalDisease
 		set
 		{
 			this.disease.migrationCounter += 1;
-			Country newZealand = World.instance.GetCountry("greenland");
+			Country refuge = World.instance.GetCountry("greenland");
 			RandomPicker<Country> pick = new RandomPicker<Country>();
 			// Candidates must have no infected and no dead. Their weights are 1, 0.7, 0.5 and 0.5.
-			if (newZealand != null && newZealand.totalInfected + newZealand.deadPopulation < 1)
-				pick.Add(newZealand, 1);
-			newZealand = World.instance.GetCountry("new_zealand");
-			if (newZealand != null && newZealand.totalInfected + newZealand.deadPopulation < 1)
-				pick.Add(newZealand, 0.7f);
-			newZealand = World.instance.GetCountry("madagascar");
-			if (newZealand != null && newZealand.totalInfected + newZealand.deadPopulation < 1)
-				pick.Add(newZealand, 0.5f);
-			newZealand = World.instance.GetCountry("caribbean");
-			if (newZealand != null && newZealand.totalInfected + newZealand.deadPopulation < 1)
-				pick.Add(newZealand, 0.5f);
-			newZealand = pick.Pick();
-			if (newZealand == null)
+			if (refuge != null && refuge.totalInfected + refuge.deadPopulation < 1)
+				pick.Add(refuge, 1);
+			refuge = World.instance.GetCountry("new_zealand");
+			if (refuge != null && refuge.totalInfected + refuge.deadPopulation < 1)
+				pick.Add(refuge, 0.7f);
+			refuge = World.instance.GetCountry("madagascar");
+			if (refuge != null && refuge.totalInfected + refuge.deadPopulation < 1)
+				pick.Add(refuge, 0.5f);
+			refuge = World.instance.GetCountry("caribbean");
+			if (refuge != null && refuge.totalInfected + refuge.deadPopulation < 1)
+				pick.Add(refuge, 0.5f);
+			refuge = pick.Pick();
+			if (refuge == null)
 			{
 				//cooling off
 				this.disease.migrationCounter = -1;
@@ -1347,8 +1347,8 @@ public abstract class LocalDisease
 			// Example: difficulty 2 lowers local infectiousness by 12 and public order by 0.3.
 			this.country.govLocalInfectiousness = this.country.govLocalInfectiousness - (8 + 2 * this.disease.difficulty);
 			this.country.govPublicOrder = this.country.govPublicOrder - 30 * 0.01f;
-			newZealand.basePopulationDensity = 1.5f;
-			this.country.TransferPopulation(fugitives, newZealand, Country.EPopulationType.HEALTHY, this.disease);
+			refuge.basePopulationDensity = 1.5f;
+			this.country.TransferPopulation(fugitives, refuge, Country.EPopulationType.HEALTHY, this.disease);
 
 
 			ParameterisedString headline = new ParameterisedString("Mass teleportation from %s", new string[] { "country.0.name" });
@@ -1368,8 +1368,8 @@ public abstract class LocalDisease
 
 			ParameterisedString feedText = new ParameterisedString("Mass teleportation from %s to %s", new string[] { "country.0.name", "country.1.name" });
 
-			World.instance.popupMessages.Add(new PopupMessage("scenario_teleportation", headline, CGameManager.GetDisplayDate(), message, new Disease[] { this.disease }, new Country[] { this.country, newZealand }, PopupMessage.PopupType.Default));
-			World.instance.AddNewsItem(new IGame.NewsItem(feedText, new Disease[] { this.disease }, new Country[] { this.country, newZealand }, 3));
+			World.instance.popupMessages.Add(new PopupMessage("scenario_teleportation", headline, CGameManager.GetDisplayDate(), message, new Disease[] { this.disease }, new Country[] { this.country, refuge }, PopupMessage.PopupType.Default));
+			World.instance.AddNewsItem(new IGame.NewsItem(feedText, new Disease[] { this.disease }, new Country[] { this.country, refuge }, 3));
 		}
 	}
 
@@ -1426,18 +1426,18 @@ public abstract class LocalDisease
 		// compliance at 0.3 it rises by 0.18 to 0.48.
 		this.complianceMAX = this.complianceMAX * ModelUtils.FloatRand(1.4f, 1.6f);
 		this.complianceMAX = Mathf.Min(1f, this.complianceMAX);
-		float diff = 0;
+		float complianceGain = 0;
 		if (this.disease.IsTechEvolved("Debt_Relief"))
 		{
-			diff = (this.complianceMAX - this.compliance) * 0.8f;
+			complianceGain = (this.complianceMAX - this.compliance) * 0.8f;
 		}
 		else
 		{
-			diff = (this.complianceMAX - this.compliance) * 0.4f;
+			complianceGain = (this.complianceMAX - this.compliance) * 0.4f;
 		}
 
-		diff = Mathf.Max(0, diff);
-		this.compliance += diff;
+		complianceGain = Mathf.Max(0, complianceGain);
+		this.compliance += complianceGain;
 		this.compliance = Mathf.Min(this.compliance, this.complianceMAX);
 		this.supportActive = true;
 		this.supportTimer = this.disease.supportTimerMAX + 1;
@@ -2217,7 +2217,7 @@ public abstract class LocalDisease
 		else
 			interactionEffect = 0;
 		float infectionElement = severity / (30 + severity);
-		float round1 =  infectedPercent * 1.5f * infectionElement * (infectionElement)  + interactionEffect;
+		float infectedRounding =  infectedPercent * 1.5f * infectionElement * (infectionElement)  + interactionEffect;
 
 		float deadRounding = deadPercent * 3f / (0.3f + deadPercent);
 		float crystalRounding = Mathf.Pow(country.crystalTerrain, 2) * 100f;
@@ -2227,7 +2227,7 @@ public abstract class LocalDisease
 				crystalRounding += (country.numMeteorites * 0.1f);
 
 		// Priority is floored and capped at 200. The crystal term is randomly scaled by 0.8 to 1.
-		this.localPriority = Mathf.Floor(Mathf.Min(200f, this.localBonusPriority + country.importance * (round1 + deadRounding + crystalRounding * ModelUtils.FloatRand(0.8f, 1f)) * (96f + this.disease.difficultyVariable) * this.disease.outbreakLocalPriorityMultiplier));
+		this.localPriority = Mathf.Floor(Mathf.Min(200f, this.localBonusPriority + country.importance * (infectedRounding + deadRounding + crystalRounding * ModelUtils.FloatRand(0.8f, 1f)) * (96f + this.disease.difficultyVariable) * this.disease.outbreakLocalPriorityMultiplier));
 
 		float legacyHumanKillLocal = (this.localSeverity / 135f);
 
@@ -2427,13 +2427,13 @@ public abstract class LocalDisease
 
 				if (source != null && destination != null && source.airportStatus && destination.airportStatus)
 				{
-					LocalDisease lsr = source.GetLocalDisease(this.disease);
+					LocalDisease sourceLocal = source.GetLocalDisease(this.disease);
 
-					LocalDisease lds = this.disease.GetLocalDisease(destination);
+					LocalDisease destinationLocal = this.disease.GetLocalDisease(destination);
 
 					// Fractional flights build up, and a plane leaves for each whole unit.
 					// Severity 100 stops all flights.
-					float numFlights = r.frequency * source.currentPopulation / (source.originalPopulation) * (1 - lsr.localSeverity / 100);
+					float numFlights = r.frequency * source.currentPopulation / (source.originalPopulation) * (1 - sourceLocal.localSeverity / 100);
 					r.currentTime += numFlights;
 					if (r.currentTime >= 1f)
 					{
@@ -2447,7 +2447,7 @@ public abstract class LocalDisease
 						// The bar falls as the destination's infectiousness rises, down to a
 						// minimum of 1. A 1% roll multiplies the carry chance by 5000 and a 5%
 						// roll by 100.
-						if (100f * ((float)lsr.infectedPopulation / source.originalPopulation) * this.disease.globalAirRate * this.disease.airTransmission * ModelUtils.FloatRand(0.1f, 2) * (ModelUtils.IntRand(0, 100) < 1 ? 5000 : (ModelUtils.IntRand(0, 100) < 5 ? 100 : 1)) >= Mathf.Max(12f - lds.localInfectiousness / 10, 1f))
+						if (100f * ((float)sourceLocal.infectedPopulation / source.originalPopulation) * this.disease.globalAirRate * this.disease.airTransmission * ModelUtils.FloatRand(0.1f, 2) * (ModelUtils.IntRand(0, 100) < 1 ? 5000 : (ModelUtils.IntRand(0, 100) < 5 ? 100 : 1)) >= Mathf.Max(12f - destinationLocal.localInfectiousness / 10, 1f))
 						{
 							v.AddInfected(this.disease, ModelUtils.IntRand(1, 10));
 						}
@@ -2522,12 +2522,12 @@ public abstract class LocalDisease
 				Country source = r.forward ? r.source : r.destination;
 				Country destination = r.forward ? r.destination : r.source;
 
-				LocalDisease lsr = source.GetLocalDisease(this.disease);
+				LocalDisease sourceLocal = source.GetLocalDisease(this.disease);
 
-				LocalDisease lds = this.disease.GetLocalDisease(destination);
+				LocalDisease destinationLocal = this.disease.GetLocalDisease(destination);
 
 				// Boats build up the same way as flights.
-				float numBoats = r.frequency * source.currentPopulation / (source.originalPopulation) * (1 - lsr.localSeverity / 100);
+				float numBoats = r.frequency * source.currentPopulation / (source.originalPopulation) * (1 - sourceLocal.localSeverity / 100);
 
 				if (source.portStatus && destination.portStatus)
 				{
@@ -2538,7 +2538,7 @@ public abstract class LocalDisease
 
 						if (destination != null)
 						{
-							float bypass = (100f * ((float)lsr.infectedPopulation / source.originalPopulation) * this.disease.globalSeaRate * this.disease.seaTransmission) * ModelUtils.FloatRand(0.1f, 2f) * (ModelUtils.IntRand(0, 100) < 1 ? 5000 : (ModelUtils.IntRand(0, 100) < 5 ? 100 : 1));
+							float bypass = (100f * ((float)sourceLocal.infectedPopulation / source.originalPopulation) * this.disease.globalSeaRate * this.disease.seaTransmission) * ModelUtils.FloatRand(0.1f, 2f) * (ModelUtils.IntRand(0, 100) < 1 ? 5000 : (ModelUtils.IntRand(0, 100) < 5 ? 100 : 1));
 
 							Vehicle v = Vehicle.Create();
 
@@ -2546,7 +2546,7 @@ public abstract class LocalDisease
 							v.subType = Vehicle.EVehicleSubType.Normal;
 							v.SetRoute(source, destination);
 
-							if (bypass >= Mathf.Max(10f - lds.localInfectiousness / 10, 1f))
+							if (bypass >= Mathf.Max(10f - destinationLocal.localInfectiousness / 10, 1f))
 							{
 								v.AddInfected(this.disease, ModelUtils.IntRand(1, 10));
 							}
@@ -2827,27 +2827,27 @@ public abstract class LocalDisease
 	public void SpawnXenolithTeam()
 	{
 		//Vampire Team addition
-		Vampire zeke = Vampire.Create();
-		zeke.vampireType = Vampire.VampireType.VT_XENOLITH_TEAM;
-		zeke.currentCountry = this.country;
+		Vampire team = Vampire.Create();
+		team.vampireType = Vampire.VampireType.VT_XENOLITH_TEAM;
+		team.currentCountry = this.country;
 
 		bool solo = this.disease.isVampire;
 		CountryView cv = CInterfaceManager.instance.GetCountryView(this.country.id);
-		zeke.currentPosition = cv.GetRandomPositionInsideCountry();
-		zeke.actingDisease = this.disease;
+		team.currentPosition = cv.GetRandomPositionInsideCountry();
+		team.actingDisease = this.disease;
 		// Births are counted only after turn EXTENDED_ALIGNMENT_DURATION, and not for vampire
 		// diseases.
 		if (this.disease.turnNumber > EXTENDED_ALIGNMENT_DURATION && !solo)
 			this.vampireBirthCount++;
 
-		zeke.vampireHealth = zeke.vampireHealthMax = 100f;
-		zeke.waitTurnsTimer = 0;
-		zeke.waitTurnsTime = ModelUtils.IntRand(3, 6);
+		team.vampireHealth = team.vampireHealthMax = 100f;
+		team.waitTurnsTimer = 0;
+		team.waitTurnsTime = ModelUtils.IntRand(3, 6);
 		//Add to vampire lists
-		this.disease.vampires.Add(zeke);
+		this.disease.vampires.Add(team);
 
 		//Add to country (fort system)
-		zeke.AddToCountry(this.country, zeke.currentPosition, true);
+		team.AddToCountry(this.country, team.currentPosition, true);
 
 		CSoundManager.instance.PlaySFX("vampire_fort_create", false, 1f);
 	}

@@ -22,8 +22,8 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         // Tech states are copied as 0/1 flags into diseaseData for the external update routines
         // called below.
         this.diseaseData.vaccineDevResearched = ((!base.IsTechEvolved("Development")) ? 0 : 1);
-        bool flag = base.IsTechEvolved("Prepare_Manufacturing");
-        this.diseaseData.vaccinePrepManResearched = ((!flag) ? 0 : 1);
+        bool prepManufacturingEvolved = base.IsTechEvolved("Prepare_Manufacturing");
+        this.diseaseData.vaccinePrepManResearched = ((!prepManufacturingEvolved) ? 0 : 1);
         this.diseaseData.declareKnowledgeResearched = ((!base.IsTechEvolved("Declare_Knowledge")) ? 0 : 1);
         this.diseaseData.skipDevResearched = ((!base.IsTechEvolved("Skip_Development")) ? 0 : 1);
         this.diseaseData.NorthAmericaAlertResearched = ((!base.IsTechEvolved("North_America_Alert")) ? 0 : 1);
@@ -60,38 +60,38 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                 RandomPicker picker = new RandomPicker();
                 for (int i = 0; i < instance.countries.Count; i++)
                 {
-                    Country country1 = instance.countries[i];
-                    LocalDisease localDisease1 = country1.GetLocalDisease(this);
-                    if (localDisease1.hasIntel || country1 == this.hqCountry)
+                    Country sourceCountry = instance.countries[i];
+                    LocalDisease sourceLocal = sourceCountry.GetLocalDisease(this);
+                    if (sourceLocal.hasIntel || sourceCountry == this.hqCountry)
                     {
                         // Collects candidate routes out of one country that already has
                         // intelligence. It is the headquarters country itself in the first turn.
                         // The bool argument, whether that route type is open, is not used in the
                         // weighting.
-                        Action<List<TravelRoute>, bool> action1 = delegate (List<TravelRoute> routeList, bool border)
+                        Action<List<TravelRoute>, bool> addRouteCandidates = delegate (List<TravelRoute> routeList, bool border)
                         {
-                            foreach (TravelRoute item3 in routeList)
+                            foreach (TravelRoute route in routeList)
                             {
-                                Country destination = item3.destination;
-                                if (destination == country1)
+                                Country destination = route.destination;
+                                if (destination == sourceCountry)
                                 {
                                     UnityEngine.Debug.LogError("TARGET IS SOURCE? CHECK THIS! - KT");
                                     continue;
                                 }
-                                LocalDisease localDisease2 = destination.GetLocalDisease(this);
+                                LocalDisease destinationLocal = destination.GetLocalDisease(this);
                                 // Destinations that already have intelligence or an intel vehicle
                                 // on its way are skipped. The same destination can still appear
                                 // through several routes from different sources.
-                                if (!localDisease2.hasIntel && !localDisease2.HasFlag(Country.EGenericCountryFlag.IntelVehicleDispatched))
+                                if (!destinationLocal.hasIntel && !destinationLocal.HasFlag(Country.EGenericCountryFlag.IntelVehicleDispatched))
                                 {
-                                    float num1 = item3.frequency;
-                                    if (country1 == this.hqCountry)
+                                    float weight = route.frequency;
+                                    if (sourceCountry == this.hqCountry)
                                     {
                                         // Routes from the headquarters weigh ten times more, so
                                         // early spread favours its neighbours.
-                                        num1 *= 10f;
+                                        weight *= 10f;
                                     }
-                                    num1 *= destination.importance;
+                                    weight *= destination.importance;
                                     if (!this.easyIntel)
                                     {
                                         if (destination.infectedPercent > 0f)
@@ -100,7 +100,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                                             // multiplies the weight by 1 + 100 = 101. This
                                             // strongly steers intelligence toward infected
                                             // countries.
-                                            num1 *= 1f + destination.infectedPercent * 10000f;
+                                            weight *= 1f + destination.infectedPercent * 10000f;
                                         }
                                         // The origin country and, below, any infected country get
                                         // zero weight until intelligence covers 7 and 5 countries
@@ -108,11 +108,11 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                                         // by the first few spreads.
                                         if (destination == this.nexus && this.numCountriesIntel < 7)
                                         {
-                                            num1 = 0f;
+                                            weight = 0f;
                                         }
                                         if (destination.infectedPercent > 0f && this.numCountriesIntel < 5)
                                         {
-                                            num1 = 0f;
+                                            weight = 0f;
                                         }
                                     }
                                     else
@@ -120,64 +120,64 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                                         if (destination.infectedPercent > 0f)
                                         {
                                             this.intelInfectedFound = true;
-                                            num1 *= 500f;
+                                            weight *= 500f;
                                         }
                                         // In the easy mode the origin country is hidden only for
                                         // the first turns, and infected targets get a flat x500
                                         // weight instead of the scaled one.
                                         if (this.turnNumber < 3 && destination == this.nexus)
                                         {
-                                            num1 = 0f;
+                                            weight = 0f;
                                         }
                                     }
                                     // The current team travel destination is never picked, so an
                                     // intel vehicle is not sent where a team is already heading.
                                     if (destination == this.teamTravelTarget)
                                     {
-                                        num1 = 0f;
+                                        weight = 0f;
                                     }
                                     if (base.IsContinentAlert(destination.continentType))
                                     {
-                                        num1 *= 100f;
+                                        weight *= 100f;
                                     }
-                                    if (num1 > 0f)
+                                    if (weight > 0f)
                                     {
                                         // Picker keys are indexes into possibleRoutes, so the
                                         // possibility must be added before the route is appended.
                                         // Only positive weights are added, so zeroed routes can
                                         // never be picked.
-                                        picker.AddPossibility(possibleRoutes.Count, num1);
-                                        possibleRoutes.Add(item3);
+                                        picker.AddPossibility(possibleRoutes.Count, weight);
+                                        possibleRoutes.Add(route);
                                     }
                                 }
                             }
                         };
-                        action1(country1.landRoutes, localDisease1.AreBordersOpen());
-                        action1(country1.airRoutes, localDisease1.AreAirportsOpen());
-                        action1(country1.seaRoutes, localDisease1.ArePortsOpen());
+                        addRouteCandidates(sourceCountry.landRoutes, sourceLocal.AreBordersOpen());
+                        addRouteCandidates(sourceCountry.airRoutes, sourceLocal.AreAirportsOpen());
+                        addRouteCandidates(sourceCountry.seaRoutes, sourceLocal.ArePortsOpen());
                     }
                 }
-                List<Country> list = new List<Country>();
-                int num = ModelUtils.IntRand(1, 3);
+                List<Country> pickedDestinations = new List<Country>();
+                int spreadCount = ModelUtils.IntRand(1, 3);
                 if (this.easyIntel)
                 {
-                    num = 1;
+                    spreadCount = 1;
                 }
                 if (base.IsTechEvolved("Government_Partnerships"))
                 {
                     if (this.easyIntel)
                     {
-                        num = ModelUtils.IntRand(1, 3);
-                        num++;
+                        spreadCount = ModelUtils.IntRand(1, 3);
+                        spreadCount++;
                     }
                     else
                     {
-                        num++;
+                        spreadCount++;
                     }
                 }
                 if (base.IsTechEvolved("Outbreak_Intelligence_Service"))
                 {
-                    num++;
+                    spreadCount++;
                 }
                 // In the easy mode, on the first spread only, one of the spreads is spent on a
                 // guaranteed plane from headquarters to a random infected country. This ensures
@@ -187,25 +187,25 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                     Country randomInfectedCountry = base.GetRandomInfectedCountry(this.nexus);
                     if (randomInfectedCountry != null)
                     {
-                        num--;
-                        Vehicle item = Vehicle.Create();
-                        item.type = Vehicle.EVehicleType.Airplane;
-                        item.subType = Vehicle.EVehicleSubType.Intel;
-                        item.actingDisease = this;
-                        item.SetRoute(this.hqCountry, randomInfectedCountry);
-                        World.instance.AddVehicle(item);
+                        spreadCount--;
+                        Vehicle intelPlane = Vehicle.Create();
+                        intelPlane.type = Vehicle.EVehicleType.Airplane;
+                        intelPlane.subType = Vehicle.EVehicleSubType.Intel;
+                        intelPlane.actingDisease = this;
+                        intelPlane.SetRoute(this.hqCountry, randomInfectedCountry);
+                        World.instance.AddVehicle(intelPlane);
                     }
                 }
                 // The loop also stops when the picker runs out. A destination already chosen this
                 // turn rolls back j so another pick is tried. Removed possibilities keep the loop
                 // finite.
-                for (int j = 0; j < num && picker.Count() > 0; j++)
+                for (int j = 0; j < spreadCount && picker.Count() > 0; j++)
                 {
-                    int num2 = picker.Pick();
-                    picker.RemovePossibility(num2);
-                    if (num2 != -1)
+                    int pickedIndex = picker.Pick();
+                    picker.RemovePossibility(pickedIndex);
+                    if (pickedIndex != -1)
                     {
-                        TravelRoute travelRoute = possibleRoutes[num2];
+                        TravelRoute travelRoute = possibleRoutes[pickedIndex];
                         Country source = travelRoute.source;
                         Country destination = travelRoute.destination;
                         Vehicle.EVehicleType type = Vehicle.EVehicleType.None;
@@ -221,31 +221,31 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                         {
                             type = Vehicle.EVehicleType.Airplane;
                         }
-                        if (list.Contains(destination))
+                        if (pickedDestinations.Contains(destination))
                         {
                             j--;
                         }
                         else
                         {
-                            list.Add(destination);
-                            LocalDisease localDisease3 = base.GetLocalDisease(destination);
+                            pickedDestinations.Add(destination);
+                            LocalDisease destinationLocal = base.GetLocalDisease(destination);
                             // The flag is set now so that later turns skip this destination while
                             // the vehicle is still travelling. The intelligence itself arrives
                             // with the vehicle.
                             base.GetLocalDisease(destination).AddFlag(Country.EGenericCountryFlag.IntelVehicleDispatched);
                             if (type != Vehicle.EVehicleType.None)
                             {
-                                Vehicle item2 = Vehicle.Create();
-                                item2.type = type;
-                                item2.actingDisease = this;
-                                item2.subType = Vehicle.EVehicleSubType.Intel;
-                                item2.SetRoute(source, destination);
-                                World.instance.AddVehicle(item2);
+                                Vehicle intelVehicle = Vehicle.Create();
+                                intelVehicle.type = type;
+                                intelVehicle.actingDisease = this;
+                                intelVehicle.subType = Vehicle.EVehicleSubType.Intel;
+                                intelVehicle.SetRoute(source, destination);
+                                World.instance.AddVehicle(intelVehicle);
                             }
                             else
                             {
                                 UnityEngine.Debug.LogError("This probably shouldn't be reached - vehicle type null!");
-                                localDisease3.hasIntel = true;
+                                destinationLocal.hasIntel = true;
                             }
                         }
                     }
@@ -304,49 +304,49 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         }
         SPDiseaseExternal.DiseasePrepareTotals_Cure(this.diseaseData);
         this.infectedCountries.Clear();
-        int num4 = 0;
-        int num5 = 0;
-        this.totalHealthyIntel = (long)0;
+        int airportCountryCount = 0;
+        int portCountryCount = 0;
+        this.totalHealthyIntel = 0L;
         for (int k = 0; k < World.instance.countries.Count; k++)
         {
-            Country country2 = World.instance.countries[k];
-            LocalDisease localDisease4 = this.GetLocalDisease(country2);
-            if (localDisease4.hasIntel)
+            Country country = World.instance.countries[k];
+            LocalDisease localDisease = this.GetLocalDisease(country);
+            if (localDisease.hasIntel)
             {
-                this.totalHealthyIntel += country2.healthyPopulation;
+                this.totalHealthyIntel += country.healthyPopulation;
             }
-            SPDiseaseExternal.DiseaseCountryUpdate_Cure(this.diseaseData, ((SPCountry)country2).mData, ((SPLocalDisease)localDisease4).mData);
-            if (!localDisease4.AreBordersOpen())
+            SPDiseaseExternal.DiseaseCountryUpdate_Cure(this.diseaseData, ((SPCountry)country).mData, ((SPLocalDisease)localDisease).mData);
+            if (!localDisease.AreBordersOpen())
             {
                 this.globalBorderClosedNum++;
             }
-            if (country2.hasAirports)
+            if (country.hasAirports)
             {
-                num4 += (country2.hasAirports ? 1 : 0);
-                if (!localDisease4.AreAirportsOpen())
+                airportCountryCount += (country.hasAirports ? 1 : 0);
+                if (!localDisease.AreAirportsOpen())
                 {
-                    this.globalAirportClosedNum += (country2.hasAirports ? 1 : 0);
+                    this.globalAirportClosedNum += (country.hasAirports ? 1 : 0);
                 }
             }
-            if (country2.hasPorts)
+            if (country.hasPorts)
             {
-                num5 += (country2.hasPorts ? 1 : 0);
-                if (!localDisease4.ArePortsOpen())
+                portCountryCount += (country.hasPorts ? 1 : 0);
+                if (!localDisease.ArePortsOpen())
                 {
-                    this.globalPortClosedNum += (country2.hasPorts ? 1 : 0);
+                    this.globalPortClosedNum += (country.hasPorts ? 1 : 0);
                 }
             }
-            if (localDisease4.allInfected > 0)
+            if (localDisease.allInfected > 0)
             {
-                this.infectedCountries.Add(country2);
-                if (localDisease4.allInfected > 20L || country2.deadPopulation > 1L)
+                this.infectedCountries.Add(country);
+                if (localDisease.allInfected > 20L || country.deadPopulation > 1L)
                 {
                     this.spreadCountries++;
                 }
             }
-            if (localDisease4.HasTeams())
+            if (localDisease.HasTeams())
             {
-                this.teamHighestInfectedPerc = Mathf.Max(localDisease4.infectedPercent, this.teamHighestInfectedPerc);
+                this.teamHighestInfectedPerc = Mathf.Max(localDisease.infectedPercent, this.teamHighestInfectedPerc);
             }
         }
         this.diseaseData.infectedCountryCount = this.infectedCountries.Count;
@@ -359,36 +359,36 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         this.globalBorderClosedPerc = (float)this.globalBorderClosedNum / (float)World.instance.countries.Count;
         // Airport and port closure shares are taken only over countries that have them. They are
         // left unchanged when no country does, which avoids a division by zero.
-        if (num4 > 0)
+        if (airportCountryCount > 0)
         {
-            this.globalAirportClosedPerc = (float)this.globalAirportClosedNum / (float)num4;
+            this.globalAirportClosedPerc = (float)this.globalAirportClosedNum / (float)airportCountryCount;
         }
-        if (num5 > 0)
+        if (portCountryCount > 0)
         {
-            this.globalPortClosedPerc = (float)this.globalPortClosedNum / (float)num5;
+            this.globalPortClosedPerc = (float)this.globalPortClosedNum / (float)portCountryCount;
         }
         SPDiseaseExternal.DiseasePostCountryUpdate_Cure(this.diseaseData, World.instance.countries.Count, World.instance.totalPopulation);
-        this.diseaseData.hiZombifiedPopulation = (float)((float)0);
+        this.diseaseData.hiZombifiedPopulation = 0f;
         for (int l = 0; l < World.instance.countries.Count; l++)
         {
-            Country country3 = World.instance.countries[l];
-            LocalDisease localDisease5 = this.GetLocalDisease(country3);
-            localDisease5.GameUpdate();
-            World.instance.CheckGovernmentActions(country3);
-            this.diseaseData.hiZombifiedPopulation += (float)(localDisease5.H2Z + localDisease5.I2Z + localDisease5.D2Z);
+            Country country = World.instance.countries[l];
+            LocalDisease localDisease = this.GetLocalDisease(country);
+            localDisease.GameUpdate();
+            World.instance.CheckGovernmentActions(country);
+            this.diseaseData.hiZombifiedPopulation += (float)(localDisease.H2Z + localDisease.I2Z + localDisease.D2Z);
         }
         SPDiseaseExternal.DiseasePostLocalUpdate_Cure(this.diseaseData, World.instance.countries.Count, World.instance.totalPopulation);
         if (this.diseaseNoticed)
         {
-            float num8 = this.understandingSpeed;
+            float understandingRate = this.understandingSpeed;
             if (base.HasFlag(Disease.EGenericDiseaseFlag.GeneMolecularBiologist))
             {
-                num8 += 0.1f;
+                understandingRate += 0.1f;
             }
             // Knowledge advances by 1/(months*30) per turn, scaled up to double by known infected
             // countries (capped at 15) and by the understanding speed. For example, 6 months, 15
             // countries and speed 1 give 2/180, about 0.011 per turn.
-            this.vaccineKnowledge += 1f / (this.vaccineKnowledgeMonths * 30f) * (1f + 1f * Mathf.Min(1f, (float)this.infectedCountriesIntel / 15f)) * num8;
+            this.vaccineKnowledge += 1f / (this.vaccineKnowledgeMonths * 30f) * (1f + 1f * Mathf.Min(1f, (float)this.infectedCountriesIntel / 15f)) * understandingRate;
             if (this.turnNumber % 4 == 0 && (this.nexus.GetLocalDisease(this).hasTeam || this.nexus.GetLocalDisease(this).hasTeamExpansion))
             {
                 this.vaccineKnowledge += 0.01f;
@@ -460,19 +460,19 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
                 }
                 break;
         }
-        Technology technology = base.GetTechnology("Skip_Development");
-        if (technology != null)
+        Technology skipDevelopmentTech = base.GetTechnology("Skip_Development");
+        if (skipDevelopmentTech != null)
         {
             // Stage values of 5 and up lock the skip tech. This relies on the enum order of the
             // stages.
             if ((int)this.vaccineStage >= 5)
             {
-                technology.padlocked = true;
+                skipDevelopmentTech.padlocked = true;
             }
             // The skip gamble fires once per game. Its success chance equals the current progress
             // and it needs at least 10% progress. On success progress moves 20% of requirements
             // forward, otherwise backward, with a floor of zero.
-            if (base.IsTechEvolved(technology) && !this.skipDevFired)
+            if (base.IsTechEvolved(skipDevelopmentTech) && !this.skipDevFired)
             {
                 if (this.cureCompletePerc < 1f)
                 {
@@ -577,66 +577,66 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         // reset after any attempt, even if no country qualified.
         if (this.turnsSinceDeadBubble >= 20 && this.deadBubbleChance > ModelUtils.FloatRand(0f, 1f))
         {
-            float num9 = 0f;
-            LocalDisease localDisease6 = null;
-            foreach (Country country4 in instance.countries)
+            float bestScore = 0f;
+            LocalDisease bestCandidate = null;
+            foreach (Country country in instance.countries)
             {
-                LocalDisease localDisease5 = country4.GetLocalDisease(this);
-                if (!localDisease5.IsColouredBubbleVisible())
+                LocalDisease localDisease = country.GetLocalDisease(this);
+                if (!localDisease.IsColouredBubbleVisible())
                 {
-                    float num10 = localDisease5.deadPercWeeklyChange.Oldest();
+                    float oldestDeadPerc = localDisease.deadPercWeeklyChange.Oldest();
                     // Relative growth of the death percentage against the oldest value in the
                     // weekly history. For example, an oldest value of 0.02 and a current 0.04 give
                     // 1.0, which passes the 0.5 threshold. An oldest value of zero yields 0, so
                     // countries with no past deaths never qualify.
-                    float num11 = (num10 == 0f) ? 0f : ((localDisease5.deadPercent - num10) / num10);
+                    float deadPercGrowth = (oldestDeadPerc == 0f) ? 0f : ((localDisease.deadPercent - oldestDeadPerc) / oldestDeadPerc);
                     // The lethality bar rises by 0.1 for each marker this country already has, so
                     // repeat markers need ever worse outbreaks. Checking current population above
                     // zero guards the division in the score below.
-                    if (localDisease5.overflowLocalLethality > 0.4f + 0.1f * (float)localDisease5.numDeadBubbles && localDisease5.country.deadPopulation > 1000L && num11 > 0.5f && localDisease5.country.currentPopulation > 0L)
+                    if (localDisease.overflowLocalLethality > 0.4f + 0.1f * (float)localDisease.numDeadBubbles && localDisease.country.deadPopulation > 1000L && deadPercGrowth > 0.5f && localDisease.country.currentPopulation > 0L)
                     {
                         // Integer division of original by current population makes the weight step
                         // up only when a country has lost at least half its people. A ratio of 1.9
                         // still counts as 1, giving a factor of 2.
-                        float num12 = localDisease5.overflowLocalLethality * (1f + (float)(localDisease5.country.originalPopulation / localDisease5.country.currentPopulation));
-                        if (localDisease6 == null || num12 > num9)
+                        float score = localDisease.overflowLocalLethality * (1f + (float)(localDisease.country.originalPopulation / localDisease.country.currentPopulation));
+                        if (bestCandidate == null || score > bestScore)
                         {
-                            localDisease6 = localDisease5;
-                            num9 = num12;
+                            bestCandidate = localDisease;
+                            bestScore = score;
                         }
                     }
                 }
             }
-            if (localDisease6 != null)
+            if (bestCandidate != null)
             {
-                localDisease6.SpawnColoredBubble(Country.EGenericCountryFlag.DeadBubbleForCure);
-                localDisease6.numDeadBubbles++;
+                bestCandidate.SpawnColoredBubble(Country.EGenericCountryFlag.DeadBubbleForCure);
+                bestCandidate.numDeadBubbles++;
                 this.numTotalDeadBubbles++;
             }
             this.turnsSinceDeadBubble = 0;
         }
         if (this.preSimulate == 0)
         {
-            foreach (Country country5 in instance.countries)
+            foreach (Country country in instance.countries)
             {
-                LocalDisease localDisease7 = this.GetLocalDisease(country5);
-                if (!localDisease7.unrestActive)
+                LocalDisease localDisease = this.GetLocalDisease(country);
+                if (!localDisease.unrestActive)
                 {
                     // Points come only from countries without unrest. They grow with public order
                     // above the government's level and fall as the share of recovered people
                     // rises. Countries without intelligence give 30% less.
-                    float num13 = localDisease7.actualBaseInfluence * this.globalBaseInfluence * this.quarantineInfluence * Mathf.Pow(country5.publicOrder - country5.govPublicOrder, 0.3f) * (1f - country5.healthyRecoveredPercent);
-                    if (base.HasFlag(Disease.EGenericDiseaseFlag.GeneStrategicFundraiser) && country5 == this.hqCountry && country5.infectedPercent <= 0f)
+                    float influence = localDisease.actualBaseInfluence * this.globalBaseInfluence * this.quarantineInfluence * Mathf.Pow(country.publicOrder - country.govPublicOrder, 0.3f) * (1f - country.healthyRecoveredPercent);
+                    if (base.HasFlag(Disease.EGenericDiseaseFlag.GeneStrategicFundraiser) && country == this.hqCountry && country.infectedPercent <= 0f)
                     {
-                        num13 *= 1.5f;
+                        influence *= 1.5f;
                     }
-                    if (!localDisease7.hasIntel)
+                    if (!localDisease.hasIntel)
                     {
-                        num13 *= 0.7f;
+                        influence *= 0.7f;
                     }
-                    num13 *= 1f + 3f * Mathf.Max(this.globalDeadPerc, this.averageCountryDeadPerc);
-                    num13 *= 0.8f;
-                    this.influencePoints += num13;
+                    influence *= 1f + 3f * Mathf.Max(this.globalDeadPerc, this.averageCountryDeadPerc);
+                    influence *= 0.8f;
+                    this.influencePoints += influence;
                 }
             }
         }
@@ -647,8 +647,8 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
             // A low infected share cuts stored points, down to 70% at most. The manufacturing
             // bonus and the later stages shrink them further. At least one point is always paid,
             // even from zero.
-            float num14 = this.globalInfectedPerc / this.globalInfectedPercMAX;
-            this.influencePoints *= Mathf.Min(1f, Mathf.Max(0.7f, num14));
+            float infectedShare = this.globalInfectedPerc / this.globalInfectedPercMAX;
+            this.influencePoints *= Mathf.Min(1f, Mathf.Max(0.7f, infectedShare));
             this.influencePoints /= 1f + this.manufactureSpeedAuthBonus;
             if ((int)this.vaccineStage >= 5)
             {
@@ -663,11 +663,11 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         this.researchWeeklyChange.Push(this.globalCureResearch);
         // Estimated fatality is dead / (dead + recovered) over countries with intelligence, capped
         // at 1. For example, 100 dead and 300 recovered give 0.25.
-        float num15 = this.totalHealthyRecovered + this.totalDeadIntel;
-        float num16 = this.totalDeadIntel;
-        if (num16 > 0f)
+        float resolvedCases = this.totalHealthyRecovered + this.totalDeadIntel;
+        float knownDead = this.totalDeadIntel;
+        if (knownDead > 0f)
         {
-            this.estimatedDeathRate = Mathf.Min(1f, num16 / num15);
+            this.estimatedDeathRate = Mathf.Min(1f, knownDead / resolvedCases);
         }
         else
         {
@@ -675,20 +675,20 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         }
         // On-screen totals count only countries with intelligence, except the overall recovered
         // total.
-        this.totalInfectedIntelGUI = (long)0;
-        this.totalDeadIntelGUI = (long)0;
-        this.totalHealthyRecoveredIntelGUI = (long)0;
-        this.totalHealthyRecoveredGUI = (long)0;
+        this.totalInfectedIntelGUI = 0L;
+        this.totalDeadIntelGUI = 0L;
+        this.totalHealthyRecoveredIntelGUI = 0L;
+        this.totalHealthyRecoveredGUI = 0L;
         for (int m = 0; m < World.instance.countries.Count; m++)
         {
-            Country country6 = World.instance.countries[m];
-            LocalDisease localDisease8 = this.GetLocalDisease(country6);
-            this.totalHealthyRecoveredGUI += country6.healthyRecoveredPopulation;
-            if (localDisease8.hasIntel)
+            Country country = World.instance.countries[m];
+            LocalDisease localDisease = this.GetLocalDisease(country);
+            this.totalHealthyRecoveredGUI += country.healthyRecoveredPopulation;
+            if (localDisease.hasIntel)
             {
-                this.totalInfectedIntelGUI += localDisease8.infectedPopulation;
-                this.totalHealthyRecoveredIntelGUI += country6.healthyRecoveredPopulation;
-                this.totalDeadIntelGUI += country6.deadPopulation;
+                this.totalInfectedIntelGUI += localDisease.infectedPopulation;
+                this.totalHealthyRecoveredIntelGUI += country.healthyRecoveredPopulation;
+                this.totalDeadIntelGUI += country.deadPopulation;
             }
         }
     }
@@ -749,8 +749,8 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         {
             return;
         }
-        string text;
-        string text2;
+        string messageText;
+        string descriptionText;
         string category = "event_authority";
         int priority = 3;
         // Only the top authority loss reason is reported. Unknown reasons show no popup.
@@ -758,29 +758,29 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         switch (authorityLoss.type)
         {
             case Disease.EAuthLoss.AUTH_LOSS_PANIC:
-                text = "%s Panic hurts Authority";
-                text2 = "Infected people are panicking about dying. Fund Response initiatives and lockdowns to reduce Infection";
+                messageText = "%s Panic hurts Authority";
+                descriptionText = "Infected people are panicking about dying. Fund Response initiatives and lockdowns to reduce Infection";
                 break;
             case Disease.EAuthLoss.AUTH_LOSS_DEATHS:
-                text = "%s Fatality rate hurts Authority";
-                text2 = "Too many dead people. Fund Response initiatives and lockdowns to reduce the Fatality rate";
+                messageText = "%s Fatality rate hurts Authority";
+                descriptionText = "Too many dead people. Fund Response initiatives and lockdowns to reduce the Fatality rate";
                 break;
             case Disease.EAuthLoss.AUTH_LOSS_SPREAD:
-                text = "%s spread hurts Authority";
-                text2 = "Too many countries infected. Use Quarantine measures to slow the spread";
+                messageText = "%s spread hurts Authority";
+                descriptionText = "Too many countries infected. Use Quarantine measures to slow the spread";
                 break;
             case Disease.EAuthLoss.AUTH_LOSS_COMPLIANCE:
-                text = "Non-Compliance damaging Authority";
-                text2 = "Too much Non-Compliance. Fund economic easing initiatives or disable Quarantine measures";
+                messageText = "Non-Compliance damaging Authority";
+                descriptionText = "Too much Non-Compliance. Fund economic easing initiatives or disable Quarantine measures";
                 break;
             default:
                 return;
         }
-        ParameterisedString message = new ParameterisedString(CLocalisationManager.GetText(text, CLocalisationManager.ETextType.EAllText, null), new string[]
+        ParameterisedString message = new ParameterisedString(CLocalisationManager.GetText(messageText, CLocalisationManager.ETextType.EAllText, null), new string[]
         {
             "disease.name"
         });
-        ParameterisedString description = new ParameterisedString(CLocalisationManager.GetText(text2, CLocalisationManager.ETextType.EAllText, null));
+        ParameterisedString description = new ParameterisedString(CLocalisationManager.GetText(descriptionText, CLocalisationManager.ETextType.EAllText, null));
         World.instance.popupMessages.Add(new PopupMessage(category, message, CGameManager.GetDisplayDate(), description, this, null, PopupMessage.PopupType.Default));
         World.instance.AddNewsItem(new IGame.NewsItem(message, this, null, priority));
     }

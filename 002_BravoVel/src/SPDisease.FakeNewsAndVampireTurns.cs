@@ -174,15 +174,15 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 		}
 		if (this.nukeRussia)
 		{
-			CountryView countryView = CInterfaceManager.instance.GetCountryView("russia");
-			countryView.NukeStrikeEffect(countryView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
+			CountryView russiaView = CInterfaceManager.instance.GetCountryView("russia");
+			russiaView.NukeStrikeEffect(russiaView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
 			// The flag is cleared after the effect so each strike plays only once.
 			this.nukeRussia = false;
 		}
 		if (this.nukeChina)
 		{
-			CountryView countryView2 = CInterfaceManager.instance.GetCountryView("china");
-			countryView2.NukeStrikeEffect(countryView2.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
+			CountryView chinaView = CInterfaceManager.instance.GetCountryView("china");
+			chinaView.NukeStrikeEffect(chinaView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
 			this.nukeChina = false;
 		}
 	}
@@ -226,7 +226,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 			// timer was already at or below zero.
 			if (lairTimer <= 0 && this.recentEventCounter >= 5 && this.totalZombie >= 0L)
 			{
-				LocalDisease localDisease = null;
+				LocalDisease castleDisease = null;
 				int castleCount = 1;
 				for (int i = 0; i < instance.countries.Count; i++)
 				{
@@ -236,14 +236,14 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 						// Reservoir sampling picks one castle uniformly without counting castles
 						// first. The k-th castle found replaces the current pick with probability
 						// 1/k. castleCount starts at 1 so the first castle is always taken.
-						if (ModelUtils.FloatRand(0f, 1f) < 1f / (float)castleCount || localDisease == null)
+						if (ModelUtils.FloatRand(0f, 1f) < 1f / (float)castleCount || castleDisease == null)
 						{
-							localDisease = candidate;
+							castleDisease = candidate;
 						}
 						castleCount++;
 					}
 				}
-				if (localDisease != null)
+				if (castleDisease != null)
 				{
 					Country fortCountry = null;
 					float closestDistance = -1f;
@@ -251,7 +251,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 					{
 						if (instance.countries[j].fortState == EFortState.FORT_ALIVE)
 						{
-							float distance = Vector3.Distance(instance.countries[j].fortPosition.Value, localDisease.castlePosition.Value);
+							float distance = Vector3.Distance(instance.countries[j].fortPosition.Value, castleDisease.castlePosition.Value);
 							if (fortCountry == null || distance < closestDistance)
 							{
 								fortCountry = instance.countries[j];
@@ -263,7 +263,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 					{
 						// Scales the raw world distance by a fixed factor before the bonus is
 						// worked out.
-						closestDistance *= 0.07042254f;
+						closestDistance *= Vehicle.BASE_SPEED_MULTIPLIER;
 						// The bonus is above zero only when the scaled distance is below 250, and
 						// it is capped at 15 for distances of 212.5 or less. For example, a scaled
 						// distance of 225 gives 100 - 90 = 10.
@@ -281,7 +281,7 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 						vehicle.type = Vehicle.EVehicleType.TargetingDrone;
 						vehicle.subType = Vehicle.EVehicleSubType.TargetingDrone_Linear;
 						vehicle.actingDisease = this;
-						vehicle.SetTargetingPath(fortCountry, localDisease.country, fortCountry.fortPosition.Value, localDisease.castlePosition.Value, 30f, droneStrength);
+						vehicle.SetTargetingPath(fortCountry, castleDisease.country, fortCountry.fortPosition.Value, castleDisease.castlePosition.Value, 30f, droneStrength);
 						// Each drone launched from a fort takes 0.1 off that fort's local combat
 						// strength.
 						fortCountry.localHCombatStrength -= 0.1f;
@@ -778,14 +778,14 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 				}
 				else
 				{
-					Country fromC2 = aliveForts[ModelUtils.IntRand(0, aliveForts.Count - 1)];
+					Country fromFort = aliveForts[ModelUtils.IntRand(0, aliveForts.Count - 1)];
 					// Removing the source guarantees the target is a different fort.
-					aliveForts.Remove(fromC2);
-					Country toC2 = aliveForts[ModelUtils.IntRand(0, aliveForts.Count - 1)];
+					aliveForts.Remove(fromFort);
+					Country toFort = aliveForts[ModelUtils.IntRand(0, aliveForts.Count - 1)];
 					Vehicle vehicle = Vehicle.Create();
 					vehicle.type = Vehicle.EVehicleType.Airplane;
 					vehicle.subType = Vehicle.EVehicleSubType.MiniFort;
-					vehicle.SetRoute(fromC2, toC2);
+					vehicle.SetRoute(fromFort, toFort);
 					vehicle.actingDisease = this;
 					World.instance.AddVehicle(vehicle);
 				}
@@ -821,14 +821,14 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 		}
 		if (this.nukeRussia)
 		{
-			CountryView countryView = CInterfaceManager.instance.GetCountryView("russia");
-			countryView.NukeStrikeEffect(countryView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
+			CountryView russiaView = CInterfaceManager.instance.GetCountryView("russia");
+			russiaView.NukeStrikeEffect(russiaView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
 			this.nukeRussia = false;
 		}
 		if (this.nukeChina)
 		{
-			CountryView countryView2 = CInterfaceManager.instance.GetCountryView("china");
-			countryView2.NukeStrikeEffect(countryView2.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
+			CountryView chinaView = CInterfaceManager.instance.GetCountryView("china");
+			chinaView.NukeStrikeEffect(chinaView.transform.position, this == CNetworkManager.network.LocalPlayerInfo.disease);
 			this.nukeChina = false;
 		}
 		// 1 means full health. It is lowered to the weakest living vampire's health fraction.

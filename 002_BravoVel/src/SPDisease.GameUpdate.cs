@@ -269,7 +269,7 @@ public partial class SPDisease : Disease, ITutorial
 
 	private void NecroaUpdate()
 	{
-		int num;
+		int fortCountryCount;
 
 		// Each Z-day turn raises the death factor by 25 percent and the infection factor by 0.005
 		// until the counter passes zdayLength.
@@ -346,10 +346,10 @@ public partial class SPDisease : Disease, ITutorial
 
 		diseaseData.globalBattleVictoryCount = 0f;
 		diseaseData.numAliveForts = 0;
-		num = World.instance.fortCountries.Count;
+		fortCountryCount = World.instance.fortCountries.Count;
 
-		if (num > 0) {
-			for (int i = 0; i < num; i++) {
+		if (fortCountryCount > 0) {
+			for (int i = 0; i < fortCountryCount; i++) {
 				Country country = World.instance.fortCountries[i];
 				// Check for remaining citizen threat
 				// Anything more than 100 zombies means a national threat
@@ -367,7 +367,7 @@ public partial class SPDisease : Disease, ITutorial
 
 			// Victories are averaged over all fort countries, destroyed ones included, and scaled
 			// by difficulty; an average of 1 or more sends a fort plane.
-			diseaseData.globalBattleVictoryCount /= (float)(num * diseaseData.fortDifficultyModifier);
+			diseaseData.globalBattleVictoryCount /= (float)(fortCountryCount * diseaseData.fortDifficultyModifier);
 			if (diseaseData.globalBattleVictoryCount >= 1f) {
 				List<Country> potentialFortCountries = new List<Country>();
 				for (int i = 0; i < World.instance.countries.Count; i++) {

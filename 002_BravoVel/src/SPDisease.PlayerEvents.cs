@@ -762,7 +762,7 @@ public partial class SPDisease : Disease, ITutorial
         if (techListComponent.Count > 0)
         {
             //Display localized popup
-            Technology message = techListComponent[ModelUtils.IntRand(0, techListComponent.Count-1)];
+            Technology componentTech = techListComponent[ModelUtils.IntRand(0, techListComponent.Count-1)];
             string headline = "%s sales disappoint";
             string messageBody = "Oh dear.  Your investors consider your %s game with %s to be a failure and refuse to back future projects.";
 
@@ -780,7 +780,7 @@ public partial class SPDisease : Disease, ITutorial
             }
             
             ParameterisedString messageStr = new ParameterisedString(headline, "disease.name");
-            ParameterisedString messageBodyStr = new ParameterisedString(CLocalisationManager.GetText(messageBody), new StringParameter(null, techNames.ToString()), new StringParameter(null, CLocalisationManager.GetText(message.name)));
+            ParameterisedString messageBodyStr = new ParameterisedString(CLocalisationManager.GetText(messageBody), new StringParameter(null, techNames.ToString()), new StringParameter(null, CLocalisationManager.GetText(componentTech.name)));
             // The body text is already localised above, so localisation is switched off here to
             // stop it from being applied twice.
             messageBodyStr.useLocalisation = false;
@@ -915,8 +915,8 @@ public partial class SPDisease : Disease, ITutorial
 
             // The tech name is passed unlocalised; the game name is filled from the disease.name
             // key.
-            ParameterisedString str = new ParameterisedString(headline, new StringParameter(null, tech.name), new StringParameter("disease.name", null));
-            World.instance.AddNewsItem(new IGame.NewsItem(str, this, null, IGame.NewsItem.NewsType.Event_Game_WellKnown));
+            ParameterisedString newsText = new ParameterisedString(headline, new StringParameter(null, tech.name), new StringParameter("disease.name", null));
+            World.instance.AddNewsItem(new IGame.NewsItem(newsText, this, null, IGame.NewsItem.NewsType.Event_Game_WellKnown));
 		}
     }
 

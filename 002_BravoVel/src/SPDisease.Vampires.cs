@@ -41,40 +41,40 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 	/// </summary>
 	private void SpawnFortEscapePlanes(Country source, int numPlanes)
 	{
-		List<Country> list = new List<Country>();
-		List<Country> list2 = new List<Country>();
+		List<Country> previousTargets = new List<Country>();
+		List<Country> aliveForts = new List<Country>();
 		for (int i = 0; i < World.instance.fortCountries.Count; i++)
 		{
-			Country country = World.instance.fortCountries[i];
-			if (country.fortState == EFortState.FORT_ALIVE && country != source)
+			Country fortCountry = World.instance.fortCountries[i];
+			if (fortCountry.fortState == EFortState.FORT_ALIVE && fortCountry != source)
 			{
-				list2.Add(country);
+				aliveForts.Add(fortCountry);
 			}
 		}
-		if (list2.Count > 0)
+		if (aliveForts.Count > 0)
 		{
-			float num = 0f;
+			float delay = 0f;
 			for (int j = 0; j < numPlanes; j++)
 			{
 				// IntRand is taken here to include its upper bound, since Count - 1 is passed as
 				// the maximum index.
-				Country country2 = list2[ModelUtils.IntRand(0, list2.Count - 1)];
+				Country target = aliveForts[ModelUtils.IntRand(0, aliveForts.Count - 1)];
 				Vehicle vehicle = Vehicle.Create();
 				vehicle.type = Vehicle.EVehicleType.Airplane;
 				vehicle.subType = Vehicle.EVehicleSubType.FortEscapees;
-				vehicle.SetRoute(source, country2);
+				vehicle.SetRoute(source, target);
 				vehicle.actingDisease = this;
 				World.instance.AddVehicle(vehicle);
 				// A second plane to the same fort as the one just before it gets an extra 1 of
 				// delay, so consecutive planes to one target are spread out. Example: targets A,
 				// A, B give delays 0, 1.5, 2.
-				if (list.Count > 0 && country2 == list[list.Count - 1])
+				if (previousTargets.Count > 0 && target == previousTargets[previousTargets.Count - 1])
 				{
-					num += 1f;
+					delay += 1f;
 				}
-				vehicle.delay = num;
-				list.Add(country2);
-				num += 0.5f;
+				vehicle.delay = delay;
+				previousTargets.Add(target);
+				delay += 0.5f;
 			}
 		}
 	}
@@ -109,12 +109,12 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 				secondNexus.TransferPopulation(1.0, Country.EPopulationType.INFECTED, this,
 					Country.EPopulationType.ZOMBIE);
 			}
-			Vampire vampire2 = Vampire.Create();
-			vampire2.actingDisease = this;
-			vampire2.AddToCountry(secondNexus, secondNexus.initialSpawnPosition, true);
-			vampire2.vampireHealth = vampire.vampireHealth;
-			vampire2.vampireHealthMax = vampire.vampireHealthMax;
-			vampires.Add(vampire2);
+			Vampire twinVampire = Vampire.Create();
+			twinVampire.actingDisease = this;
+			twinVampire.AddToCountry(secondNexus, secondNexus.initialSpawnPosition, true);
+			twinVampire.vampireHealth = vampire.vampireHealth;
+			twinVampire.vampireHealthMax = vampire.vampireHealthMax;
+			vampires.Add(twinVampire);
 		}
 		CSoundManager.instance.PlaySFX("vampire_created");
 	}
@@ -183,26 +183,26 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 	[GameEventFunction]
 	public override void ChooseVampireNarrativePath()
 	{
-		List<string> list = new List<string> { "turkey", "central_european_states", "united_kingdom" };
-		List<Country> list2 = new List<Country>();
-		for (int i = 0; i < list.Count; i++)
+		List<string> storyCountryIds = new List<string> { "turkey", "central_european_states", "united_kingdom" };
+		List<Country> eligibleCountries = new List<Country>();
+		for (int i = 0; i < storyCountryIds.Count; i++)
 		{
-			Country country = World.instance.GetCountry(list[i]);
+			Country country = World.instance.GetCountry(storyCountryIds[i]);
 			// Only countries with no dead yet are eligible. If all three have dead, no story is
 			// set.
 			if (country.deadPopulation < 1L)
 			{
-				list2.Add(country);
+				eligibleCountries.Add(country);
 			}
 		}
-		if (list2.Count > 0)
+		if (eligibleCountries.Count > 0)
 		{
-			Country country2 = list2[UnityEngine.Random.Range(0, list2.Count)];
+			Country chosenCountry = eligibleCountries[UnityEngine.Random.Range(0, eligibleCountries.Count)];
 			// The story number is the 1-based position in the list above, so 1 is turkey, 2 is
 			// central_european_states and 3 is united_kingdom. Reordering the list changes which
 			// story is chosen.
-			vampireNarrativeStory = 1 + list.IndexOf(country2.id);
-			country2.govLocalSeverity -= 3f;
+			vampireNarrativeStory = 1 + storyCountryIds.IndexOf(chosenCountry.id);
+			chosenCountry.govLocalSeverity -= 3f;
 		}
 	}
 
@@ -240,15 +240,15 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
 		// populations are left alone.
 		if (c.healthyPopulation > 1000L)
 		{
-			float num = ModelUtils.FloatRand(0.001f, 0.05f);
-			c.TransferPopulation(c.healthyPopulation * num,
+			float healthyLossFraction = ModelUtils.FloatRand(0.001f, 0.05f);
+			c.TransferPopulation(c.healthyPopulation * healthyLossFraction,
 				Country.EPopulationType.HEALTHY,
 				this, Country.EPopulationType.DEAD);
 		}
 		if (localDisease.infectedPopulation > 1000L)
 		{
-			float num2 = ModelUtils.FloatRand(0.001f, 0.05f);
-			c.TransferPopulation(localDisease.infectedPopulation * num2,
+			float infectedLossFraction = ModelUtils.FloatRand(0.001f, 0.05f);
+			c.TransferPopulation(localDisease.infectedPopulation * infectedLossFraction,
 				Country.EPopulationType.INFECTED,
 				this, Country.EPopulationType.DEAD);
 		}

@@ -406,7 +406,7 @@ public partial class SPDisease : Disease, ITutorial
 
         // The total is captured before the ape horde stash is added, so the comparison below
         // measures this turn's change including the stash.
-        long tempZombie = diseaseData.totalZombie;
+        long zombieTotalBeforeStash = diseaseData.totalZombie;
         diseaseData.infectedCountryCount = infectedCountries.Count;
         diseaseData.uninfectedCountryCount = World.instance.countries.Count - diseaseData.infectedCountryCount;
 
@@ -414,7 +414,7 @@ public partial class SPDisease : Disease, ITutorial
         diseaseData.apeTotalColonies = apeColonyCountries.Count;
 
         diseaseData.totalZombie += diseaseData.apeHordeStash;
-        if (tempZombie >= diseaseData.totalZombie)
+        if (zombieTotalBeforeStash >= diseaseData.totalZombie)
         {
             diseaseData.zombieDecreaseTurnCount++;
         }
@@ -489,12 +489,12 @@ public partial class SPDisease : Disease, ITutorial
         if (xenolithResearchStage >= EResearchStage.Deployment)
         {
             float inertPerc = (float)numInertCountries / (float)w.countries.Count;
-            float rec = Mathf.Max(0, globalCureResearchThisTurn);
+            float researchThisTurn = Mathf.Max(0, globalCureResearchThisTurn);
             float variaceNerf = difficultyVariable * 0.01f;
 
             // The inert share raises the rate steeply, e.g. half the countries inert gives 1.5^5 ≈
             // 7.6 times. Stalled evo turns add their square.
-            float add = rec * (0.15f + variaceNerf) * Mathf.Pow(1f + inertPerc, 5);
+            float add = researchThisTurn * (0.15f + variaceNerf) * Mathf.Pow(1f + inertPerc, 5);
             add += Mathf.Pow(numTurnsWithoutEvoChange, 2);
             add /= cureRequirementBase;
 
@@ -561,31 +561,31 @@ public partial class SPDisease : Disease, ITutorial
         if (globalLethality + globalInfectiousness > 0)
         {
             // add from crystal (makes up for incorrect evo buildup rates)
-            float d = 1f;
+            float potIncrease = 1f;
             // Only the lowest difficulty gets extra crystal points, and these shrink as deployment
             // rises.
             if (difficulty == 0)
             {
-                d += (crystalTerrainWeightedAvg * (1f - xenolithDeployment));
+                potIncrease += (crystalTerrainWeightedAvg * (1f - xenolithDeployment));
             }
-            d /= 4f;
+            potIncrease /= 4f;
             if (difficulty >= 2)
             {
-                float asteroidCount = 0;
-                asteroidCount = totalAsteroidKill * 1f / World.instance.countries.Count;
+                float asteroidKillsPerCountry = 0;
+                asteroidKillsPerCountry = totalAsteroidKill * 1f / World.instance.countries.Count;
                 // Asteroid kills per country reduce the gain quadratically, e.g. 0.5 per country
                 // keeps a quarter.
-                d *= Mathf.Pow(1f - asteroidCount, 2);
+                potIncrease *= Mathf.Pow(1f - asteroidKillsPerCountry, 2);
 
                 // On hard difficulties, a large hoard of evo points compared with the current
                 // stats cuts the trickle to 10%.
                 if (evo_points > (20 + (globalLethality * 3) + globalInfectiousness + crystalTerrainWeightedAvg * 100f))
                 {
-                    d *= 0.1f;
+                    potIncrease *= 0.1f;
                 }
             }
-            infectedPointsPot += d;
-            infectedPointsPotAll += d;
+            infectedPointsPot += potIncrease;
+            infectedPointsPotAll += potIncrease;
 
             // remove from pots
             float randRelease = Mathf.Min(w.DiseaseTurn / 100f, infectedPointsPot);
