@@ -22,12 +22,12 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 	public UILabel mpBonusDNALabel;
 	public GameObject mpBonusDNAContainer;
 	private bool mbAllowInteraction = false;
-	private string title1;
-	private string text1;
-	private string title2;
-	private string text2;
-	private string icon1;
-	private string icon2;
+	private string popup1Title;
+	private string popup1Text;
+	private string popup2Title;
+	private string popup2Text;
+	private string popup1Icon;
+	private string popup2Icon;
 
 	[Header("Chat")]
 	public Transform chatHolder;
@@ -194,91 +194,91 @@ public class CCountrySelect : BaseMapScreen, ITutorial
             {
                 if ((CGameManager.gameType != IGame.GameType.Tutorial) && (CGameManager.gameType != IGame.GameType.CureTutorial))
                 {
-                    title1 = string.Empty;
-                    text1 = string.Empty;
-                    title2 = string.Empty;
-                    text2 = string.Empty;
-                    icon1 = string.Empty;
-                    icon2 = string.Empty;
+                    popup1Title = string.Empty;
+                    popup1Text = string.Empty;
+                    popup2Title = string.Empty;
+                    popup2Text = string.Empty;
+                    popup1Icon = string.Empty;
+                    popup2Icon = string.Empty;
 
                     Scenario scen = CGameManager.game.CurrentLoadedScenario;
                     if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup1Title))
                     {
-                        title1 = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup1Title).Replace("%D", CGameManager.localPlayerInfo.disease.name);
+                        popup1Title = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup1Title).Replace("%D", CGameManager.localPlayerInfo.disease.name);
                     }
                     else if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup1Title))
                     {
-                        title1 = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup1Title);
+                        popup1Title = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup1Title);
                     }
                     else
                     {
-                        title1 = CLocalisationManager.GetText("IG_Start_Pop_Up_Text_Title");
+                        popup1Title = CLocalisationManager.GetText("IG_Start_Pop_Up_Text_Title");
                     }
 
                     if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup1Text))
                     {
-                        text1 = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup1Text).Replace("%D", CGameManager.localPlayerInfo.disease.name);
+                        popup1Text = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup1Text).Replace("%D", CGameManager.localPlayerInfo.disease.name);
                     }
                     else if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup1Text))
                     {
-                        text1 = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup1Text).Replace("\\n", "\n");
+                        popup1Text = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup1Text).Replace("\\n", "\n");
                     }
                     else
                     {
-                        text1 = CLocalisationManager.GetText("You are a new %s. To win, you must evolve and spread across the world - wiping out all humans in the ultimate Plague!").Replace("%s", CGameManager.GetDiseaseNameLoc(CGameManager.localPlayerInfo.disease));
+                        popup1Text = CLocalisationManager.GetText("You are a new %s. To win, you must evolve and spread across the world - wiping out all humans in the ultimate Plague!").Replace("%s", CGameManager.GetDiseaseNameLoc(CGameManager.localPlayerInfo.disease));
                     }
 
                     if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup2Title))
                     {
-                        title2 = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup2Title).Replace("%D", CGameManager.localPlayerInfo.disease.name);
+                        popup2Title = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup2Title).Replace("%D", CGameManager.localPlayerInfo.disease.name);
                     }
                     else if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup2Title))
                     {
-                        title2 = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup2Title);
+                        popup2Title = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup2Title);
                     }
                     else
                     {
-                        title2 = CLocalisationManager.GetText("IG_Start_Title");
+                        popup2Title = CLocalisationManager.GetText("IG_Start_Title");
                     }
 
                     if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup2Text))
                     {
-                        text2 = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup2Text).Replace("%D", CGameManager.localPlayerInfo.disease.name);
+                        popup2Text = CLocalisationManager.GetText(scen.scenarioInformation.scenInitPopup2Text).Replace("%D", CGameManager.localPlayerInfo.disease.name);
                     }
                     else if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup2Text))
                     {
-                        text2 = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup2Text).Replace("\\n", "\n");
+                        popup2Text = CLocalisationManager.GetText(CGameManager.localPlayerInfo.disease.scenInitPopup2Text).Replace("\\n", "\n");
                     }
                     else
                     {
-                        text2 = CLocalisationManager.GetText("IG_Start_Message");
+                        popup2Text = CLocalisationManager.GetText("IG_Start_Message");
                     }
 
                     // Vampire games without a scenario always replace both popup titles and texts,
                     // overriding disease-specific popup text chosen above.
                     if (scen == null && CGameManager.localPlayerInfo.disease.diseaseType == Disease.EDiseaseType.VAMPIRE)
                     {
-                        title1 = CLocalisationManager.GetText("Something is waking...");
-                        text1 = CLocalisationManager.GetText("Centuries ago, a human close to death was infected by a sentient pathogen, the Shadow Plague. Buried deep underground, the human was slowly consumed and transformed...");
-                        title2 = CLocalisationManager.GetText("Choose where your vampire emerges");
-                        text2 = CLocalisationManager.GetText("The Shadow Plague has fully mutated the DNA of its host into a being of great power. Now, driven by eternal hunger, it is time to re-join the world. This time, humanity will fall!");
+                        popup1Title = CLocalisationManager.GetText("Something is waking...");
+                        popup1Text = CLocalisationManager.GetText("Centuries ago, a human close to death was infected by a sentient pathogen, the Shadow Plague. Buried deep underground, the human was slowly consumed and transformed...");
+                        popup2Title = CLocalisationManager.GetText("Choose where your vampire emerges");
+                        popup2Text = CLocalisationManager.GetText("The Shadow Plague has fully mutated the DNA of its host into a being of great power. Now, driven by eternal hunger, it is time to re-join the world. This time, humanity will fall!");
                     }
 
-                    icon2 = "popup_infected";
+                    popup2Icon = "popup_infected";
                     if (CGameManager.localPlayerInfo.disease.diseaseType == Disease.EDiseaseType.VAMPIRE)
                     {
-                        icon2 = "popup_hand";
+                        popup2Icon = "popup_hand";
                     }
 
                     // Image priority for the second popup: scenario image, then disease image,
                     // then the vampire or default icon set just above.
                     if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup2Image))
                     {
-                        icon2 = scen.scenarioInformation.scenInitPopup2Image;
+                        popup2Icon = scen.scenarioInformation.scenInitPopup2Image;
                     }
                     else if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup2Image))
                     {
-                        icon2 = CGameManager.localPlayerInfo.disease.scenInitPopup2Image;
+                        popup2Icon = CGameManager.localPlayerInfo.disease.scenInitPopup2Image;
                     }
 
                     Texture2D scenImage = null;
@@ -287,61 +287,61 @@ public class CCountrySelect : BaseMapScreen, ITutorial
                     // which are still chosen below.
                     if (MissionController.Instance.HasSelectedMission)
                     {
-                        string[] repalcementText = MissionController.Instance.SelectedMission.GetFirstInGamePopop(CGameManager.localPlayerInfo.disease);
-                        title1 = repalcementText[0];
-                        text1 = repalcementText[1];
-                        string[] repalcementText2 = MissionController.Instance.SelectedMission.GetSecondInGamePopop(CGameManager.localPlayerInfo.disease);
-                        title2 = repalcementText2[0];
-                        text2 = repalcementText2[1];
+                        string[] popup1Replacement = MissionController.Instance.SelectedMission.GetFirstInGamePopop(CGameManager.localPlayerInfo.disease);
+                        popup1Title = popup1Replacement[0];
+                        popup1Text = popup1Replacement[1];
+                        string[] popup2Replacement = MissionController.Instance.SelectedMission.GetSecondInGamePopop(CGameManager.localPlayerInfo.disease);
+                        popup2Title = popup2Replacement[0];
+                        popup2Text = popup2Replacement[1];
                     }
 
                     if (scen != null)
                     {
                         scenImage = scen.customScenarioIcon;
 
-                        // A custom scenario texture takes the place of icon1, which stays empty in
+                        // A custom scenario texture takes the place of popup1Icon, which stays empty in
                         // that case.
                         if (scenImage == null)
                         {
                             if (scen != null && CUtils.IsValidScenarioText(scen.scenarioInformation.scenInitPopup2Image))
                             {
-                                icon1 = scen.scenarioInformation.scenInitPopup2Image;
+                                popup1Icon = scen.scenarioInformation.scenInitPopup2Image;
                             }
                             else
                             {
-                                icon1 = scen.scenarioInformation.scenIcon;
+                                popup1Icon = scen.scenarioInformation.scenIcon;
 
                                 // Official cure scenarios always use the cure icon, even when the
                                 // scenario names its own.
                                 if (CGameManager.IsCureGame && scen.isOfficial)
                                 {
-                                    icon1 = "event_newgame_cure";
+                                    popup1Icon = "event_newgame_cure";
                                 }
 
-                                if (string.IsNullOrEmpty(icon1))
+                                if (string.IsNullOrEmpty(popup1Icon))
                                 {
-                                    icon1 = "popup_disease";
+                                    popup1Icon = "popup_disease";
                                 }
                             }
                         }
                     }
                     else
                     {
-                        icon1 = "popup_disease";
+                        popup1Icon = "popup_disease";
 
                         // show shadow plague icon on vamp
                         if (CGameManager.localPlayerInfo.disease.diseaseType == Disease.EDiseaseType.VAMPIRE)
                         {
-                            icon1 = "vamp_shadow_plague";
+                            popup1Icon = "vamp_shadow_plague";
                         }
 
                         if (CUtils.IsValidScenarioText(CGameManager.localPlayerInfo.disease.scenInitPopup1Image))
                         {
-                            icon1 = CGameManager.localPlayerInfo.disease.scenInitPopup1Image;
+                            popup1Icon = CGameManager.localPlayerInfo.disease.scenInitPopup1Image;
                         }
                     }
 
-                    popupSubscreen.SetMessage(title1, text1, icon1, scenImage);
+                    popupSubscreen.SetMessage(popup1Title, popup1Text, popup1Icon, scenImage);
                     popupSubscreen.SetActive(true);
                     // The first popup chains to the second one on close, and the second one
                     // enables map interaction; until then clicks on the map are ignored.
@@ -387,23 +387,23 @@ public class CCountrySelect : BaseMapScreen, ITutorial
             {
                 if (CGameManager.IsCoopMPGame)
                 {
-                    title1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Title");
-                    text1 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Text");
-                    title2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Title");
-                    text2 = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Text");
+                    popup1Title = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Title");
+                    popup1Text = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message1_Text");
+                    popup2Title = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Title");
+                    popup2Text = CLocalisationManager.GetLocalisedText("MP_Coop_Game_Start_Message2_Text");
                 }
                 else
                 {
-                    title1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Title");
-                    text1 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Text");
-                    title2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Title");
-                    text2 = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Text");
+                    popup1Title = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Title");
+                    popup1Text = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup1_Text");
+                    popup2Title = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Title");
+                    popup2Text = CLocalisationManager.GetLocalisedText("MP_Start_Game_Popup2_Text");
                 }
 
-                icon1 = "MP_popup_vs";
-                icon2 = "MP_popup_nexus";
+                popup1Icon = "MP_popup_vs";
+                popup2Icon = "MP_popup_nexus";
 
-                CUIManager.instance.popupOverlay.SetMessage(title1, text1, icon1);
+                CUIManager.instance.popupOverlay.SetMessage(popup1Title, popup1Text, popup1Icon);
                 CUIManager.instance.popupOverlay.SetActive(true);
                 // The popup stays valid across this screen and the multiplayer HUD, so it is not
                 // closed when play moves on.
@@ -527,7 +527,7 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 
     void SecondMessage()
     {
-        popupSubscreen.SetMessage(title2, text2, icon2);
+        popupSubscreen.SetMessage(popup2Title, popup2Text, popup2Icon);
         popupSubscreen.SetActive(true);
         popupSubscreen.onClose = AllowInteraction;
         SetActiveSubScreen(popupSubscreen);
@@ -545,7 +545,7 @@ public class CCountrySelect : BaseMapScreen, ITutorial
 			return;
 		}
 
-		popupOverlay.SetMessage(title2, text2, icon2);
+		popupOverlay.SetMessage(popup2Title, popup2Text, popup2Icon);
 		popupOverlay.SetActive(true);
 		popupOverlay.onClose = AllowInteraction;
 		popupIndex++;

@@ -82,48 +82,48 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		if (dir == EFocusGroupDirection.Left || dir == EFocusGroupDirection.Right)
 		{
 			UIWidgetContainer activeWidget = FocusGroupController.ActiveWidget;
-			if ((UnityEngine.Object)activeWidget != (UnityEngine.Object)null && activeWidget is IGamepadNavigate)
+			if (activeWidget != null && activeWidget is IGamepadNavigate)
 			{
-				((IGamepadNavigate)(object)activeWidget).OnGamepadNavigate(dir);
+				((IGamepadNavigate)activeWidget).OnGamepadNavigate(dir);
 			}
 		}
 		if (FocusGroupController.ActiveGroup == diseaseFocus)
 		{
-			int num = 0;
+			int step = 0;
 			if (dir == EFocusGroupDirection.Down)
 			{
 				if (diseaseFocus.FocusedIndex < diseaseFocus.Widgets.Count - 4)
 				{
-					num = 4;
+					step = 4;
 				}
 			}
 			else if (dir == EFocusGroupDirection.Up)
 			{
 				if (diseaseFocus.FocusedIndex >= 4)
 				{
-					num = -4;
+					step = -4;
 				}
 			}
 			else if (dir == EFocusGroupDirection.Right)
 			{
-				num = 1;
+				step = 1;
 			}
 			else
 			{
-				num = -1;
+				step = -1;
 			}
 			// Step is added to the index and wrapped into range. Down and Up move by 4, one grid
 			// row, but only when a full row exists in that direction; otherwise the step stays 0.
 			// Left and Right wrap across rows and ends, e.g. with 10 widgets, Left from index 0
 			// gives (0-1)%10 = -1, which becomes 9.
-			int num2 = (diseaseFocus.FocusedIndex + num) % diseaseFocus.Widgets.Count;
+			int newIndex = (diseaseFocus.FocusedIndex + step) % diseaseFocus.Widgets.Count;
 			// C# % keeps the sign of the dividend, so a negative remainder must be shifted back
 			// into range by hand.
-			if (num2 < 0)
+			if (newIndex < 0)
 			{
-				num2 += diseaseFocus.Widgets.Count;
+				newIndex += diseaseFocus.Widgets.Count;
 			}
-			diseaseFocus.FocusedIndex = num2;
+			diseaseFocus.FocusedIndex = newIndex;
 			diseaseFocus.Refocus();
 			return true;
 		}
@@ -157,30 +157,30 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 
 	private void ChangeTab(int dir)
 	{
-		int num = 0;
-		int num2 = 0;
+		int newIndex = 0;
+		int currentIndex = 0;
 		for (int i = 0; i < diseaseXToggles.Length; i++)
 		{
-			if ((UnityEngine.Object)currentDiseaseXToggle == (UnityEngine.Object)diseaseXToggles[i])
+			if (currentDiseaseXToggle == diseaseXToggles[i])
 			{
-				num2 = i;
+				currentIndex = i;
 				break;
 			}
 		}
 		// Tab switching wraps at both ends. If the current toggle is not found, index 0 is
 		// assumed.
-		num = num2 + dir;
-		if (num >= diseaseXToggles.Length)
+		newIndex = currentIndex + dir;
+		if (newIndex >= diseaseXToggles.Length)
 		{
-			num = 0;
+			newIndex = 0;
 		}
-		if (num < 0)
+		if (newIndex < 0)
 		{
-			num = diseaseXToggles.Length - 1;
+			newIndex = diseaseXToggles.Length - 1;
 		}
 		// Going through the toggle's OnClick lets its onChange run SetActiveToggleSection, so tab
 		// state and focus update just as for a mouse click.
-		diseaseXToggles[num].SendMessage("OnClick", SendMessageOptions.RequireReceiver);
+		diseaseXToggles[newIndex].SendMessage("OnClick", SendMessageOptions.RequireReceiver);
 	}
 
 	private void PressReset(CActionManager.ActionType actionType)
@@ -214,27 +214,26 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		}
 		buttons = new List<CGSDiseaseSelectButton>();
 		diseaseFocus.Widgets.Clear();
-		int num = 0;
+		int buttonIndex = 0;
 		for (int k = 0; k < allDiseases.Length; k++)
 		{
 			// DISEASEX is the type being built here, so it gets no button of its own.
 			if (allDiseases[k] != Disease.EDiseaseType.DISEASEX)
 			{
-				CGSDiseaseSelectButton cGSDiseaseSelectButton = diseaseSelectButtonPrefab;
-				GameObject gameObject = NGUITools.AddChild(diseaseTable.gameObject, cGSDiseaseSelectButton.gameObject);
+				GameObject buttonObject = NGUITools.AddChild(diseaseTable.gameObject, diseaseSelectButtonPrefab.gameObject);
 				// The zero-padded counter keeps the children in insertion order when the table
 				// sorts them by name.
-				gameObject.name = num++.ToString("D6") + ".Disease Select button - " + allDiseases[k];
-				CGSDiseaseSelectButton component = gameObject.GetComponent<CGSDiseaseSelectButton>();
-				component.SetDisease(allDiseases[k]);
-				component.SetLocked(false);
+				buttonObject.name = buttonIndex++.ToString("D6") + ".Disease Select button - " + allDiseases[k];
+				CGSDiseaseSelectButton button = buttonObject.GetComponent<CGSDiseaseSelectButton>();
+				button.SetDisease(allDiseases[k]);
+				button.SetLocked(false);
 				if (allDiseases[k] == Disease.EDiseaseType.EBOLA)
 				{
-					component.cursorAnchor.priority = 2;
+					button.cursorAnchor.priority = 2;
 				}
-				buttons.Add(component);
-				EventDelegate.Add(component.uiButton.onClick, ClickDisease);
-				diseaseFocus.AddWidget(component.uiButton);
+				buttons.Add(button);
+				EventDelegate.Add(button.uiButton.onClick, ClickDisease);
+				diseaseFocus.AddWidget(button.uiButton);
 			}
 		}
 		diseaseTable.GetComponent<UITable>().Reposition();
@@ -264,7 +263,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		CGSDiseaseSelectButton currentButton = null;
 		// When no disease button raised the click, as when called from ResetTypeAndStats, the
 		// first button is used. This needs at least one button to exist.
-		if ((UnityEngine.Object)UIButton.current == (UnityEngine.Object)null || !UIButton.current.GetComponent<CGSDiseaseSelectButton>())
+		if (UIButton.current == null || !UIButton.current.GetComponent<CGSDiseaseSelectButton>())
 		{
 			currentButton = buttons[0].GetComponent<CGSDiseaseSelectButton>();
 		}
@@ -279,7 +278,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 	{
 		// Returns before any UI change when there is no game or simulator, so selection and labels
 		// stay as they were.
-		if ((UnityEngine.Object)CGameManager.game == (UnityEngine.Object)null || CGameManager.game.diseaseSimulator == null)
+		if (CGameManager.game == null || CGameManager.game.diseaseSimulator == null)
 		{
 			return;
 		}
@@ -291,8 +290,8 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		}
 		currentButton.SetSelected(true);
 		string diseaseName = CGameManager.GetDiseaseName(currentButton.diseaseType);
-		string thisText = CGameManager.CureDiseaseDescriptions[diseaseType];
-		diseaseDescriptionText.text = CLocalisationManager.GetText(diseaseName) + " : " + CLocalisationManager.GetText(thisText);
+		string descriptionKey = CGameManager.CureDiseaseDescriptions[diseaseType];
+		diseaseDescriptionText.text = CLocalisationManager.GetText(diseaseName) + " : " + CLocalisationManager.GetText(descriptionKey);
 		diseaseTypeText.text = CLocalisationManager.GetText(diseaseName);
 		CGameManager.game.diseaseSimulator.SetSimulatorDiseaseType(diseaseType);
 		CGameManager.game.diseaseSimulator.SetSimulatorValuesFromDisease();
@@ -302,15 +301,15 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 	{
 		// Stops any geometry transition still running, so only the latest selection is animated.
 		StopAllCoroutines();
-		CGSDiseaseSubScreen cGSDiseaseSubScreen = (CGSDiseaseSubScreen)gameSetupScreen.GetSubScreen("DiseaseSelection");
-		StartCoroutine(cGSDiseaseSubScreen.TransitionGeometry(modeltype));
+		CGSDiseaseSubScreen diseaseSubScreen = (CGSDiseaseSubScreen)gameSetupScreen.GetSubScreen("DiseaseSelection");
+		StartCoroutine(diseaseSubScreen.TransitionGeometry(modeltype));
 	}
 
 	public void SetActiveToggleSection()
 	{
 		// A toggle turning off, or a call made outside a toggle event, falls back to the first
 		// tab.
-		if ((UnityEngine.Object)UIToggle.current == (UnityEngine.Object)null || !UIToggle.current.value)
+		if (UIToggle.current == null || !UIToggle.current.value)
 		{
 			currentDiseaseXToggle = diseaseXToggles[0];
 		}
@@ -318,7 +317,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		{
 			currentDiseaseXToggle = UIToggle.current;
 		}
-		if ((UnityEngine.Object)currentDiseaseXToggle == (UnityEngine.Object)diseaseXToggles[0])
+		if (currentDiseaseXToggle == diseaseXToggles[0])
 		{
 			SwitchElementsActive(true);
 			FocusGroupController.ForceFocus(diseaseFocus, reset: false);
@@ -328,7 +327,7 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		// Tabs 1 and up each map to a range of stats. Tab 0 is the type grid.
 		for (int i = 1; i < diseaseXToggles.Length; i++)
 		{
-			if ((UnityEngine.Object)currentDiseaseXToggle == (UnityEngine.Object)diseaseXToggles[i])
+			if (currentDiseaseXToggle == diseaseXToggles[i])
 			{
 				LoadDiseaseXTabStats(i);
 				break;
@@ -350,42 +349,41 @@ public class CGSDiseaseXSubScreen : IGameSetupSubScreen
 		sliderFocus.Widgets.Clear();
 		ClearDiseaseXTabStats();
 		DiseaseSimulator diseaseSimulator = CGameManager.game.diseaseSimulator;
-		int num = 0;
-		int num2 = -1;
-		int num3 = -1;
+		int sliderIndex = 0;
+		int firstStat = -1;
+		int endStat = -1;
 		// Tab 1 shows stats 0 to 2, tab 2 shows 3 to 5, and tab 3 shows 6 to the end of
 		// StatValues. Any other index leaves the bounds at -1 and nothing is built.
 		switch (index)
 		{
 		case 1:
-			num2 = 0;
-			num3 = 3;
+			firstStat = 0;
+			endStat = 3;
 			break;
 		case 2:
-			num2 = 3;
-			num3 = 6;
+			firstStat = 3;
+			endStat = 6;
 			break;
 		case 3:
-			num2 = 6;
-			num3 = diseaseSimulator.StatValues.Length;
+			firstStat = 6;
+			endStat = diseaseSimulator.StatValues.Length;
 			break;
 		}
-		if (num2 == -1 || num3 == -1)
+		if (firstStat == -1 || endStat == -1)
 		{
 			Debug.LogError("Stat Indexes didn't get set, tabs will not update.");
 			return;
 		}
-		for (int i = num2; i < num3; i++)
+		for (int i = firstStat; i < endStat; i++)
 		{
-			DiseaseXSlider diseaseXSlider = statSlider;
-			GameObject gameObject = NGUITools.AddChild(statsTable.gameObject, diseaseXSlider.gameObject);
-			string text = diseaseSimulator.statStrings[i];
+			GameObject sliderObject = NGUITools.AddChild(statsTable.gameObject, statSlider.gameObject);
+			string statName = diseaseSimulator.statStrings[i];
 			string toolTipText = diseaseSimulator.statToolTips[i];
-			gameObject.name = num++.ToString("D6") + ".Stats - " + text;
-			DiseaseXSlider component = gameObject.GetComponent<DiseaseXSlider>();
-			component.SetupSlider(text, toolTipText, diseaseSimulator.StatValues[i], i);
-			sliders.Add(component);
-			sliderFocus.AddWidget(component);
+			sliderObject.name = sliderIndex++.ToString("D6") + ".Stats - " + statName;
+			DiseaseXSlider slider = sliderObject.GetComponent<DiseaseXSlider>();
+			slider.SetupSlider(statName, toolTipText, diseaseSimulator.StatValues[i], i);
+			sliders.Add(slider);
+			sliderFocus.AddWidget(slider);
 		}
 		statsTable.Reposition();
 	}

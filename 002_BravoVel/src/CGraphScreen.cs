@@ -232,8 +232,8 @@ public class CGraphScreen : SinglePlayerGraphScreen
     List<UIWidgetContainer> containerList = new List<UIWidgetContainer>();
     // Passing true includes inactive toggles, so toggles enabled later are still reachable by
     // focus navigation.
-    foreach (UIToggle componentsInChild in mainPanel.GetComponentsInChildren<UIToggle>(true))
-      containerList.Add(componentsInChild);
+    foreach (UIToggle childToggle in mainPanel.GetComponentsInChildren<UIToggle>(true))
+      containerList.Add(childToggle);
     FocusGroup focusGroup = new FocusGroup(EFocusGroupAxis.Vertical, containerList.ToArray());
     FocusGroupController = new FocusGroupController(EFocusGroupAxis.Horizontal, new FocusGroup[] { focusGroup });
   }
@@ -330,33 +330,33 @@ public class CGraphScreen : SinglePlayerGraphScreen
 
   protected override void RefreshData()
   {
-    Disease disease1;
-    Disease disease2;
+    Disease p1Disease;
+    Disease p2Disease;
     if (CGameManager.IsVersusMPGame)
     {
       MultiplayerGame game = (MultiplayerGame) CGameManager.game;
-      disease1 = (Disease) game.GetMyDisease();
-      disease2 = (Disease) game.GetTheirDisease();
+      p1Disease = game.GetMyDisease();
+      p2Disease = game.GetTheirDisease();
     }
     else if (CGameManager.IsCoopMPGame)
     {
       CooperativeGame game = (CooperativeGame) CGameManager.game;
-      disease1 = (Disease) game.GetMyDisease();
-      disease2 = (Disease) game.GetTheirDisease();
+      p1Disease = game.GetMyDisease();
+      p2Disease = game.GetTheirDisease();
     }
     else
     {
       // Outside multiplayer there is no second disease, and the graphs are fed a one-item list.
-      disease1 = CGameManager.localPlayerInfo.disease;
-      disease2 = null;
+      p1Disease = CGameManager.localPlayerInfo.disease;
+      p2Disease = null;
     }
-    isXenolith = disease1.diseaseType == Disease.EDiseaseType.XENOLITH_TYPE;
-    bool flag1 = disease1.diseaseType == Disease.EDiseaseType.SIMIAN_FLU;
-    int num = disease1.diseaseType == Disease.EDiseaseType.NECROA ? 1 : 0;
-    zombieToggleContainer.SetActive(num != 0);
-    apeToggleContainer.SetActive(flag1);
-    apePopulationToggle.gameObject.SetActive(flag1);
-    apePopulationToggle.SetOpen(flag1);
+    isXenolith = p1Disease.diseaseType == Disease.EDiseaseType.XENOLITH_TYPE;
+    bool isSimian = p1Disease.diseaseType == Disease.EDiseaseType.SIMIAN_FLU;
+    int isNecroa = p1Disease.diseaseType == Disease.EDiseaseType.NECROA ? 1 : 0;
+    zombieToggleContainer.SetActive(isNecroa != 0);
+    apeToggleContainer.SetActive(isSimian);
+    apePopulationToggle.gameObject.SetActive(isSimian);
+    apePopulationToggle.SetOpen(isSimian);
     if (xenolithToggleContainer != null)
     {
       xenolithToggleContainer.SetActive(isXenolith);
@@ -365,13 +365,13 @@ public class CGraphScreen : SinglePlayerGraphScreen
     if (CGameManager.IsMultiplayerGame)
       graphRenderer.RefreshData(new List<Disease>()
       {
-        disease1,
-        disease2
+        p1Disease,
+        p2Disease
       }, MultiPlayerGraphUpdate);
     else
       graphRenderer.RefreshData(new List<Disease>()
       {
-        disease1
+        p1Disease
       }, SinglePlayerGraphUpdate);
     // The population toggle is re-opened only if it was already open, which reapplies its open
     // state after the data change.
@@ -421,10 +421,10 @@ public class CGraphScreen : SinglePlayerGraphScreen
     });
     // MP_Population is driven by the single-player population toggles followed by the multiplayer
     // ones.
-    UIToggle[] uiToggleArray = new UIToggle[populationToggles.Length + mpPopulationToggles.Length];
-    populationToggles.CopyTo(uiToggleArray, 0);
-    mpPopulationToggles.CopyTo(uiToggleArray, populationToggles.Length);
-    GraphToggles["MP_Population"] = uiToggleArray;
+    UIToggle[] populationGraphToggles = new UIToggle[populationToggles.Length + mpPopulationToggles.Length];
+    populationToggles.CopyTo(populationGraphToggles, 0);
+    mpPopulationToggles.CopyTo(populationGraphToggles, populationToggles.Length);
+    GraphToggles["MP_Population"] = populationGraphToggles;
     graphRenderer.AddGraph("MP_P1_Disease", graphRenderer.lineGraphPrefab, new Dictionary<string, Color>()
     {
       {
@@ -500,33 +500,33 @@ public class CGraphScreen : SinglePlayerGraphScreen
   {
     // The toggle is identified by its own name, its parent's name and its great-grandparent's
     // name. Renaming or re-nesting these objects in the scene silently breaks this dispatch.
-    string name = UIToggle.current.name;
-    string str1 = UIToggle.current.transform.parent.name;
-    string str2 = UIToggle.current.transform.parent.parent.parent.name;
+    string toggleName = UIToggle.current.name;
+    string parentName = UIToggle.current.transform.parent.name;
+    string groupName = UIToggle.current.transform.parent.parent.parent.name;
     bool state = UIToggle.current.value;
     // Every population series toggle switches the whole MP_Population graph, not one dataset.
-    if (name == "Toggle_Graph_Population_Healthy" || name == "Toggle_Graph_Population_Infected" && str1 == "01 Graph_Data_P1_Population_Infected" || name == "Toggle_Graph_Population_Infected" && str1 == "02 Graph_Data_P2_Population_Infected" || name == "Toggle_Graph_Population_Infected" && str1 == "03 Graph_Data_Joint_Infected" || name == "Toggle_Graph_Population_Dead" && str1 == "04 Graph_Data_P1_Disease_Dead" || name == "Toggle_Graph_Population_Dead" && str1 == "05 Graph_Data_P2_Disease_Dead" || name == "Toggle_Graph_Population_Zombie")
+    if (toggleName == "Toggle_Graph_Population_Healthy" || toggleName == "Toggle_Graph_Population_Infected" && parentName == "01 Graph_Data_P1_Population_Infected" || toggleName == "Toggle_Graph_Population_Infected" && parentName == "02 Graph_Data_P2_Population_Infected" || toggleName == "Toggle_Graph_Population_Infected" && parentName == "03 Graph_Data_Joint_Infected" || toggleName == "Toggle_Graph_Population_Dead" && parentName == "04 Graph_Data_P1_Disease_Dead" || toggleName == "Toggle_Graph_Population_Dead" && parentName == "05 Graph_Data_P2_Disease_Dead" || toggleName == "Toggle_Graph_Population_Zombie")
       SetWholeGraphVisible("MP_Population", state, mpPopulationToggles);
-    else if (str2 == "2MP_Graph_P1_Disease_Data")
+    else if (groupName == "2MP_Graph_P1_Disease_Data")
     {
       SetWholeGraphVisible("MP_P1_Disease", state, mpP1DiseaseToggles);
     }
     else
     {
-      if (str2 == "3MP_Graph_P2_Disease_Data")
+      if (groupName == "3MP_Graph_P2_Disease_Data")
       {
         SetWholeGraphVisible("MP_P2_Disease", state, mpP2DiseaseToggles);
         return;
       }
       // Genetic dominance toggles hide a single dataset, while the other groups show or hide whole
       // graphs.
-      if (name == "Toggle_Graph_GenDom_Player")
+      if (toggleName == "Toggle_Graph_GenDom_Player")
         SetDatasetHidden("MP_GeneticDominance", "Player", !state);
-      else if (name == "Toggle_Graph_GenDom_Enemy")
+      else if (toggleName == "Toggle_Graph_GenDom_Enemy")
         SetDatasetHidden("MP_GeneticDominance", "Enemy", !state);
-      else if (str2 == "5MP_Graph_P1_Cure_Data")
+      else if (groupName == "5MP_Graph_P1_Cure_Data")
         SetWholeGraphVisible("MP_Cure", state, mpCureToggles);
-      else if (str2 == "6MP_Graph_P2_Cure_Data")
+      else if (groupName == "6MP_Graph_P2_Cure_Data")
         SetWholeGraphVisible("MP_P2_Cure", state, mpP2CureToggles);
     }
   }
@@ -542,7 +542,7 @@ public class CGraphScreen : SinglePlayerGraphScreen
         // toggles are skipped.
         UIToggle.current = uiToggle;
         HandleMPSeriesToggleChange();
-        UIToggle.current = (UIToggle) null;
+        UIToggle.current = null;
       }
     }
   }
@@ -555,124 +555,124 @@ public class CGraphScreen : SinglePlayerGraphScreen
     GraphRenderer context)
   {
     // Missing game or either disease shows the no-data overlay and skips all graph work.
-    bool flag = (UnityEngine.Object) CGameManager.game == (UnityEngine.Object) null || diseases.Count < 2 || diseases[0] == null || diseases[1] == null;
-    insufficientData.SetActive(flag);
-    if (flag)
+    bool noData = CGameManager.game == null || diseases.Count < 2 || diseases[0] == null || diseases[1] == null;
+    insufficientData.SetActive(noData);
+    if (noData)
       return;
-    Disease disease1 = diseases[0];
-    Disease disease2 = diseases[1];
-    GameStats[] array1 = CGameManager.game.GetHistory(disease1).ToArray();
-    GameStats[] array2 = CGameManager.game.GetHistory(disease2).ToArray();
+    Disease p1Disease = diseases[0];
+    Disease p2Disease = diseases[1];
+    GameStats[] p1History = CGameManager.game.GetHistory(p1Disease).ToArray();
+    GameStats[] p2History = CGameManager.game.GetHistory(p2Disease).ToArray();
     // The cure scale is shared by both players so their cure lines are comparable. The first P1
     // entry resets it, and then the peak requirement or progress of either history wins. Example:
     // P1 peaks at 80 and P2 progress reaches 120, so the scale is 120.
     float maxRequirements = 0.0f;
-    for (int index = 0; index < array1.Length; ++index)
+    for (int index = 0; index < p1History.Length; ++index)
     {
-      if (index == 0 || (double) array1[index].cureRequirements > (double) maxRequirements)
-        maxRequirements = (float) array1[index].cureRequirements;
-      if ((double) array1[index].cureProgress > (double) maxRequirements)
-        maxRequirements = (float) array1[index].cureProgress;
+      if (index == 0 || (double) p1History[index].cureRequirements > (double) maxRequirements)
+        maxRequirements = (float) p1History[index].cureRequirements;
+      if ((double) p1History[index].cureProgress > (double) maxRequirements)
+        maxRequirements = (float) p1History[index].cureProgress;
     }
-    for (int index = 0; index < array2.Length; ++index)
+    for (int index = 0; index < p2History.Length; ++index)
     {
-      if ((double) array2[index].cureRequirements > (double) maxRequirements)
-        maxRequirements = (float) array2[index].cureRequirements;
-      if ((double) array2[index].cureProgress > (double) maxRequirements)
-        maxRequirements = (float) array2[index].cureProgress;
+      if ((double) p2History[index].cureRequirements > (double) maxRequirements)
+        maxRequirements = (float) p2History[index].cureRequirements;
+      if ((double) p2History[index].cureProgress > (double) maxRequirements)
+        maxRequirements = (float) p2History[index].cureProgress;
     }
     // The floor of 1 keeps the percentage divisions in ProcessStats away from zero when neither
     // history has any cure data.
-    float maxRequirements1 = Mathf.Max(maxRequirements, 1f);
+    float safeMaxRequirements = Mathf.Max(maxRequirements, 1f);
     // Containers grow to the history length but never shrink. Their lists keep the previous
     // refresh's tail when a history gets shorter.
-    RecycleStatsContainer(ref p1Processed, array1.Length);
-    ProcessStats(ref p1Processed, array1, maxRequirements1, Population.Type.Multiplayer);
-    RecycleStatsContainer(ref p2Processed, array2.Length);
-    ProcessStats(ref p2Processed, array2, maxRequirements1, Population.Type.Multiplayer);
-    float[] array3 = p1Processed.infected.ToArray();
-    float[] array4 = p2Processed.infected.ToArray();
-    float[] array5 = p1Processed.shared.ToArray();
-    List<float> floatList = new List<float>();
+    RecycleStatsContainer(ref p1Processed, p1History.Length);
+    ProcessStats(ref p1Processed, p1History, safeMaxRequirements, Population.Type.Multiplayer);
+    RecycleStatsContainer(ref p2Processed, p2History.Length);
+    ProcessStats(ref p2Processed, p2History, safeMaxRequirements, Population.Type.Multiplayer);
+    float[] p1Infected = p1Processed.infected.ToArray();
+    float[] p2Infected = p2Processed.infected.ToArray();
+    float[] jointInfected = p1Processed.shared.ToArray();
+    List<float> combinedDead = new List<float>();
     // Deaths from both players are summed and plotted under the single P1_Dead series.
     for (int index = 0; index < p1Processed.dead.Count; ++index)
-      floatList.Add(p1Processed.dead[index] + p2Processed.dead[index]);
-    Graph graph1 = graphRenderer.Graphs["MP_Population"];
-    graph1.Datasets["Healthy"].XData = p1Processed.scale.ToArray();
-    graph1.Datasets["Healthy"].YData = p1Processed.healthy.ToArray();
-    graph1.Datasets["P1_Dead"].XData = p1Processed.scale.ToArray();
-    graph1.Datasets["P1_Dead"].YData = floatList.ToArray();
-    graph1.Datasets["P1_Infected"].XData = p1Processed.scale.ToArray();
-    graph1.Datasets["P1_Infected"].YData = array3;
-    graph1.Datasets["P2_Infected"].XData = p2Processed.scale.ToArray();
-    graph1.Datasets["P2_Infected"].YData = array4;
-    graph1.Datasets["Joint_Infected"].XData = p1Processed.scale.ToArray();
-    graph1.Datasets["Joint_Infected"].YData = array5;
-    graph1.Valid = graph1.Refresh();
-    Graph graph2 = graphRenderer.Graphs["MP_P1_Disease"];
-    graph2.Datasets["Infectivity"].XData = p1Processed.scale.ToArray();
-    graph2.Datasets["Infectivity"].YData = p1Processed.infectivity.ToArray();
-    graph2.Datasets["Severity"].XData = p1Processed.scale.ToArray();
-    graph2.Datasets["Severity"].YData = p1Processed.severity.ToArray();
-    graph2.Datasets["Lethality"].XData = p1Processed.scale.ToArray();
-    graph2.Datasets["Lethality"].YData = p1Processed.lethality.ToArray();
-    Graph graph3 = graphRenderer.Graphs["MP_P2_Disease"];
-    graph3.Datasets["P2Infectivity"].XData = p2Processed.scale.ToArray();
-    graph3.Datasets["P2Infectivity"].YData = p2Processed.infectivity.ToArray();
-    graph3.Datasets["P2Severity"].XData = p2Processed.scale.ToArray();
-    graph3.Datasets["P2Severity"].YData = p2Processed.severity.ToArray();
-    graph3.Datasets["P2Lethality"].XData = p2Processed.scale.ToArray();
-    graph3.Datasets["P2Lethality"].YData = p2Processed.lethality.ToArray();
+      combinedDead.Add(p1Processed.dead[index] + p2Processed.dead[index]);
+    Graph populationGraph = graphRenderer.Graphs["MP_Population"];
+    populationGraph.Datasets["Healthy"].XData = p1Processed.scale.ToArray();
+    populationGraph.Datasets["Healthy"].YData = p1Processed.healthy.ToArray();
+    populationGraph.Datasets["P1_Dead"].XData = p1Processed.scale.ToArray();
+    populationGraph.Datasets["P1_Dead"].YData = combinedDead.ToArray();
+    populationGraph.Datasets["P1_Infected"].XData = p1Processed.scale.ToArray();
+    populationGraph.Datasets["P1_Infected"].YData = p1Infected;
+    populationGraph.Datasets["P2_Infected"].XData = p2Processed.scale.ToArray();
+    populationGraph.Datasets["P2_Infected"].YData = p2Infected;
+    populationGraph.Datasets["Joint_Infected"].XData = p1Processed.scale.ToArray();
+    populationGraph.Datasets["Joint_Infected"].YData = jointInfected;
+    populationGraph.Valid = populationGraph.Refresh();
+    Graph p1DiseaseGraph = graphRenderer.Graphs["MP_P1_Disease"];
+    p1DiseaseGraph.Datasets["Infectivity"].XData = p1Processed.scale.ToArray();
+    p1DiseaseGraph.Datasets["Infectivity"].YData = p1Processed.infectivity.ToArray();
+    p1DiseaseGraph.Datasets["Severity"].XData = p1Processed.scale.ToArray();
+    p1DiseaseGraph.Datasets["Severity"].YData = p1Processed.severity.ToArray();
+    p1DiseaseGraph.Datasets["Lethality"].XData = p1Processed.scale.ToArray();
+    p1DiseaseGraph.Datasets["Lethality"].YData = p1Processed.lethality.ToArray();
+    Graph p2DiseaseGraph = graphRenderer.Graphs["MP_P2_Disease"];
+    p2DiseaseGraph.Datasets["P2Infectivity"].XData = p2Processed.scale.ToArray();
+    p2DiseaseGraph.Datasets["P2Infectivity"].YData = p2Processed.infectivity.ToArray();
+    p2DiseaseGraph.Datasets["P2Severity"].XData = p2Processed.scale.ToArray();
+    p2DiseaseGraph.Datasets["P2Severity"].YData = p2Processed.severity.ToArray();
+    p2DiseaseGraph.Datasets["P2Lethality"].XData = p2Processed.scale.ToArray();
+    p2DiseaseGraph.Datasets["P2Lethality"].YData = p2Processed.lethality.ToArray();
     // Both players' disease graphs get one combined Y range so equal values sit at equal heights
     // on either graph.
-    Dataseries.DataRange range1 = new Dataseries.DataRange();
-    foreach (KeyValuePair<string, Dataseries> dataset in graph2.Datasets)
-      range1.Include(dataset.Value.YRange);
-    foreach (KeyValuePair<string, Dataseries> dataset in graph3.Datasets)
-      range1.Include(dataset.Value.YRange);
-    ((LineGraph) graph2).yRange = range1;
-    ((LineGraph) graph3).yRange = range1;
-    graph2.Valid = graph2.Refresh();
-    graph3.Valid = graph3.Refresh();
-    Graph graph4 = graphRenderer.Graphs["MP_GeneticDominance"];
-    graph4.Datasets["Player"].XData = p1Processed.scale.ToArray();
-    graph4.Datasets["Player"].YData = p1Processed.geneticDomination.ToArray();
-    graph4.Datasets["Enemy"].XData = p2Processed.scale.ToArray();
-    graph4.Datasets["Enemy"].YData = p2Processed.geneticDomination.ToArray();
-    graph4.Valid = graph4.Refresh();
-    Graph graph5 = graphRenderer.Graphs["MP_Cure"];
-    graph5.Datasets["P1_Cure_Progress"].XData = p1Processed.scale.ToArray();
-    graph5.Datasets["P1_Cure_Progress"].YData = p1Processed.cureProgressValues.ToArray();
-    graph5.Datasets["P1_Cure_Requirements"].XData = p1Processed.scale.ToArray();
-    graph5.Datasets["P1_Cure_Requirements"].YData = p1Processed.cureRequirements.ToArray();
-    Graph graph6 = graphRenderer.Graphs["MP_P2_Cure"];
-    graph6.Datasets["P2_Cure_Progress"].XData = p2Processed.scale.ToArray();
-    graph6.Datasets["P2_Cure_Progress"].YData = p2Processed.cureProgressValues.ToArray();
-    graph6.Datasets["P2_Cure_Requirements"].XData = p2Processed.scale.ToArray();
-    graph6.Datasets["P2_Cure_Requirements"].YData = p2Processed.cureRequirements.ToArray();
+    Dataseries.DataRange diseaseRange = new Dataseries.DataRange();
+    foreach (KeyValuePair<string, Dataseries> dataset in p1DiseaseGraph.Datasets)
+      diseaseRange.Include(dataset.Value.YRange);
+    foreach (KeyValuePair<string, Dataseries> dataset in p2DiseaseGraph.Datasets)
+      diseaseRange.Include(dataset.Value.YRange);
+    ((LineGraph) p1DiseaseGraph).yRange = diseaseRange;
+    ((LineGraph) p2DiseaseGraph).yRange = diseaseRange;
+    p1DiseaseGraph.Valid = p1DiseaseGraph.Refresh();
+    p2DiseaseGraph.Valid = p2DiseaseGraph.Refresh();
+    Graph dominanceGraph = graphRenderer.Graphs["MP_GeneticDominance"];
+    dominanceGraph.Datasets["Player"].XData = p1Processed.scale.ToArray();
+    dominanceGraph.Datasets["Player"].YData = p1Processed.geneticDomination.ToArray();
+    dominanceGraph.Datasets["Enemy"].XData = p2Processed.scale.ToArray();
+    dominanceGraph.Datasets["Enemy"].YData = p2Processed.geneticDomination.ToArray();
+    dominanceGraph.Valid = dominanceGraph.Refresh();
+    Graph p1CureGraph = graphRenderer.Graphs["MP_Cure"];
+    p1CureGraph.Datasets["P1_Cure_Progress"].XData = p1Processed.scale.ToArray();
+    p1CureGraph.Datasets["P1_Cure_Progress"].YData = p1Processed.cureProgressValues.ToArray();
+    p1CureGraph.Datasets["P1_Cure_Requirements"].XData = p1Processed.scale.ToArray();
+    p1CureGraph.Datasets["P1_Cure_Requirements"].YData = p1Processed.cureRequirements.ToArray();
+    Graph p2CureGraph = graphRenderer.Graphs["MP_P2_Cure"];
+    p2CureGraph.Datasets["P2_Cure_Progress"].XData = p2Processed.scale.ToArray();
+    p2CureGraph.Datasets["P2_Cure_Progress"].YData = p2Processed.cureProgressValues.ToArray();
+    p2CureGraph.Datasets["P2_Cure_Requirements"].XData = p2Processed.scale.ToArray();
+    p2CureGraph.Datasets["P2_Cure_Requirements"].YData = p2Processed.cureRequirements.ToArray();
     // Both cure graphs share one Y range for the same reason as the disease graphs.
-    Dataseries.DataRange range2 = new Dataseries.DataRange();
-    foreach (KeyValuePair<string, Dataseries> dataset in graph5.Datasets)
-      range2.Include(dataset.Value.YRange);
-    foreach (KeyValuePair<string, Dataseries> dataset in graph6.Datasets)
-      range2.Include(dataset.Value.YRange);
-    ((LineGraph) graph5).yRange = range2;
-    ((LineGraph) graph6).yRange = range2;
-    graph5.Valid = graph5.Refresh();
-    graph6.Valid = graph6.Refresh();
+    Dataseries.DataRange cureRange = new Dataseries.DataRange();
+    foreach (KeyValuePair<string, Dataseries> dataset in p1CureGraph.Datasets)
+      cureRange.Include(dataset.Value.YRange);
+    foreach (KeyValuePair<string, Dataseries> dataset in p2CureGraph.Datasets)
+      cureRange.Include(dataset.Value.YRange);
+    ((LineGraph) p1CureGraph).yRange = cureRange;
+    ((LineGraph) p2CureGraph).yRange = cureRange;
+    p1CureGraph.Valid = p1CureGraph.Refresh();
+    p2CureGraph.Valid = p2CureGraph.Refresh();
     // The X axis span is taken from P1's first and last turn only.
-    if (array1.Length > 0)
+    if (p1History.Length > 0)
     {
-      int turn1 = array1[array1.Length - 1].turn;
-      int turn2 = array1[0].turn;
-      UpdateAxisLabels(turn2, turn1, xAxisLabels, fixedXAxisLabels);
+      int lastTurn = p1History[p1History.Length - 1].turn;
+      int firstTurn = p1History[0].turn;
+      UpdateAxisLabels(firstTurn, lastTurn, xAxisLabels, fixedXAxisLabels);
     }
     // The no-data overlay stays up only when no graph in the renderer is valid. Graphs not
     // refreshed here keep their earlier Valid flag.
-    bool flag2 = false;
-    foreach (Graph graph7 in context.Graphs.Values)
-      flag2 = flag2 || graph7.Valid;
-    insufficientData.SetActive(!flag2);
+    bool anyValid = false;
+    foreach (Graph renderedGraph in context.Graphs.Values)
+      anyValid = anyValid || renderedGraph.Valid;
+    insufficientData.SetActive(!anyValid);
   }
 
   private void RecycleStatsContainer(ref BaseGraphScreen.ProcessedStats result, int toSize)
@@ -756,14 +756,14 @@ public class CGraphScreen : SinglePlayerGraphScreen
     // The step between fixed labels is a fraction of the turn span, so at least two fixed labels
     // are needed. Example: with 5 labels and a span of 40 turns, the step is 0.25 and the labels
     // read 1, 11, 21, 31, 41.
-    float num1 = 1f / (float) (fixedXAxisLabels.Count - 1);
-    int num2 = rangeEnd - rangeStart;
+    float labelStep = 1f / (float) (fixedXAxisLabels.Count - 1);
+    int turnSpan = rangeEnd - rangeStart;
     // The end labels are hidden when the span is 1 turn or less.
-    fixedXAxisLabels[0].gameObject.SetActive(num2 > 1);
-    fixedXAxisLabels[fixedXAxisLabels.Count - 1].gameObject.SetActive(num2 > 1);
+    fixedXAxisLabels[0].gameObject.SetActive(turnSpan > 1);
+    fixedXAxisLabels[fixedXAxisLabels.Count - 1].gameObject.SetActive(turnSpan > 1);
     for (int index = 1; index < fixedXAxisLabels.Count - 1; ++index)
-      fixedXAxisLabels[index].gameObject.SetActive(num2 + 1 >= fixedXAxisLabels.Count);
+      fixedXAxisLabels[index].gameObject.SetActive(turnSpan + 1 >= fixedXAxisLabels.Count);
     for (int index = 0; index < fixedXAxisLabels.Count; ++index)
-      fixedXAxisLabels[index].text = Mathf.FloorToInt(index * num1 * num2 + 1f).ToString();
+      fixedXAxisLabels[index].text = Mathf.FloorToInt(index * labelStep * turnSpan + 1f).ToString();
   }
 }

@@ -30,7 +30,7 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 		// Both refresh methods log an error and return while this is null, so every figure on the
 		// panel depends on this reference.
 		currentHumanText_Cure = (HudTextObjectCure)(object)humanText;
-		if ((Object)currentHumanText_Cure == (Object)null)
+		if (currentHumanText_Cure == null)
 		{
 			Debug.LogError((object)"ERROR: Coundn't cast currentHumanText to HudTextObjectCure");
 		}
@@ -47,7 +47,7 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 
 	protected override void RefreshContextCountry()
 	{
-		if ((Object)currentHumanText_Cure == (Object)null)
+		if (currentHumanText_Cure == null)
 		{
 			Debug.LogError((object)"ERROR: CurrentHumanText_Cure was null");
 			return;
@@ -55,21 +55,21 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 		if (mpLocalDisease.hasIntel)
 		{
 			TransportStatus.SetActive(true);
-			float num = mpLocalDisease.infectedPopulation;
-			float num2 = mpLocalDisease.killedPopulation;
+			float infectedCount = mpLocalDisease.infectedPopulation;
+			float deadCount = mpLocalDisease.killedPopulation;
 			// Non-compliance is the complement of compliance as a percentage, clamped to 0–100.
 			// For example, compliance 0.73 shows as 27.
-			float num3 = Mathf.Clamp((1f - mpLocalDisease.compliance) * 100f, 0f, 100f);
+			float nonCompliancePercent = Mathf.Clamp((1f - mpLocalDisease.compliance) * 100f, 0f, 100f);
 			// The estimated death rate is scaled to a percentage before formatting, so 0.042
 			// becomes 4.2.
-			float num4 = mpLocalDisease.localEstimatedDeathRate * 100f;
-			float num5 = mpLocalDisease.infectedWeekly;
-			float num6 = mpLocalDisease.deadWeekly;
+			float deathRatePercent = mpLocalDisease.localEstimatedDeathRate * 100f;
+			float infectedWeeklyChange = mpLocalDisease.infectedWeekly;
+			float deadWeeklyChange = mpLocalDisease.deadWeekly;
 			// The raw weekly figures are passed alongside their strings so the trend colour is
 			// chosen from the number, not from the text.
-			SetHudContextValues(CUtils.FormatValueToDisplay(num, thousandsSeparator: false), CUtils.FormatValueToDisplay(num2, thousandsSeparator: false), CUtils.FormatValueToDisplay(num3, includeSign: true, thousandsSeparator: false), CUtils.FormatValueToDisplay(num4, includeSign: true, thousandsSeparator: false), CUtils.FormatValueToDisplay(num5, includeSign: true, thousandsSeparator: true), CUtils.FormatValueToDisplay(num6, includeSign: true, thousandsSeparator: true), num5, num6);
+			SetHudContextValues(CUtils.FormatValueToDisplay(infectedCount, thousandsSeparator: false), CUtils.FormatValueToDisplay(deadCount, thousandsSeparator: false), CUtils.FormatValueToDisplay(nonCompliancePercent, includeSign: true, thousandsSeparator: false), CUtils.FormatValueToDisplay(deathRatePercent, includeSign: true, thousandsSeparator: false), CUtils.FormatValueToDisplay(infectedWeeklyChange, includeSign: true, thousandsSeparator: true), CUtils.FormatValueToDisplay(deadWeeklyChange, includeSign: true, thousandsSeparator: true), infectedWeeklyChange, deadWeeklyChange);
 			DisplayCountryImages(show: true);
-			((Component)(object)currentHumanBar).gameObject.SetActive(true);
+			currentHumanBar.gameObject.SetActive(true);
 			currentHumanText_Cure.DisplayChangeOfRate_Infected(show: true);
 			currentHumanText_Cure.DisplayChangeOfRate_Dead(show: true);
 		}
@@ -85,7 +85,7 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 			currentHumanText_Cure.DisplayChangeOfRate_Dead(show: false);
 			TransportStatus.SetActive(false);
 			DisplayCountryImages(show: false);
-			((Component)(object)currentHumanBar).gameObject.SetActive(false);
+			currentHumanBar.gameObject.SetActive(false);
 		}
 		// Border icons are refreshed in both branches, whatever the intel state.
 		foreach (CountryBorder borderIcon in borderIcons)
@@ -96,61 +96,61 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 
 	protected override void RefreshContextWorld()
 	{
-		if ((Object)currentHumanText_Cure == (Object)null)
+		if (currentHumanText_Cure == null)
 		{
 			Debug.LogError((object)"ERROR: CurrentHumanText_Cure was null");
 			return;
 		}
 		TransportStatus.SetActive(false);
 		DisplayCountryImages(show: true);
-		((Component)(object)currentHumanBar).gameObject.SetActive(true);
+		currentHumanBar.gameObject.SetActive(true);
 		// This is true only when intel covers every country. In that case zero totals are real
 		// values and are shown rather than masked.
-		bool flag = mpDisease.numCountriesIntel == World.instance.countries.Count;
-		float num = mpDisease.infectedWeekly;
-		float num2 = mpDisease.deadWeekly;
-		string text = CUtils.FormatValueToDisplay(mpDisease.totalInfectedIntelGUI, includeSign: false, thousandsSeparator: false);
-		string text2 = CUtils.FormatValueToDisplay(mpDisease.totalDeadIntelGUI, includeSign: false, thousandsSeparator: false);
+		bool fullIntel = mpDisease.numCountriesIntel == World.instance.countries.Count;
+		float infectedWeeklyChange = mpDisease.infectedWeekly;
+		float deadWeeklyChange = mpDisease.deadWeekly;
+		string infectedText = CUtils.FormatValueToDisplay(mpDisease.totalInfectedIntelGUI, includeSign: false, thousandsSeparator: false);
+		string deadText = CUtils.FormatValueToDisplay(mpDisease.totalDeadIntelGUI, includeSign: false, thousandsSeparator: false);
 		// The value is truncated to int, so anything under 1 percent counts as zero below. For
 		// example, compliance 0.995 gives 0.5, which becomes 0 and shows as "???" without full
 		// intel.
-		int num3 = (int)Mathf.Clamp((1f - mpDisease.globalAvgCompliance) * 100f, 0f, 100f);
-		string text3 = CUtils.FormatValueToDisplay(num3, includeSign: true, thousandsSeparator: false);
-		string text4 = CUtils.FormatValueToDisplay(mpDisease.estimatedDeathRate * 100f, includeSign: true, thousandsSeparator: false);
-		string text5 = CUtils.FormatValueToDisplay(num, includeSign: true, thousandsSeparator: true);
-		string text6 = CUtils.FormatValueToDisplay(num2, includeSign: true, thousandsSeparator: true);
+		int nonCompliancePercent = (int)Mathf.Clamp((1f - mpDisease.globalAvgCompliance) * 100f, 0f, 100f);
+		string nonComplianceText = CUtils.FormatValueToDisplay(nonCompliancePercent, includeSign: true, thousandsSeparator: false);
+		string mortalityText = CUtils.FormatValueToDisplay(mpDisease.estimatedDeathRate * 100f, includeSign: true, thousandsSeparator: false);
+		string infectedChangeText = CUtils.FormatValueToDisplay(infectedWeeklyChange, includeSign: true, thousandsSeparator: true);
+		string deadChangeText = CUtils.FormatValueToDisplay(deadWeeklyChange, includeSign: true, thousandsSeparator: true);
 		// A zero total with partial intel is treated as unknown. The numeric rate is zeroed too,
 		// so the trend colour falls back to neutral.
-		if (mpDisease.totalInfectedIntelGUI == 0L && !flag)
+		if (mpDisease.totalInfectedIntelGUI == 0L && !fullIntel)
 		{
-			text = "???";
-			text5 = "???";
+			infectedText = "???";
+			infectedChangeText = "???";
 			// Mortality is masked together with the infected figure; the dead check below leaves
 			// it alone.
-			text4 = "???";
-			num = 0f;
+			mortalityText = "???";
+			infectedWeeklyChange = 0f;
 			currentHumanText_Cure.DisplayChangeOfRate_Infected(show: false);
 		}
 		else
 		{
 			currentHumanText_Cure.DisplayChangeOfRate_Infected(show: true);
 		}
-		if (mpDisease.totalDeadIntelGUI == 0L && !flag)
+		if (mpDisease.totalDeadIntelGUI == 0L && !fullIntel)
 		{
-			text2 = "???";
-			text6 = "???";
-			num2 = 0f;
+			deadText = "???";
+			deadChangeText = "???";
+			deadWeeklyChange = 0f;
 			currentHumanText_Cure.DisplayChangeOfRate_Dead(show: false);
 		}
 		else
 		{
 			currentHumanText_Cure.DisplayChangeOfRate_Dead(show: true);
 		}
-		if (num3 == 0 && !flag)
+		if (nonCompliancePercent == 0 && !fullIntel)
 		{
-			text3 = "???";
+			nonComplianceText = "???";
 		}
-		SetHudContextValues(text, text2, text3, text4, text5, text6, num, num2);
+		SetHudContextValues(infectedText, deadText, nonComplianceText, mortalityText, infectedChangeText, deadChangeText, infectedWeeklyChange, deadWeeklyChange);
 	}
 
 	public override void SetContextWorld()
@@ -201,7 +201,7 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 	/// </summary>
 	protected void DisplayCountryImages(bool show)
 	{
-		((Behaviour)countryRenderTexture).enabled = show;
+		countryRenderTexture.enabled = show;
 		noIntelCountryBlocker.SetActive(!show);
 	}
 
@@ -222,7 +222,7 @@ public class CHUDCureContextSubScreen : CHUDContextSubScreen
 			contextTitleText.text = CLocalisationManager.GetText(country.name) ?? "";
 			return;
 		}
-		string text = CLocalisationManager.GetText(Country.GetContinentTag(country.continentType));
-		contextTitleText.text = CLocalisationManager.GetText(country.name) + " – " + text;
+		string continentTag = CLocalisationManager.GetText(Country.GetContinentTag(country.continentType));
+		contextTitleText.text = CLocalisationManager.GetText(country.name) + " – " + continentTag;
 	}
 }

@@ -76,29 +76,29 @@ public class DiseaseTrailParticles : MonoBehaviour
         {
             return;
         }
-        bool flag = false;
+        bool trailExists = false;
         // Key = disease*20000 + from*200 + to*2 + airplane bit, e.g. disease 1, 3 to 7 by air =
         // 20615. It is unique only while country numbers stay below 100.
-        int num = diseaseID * 100 * 100 * 2 + source.countryNumber * 100 * 2 + destination.countryNumber * 2 + ((type != Vehicle.EVehicleType.Airplane) ? 0 : 1);
-        if (this.airDiseaseTrails.ContainsKey(num))
+        int routeKey = diseaseID * 100 * 100 * 2 + source.countryNumber * 100 * 2 + destination.countryNumber * 2 + ((type != Vehicle.EVehicleType.Airplane) ? 0 : 1);
+        if (this.airDiseaseTrails.ContainsKey(routeKey))
         {
-            flag = true;
+            trailExists = true;
         }
-        this.routeDiseaseIndicators[num] = true;
-        num = diseaseID * 100 * 100 * 2 + destination.countryNumber * 100 * 2 + source.countryNumber * 2 + ((type != Vehicle.EVehicleType.Airplane) ? 0 : 1);
-        this.routeDiseaseIndicators[num] = true;
-        if (this.airDiseaseTrails.ContainsKey(num))
+        this.routeDiseaseIndicators[routeKey] = true;
+        routeKey = diseaseID * 100 * 100 * 2 + destination.countryNumber * 100 * 2 + source.countryNumber * 2 + ((type != Vehicle.EVehicleType.Airplane) ? 0 : 1);
+        this.routeDiseaseIndicators[routeKey] = true;
+        if (this.airDiseaseTrails.ContainsKey(routeKey))
         {
-            flag = true;
+            trailExists = true;
         }
         // One visible plane trail per country pair, stored under the reverse key, and only for
         // other players' diseases in multiplayer.
-        if (!flag && type == Vehicle.EVehicleType.Airplane && CGameManager.IsMultiplayerGame && diseaseID != CGameManager.localPlayerInfo.disease.id)
+        if (!trailExists && type == Vehicle.EVehicleType.Airplane && CGameManager.IsMultiplayerGame && diseaseID != CGameManager.localPlayerInfo.disease.id)
         {
-            this.airDiseaseTrails[num] = UnityEngine.Object.Instantiate<MPVehicleDiseaseTrail>(this.airDiseaseTrailPrefab);
-            this.airDiseaseTrails[num].name = source.id + "-" + destination.id + "-plane";
-            this.airDiseaseTrails[num].SetupStraightLine(source, destination, type);
-            this.airDiseaseTrails[num].transform.parent = base.transform;
+            this.airDiseaseTrails[routeKey] = UnityEngine.Object.Instantiate<MPVehicleDiseaseTrail>(this.airDiseaseTrailPrefab);
+            this.airDiseaseTrails[routeKey].name = source.id + "-" + destination.id + "-plane";
+            this.airDiseaseTrails[routeKey].SetupStraightLine(source, destination, type);
+            this.airDiseaseTrails[routeKey].transform.parent = base.transform;
         }
     }
 
@@ -155,15 +155,15 @@ public class DiseaseTrailParticles : MonoBehaviour
     public void Initialise()
     {
         Debug.Log("TRAIL PARTICLES INITIALISE");
-        int num = CGameManager.game.NumberOfPlayers;
+        int overlayCount = CGameManager.game.NumberOfPlayers;
         // Multiplayer always gets at least two overlays, since each disease ID indexes its own
         // overlay.
-        if (CGameManager.IsMultiplayerGame && num < 2)
+        if (CGameManager.IsMultiplayerGame && overlayCount < 2)
         {
-            num = 2;
+            overlayCount = 2;
         }
         this.Cleanup();
-        this.overlays = new GameObject[num];
+        this.overlays = new GameObject[overlayCount];
         this.renderTextures = new RenderTexture[this.overlays.Length];
         // Pixels per world unit, e.g. 2048 / 50 = 40.96.
         this.textureScale = (float)this.textureSize / this.worldSize;
@@ -227,12 +227,12 @@ public class DiseaseTrailParticles : MonoBehaviour
         {
             if (this.overlays[i] != null)
             {
-                bool enabled = true;
+                bool visible = true;
                 if (i == CGameManager.localPlayerInfo.disease.id)
                 {
-                    enabled = true;
+                    visible = true;
                 }
-                this.overlays[i].GetComponent<Renderer>().enabled = enabled;
+                this.overlays[i].GetComponent<Renderer>().enabled = visible;
             }
         }
     }
@@ -250,57 +250,57 @@ public class DiseaseTrailParticles : MonoBehaviour
             col.a = 1f;
         }
         // diseaseID must be a valid overlay index.
-        GameObject gameObject = this.overlays[diseaseID];
-        Vector3 vector = pos - gameObject.transform.position;
-        vector *= this.textureScale;
+        GameObject overlay = this.overlays[diseaseID];
+        Vector3 pixelPos = pos - overlay.transform.position;
+        pixelPos *= this.textureScale;
         // Shifts from centre-relative to corner-relative pixels. The overlay centre maps to (1024,
         // 1024) at 2048.
-        vector.x += (float)(this.textureSize / 2);
-        vector.y += (float)(this.textureSize / 2);
-        float num = Mathf.Lerp(this.minSize, this.maxSize, UnityEngine.Random.value);
+        pixelPos.x += (float)(this.textureSize / 2);
+        pixelPos.y += (float)(this.textureSize / 2);
+        float particleSize = Mathf.Lerp(this.minSize, this.maxSize, UnityEngine.Random.value);
         if (CGameManager.IsCureGame && type == Vehicle.EVehicleType.Airplane)
         {
-            num /= 2f;
+            particleSize /= 2f;
         }
         // Pixel size comes from whole-number division of the particle width, so sizes step. E.g.
         // 3.125 / 0.2 gives divisor 15, and 128 / 15 gives an 8 px particle. It never exceeds half
         // the texture.
-        int a = Mathf.Max(1, Mathf.FloorToInt(this.particleScale / num));
-        int num2 = this.particleWidth / a;
-        if (num2 > this.textureSize / 2)
+        int sizeDivisor = Mathf.Max(1, Mathf.FloorToInt(this.particleScale / particleSize));
+        int pixelSize = this.particleWidth / sizeDivisor;
+        if (pixelSize > this.textureSize / 2)
         {
-            num2 = this.textureSize / 2;
+            pixelSize = this.textureSize / 2;
         }
-        int num3 = Mathf.FloorToInt(vector.x);
-        int num4 = Mathf.FloorToInt(vector.y);
-        num3 -= num2 / 2;
-        num4 -= num2 / 2;
+        int pixelX = Mathf.FloorToInt(pixelPos.x);
+        int pixelY = Mathf.FloorToInt(pixelPos.y);
+        pixelX -= pixelSize / 2;
+        pixelY -= pixelSize / 2;
         // The pixel matrix puts y = 0 at the top, so y is flipped and the square's height
         // subtracted.
-        num4 = this.textureSize - num4;
-        num4 -= num2;
+        pixelY = this.textureSize - pixelY;
+        pixelY -= pixelSize;
         // Clamps so the whole square stays inside the texture.
-        if (num3 < 0)
+        if (pixelX < 0)
         {
-            num3 = 0;
+            pixelX = 0;
         }
-        if (num3 >= this.textureSize - num2 - 1)
+        if (pixelX >= this.textureSize - pixelSize - 1)
         {
-            num3 = this.textureSize - num2 - 1;
+            pixelX = this.textureSize - pixelSize - 1;
         }
-        if (num4 < 0)
+        if (pixelY < 0)
         {
-            num4 = 0;
+            pixelY = 0;
         }
-        if (num4 >= this.textureSize - num2 - 1)
+        if (pixelY >= this.textureSize - pixelSize - 1)
         {
-            num4 = this.textureSize - num2 - 1;
+            pixelY = this.textureSize - pixelSize - 1;
         }
         RenderTexture.active = this.renderTextures[diseaseID];
         GL.PushMatrix();
         GL.LoadPixelMatrix(0f, (float)this.textureSize, (float)this.textureSize, 0f);
         col.a *= 0.5f;
-        Graphics.DrawTexture(new Rect((float)num3, (float)num4, (float)num2, (float)num2), this.particleTexture, new Rect(0f, 0f, 1f, 1f), 0, 0, 0, 0, col);
+        Graphics.DrawTexture(new Rect((float)pixelX, (float)pixelY, (float)pixelSize, (float)pixelSize), this.particleTexture, new Rect(0f, 0f, 1f, 1f), 0, 0, 0, 0, col);
         GL.PopMatrix();
         RenderTexture.active = null;
     }
@@ -311,7 +311,7 @@ public class DiseaseTrailParticles : MonoBehaviour
     public byte[][] SerializeInfectionTexture()
     {
         this.infectionTex = new Texture2D(this.textureSize, this.textureSize, TextureFormat.ARGB32, false, false);
-        byte[][] array = new byte[this.renderTextures.Length][];
+        byte[][] pngs = new byte[this.renderTextures.Length][];
         for (int i = 0; i < this.renderTextures.Length; i++)
         {
             RenderTexture renderTexture = this.renderTextures[i];
@@ -319,11 +319,11 @@ public class DiseaseTrailParticles : MonoBehaviour
             this.infectionTex.ReadPixels(new Rect(0f, 0f, (float)renderTexture.width, (float)renderTexture.height), 0, 0);
             this.infectionTex.Apply();
             RenderTexture.active = null;
-            array[i] = this.infectionTex.EncodeToPNG();
+            pngs[i] = this.infectionTex.EncodeToPNG();
         }
         UnityEngine.Object.Destroy(this.infectionTex);
         this.infectionTex = null;
-        return array;
+        return pngs;
     }
 
     public void UnserializeInfectionTexture(byte[][] textures)
@@ -392,7 +392,7 @@ public class DiseaseTrailParticles : MonoBehaviour
         {
             this.bufferedRTs = new bool[this.renderTextures.Length];
         }
-        RenderTexture active = RenderTexture.active;
+        RenderTexture previousActive = RenderTexture.active;
         for (int i = 0; i < this.renderTextures.Length; i++)
         {
             RenderTexture renderTexture = this.renderTextures[i];
@@ -439,9 +439,9 @@ public class DiseaseTrailParticles : MonoBehaviour
             }
         }
         // Restores the previous target only if it still exists.
-        if (active != null && active.IsCreated())
+        if (previousActive != null && previousActive.IsCreated())
         {
-            RenderTexture.active = active;
+            RenderTexture.active = previousActive;
         }
     }
 

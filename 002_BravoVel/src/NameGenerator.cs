@@ -20,45 +20,45 @@ public class NameGenerator
 		{
 			return rng.RandomItem<string>(this.words[NameGenerator.EWordType.WholeWord]);
 		}
-		int num = 100;
-		float num2 = Mathf.Max(1f, (float)this.words[NameGenerator.EWordType.StartWord].Count + (float)this.words[NameGenerator.EWordType.Prefix].Count + (float)this.words[NameGenerator.EWordType.BothWord].Count);
+		int triesLeft = 100;
+		float startPoolSize = Mathf.Max(1f, (float)this.words[NameGenerator.EWordType.StartWord].Count + (float)this.words[NameGenerator.EWordType.Prefix].Count + (float)this.words[NameGenerator.EWordType.BothWord].Count);
 		// Max with 1 keeps the divisor nonzero when every end-side list is empty.
-		float num3 = Mathf.Max(1f, (float)this.words[NameGenerator.EWordType.EndWord].Count + (float)this.words[NameGenerator.EWordType.Suffix].Count + (float)this.words[NameGenerator.EWordType.BothWord].Count);
+		float endPoolSize = Mathf.Max(1f, (float)this.words[NameGenerator.EWordType.EndWord].Count + (float)this.words[NameGenerator.EWordType.Suffix].Count + (float)this.words[NameGenerator.EWordType.BothWord].Count);
 		// Weights are each list's share of the start pool; an empty list gets weight zero, so it
 		// is picked only when all three are empty and the roll falls to BothWord.
-		NameGenerator.EWordType eWordType = this.PickOne(rng, NameGenerator.EWordType.Prefix, NameGenerator.EWordType.StartWord, NameGenerator.EWordType.BothWord, (float)this.words[NameGenerator.EWordType.Prefix].Count / num2 * (float)((this.words[NameGenerator.EWordType.Prefix].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.StartWord].Count / num2 * (float)((this.words[NameGenerator.EWordType.StartWord].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.BothWord].Count / num2 * (float)((this.words[NameGenerator.EWordType.BothWord].Count == 0) ? 0 : 1));
-		NameGenerator.EWordType eWordType2 = this.PickOne(rng, NameGenerator.EWordType.Suffix, NameGenerator.EWordType.EndWord, NameGenerator.EWordType.BothWord, (float)this.words[NameGenerator.EWordType.Suffix].Count / num3 * (float)((this.words[NameGenerator.EWordType.Suffix].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.EndWord].Count / num3 * (float)((this.words[NameGenerator.EWordType.EndWord].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.BothWord].Count / num3 * (float)((this.words[NameGenerator.EWordType.BothWord].Count == 0) ? 0 : 1));
+		NameGenerator.EWordType firstType = this.PickOne(rng, NameGenerator.EWordType.Prefix, NameGenerator.EWordType.StartWord, NameGenerator.EWordType.BothWord, (float)this.words[NameGenerator.EWordType.Prefix].Count / startPoolSize * (float)((this.words[NameGenerator.EWordType.Prefix].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.StartWord].Count / startPoolSize * (float)((this.words[NameGenerator.EWordType.StartWord].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.BothWord].Count / startPoolSize * (float)((this.words[NameGenerator.EWordType.BothWord].Count == 0) ? 0 : 1));
+		NameGenerator.EWordType secondType = this.PickOne(rng, NameGenerator.EWordType.Suffix, NameGenerator.EWordType.EndWord, NameGenerator.EWordType.BothWord, (float)this.words[NameGenerator.EWordType.Suffix].Count / endPoolSize * (float)((this.words[NameGenerator.EWordType.Suffix].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.EndWord].Count / endPoolSize * (float)((this.words[NameGenerator.EWordType.EndWord].Count == 0) ? 0 : 1), (float)this.words[NameGenerator.EWordType.BothWord].Count / endPoolSize * (float)((this.words[NameGenerator.EWordType.BothWord].Count == 0) ? 0 : 1));
 		// Both part types are fixed before the loop; only the words are re-rolled, up to 100
 		// tries, before the fallback name.
 		do
 		{
-			string text = null;
-			string text2 = rng.RandomItem<string>(this.words[eWordType]);
-			string text3 = rng.RandomItem<string>(this.words[eWordType2]);
-			if (this.IsWord(eWordType) && this.IsWord(eWordType2))
+			string candidate = null;
+			string firstPart = rng.RandomItem<string>(this.words[firstType]);
+			string secondPart = rng.RandomItem<string>(this.words[secondType]);
+			if (this.IsWord(firstType) && this.IsWord(secondType))
 			{
 				// Two identical whole words are rejected and the loop tries again.
-				if (text2 != text3)
+				if (firstPart != secondPart)
 				{
-					text = text2 + " " + text3;
+					candidate = firstPart + " " + secondPart;
 				}
 			}
 			else
 			{
 				// Joined parts become one word, so the second part's first letter is lowered, e.g.
 				// "Red" + "Wood" gives "Redwood". An empty entry here would throw.
-				char[] array = text3.ToCharArray();
-				array[0] = char.ToLower(array[0]);
-				text3 = new string(array);
-				text = text2 + text3;
+				char[] secondPartChars = secondPart.ToCharArray();
+				secondPartChars[0] = char.ToLower(secondPartChars[0]);
+				secondPart = new string(secondPartChars);
+				candidate = firstPart + secondPart;
 			}
-			if (!string.IsNullOrEmpty(text) && text.Length <= maxCharacters)
+			if (!string.IsNullOrEmpty(candidate) && candidate.Length <= maxCharacters)
 			{
-				this.recentGenerated = text;
-				return text;
+				this.recentGenerated = candidate;
+				return candidate;
 			}
 		}
-		while (--num > 0);
+		while (--triesLeft > 0);
 		// Recent is cleared so the fallback name is never reported as generated.
 		this.recentGenerated = "";
 		return "Plague Inc.";
@@ -72,13 +72,13 @@ public class NameGenerator
 	private NameGenerator.EWordType PickOne(IRand rng, NameGenerator.EWordType a, NameGenerator.EWordType b, NameGenerator.EWordType c, float u, float v, float w)
 	{
 		// If all weights are zero the roll is 0, which is not below 0, so c is returned.
-		float num = u + v + w;
-		float num2 = rng.RandomFloat(0f, num);
-		if (num2 < u)
+		float totalWeight = u + v + w;
+		float roll = rng.RandomFloat(0f, totalWeight);
+		if (roll < u)
 		{
 			return a;
 		}
-		if (num2 < v + u)
+		if (roll < v + u)
 		{
 			return b;
 		}
@@ -93,7 +93,7 @@ public class NameGenerator
 	private void InitWithFilename(string filename)
 	{
 		// Line endings are normalised before splitting so files saved on any platform parse alike.
-		string[] array = CGameManager.LoadGameText(filename).Replace("\r\n", "\n").Replace("\r", "\n").Split(new char[]
+		string[] lines = CGameManager.LoadGameText(filename).Replace("\r\n", "\n").Replace("\r", "\n").Split(new char[]
 		{
 			'\n'
 		});
@@ -102,32 +102,32 @@ public class NameGenerator
 			NameGenerator.EWordType key = (NameGenerator.EWordType)obj;
 			this.words[key] = new List<string>();
 		}
-		NameGenerator.EWordType eWordType = NameGenerator.EWordType.COUNT;
-		for (int i = 0; i < array.Length; i++)
+		NameGenerator.EWordType currentSection = NameGenerator.EWordType.COUNT;
+		for (int i = 0; i < lines.Length; i++)
 		{
-			if (array[i].Length > 0)
+			if (lines[i].Length > 0)
 			{
 				// A word line starts with a space and joins the current section; words before any
 				// valid header are dropped.
-				if (array[i].StartsWith(" "))
+				if (lines[i].StartsWith(" "))
 				{
-					if (eWordType != NameGenerator.EWordType.COUNT)
+					if (currentSection != NameGenerator.EWordType.COUNT)
 					{
-						this.words[eWordType].Add(array[i].Trim());
+						this.words[currentSection].Add(lines[i].Trim());
 					}
 				}
-				else if (array[i].Contains(":"))
+				else if (lines[i].Contains(":"))
 				{
-					NameGenerator.EWordType eWordType2;
+					NameGenerator.EWordType parsedSection;
 					// Text before the first colon must match an enum name exactly; an unknown
 					// header makes the following words ignored until the next valid header.
-					if (Enum.TryParse<NameGenerator.EWordType>(array[i].Substring(0, array[i].IndexOf(":")), out eWordType2))
+					if (Enum.TryParse<NameGenerator.EWordType>(lines[i].Substring(0, lines[i].IndexOf(":")), out parsedSection))
 					{
-						eWordType = eWordType2;
+						currentSection = parsedSection;
 					}
 					else
 					{
-						eWordType = NameGenerator.EWordType.COUNT;
+						currentSection = NameGenerator.EWordType.COUNT;
 					}
 				}
 			}

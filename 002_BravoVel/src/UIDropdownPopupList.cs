@@ -90,21 +90,21 @@ public class UIDropdownPopupList : UIWidgetContainer
 			{
 				// Without an assigned prefab the first child element becomes the template and any
 				// other design-time children are destroyed, so only runtime-added rows remain.
-				UIDropdownPopupElement[] componentsInChildren = GetComponentsInChildren<UIDropdownPopupElement>();
-				if (componentsInChildren.Length > 0)
+				UIDropdownPopupElement[] childElements = GetComponentsInChildren<UIDropdownPopupElement>();
+				if (childElements.Length > 0)
 				{
-					prefabElement = componentsInChildren[0];
+					prefabElement = childElements[0];
 				}
-				for (int num = 0; num < componentsInChildren.Length; num++)
+				for (int i = 0; i < childElements.Length; i++)
 				{
-					if (num == 0)
+					if (i == 0)
 					{
-						componentsInChildren[num].gameObject.SetActive(value: false);
-						componentsInChildren[num].gameObject.name = "Prefab Element";
+						childElements[i].gameObject.SetActive(value: false);
+						childElements[i].gameObject.name = "Prefab Element";
 					}
 					else
 					{
-						UnityEngine.Object.Destroy(componentsInChildren[num].gameObject);
+						UnityEngine.Object.Destroy(childElements[i].gameObject);
 					}
 				}
 			}
@@ -114,21 +114,21 @@ public class UIDropdownPopupList : UIWidgetContainer
 			}
 			else
 			{
-				UIDropdownPopupHeader[] componentsInChildren2 = GetComponentsInChildren<UIDropdownPopupHeader>();
-				if (componentsInChildren2.Length > 0)
+				UIDropdownPopupHeader[] childHeaders = GetComponentsInChildren<UIDropdownPopupHeader>();
+				if (childHeaders.Length > 0)
 				{
-					prefabHeader = componentsInChildren2[0];
+					prefabHeader = childHeaders[0];
 				}
-				for (int i = 0; i < componentsInChildren2.Length; i++)
+				for (int i = 0; i < childHeaders.Length; i++)
 				{
 					if (i == 0)
 					{
-						componentsInChildren2[i].gameObject.SetActive(value: false);
-						componentsInChildren2[i].gameObject.name = "Prefab Header";
+						childHeaders[i].gameObject.SetActive(value: false);
+						childHeaders[i].gameObject.name = "Prefab Header";
 					}
 					else
 					{
-						UnityEngine.Object.Destroy(componentsInChildren2[i].gameObject);
+						UnityEngine.Object.Destroy(childHeaders[i].gameObject);
 					}
 				}
 			}
@@ -154,16 +154,16 @@ public class UIDropdownPopupList : UIWidgetContainer
 	public void AddHeader(string title)
 	{
 		Init();
-		GameObject gameObject = NGUITools.AddChild(containerTable.gameObject, prefabHeader.gameObject);
-		gameObject.name = contents.Count + 1 + " - Header - " + title;
-		gameObject.SetActive(value: true);
-		UIDropdownPopupHeader component = gameObject.GetComponent<UIDropdownPopupHeader>();
-		component.SetTitle(title, autoTranslate);
+		GameObject headerObject = NGUITools.AddChild(containerTable.gameObject, prefabHeader.gameObject);
+		headerObject.name = contents.Count + 1 + " - Header - " + title;
+		headerObject.SetActive(value: true);
+		UIDropdownPopupHeader header = headerObject.GetComponent<UIDropdownPopupHeader>();
+		header.SetTitle(title, autoTranslate);
 		// The component name is the GameObject name, so this two-digit counter replaces the
 		// descriptive name set above; it keeps rows sorted in insertion order.
-		component.name = ids.ToString("00");
-		contents.Add(component.gameObject);
-		headers.Add(component);
+		header.name = ids.ToString("00");
+		contents.Add(header.gameObject);
+		headers.Add(header);
 		ids++;
 	}
 
@@ -177,21 +177,21 @@ public class UIDropdownPopupList : UIWidgetContainer
 			value = name;
 		}
 		Init();
-		GameObject gameObject = NGUITools.AddChild(containerTable.gameObject, prefabElement.gameObject);
-		gameObject.name = contents.Count + 1 + " - Element - " + value;
-		gameObject.SetActive(value: true);
-		UIDropdownPopupElement component = gameObject.GetComponent<UIDropdownPopupElement>();
-		component.SetName(name, autoTranslate);
-		component.SetValue(value);
-		component.SetActive(active);
-		component.list = this;
-		component.name = ids.ToString("00");
-		contents.Add(component.gameObject);
-		elements.Add(component);
+		GameObject elementObject = NGUITools.AddChild(containerTable.gameObject, prefabElement.gameObject);
+		elementObject.name = contents.Count + 1 + " - Element - " + value;
+		elementObject.SetActive(value: true);
+		UIDropdownPopupElement element = elementObject.GetComponent<UIDropdownPopupElement>();
+		element.SetName(name, autoTranslate);
+		element.SetValue(value);
+		element.SetActive(active);
+		element.list = this;
+		element.name = ids.ToString("00");
+		contents.Add(element.gameObject);
+		elements.Add(element);
 		ids++;
 		// Only elements join the focus group, so headers are skipped during keyboard or controller
 		// navigation.
-		focusGroup.AddWidget(component);
+		focusGroup.AddWidget(element);
 	}
 
 	public void OnClickToggle()
@@ -297,10 +297,10 @@ public class UIDropdownPopupList : UIWidgetContainer
 
 	public void SetByValue(string elementValue)
 	{
-		int num = elements.FindIndex((UIDropdownPopupElement e) => e.value == elementValue);
-		if (num >= 0)
+		int index = elements.FindIndex((UIDropdownPopupElement e) => e.value == elementValue);
+		if (index >= 0)
 		{
-			OnSelectElement(elements[num]);
+			OnSelectElement(elements[index]);
 		}
 	}
 
@@ -348,56 +348,56 @@ public class UIDropdownPopupList : UIWidgetContainer
 		string[] names = Enum.GetNames(typeof(EnumType));
 		if (autoTranslate)
 		{
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
-			int num = 0;
-			while (num < names.Length)
+			List<string> prefixedNames = new List<string>();
+			List<string> plainNames = new List<string>();
+			int nameIndex = 0;
+			while (nameIndex < names.Length)
 			{
-				list.Add(enumPrefix + names[num]);
-				list2.Add(names[num].ToString());
-				num++;
+				prefixedNames.Add(enumPrefix + names[nameIndex]);
+				plainNames.Add(names[nameIndex].ToString());
+				nameIndex++;
 			}
-			AddListElements(null, list, list2);
+			AddListElements(null, prefixedNames, plainNames);
 			return;
 		}
 		// The cast yields null unless ValueType matches the array type Enum.GetValues returns, and
 		// then the loop throws.
 		ValueType[] enumValues = Enum.GetValues(typeof(EnumType)) as ValueType[];
-		List<string> list3 = new List<string>();
-		List<string> list4 = new List<string>();
+		List<string> valueStrings = new List<string>();
+		List<string> enumNames = new List<string>();
 		for (int i = 0; i < names.Length; i++)
 		{
-			list3.Add(enumValues[i].ToString());
-			list4.Add(names[i]);
+			valueStrings.Add(enumValues[i].ToString());
+			enumNames.Add(names[i]);
 		}
-		AddListElements(null, list3, list4);
+		AddListElements(null, valueStrings, enumNames);
 	}
 
 	public void CreateNameListFromEnum<EnumType>(string enumPrefix)
 	{
 		string[] names = Enum.GetNames(typeof(EnumType));
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
+		List<string> prefixedNames = new List<string>();
+		List<string> plainNames = new List<string>();
 		for (int i = 0; i < names.Length; i++)
 		{
-			list.Add(enumPrefix + names[i]);
-			list2.Add(names[i].ToString());
+			prefixedNames.Add(enumPrefix + names[i]);
+			plainNames.Add(names[i].ToString());
 		}
-		AddListElements(null, list, list2);
+		AddListElements(null, prefixedNames, plainNames);
 	}
 
 	public void CreateValueListFromEnum<EnumType, ValueType>()
 	{
 		string[] names = Enum.GetNames(typeof(EnumType));
-		ValueType[] array = Enum.GetValues(typeof(EnumType)) as ValueType[];
-		List<string> list = new List<string>();
-		List<string> list2 = new List<string>();
+		ValueType[] enumValues = Enum.GetValues(typeof(EnumType)) as ValueType[];
+		List<string> valueStrings = new List<string>();
+		List<string> enumNames = new List<string>();
 		for (int i = 0; i < names.Length; i++)
 		{
-			list.Add(array[i].ToString());
-			list2.Add(names[i]);
+			valueStrings.Add(enumValues[i].ToString());
+			enumNames.Add(names[i]);
 		}
-		AddListElements(null, list, list2);
+		AddListElements(null, valueStrings, enumNames);
 	}
 
 	public void OnSelected(bool selected)
