@@ -75,49 +75,49 @@ public class CHUDGemSubScreen : IGameSubScreen
 		}
 	}
 
-	public void AddGem(string type, GemAbility g)
+	public void AddGem(string type, GemAbility ability)
 	{
 		// Duplicate gem types are ignored, so the map keeps one button per type.
 		if (!gemMap.ContainsKey(type))
 		{
-			GemButton component = NGUITools.AddChild(((Component)gemParent).gameObject, ((Component)abilityTemplate).gameObject).GetComponent<GemButton>();
-			gemButtons.Add(component);
-			gemMap.Add(type, component);
-			gemHelpSubScreen.AddGem(g);
+			GemButton gemButton = NGUITools.AddChild(gemParent.gameObject, abilityTemplate.gameObject).GetComponent<GemButton>();
+			gemButtons.Add(gemButton);
+			gemMap.Add(type, gemButton);
+			gemHelpSubScreen.AddGem(ability);
 			// Buttons are named by their 1-based position, e.g. the third is "3.Gem".
-			string text = gemButtons.Count.ToString();
-			((Object)component).name = text + ".Gem";
-			component.SetAbility(type, g, 0f, "");
-			EventDelegate.Set(component.button.onClick, ClickAbility);
+			string buttonNumber = gemButtons.Count.ToString();
+			gemButton.name = buttonNumber + ".Gem";
+			gemButton.SetAbility(type, ability, 0f, "");
+			EventDelegate.Set(gemButton.button.onClick, ClickAbility);
 			// A coroutine cannot start on an inactive object, so an inactive panel skips the
 			// layout pass.
-			if (((Component)this).gameObject.activeSelf)
+			if (gameObject.activeSelf)
 			{
-				((MonoBehaviour)this).StartCoroutine(CheckAbilities());
+				StartCoroutine(CheckAbilities());
 			}
 		}
 	}
 
 	private void ClickAbility()
 	{
-		if ((Object)UIButton.current != (Object)null)
+		if (UIButton.current != null)
 		{
-			GemButton component = ((Component)UIButton.current).GetComponent<GemButton>();
-			StartAbility(component);
+			GemButton gemButton = UIButton.current.GetComponent<GemButton>();
+			StartAbility(gemButton);
 		}
 	}
 
 	public void StartAbility(GemButton button)
 	{
 		Accessibility.AccessibilityMgr.OnAbilityStarted(this, button);
-		CHUDScreen cHUDScreen = (CHUDScreen)(object)gameScreen;
+		CHUDScreen hudScreen = (CHUDScreen)gameScreen;
 		// Pressing the selected gem again returns the HUD to default instead of reselecting it.
-		if ((Object)currentGem != (Object)null && currentGem.gemType == button.gemType)
+		if (currentGem != null && currentGem.gemType == button.gemType)
 		{
-			cHUDScreen.Default();
+			hudScreen.Default();
 			return;
 		}
-		cHUDScreen.HudInterfaceMode = EHudMode.PlaceGem;
+		hudScreen.HudInterfaceMode = EHudMode.PlaceGem;
 		currentGem = button;
 		button.highlight.SetActive(true);
 	}
@@ -132,7 +132,7 @@ public class CHUDGemSubScreen : IGameSubScreen
 		Country country = CInterfaceManager.instance.SelectedCountryView.GetCountry();
 		MultiplayerGame multiplayerGame = (MultiplayerGame)CGameManager.game;
 		multiplayerGame.CreateGem(multiplayerGame.gemAbilities[gemType], localPlayerDisease, country, position);
-		((CHUDScreen)(object)gameScreen).Default();
+		((CHUDScreen)gameScreen).Default();
 	}
 
 	public void AbilityExit()
@@ -146,7 +146,7 @@ public class CHUDGemSubScreen : IGameSubScreen
 
 	public void ShowHelp()
 	{
-		((CHUDScreen)(object)gameScreen).ClosePopup();
+		((CHUDScreen)gameScreen).ClosePopup();
 		CGameManager.pausePopup = true;
 		CGameManager.SetPaused(true, false);
 		gemHelpSubScreen.onClose = CloseHelp;
@@ -165,7 +165,7 @@ public class CHUDGemSubScreen : IGameSubScreen
 		// the same types can be added again.
 		while (gemButtons.Count > 0)
 		{
-			Object.Destroy((Object)((Component)gemButtons[0]).gameObject);
+			Object.Destroy(gemButtons[0].gameObject);
 			gemButtons.RemoveAt(0);
 		}
 		gemMap.Clear();

@@ -32,7 +32,7 @@ public class CHUDNecroaSubScreen : CHUDContextSubScreen
 	public override void Initialise()
 	{
 		// Binds the context buttons itself without calling the base Initialise.
-		hudScreen = (CHUDScreen)(object)gameScreen;
+		hudScreen = (CHUDScreen)gameScreen;
 		EventDelegate.Set(buttonContext.onClick, OpenContextScreen);
 		EventDelegate.Set(buttonContextBox.onClick, OpenContextScreen);
 	}
@@ -103,8 +103,8 @@ public class CHUDNecroaSubScreen : CHUDContextSubScreen
 				barZombie.spriteName = defaultZombieBarSprite;
 				barZombie.color = CUtils.ParseRGBA(defaultZombieBarColor);
 			}
-			long currentTotalZombie2 = mpDisease.GetCurrentTotalZombie();
-			currentHumanText.SetInfectedNumber(currentTotalZombie2.ToString());
+			long currentTotalZombie = mpDisease.GetCurrentTotalZombie();
+			currentHumanText.SetInfectedNumber(currentTotalZombie.ToString());
 			currentHumanText.SetDeadNumber(currentTotalKilled.ToString());
 		}
 		else
@@ -175,8 +175,8 @@ public class CHUDNecroaSubScreen : CHUDContextSubScreen
 		currentHumanBar.Population = population;
 		System.Collections.Generic.Dictionary<Population.Demographic, float> dictionary = population.FudgedPercentages(0.01f);
 		// Both demographics must be present in the dictionary, or the indexer throws.
-		float num = dictionary[Population.Demographic.Zombie];
-		float num2 = dictionary[Population.Demographic.Dead];
-		((Component)barZombie).transform.localScale = new Vector3(num + num2, 1f, 1f);
+		float zombieShare = dictionary[Population.Demographic.Zombie];
+		float deadShare = dictionary[Population.Demographic.Dead];
+		barZombie.transform.localScale = new Vector3(zombieShare + deadShare, 1f, 1f);
 	}
 }

@@ -28,7 +28,7 @@ public class CHUDPopupSubScreen : IGameSubScreen
 	public override void Initialise()
 	{
 		base.Initialise();
-		if ((Object)close != (Object)null)
+		if (close != null)
 		{
 			EventDelegate.Set(close.onClick, OnMessageClose);
 		}
@@ -39,7 +39,7 @@ public class CHUDPopupSubScreen : IGameSubScreen
 	public void Update()
 	{
 		// Without both controller references, the mouse close button is left as it is.
-		if ((Object)controllerClose == (Object)null || (Object)controllerGlyph == (Object)null)
+		if (controllerClose == null || controllerGlyph == null)
 		{
 			return;
 		}
@@ -51,25 +51,25 @@ public class CHUDPopupSubScreen : IGameSubScreen
 			if (instance.GetGlyphNames(ESteamControllerDigitalAction.main_back_deselect, out List<string> actionGlyphs, true) > 0)
 			{
 				controllerGlyph.spriteName = actionGlyphs[0];
-				((Component)close).gameObject.SetActive(false);
+				close.gameObject.SetActive(false);
 				controllerClose.SetActive(true);
 			}
 			else if (instance.GetGlyphNames(ESteamControllerDigitalAction.menu_back, out actionGlyphs, true) > 0)
 			{
 				controllerGlyph.spriteName = actionGlyphs[0];
-				((Component)close).gameObject.SetActive(false);
+				close.gameObject.SetActive(false);
 				controllerClose.SetActive(true);
 			}
 			else
 			{
 				controllerClose.SetActive(false);
-				((Component)close).gameObject.SetActive(true);
+				close.gameObject.SetActive(true);
 			}
 		}
 		else
 		{
 			controllerClose.SetActive(false);
-			((Component)close).gameObject.SetActive(true);
+			close.gameObject.SetActive(true);
 		}
 	}
 
@@ -78,11 +78,11 @@ public class CHUDPopupSubScreen : IGameSubScreen
 		Accessibility.AccessibilityMgr.OnPopupMessage(this, titleText, messageText);
 		// Falls back to the sprite-only layout when either the texture slot or the texture is
 		// missing, hiding the slot if it exists.
-		if ((Object)customImage == (Object)null || (Object)customIcon == (Object)null)
+		if (customImage == null || customIcon == null)
 		{
-			if ((Object)customImage != (Object)null)
+			if (customImage != null)
 			{
-				((Component)customImage).gameObject.SetActive(false);
+				customImage.gameObject.SetActive(false);
 			}
 			SetMessageLegacy(titleText, messageText, iconName);
 			return;
@@ -90,21 +90,21 @@ public class CHUDPopupSubScreen : IGameSubScreen
 		// Titles are always shown in upper case.
 		title.text = titleText.ToUpper();
 		description.text = messageText;
-		if ((Object)customIcon != (Object)null)
+		if (customIcon != null)
 		{
-			((Component)image).gameObject.SetActive(false);
-			((Component)customImage).gameObject.SetActive(true);
+			image.gameObject.SetActive(false);
+			customImage.gameObject.SetActive(true);
 			customImage.mainTexture = customIcon;
 		}
 		else
 		{
-			((Component)customImage).gameObject.SetActive(false);
+			customImage.gameObject.SetActive(false);
 			if (string.IsNullOrEmpty(iconName))
 			{
-				((Component)image).gameObject.SetActive(false);
+				image.gameObject.SetActive(false);
 				return;
 			}
-			((Component)image).gameObject.SetActive(true);
+			image.gameObject.SetActive(true);
 			image.spriteName = iconName;
 		}
 	}
@@ -116,10 +116,10 @@ public class CHUDPopupSubScreen : IGameSubScreen
 		// A null or empty icon name hides the sprite instead of showing a blank one.
 		if (string.IsNullOrEmpty(iconName))
 		{
-			((Component)image).gameObject.SetActive(false);
+			image.gameObject.SetActive(false);
 			return;
 		}
-		((Component)image).gameObject.SetActive(true);
+		image.gameObject.SetActive(true);
 		image.spriteName = iconName;
 	}
 

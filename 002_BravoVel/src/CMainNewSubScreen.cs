@@ -56,13 +56,13 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		EventDelegate.Set(buttonStart.onClick, Forward);
 		EventDelegate.Set(buttonStartCure.onClick, Forward);
 		EventDelegate.Set(buttonStartOutbreak.onClick, Forward);
-		EventDelegate.Set(((Component)buttonClassic).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonSpeed).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonOfficial).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonCustom).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonTutorial).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonCure).GetComponent<UIImageButton>().onClick, ToggleClick);
-		EventDelegate.Set(((Component)buttonOutbreak).GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonClassic.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonSpeed.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonOfficial.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonCustom.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonTutorial.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonCure.GetComponent<UIImageButton>().onClick, ToggleClick);
+		EventDelegate.Set(buttonOutbreak.GetComponent<UIImageButton>().onClick, ToggleClick);
 		EventDelegate.Set(buttonClassic.onChange, () => OnClickType(IGame.GameType.Classic, null));
 		EventDelegate.Set(buttonSpeed.onChange, () => OnClickType(IGame.GameType.SpeedRun, "Click Speed Run"));
 		EventDelegate.Set(buttonOfficial.onChange, () => OnClickType(IGame.GameType.Official, "Click Official Scenario"));
@@ -75,8 +75,8 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		if (cureTheWorld)
 		{
 			EventDelegate.Set(buttonStartSTWScenario.onClick, Forward);
-			EventDelegate.Set(((Component)buttonSantasLittleHelper).GetComponent<UIImageButton>().onClick, ToggleClick);
-			EventDelegate.Set(((Component)buttonUltimateBoardGame).GetComponent<UIImageButton>().onClick, ToggleClick);
+			EventDelegate.Set(buttonSantasLittleHelper.GetComponent<UIImageButton>().onClick, ToggleClick);
+			EventDelegate.Set(buttonUltimateBoardGame.GetComponent<UIImageButton>().onClick, ToggleClick);
 			EventDelegate.Set(buttonSantasLittleHelper.onChange, () => OnClickScenarioType(IGame.GameType.Official, "christmas_spirit", "Click Official Scenario"));
 			EventDelegate.Set(buttonUltimateBoardGame.onChange, () => OnClickScenarioType(IGame.GameType.Official, "board_game", "Click Official Scenario"));
 		}
@@ -85,12 +85,12 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		// seasonal buttons are reached only by pointer.
 		FocusGroup focusGroup = new FocusGroup(EFocusGroupAxis.Vertical, new UIWidgetContainer[6]
 		{
-			((Component)buttonClassic).GetComponent<UIImageButton>(),
-			((Component)buttonOutbreak).GetComponent<UIImageButton>(),
-			((Component)buttonCure).GetComponent<UIImageButton>(),
-			((Component)buttonSpeed).GetComponent<UIImageButton>(),
-			((Component)buttonOfficial).GetComponent<UIImageButton>(),
-			((Component)buttonCustom).GetComponent<UIImageButton>()
+			buttonClassic.GetComponent<UIImageButton>(),
+			buttonOutbreak.GetComponent<UIImageButton>(),
+			buttonCure.GetComponent<UIImageButton>(),
+			buttonSpeed.GetComponent<UIImageButton>(),
+			buttonOfficial.GetComponent<UIImageButton>(),
+			buttonCustom.GetComponent<UIImageButton>()
 		});
 		this.FocusGroupController = new FocusGroupController(EFocusGroupAxis.Horizontal, new FocusGroup[1] { focusGroup });
 		focusGroup.OnFocus += OnFocusLeftMenu;
@@ -129,47 +129,47 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 	{
 		// The focus group can fire while the screen is hidden. Changing the game type then would
 		// alter the global state behind another screen.
-		if (!((Behaviour)this).isActiveAndEnabled)
+		if (!isActiveAndEnabled)
 		{
 			return;
 		}
-		UIToggle component = ((Component)btn).GetComponent<UIToggle>();
+		UIToggle focusedToggle = btn.GetComponent<UIToggle>();
 		// The type starts as the current one, so a focused widget that matches no button leaves
 		// the mode unchanged.
 		IGame.GameType gameType = CGameManager.gameType;
-		if ((Object)(object)component == (Object)(object)buttonClassic)
+		if (focusedToggle == buttonClassic)
 		{
 			gameType = IGame.GameType.Classic;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonSpeed)
+		else if (focusedToggle == buttonSpeed)
 		{
 			gameType = IGame.GameType.SpeedRun;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonOfficial)
+		else if (focusedToggle == buttonOfficial)
 		{
 			gameType = IGame.GameType.Official;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonCustom)
+		else if (focusedToggle == buttonCustom)
 		{
 			gameType = IGame.GameType.Custom;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonTutorial)
+		else if (focusedToggle == buttonTutorial)
 		{
 			gameType = IGame.GameType.Tutorial;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonCure)
+		else if (focusedToggle == buttonCure)
 		{
 			gameType = IGame.GameType.Cure;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonStartCureTutorial)
+		else if (focusedToggle == buttonStartCureTutorial)
 		{
 			gameType = IGame.GameType.CureTutorial;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonStartTutorial)
+		else if (focusedToggle == buttonStartTutorial)
 		{
 			gameType = IGame.GameType.Tutorial;
 		}
-		else if ((Object)(object)component == (Object)(object)buttonOutbreak)
+		else if (focusedToggle == buttonOutbreak)
 		{
 			gameType = IGame.GameType.Outbreak;
 		}
@@ -196,41 +196,41 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		{
 			if (CUIManager.instance.IsHovering())
 			{
-				UIToggle component = CUIManager.instance.GetHover().GetComponent<UIToggle>();
+				UIToggle hoveredToggle = CUIManager.instance.GetHover().GetComponent<UIToggle>();
 				IGame.GameType gameType = CGameManager.gameType;
-				if ((Object)(object)component == (Object)(object)buttonClassic)
+				if (hoveredToggle == buttonClassic)
 				{
 					gameType = IGame.GameType.Classic;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonSpeed)
+				else if (hoveredToggle == buttonSpeed)
 				{
 					gameType = IGame.GameType.SpeedRun;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonOfficial)
+				else if (hoveredToggle == buttonOfficial)
 				{
 					gameType = IGame.GameType.Official;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonCustom)
+				else if (hoveredToggle == buttonCustom)
 				{
 					gameType = IGame.GameType.Custom;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonTutorial)
+				else if (hoveredToggle == buttonTutorial)
 				{
 					gameType = IGame.GameType.Tutorial;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonCure)
+				else if (hoveredToggle == buttonCure)
 				{
 					gameType = IGame.GameType.Cure;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonStartCureTutorial)
+				else if (hoveredToggle == buttonStartCureTutorial)
 				{
 					gameType = IGame.GameType.CureTutorial;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonStartTutorial)
+				else if (hoveredToggle == buttonStartTutorial)
 				{
 					gameType = IGame.GameType.Tutorial;
 				}
-				else if ((Object)(object)component == (Object)(object)buttonOutbreak)
+				else if (hoveredToggle == buttonOutbreak)
 				{
 					gameType = IGame.GameType.Outbreak;
 				}
@@ -335,12 +335,12 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 
 	private void ToggleClick()
 	{
-		if (!((Object)(object)currentToggle == (Object)null))
+		if (currentToggle != null)
 		{
 			// A second click on the same toggle within 0.3 seconds starts the mode, for example
 			// clicks at 10.00 s and 10.25 s. With a controller active, one click is enough. If
 			// currentToggle is null, clicks are ignored and no time is recorded.
-			if (CSteamControllerManager.instance.controllerActive || ((Object)(object)lastClicked == (Object)currentToggle && lastClicked.value && Time.realtimeSinceStartup - clickTime < 0.3f))
+			if (CSteamControllerManager.instance.controllerActive || (lastClicked == currentToggle && lastClicked.value && Time.realtimeSinceStartup - clickTime < 0.3f))
 			{
 				Forward();
 				return;
@@ -358,7 +358,7 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		// Only the switch-on event counts, which stops a deselected toggle from resetting the
 		// mode. The tutorial types come from plain buttons with no toggle, so they skip this
 		// check.
-		if (gameMode != IGame.GameType.CureTutorial && gameMode != IGame.GameType.Tutorial && (!((Object)(object)UIToggle.current != (Object)null) || !UIToggle.current.value))
+		if (gameMode != IGame.GameType.CureTutorial && gameMode != IGame.GameType.Tutorial && (UIToggle.current == null || !UIToggle.current.value))
 		{
 			return;
 		}
@@ -375,7 +375,7 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 	private void OnClickScenarioType(IGame.GameType gameMode, string scenarioID, string analytics)
 	{
 		// As in OnClickType, only the toggle being switched on reacts.
-		if ((Object)(object)UIToggle.current != (Object)null && UIToggle.current.value)
+		if (UIToggle.current != null && UIToggle.current.value)
 		{
 			if (!string.IsNullOrEmpty(analytics))
 			{
@@ -387,7 +387,7 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 
 	private void SetGameTypeSTWScenario(IGame.GameType gameMode, ScenarioInformation scenInfo)
 	{
-		string text;
+		string imageSprite;
 		// Rebinding on every call points the more-information button at the shared official sub
 		// screen, which also receives the chosen scenario so that Forward can run it from this
 		// menu.
@@ -398,35 +398,35 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		// is left as the last SetGameType call set it.
 		curePanel.SetActive(false);
 		standardPanel.SetActive(false);
-		text = null;
+		imageSprite = null;
 		// Only the two scenario ids wired in Initialise are handled. Any other id leaves the
-		// titles untouched and clears the artwork sprite name, because text stays null.
+		// titles untouched and clears the artwork sprite name, because imageSprite stays null.
 		switch (scenInfo.id)
 		{
 		case "christmas_spirit":
-			((Component)moreInformationButtonSTW).gameObject.SetActive(false);
+			moreInformationButtonSTW.gameObject.SetActive(false);
 			textTypeTitleSTWScenario.text = CLocalisationManager.GetText("Santa's Little Helper");
 			textTypeDescriptionSTWScenario.text = CLocalisationManager.GetText("The world is dark and gloomy. Boring governments worldwide have banned holidays, laughter and celebrations. Humanity has forgotten how to have fun - people dress in grey and spend all their time working. Luckily, the Neurax Worm has teamed up with Santa and is determined to infect the whole world with joy and happiness.\nCan Santa's little helper make a miracle happen?");
-			text = "event_christmas";
+			imageSprite = "event_christmas";
 			((CMainOfficialSubScreen)gameScreen.GetSubScreen("Menu_Sub_Official")).SetCurrentSTWScenario(scenInfo);
 			STWScenarioDescriptionScrollbar.value = 0f;
 			break;
 		case "board_game":
-			((Component)moreInformationButtonSTW).gameObject.SetActive(true);
+			moreInformationButtonSTW.gameObject.SetActive(true);
 			textTypeTitleSTWScenario.text = CLocalisationManager.GetText("Ultimate Board Games");
 			textTypeDescriptionSTWScenario.text = CLocalisationManager.GetText("Investors have given you TWO YEARS to design, produce and distribute a new board game. Can you top the sales charts in that time?");
-			text = "event_boardgame";
+			imageSprite = "event_boardgame";
 			((CMainOfficialSubScreen)gameScreen.GetSubScreen("Menu_Sub_Official")).SetCurrentSTWScenario(scenInfo);
 			STWScenarioDescriptionScrollbar.value = 0f;
 			break;
 		}
-		spriteTypeImageSTWScenario.spriteName = text;
+		spriteTypeImageSTWScenario.spriteName = imageSprite;
 		spriteTypeImageSTWScenario.MarkAsChanged();
 	}
 
 	private void SetGameType(IGame.GameType eType)
 	{
-		string text;
+		string spritePrefix;
 		CGameManager.gameType = eType;
 		// With cureTheWorld set, a Tutorial request is stored as CureTutorial. The panels and the
 		// switch below still use eType, so the standard panel and the classic tutorial text are
@@ -439,7 +439,7 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		curePanel.SetActive(eType == IGame.GameType.Cure);
 		standardPanel.SetActive(eType != IGame.GameType.Cure && eType != IGame.GameType.Outbreak);
 		scenarioPanelSTW.SetActive(false);
-		text = null;
+		spritePrefix = null;
 		// Types not listed (Invalid, VersusMP, CoopMP) return here, before the DLC label and the
 		// artwork update run.
 		switch (eType)
@@ -449,16 +449,16 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		case IGame.GameType.Classic:
 			textTypeTitle.text = CLocalisationManager.GetText("FE_Game_Mode_Classic");
 			textTypeDescription.text = CLocalisationManager.GetText("FE_Game_Mode_Classic_Text");
-			text = "Classic_Mode_";
+			spritePrefix = "Classic_Mode_";
 			if (!cureTheWorld)
 			{
-				((Component)buttonStartTutorial).gameObject.SetActive(true);
+				buttonStartTutorial.gameObject.SetActive(true);
 			}
 			break;
 		case IGame.GameType.SpeedRun:
 			textTypeTitle.text = CLocalisationManager.GetText("Speed Run");
 			textTypeDescription.text = CLocalisationManager.GetText("FE_Game_Mode_Speed_Run_Text");
-			text = "Speedrun_Mode_";
+			spritePrefix = "Speedrun_Mode_";
 			buttonStartTutorial.gameObject.SetActive(false);
 			break;
 		case IGame.GameType.Official:
@@ -466,27 +466,27 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 			textTypeDescription.text = CLocalisationManager.GetText("FE_Game_Mode_Official_Scenarios_Text");
 			if (cureTheWorld)
 			{
-				text = "Scenario_Mode_Cure_";
+				spritePrefix = "Scenario_Mode_Cure_";
 			}
 			else
 			{
-				text = "Scenario_Mode_";
+				spritePrefix = "Scenario_Mode_";
 			}
 			buttonStartTutorial.gameObject.SetActive(false);
 			break;
 		case IGame.GameType.Custom:
 			textTypeTitle.text = CLocalisationManager.GetText("FE_Game_Mode_Custom_Scenarios");
 			textTypeDescription.text = CLocalisationManager.GetText("FE_Game_Mode_Custom_Scenarios_Text");
-			text = "Custom_Scenario_Mode_";
+			spritePrefix = "Custom_Scenario_Mode_";
 			buttonStartTutorial.gameObject.SetActive(false);
 			break;
 		case IGame.GameType.Tutorial:
 			textTypeTitle.text = CLocalisationManager.GetText("FE_Help_Tutorial");
 			textTypeDescription.text = CLocalisationManager.GetText("FE_Game_Mode_Tutorial_Text");
-			text = "Tutorial_Mode_";
+			spritePrefix = "Tutorial_Mode_";
 			if (cureTheWorld)
 			{
-				text = "Tutorial_Mode_Cure_";
+				spritePrefix = "Tutorial_Mode_Cure_";
 			}
 			else
 			{
@@ -522,10 +522,10 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		// Cure and Outbreak use their own panels, so the standard artwork is left alone for them.
 		// The prefix gets "A" for the image and "B" for the glow, so "Classic_Mode_" gives
 		// "Classic_Mode_A" and "Classic_Mode_B".
-		if (text != null && eType != IGame.GameType.Cure && eType != IGame.GameType.Outbreak)
+		if (spritePrefix != null && eType != IGame.GameType.Cure && eType != IGame.GameType.Outbreak)
 		{
-			spriteTypeImage.spriteName = text + "A";
-			spriteTypeGlow.spriteName = text + "B";
+			spriteTypeImage.spriteName = spritePrefix + "A";
+			spriteTypeGlow.spriteName = spritePrefix + "B";
 			spriteTypeImage.MarkAsChanged();
 			spriteTypeImage.MakePixelPerfect();
 			spriteTypeGlow.MarkAsChanged();
@@ -538,11 +538,11 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 		switch (CGameManager.gameType)
 		{
 		case IGame.GameType.Classic:
-			((CUIManager)CUIManager.instance).SaveBreadcrumbCurrent();
+			CUIManager.instance.SaveBreadcrumbCurrent();
 			CGameManager.CreateGame(null, Disease.EDiseaseType.BACTERIA);
 			break;
 		case IGame.GameType.Outbreak:
-			((CUIManager)CUIManager.instance).SaveBreadcrumbCurrent();
+			CUIManager.instance.SaveBreadcrumbCurrent();
 			CGameManager.CreateGame(null, Disease.EDiseaseType.BACTERIA);
 			break;
 		case IGame.GameType.Cure:
@@ -558,7 +558,7 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 			}
 			break;
 		case IGame.GameType.SpeedRun:
-			((CUIManager)CUIManager.instance).SaveBreadcrumbCurrent();
+			CUIManager.instance.SaveBreadcrumbCurrent();
 			CUIManager.instance.SetSubScreen(gameScreen.GetSubScreen("Menu_Sub_Speedrun"));
 			break;
 		case IGame.GameType.Official:
@@ -569,11 +569,11 @@ public class CMainNewSubScreen : CMainSubScreen, BravoVel.ITutorial
 				((CMainOfficialSubScreen)gameScreen.GetSubScreen("Menu_Sub_Official")).RunScenarioFromSTWMenu();
 				break;
 			}
-			((CUIManager)CUIManager.instance).SaveBreadcrumbCurrent();
+			CUIManager.instance.SaveBreadcrumbCurrent();
 			CUIManager.instance.SetSubScreen(gameScreen.GetSubScreen("Menu_Sub_Official"));
 			break;
 		case IGame.GameType.Custom:
-			((CUIManager)CUIManager.instance).SaveBreadcrumbCurrent();
+			CUIManager.instance.SaveBreadcrumbCurrent();
 			CUIManager.instance.SetSubScreen(gameScreen.GetSubScreen("Menu_Sub_Custom"));
 			break;
 		case IGame.GameType.Tutorial:

@@ -54,7 +54,7 @@ public class COptionsManager : MonoBehaviour
         {
             this.mbExtraPopups = value == EState.On;
             IGame game = CGameManager.game;
-            if (!((UnityEngine.Object)game != (UnityEngine.Object)null))
+            if (game == null)
                 return;
             game.UpdateExtraPopups(this.mbExtraPopups);
         }
@@ -86,7 +86,7 @@ public class COptionsManager : MonoBehaviour
         set
         {
             this.meInterfaceType = value;
-            this.interfaceObjects.RemoveWhere(o => (UnityEngine.Object)o == (UnityEngine.Object)null);
+            this.interfaceObjects.RemoveWhere(o => o == null);
             foreach (GameObject current in this.interfaceObjects)
                 current.SetActive(this.meInterfaceType == EInterfaceType.Full);
         }
@@ -106,7 +106,7 @@ public class COptionsManager : MonoBehaviour
 
     public void AddDynamicsObject(GameObject ob)
     {
-        if (!((UnityEngine.Object)ob != (UnityEngine.Object)null))
+        if (ob == null)
             return;
         this.mpDynamicsObjects.Add(ob);
         ob.SetActive(this.videoSettings.dynamicEffects == EState.On);
@@ -114,7 +114,7 @@ public class COptionsManager : MonoBehaviour
 
     public void AddParticlesObject(GameObject object_)
     {
-        if (!((UnityEngine.Object)object_ != (UnityEngine.Object)null))
+        if (object_ == null)
             return;
         this.mpParticlesObjects.Add(object_);
         object_.SetActive(this.videoSettings.particleEffects == EState.On);
@@ -179,14 +179,14 @@ public class COptionsManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        if ((UnityEngine.Object)COptionsManager.instance != (UnityEngine.Object)null)
+        if (COptionsManager.instance != null)
         {
-            UnityEngine.Object.Destroy((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
         }
         else
         {
             COptionsManager.instance = this;
-            UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object)this.gameObject);
+            UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
             this.LoadPrefs();
         }
     }
@@ -222,19 +222,19 @@ public class COptionsManager : MonoBehaviour
         string status = PlayerPrefs.GetString("Pity_Mode_Popup_Status", "");
         if (string.IsNullOrEmpty(status))
             return 0;
-        string[] strArray1 = status.Split(new char[1]
+        string[] parts = status.Split(new char[1]
         {
       '_'
         }, StringSplitOptions.RemoveEmptyEntries);
-        if (strArray1.Length >= 2)
+        if (parts.Length >= 2)
         {
             int result = 0;
             // An unparsable count leaves result at 0, which then reads as 0 whether or not the
             // type matches.
-            int.TryParse(strArray1[1], out result);
+            int.TryParse(parts[1], out result);
             if (result < 0)
                 return result;
-            if (strArray1[0] == type.ToString())
+            if (parts[0] == type.ToString())
                 return result;
         }
         return 0;
@@ -277,7 +277,7 @@ public class COptionsManager : MonoBehaviour
         }
         catch (UnauthorizedAccessException ex)
         {
-            UnityEngine.Debug.LogError((object)ex.Message);
+            UnityEngine.Debug.LogError(ex.Message);
         }
         PlayerPrefs.SetString("Pref_General_PlayVideo", this.videoSettings.playVideo.ToString());
         PlayerPrefs.SetString("Pref_Video_Dynamics", this.videoSettings.dynamicEffects.ToString());
@@ -299,38 +299,38 @@ public class COptionsManager : MonoBehaviour
     {
         var writeConfig = false;
         var writeDefaultConfig = false;
-        var str1 = Path.Combine(Application.persistentDataPath, "VideoConfig.txt");
-        var str2 = "VideoConfig.txt";
+        var configPath = Path.Combine(Application.persistentDataPath, "VideoConfig.txt");
+        var localConfigPath = "VideoConfig.txt";
         try
         {
-            if (File.Exists(str1))
+            if (File.Exists(configPath))
             {
                 writeConfig = true;
-                using (var streamReader = new StreamReader(str1))
+                using (var streamReader = new StreamReader(configPath))
                 {
                     // ReadToEnd consumes the whole file, so this loop runs at most once.
                     while (streamReader.Peek() >= 0)
                     {
-                        string str3 = streamReader.ReadToEnd();
-                        DataImporter.UnserializeData<CVideoSettings>(this.videoSettings, str3, "videooptions", false);
+                        string configText = streamReader.ReadToEnd();
+                        DataImporter.UnserializeData<CVideoSettings>(this.videoSettings, configText, "videooptions", false);
                     }
                 }
             }
-            else if (File.Exists(str2))
+            else if (File.Exists(localConfigPath))
             {
                 writeConfig = true;
-                using (var streamReader = new StreamReader(str2))
+                using (var streamReader = new StreamReader(localConfigPath))
                 {
                     while (streamReader.Peek() >= 0)
                     {
-                        string str3 = streamReader.ReadToEnd();
-                        DataImporter.UnserializeData<CVideoSettings>(this.videoSettings, str3, "videooptions", false);
+                        string configText = streamReader.ReadToEnd();
+                        DataImporter.UnserializeData<CVideoSettings>(this.videoSettings, configText, "videooptions", false);
                     }
                 }
             }
             else
             {
-                UnityEngine.Debug.Log((object)"Config file not detected creating default");
+                UnityEngine.Debug.Log("Config file not detected creating default");
                 // The width key marks legacy prefs from older saves; a missing or bad enum string
                 // throws and is caught below, leaving earlier fields set.
                 if (PlayerPrefs.HasKey("Pref_Video_ResolutionW"))
@@ -352,7 +352,7 @@ public class COptionsManager : MonoBehaviour
                     // The default is written to disk and LoadPrefs is called again so the file
                     // branch reads it. That nested call also applies and rewrites settings before
                     // the text is parsed here again.
-                    File.WriteAllText(str1, defaultConfig.text);
+                    File.WriteAllText(configPath, defaultConfig.text);
                     this.LoadPrefs();
                     DataImporter.UnserializeData<CVideoSettings>(this.videoSettings, defaultConfig.text, "videooptions", false);
                 }
@@ -363,7 +363,7 @@ public class COptionsManager : MonoBehaviour
         }
         catch (Exception ex)
         {
-            UnityEngine.Debug.Log((object)ex.Message);
+            UnityEngine.Debug.Log(ex.Message);
         }
         // Must run before the run-in-background logic below, which reads mbBackPause.
         this.LoadInGamePrefs();
@@ -374,34 +374,34 @@ public class COptionsManager : MonoBehaviour
             this.videoSettings.windowWidth = Mathf.Max(this.videoSettings.windowWidth, 800);
             this.videoSettings.windowHeight = Mathf.Max(this.videoSettings.windowHeight, 600);
             Resolution[] resolutions = Screen.resolutions;
-            bool flag1 = false;
-            bool flag2 = false;
+            bool widthSupported = false;
+            bool heightSupported = false;
             // Width and height are matched on their own, so 1280x1080 passes if some mode has
             // width 1280 and another has height 1080.
             foreach (Resolution resolution in resolutions)
             {
                 if (this.videoSettings.windowWidth == resolution.width)
-                    flag1 = true;
+                    widthSupported = true;
                 if (this.videoSettings.windowHeight == resolution.height)
-                    flag2 = true;
+                    heightSupported = true;
             }
-            if (flag1 && flag2)
+            if (widthSupported && heightSupported)
             {
-                UnityEngine.Debug.Log((object)("Setting resolution: " + (object)this.videoSettings.windowWidth + "x" + (object)this.videoSettings.windowHeight));
+                UnityEngine.Debug.Log("Setting resolution: " + this.videoSettings.windowWidth + "x" + this.videoSettings.windowHeight);
                 Screen.SetResolution(this.videoSettings.windowWidth, this.videoSettings.windowHeight, this.videoSettings.windowMode == EWindowedType.Fullscreen);
             }
             else
             {
                 this.videoSettings.windowWidth = Screen.width;
                 this.videoSettings.windowHeight = Screen.height;
-                UnityEngine.Debug.Log((object)("Could not find supported resolution, using native: " + (object)this.videoSettings.windowWidth + "x" + (object)this.videoSettings.windowHeight));
+                UnityEngine.Debug.Log("Could not find supported resolution, using native: " + this.videoSettings.windowWidth + "x" + this.videoSettings.windowHeight);
             }
         }
         else
         {
             this.videoSettings.windowWidth = Screen.width;
             this.videoSettings.windowHeight = Screen.height;
-            UnityEngine.Debug.Log((object)("Found native resolution: " + (object)this.videoSettings.windowWidth + "x" + (object)this.videoSettings.windowHeight));
+            UnityEngine.Debug.Log("Found native resolution: " + this.videoSettings.windowWidth + "x" + this.videoSettings.windowHeight);
         }
         Application.runInBackground = !this.mbBackPause || CGameManager.IsMultiplayerGame;
         PlayerPrefs.SetInt("isRunInBG", !this.mbBackPause ? 1 : 0);
@@ -414,7 +414,7 @@ public class COptionsManager : MonoBehaviour
         var data = DataExporter.SerializeData<CVideoSettings>(this.videoSettings, "videooptions", ":");
         // This write is outside the try, so an IO failure here propagates to the caller, including
         // Awake.
-        File.WriteAllText(str1, data);
+        File.WriteAllText(configPath, data);
     }
 
     public void LoadInGamePrefs()
@@ -439,13 +439,13 @@ public class COptionsManager : MonoBehaviour
         this.mouseSensivity = PlayerPrefs.GetFloat("Pref_General_Mouse_Sensitivity", 0.9f);
         this.keySensivity = PlayerPrefs.GetFloat("Pref_General_Key_Sensitivity", 0.9f);
         this.mbPityMode = PlayerPrefs.GetInt("Pref_General_PityMode", 0) == 1;
-        string str = PlayerPrefs.GetString("Pref_General_Interface", EInterfaceType.Full.ToString());
+        string prefValue = PlayerPrefs.GetString("Pref_General_Interface", EInterfaceType.Full.ToString());
         // Enum.Parse throws on an unknown stored name; nothing in this method catches it.
-        this.meInterfaceType = (EInterfaceType)Enum.Parse(typeof(EInterfaceType), str);
-        str = PlayerPrefs.GetString("Pref_General_PlayVideo", EState.On.ToString());
-        this.videoSettings.playVideo = (EState)Enum.Parse(typeof(EState), str);
-        str = PlayerPrefs.GetString("Pref_General_Tooltip", EState.On.ToString());
-        this.meTooltips = (EState)Enum.Parse(typeof(EState), str);
+        this.meInterfaceType = (EInterfaceType)Enum.Parse(typeof(EInterfaceType), prefValue);
+        prefValue = PlayerPrefs.GetString("Pref_General_PlayVideo", EState.On.ToString());
+        this.videoSettings.playVideo = (EState)Enum.Parse(typeof(EState), prefValue);
+        prefValue = PlayerPrefs.GetString("Pref_General_Tooltip", EState.On.ToString());
+        this.meTooltips = (EState)Enum.Parse(typeof(EState), prefValue);
     }
 
     public bool IsCurrentVersion()
@@ -474,9 +474,9 @@ public class COptionsManager : MonoBehaviour
     /// </summary>
     public void StatsLoaded()
     {
-        string str = CLocalisationManager.ActiveLanguage;
+        string activeLanguage = CLocalisationManager.ActiveLanguage;
         // Any nonempty language that LanguageExists accepts is kept, with no Steam lookup.
-        if (!string.IsNullOrEmpty(str) && CLocalisationManager.LanguageExists(str))
+        if (!string.IsNullOrEmpty(activeLanguage) && CLocalisationManager.LanguageExists(activeLanguage))
             return;
         string language = null;
         string currentGameLanguage = Steamworks.SteamApps.GetCurrentGameLanguage();
@@ -486,7 +486,7 @@ public class COptionsManager : MonoBehaviour
         {
             language = "English";
         }
-        UnityEngine.Debug.Log((object)("SET ACTIVE LANGUAGE: " + language));
+        UnityEngine.Debug.Log("SET ACTIVE LANGUAGE: " + language);
         CLocalisationManager.ActiveLanguage = language;
         PlayerPrefs.SetString("Pref_Accessability_Language", language);
     }
@@ -506,7 +506,7 @@ public class COptionsManager : MonoBehaviour
         this.tooltipObjects.Add(tooltip);
         if (tooltip.ignoreOptionsSettings)
             return;
-        ((Component)tooltip).gameObject.SetActive(this.Tooltips == EState.On);
+        tooltip.gameObject.SetActive(this.Tooltips == EState.On);
     }
 
     public void UnregisterTooltip(TooltipBase tooltip)
@@ -520,7 +520,7 @@ public class COptionsManager : MonoBehaviour
     /// </summary>
     public void RegisterInterface(GameObject interface_)
     {
-        this.interfaceObjects.RemoveWhere(o => (UnityEngine.Object)o == (UnityEngine.Object)null);
+        this.interfaceObjects.RemoveWhere(o => o == null);
         this.interfaceObjects.Add(interface_);
         interface_.SetActive(this.InterfaceType == EInterfaceType.Full);
     }

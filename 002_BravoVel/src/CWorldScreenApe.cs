@@ -63,17 +63,17 @@ public class CWorldScreenApe : CWorldScreen
       if (this.apeStatusBuffer == null)
       {
         this.apeStatusBuffer = new List<StatusLabel>();
-        Transform transform = this.apeStatusGrid.transform;
+        Transform gridTransform = this.apeStatusGrid.transform;
         // The cursor anchors are bound to the human StatusContents panel, not apeStatusContents.
-        UIPanel component = this.StatusContents.GetComponent<UIPanel>();
+        UIPanel statusPanel = this.StatusContents.GetComponent<UIPanel>();
         for (int index = 0; index < World.instance.countries.Count; ++index)
         {
           StatusLabel statusLabel = UnityEngine.Object.Instantiate<StatusLabel>(this.statusTemplate);
-          statusLabel.transform.parent = transform;
+          statusLabel.transform.parent = gridTransform;
           statusLabel.transform.localScale = Vector3.one;
           statusLabel.transform.localPosition = Vector3.zero;
-          for (int index1 = 0; index1 < statusLabel.cursorAnchors.Length; ++index1)
-            statusLabel.cursorAnchors[index1].panel = component;
+          for (int anchorIndex = 0; anchorIndex < statusLabel.cursorAnchors.Length; ++anchorIndex)
+            statusLabel.cursorAnchors[anchorIndex].panel = statusPanel;
           this.apeStatusBuffer.Add(statusLabel);
         }
       }
@@ -150,16 +150,16 @@ public class CWorldScreenApe : CWorldScreen
     MiniMapController.instance.RefreshFilters();
   }
 
-  public void SetApeUIVisible(bool b, bool force = false)
+  public void SetApeUIVisible(bool visible, bool force = false)
   {
     // This returns early when nothing changes, unless force is set. Hiding also resets the view to
     // the human chart and list, but it does not change currentTab.
-    if (!((this.apeUIVisible != b) | force))
+    if (!((this.apeUIVisible != visible) | force))
       return;
-    this.apeUIVisible = b;
-    this.graphGlyphHumanApe.SetActive(b);
-    this.graphGlyphEarly.SetActive(!b);
-    if (!b)
+    this.apeUIVisible = visible;
+    this.graphGlyphHumanApe.SetActive(visible);
+    this.graphGlyphEarly.SetActive(!visible);
+    if (!visible)
     {
       this.apePieChart.gameObject.SetActive(false);
       this.apeChartTotal.gameObject.SetActive(false);
@@ -168,7 +168,7 @@ public class CWorldScreenApe : CWorldScreen
       NGUITools.SetActive(this.humanCountryContainer, true);
       NGUITools.SetActive(this.apeCountryContainer, false);
     }
-    NGUITools.SetActive(this.apeToggleParent, b);
+    NGUITools.SetActive(this.apeToggleParent, visible);
   }
 
   public override void Refresh()
@@ -235,32 +235,32 @@ public class CWorldScreenApe : CWorldScreen
   {
     // The row count is the longest of the three columns. Shorter columns get null in later rows,
     // and rows past the longest are hidden.
-    int num = healthyCountries.Count;
-    if (infectedCountries.Count > num)
-      num = infectedCountries.Count;
-    if (deadCountries.Count > num)
-      num = deadCountries.Count;
+    int rowCount = healthyCountries.Count;
+    if (infectedCountries.Count > rowCount)
+      rowCount = infectedCountries.Count;
+    if (deadCountries.Count > rowCount)
+      rowCount = deadCountries.Count;
     int count = this.apeStatusBuffer.Count;
-    Vector3 zero = Vector3.zero;
+    Vector3 rowPosition = Vector3.zero;
     for (int index = 0; index < count; ++index)
     {
       StatusLabel statusLabel = this.apeStatusBuffer[index];
-      if (index >= num)
+      if (index >= rowCount)
       {
         statusLabel.gameObject.SetActive(false);
       }
       else
       {
         statusLabel.gameObject.SetActive(true);
-        Country country1 = index < healthyCountries.Count ? healthyCountries[index] : null;
-        Country country2 = index < infectedCountries.Count ? infectedCountries[index] : null;
-        Country country3 = index < deadCountries.Count ? deadCountries[index] : null;
+        Country healthyCountry = index < healthyCountries.Count ? healthyCountries[index] : null;
+        Country infectedCountry = index < infectedCountries.Count ? infectedCountries[index] : null;
+        Country deadCountry = index < deadCountries.Count ? deadCountries[index] : null;
         // Even rows are flagged so that row shading alternates.
-        statusLabel.SetCountries(country1, country2, country3, index % 2 == 0, true, 1);
+        statusLabel.SetCountries(healthyCountry, infectedCountry, deadCountry, index % 2 == 0, true, 1);
         // Rows are placed by hand 34 units apart going down, for example row 3 at y = -102. The
         // Reposition call afterwards runs the grid's own layout.
-        zero.y = index * -34;
-        statusLabel.transform.localPosition = zero;
+        rowPosition.y = index * -34;
+        statusLabel.transform.localPosition = rowPosition;
       }
     }
     this.apeStatusScroll.ForceUpdate();

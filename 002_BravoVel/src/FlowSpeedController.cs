@@ -23,7 +23,7 @@ public class FlowSpeedController : MonoBehaviour
     public void UpdateSpeed()
     {
         // The small floor keeps the flow speed above zero even when the game is paused.
-        this.system.speed = Mathf.Max(1E-07f, this.baseSpeed * ((!(CGameManager.game != null)) ? 1f : (float)CGameManager.game.ActualSpeed));
+        this.system.speed = Mathf.Max(1E-07f, this.baseSpeed * ((CGameManager.game == null) ? 1f : (float)CGameManager.game.ActualSpeed));
     }
 
     private float baseSpeed = 1f;

@@ -22,18 +22,18 @@ public class MPGameStats : GameStats
         }
         // Capped at this disease's controlled count so the unsigned subtraction below cannot wrap:
         // 100 controlled against 150 gives 0 single.
-        ulong num = (ulong)other.GetCurrentTotalUncontrolledInfected();
-        if (num > (ulong)disease.totalControlledInfected)
+        ulong otherUncontrolledInfected = (ulong)other.GetCurrentTotalUncontrolledInfected();
+        if (otherUncontrolledInfected > (ulong)disease.totalControlledInfected)
         {
-            num = (ulong)disease.totalControlledInfected;
+            otherUncontrolledInfected = (ulong)disease.totalControlledInfected;
         }
         totalUninfected = (ulong)disease.totalUninfected;
         totalUncontrolledInfected = (ulong)disease.GetCurrentTotalUncontrolledInfected();
-        totalShared = totalUncontrolledInfected + num;
-        totalSingleInfected = (ulong)disease.totalControlledInfected - num;
+        totalShared = totalUncontrolledInfected + otherUncontrolledInfected;
+        totalSingleInfected = (ulong)disease.totalControlledInfected - otherUncontrolledInfected;
         if (CGameManager.IsCoopMPGame)
         {
-            geneticDomination = ((CoopDisease)(object)disease).currentScore;
+            geneticDomination = ((CoopDisease)disease).currentScore;
         }
     }
 }

@@ -287,7 +287,7 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 			p2_deadText.text = diseaseForOtherPlayer.totalKilled.ToString();
 		}
 		// Everything below this point only runs while a replay is playing.
-		if (!(World.instance != null) || !replayStarted)
+		if (World.instance == null || !replayStarted)
 		{
 			return;
 		}
@@ -690,10 +690,10 @@ public class MultiplayerEndScreen : MultiPlayerGraphScreen
 		Disease diseaseForCurrentPlayer = GetDiseaseForCurrentPlayer();
 		GetDiseaseForOtherPlayer();
 		replayTurnLabel.text = CLocalisationManager.GetText("FE_EndGame_Days").Replace("%days", "0");
-		bool flag = diseaseForCurrentPlayer.id == dominantPlayer;
+		bool isDominant = diseaseForCurrentPlayer.id == dominantPlayer;
 		// Victory when the viewed disease is the world winner, or when both diseases were cured
 		// and the viewed player is dominant.
-		if ((bothDiseasesCured && flag) || diseaseForCurrentPlayer.id == winningPlayer)
+		if ((bothDiseasesCured && isDominant) || diseaseForCurrentPlayer.id == winningPlayer)
 		{
 			background.spriteName = "Red_Bg_01";
 			mainTitle.text = CLocalisationManager.GetText("FE_EndGame_MainTitle_Victory");

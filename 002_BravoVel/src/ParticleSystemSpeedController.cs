@@ -21,7 +21,7 @@ public class ParticleSystemSpeedController : MonoBehaviour
     public void UpdateSpeed()
     {
         // Unlike the flow speed, this can reach zero, freezing particles while the game is paused.
-        this.system.playbackSpeed = this.baseSpeed * ((!(CGameManager.game != null)) ? 1f : ((float)CGameManager.game.ActualSpeed));
+        this.system.playbackSpeed = this.baseSpeed * ((CGameManager.game == null) ? 1f : ((float)CGameManager.game.ActualSpeed));
     }
 
     public float baseSpeed = 1f;
