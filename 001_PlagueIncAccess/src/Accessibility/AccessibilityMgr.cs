@@ -1072,6 +1072,9 @@ namespace Accessibility
             try
             {
                 if (HasHealthyActiveScreen()) return;
+                // The game has already acted on a key that went down this frame, and the key is routed
+                // after this poll: a screen bound now would act on it a second time.
+                if (UnityEngine.Input.anyKeyDown) return;
                 float now = Time.unscaledTime;
                 // Unscaled time, so this still advances while the game is paused with timeScale 0.
                 if (now - s_lastStaleRebindAt < 1f) return;
