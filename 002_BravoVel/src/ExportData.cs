@@ -118,11 +118,7 @@ public class ExportData : IDisposable
 			{
 				imageCounter = new Dictionary<string, int>();
 			}
-			if (!imageCounter.ContainsKey(name))
-			{
-				imageCounter[name] = 1;
-			}
-			imageCounter[name]--;
+			imageCounter[name] = (imageCounter.ContainsKey(name) ? imageCounter[name] : 1) - 1;
 			if (imageCounter[name] <= 0)
 			{
 				Debug.Log("Delete " + name);
