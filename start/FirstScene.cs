@@ -84,7 +84,6 @@ namespace Start
                 // A challenge button is its own toggle and button (the code reads both off the copy).
                 s.diseaseTemplate.gameObject.AddComponent<UIToggle>().group = 5;
                 s.diseaseTemplate.uiButton = s.diseaseTemplate.gameObject.AddComponent<UIButton>();
-                LastChild(s.diseaseTemplate.diseaseName.transform); // a button reads as its name
             }),
             S<CMainOfficialSubScreen>("Menu_Sub_Official"),
             S<CMainCustomSubScreen>("Menu_Sub_Custom", set: c =>
@@ -278,11 +277,11 @@ namespace Start
             for (int i = 0; i < 10; i++) Child("action" + i, c.actionsParent.transform).AddComponent<UILabel>();
         }
 
-        // The pause menu's save page: a slot reads as its name, Back as its label, and the load
+        // The pause menu's save page: Back, after the slots, reads as its label, and the load
         // page's buttons it inherits are not on it.
         static void PauseSavePage(CPauseSaveSubScreen s)
         {
-            LastChild(s.buttonTemplate.gameName.transform);
+            LastChild(s.buttonBack.transform);
             s.buttonBack.gameObject.AddComponent<UILabel>().text = "Back";
             foreach (UIButton b in new[] { s.loadGameButton, s.loadGameButtonCure, s.loadGameButtonOutbreak, s.deleteGameButton }) b.gameObject.SetActive(false);
         }
@@ -566,8 +565,8 @@ namespace Start
             return c;
         }
 
-        /// <summary>Moves a child to the end of its parent's children, where a reader of the parent's
-        /// labels (last child first) meets it first.</summary>
+        /// <summary>Moves a child to the end of its parent's children, after its siblings, where a
+        /// reader of the parent's labels that starts from the last child meets it first.</summary>
         static void LastChild(Transform child)
         {
             Transform parent = child.parent;

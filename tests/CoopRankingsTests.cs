@@ -34,7 +34,7 @@ namespace Tests
         [Fact]
         public void The_scores_page_steps_its_mode_filter_with_the_arrows_and_asks_for_the_players_own_multiplayer_ranks()
         {
-            string keys = string.Join("\n", "End Up Up Up Up Up Return End Return Home Down Return Down Down Right Right Left".Split(' ')) + "\n";
+            string keys = string.Join("\n", "End Up Up Up Up Up Return End Up Return Home Down Return Down Down Right Right Left".Split(' ')) + "\n";
             (string[] spoken, string errors) = StartProgramRun.Run(keys);
 
             Assert.Contains("Mode, Classic, 2 of 16", spoken);

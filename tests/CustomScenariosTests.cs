@@ -119,6 +119,28 @@ namespace Tests
         }
 
         [Fact]
+        public void A_scenario_whose_icon_is_not_a_png_still_finishes_loading_its_icons()
+        {
+            // A JPEG saved under a .png name: the icon loader refuses it, and the wait for the icons,
+            // which a download waits on before the game starts, still ends.
+            using var s = new WebScene();
+            s.Add<PNGLoader>("PNGLoader");
+            string folder = GameData.TempFolder();
+            try
+            {
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "WebScenarios", "1002", "scenario.txt"), Path.Combine(folder, "scenario.txt"));
+                File.WriteAllBytes(Path.Combine(folder, "photo.png"), new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 });
+                Scenario scenario = Scenario.LoadScenario("1002", false, true, folder);
+                WebScene.Until(() => scenario.iconsLoading == 0);
+                Assert.Empty(scenario.customIcons);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void A_vote_on_the_selected_scenario_is_sent_and_its_new_count_read_back()
         {
             string data = GameData.TempFolder();
@@ -142,7 +164,7 @@ namespace Tests
             {
                 // Help and info, Report; Send while empty; then the e-mail, the description, the category Crash, and Send.
                 var (spoken, received) = Run(data, "Down Down Down Down Down Down Down Down Down Return wait 1 Down Down Down Return wait 1 Down Return wait 1 " +
-                    "End Return a n n At m a i l . o r g Return Up Return i t Space s t o p s Return Up Up Up Up Return Home Return wait 3");
+                    "Down Down Down Return a n n At m a i l . o r g Return Down Return i t Space s t o p s Return Down Down Down Down Return Home Return wait 3");
                 Assert.Contains("Confirmation. Report sent. Thank you. Your report has been sent.. Choices: OK.", spoken);
                 string sent = Assert.Single(received, r => r.StartsWith("POST www.support.example/gamesupport.php "));
                 Assert.StartsWith("POST www.support.example/gamesupport.php email=ann%40mail.org&news=0&cat=Crash&desc=it+stops", sent);

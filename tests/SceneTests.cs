@@ -16,9 +16,9 @@ namespace Tests
         [Fact]
         public void A_speed_run_lists_its_challenges_and_sets_up_the_one_chosen_without_asking_for_a_disease()
         {
-            // New game, Speed run, the second challenge starting with S (Simian Flu), Continue, then on through genes and difficulty.
-            string spoken = Play("Down Return Right Return s s Return Home Down Down Return wait 1 End Return wait 1 End Return wait 1");
-            Assert.Contains("Simian Flu, ", spoken);
+            // New game, Speed run, the first challenge starting with S (Simian Flu, listed in the game's order), Continue, then on through genes and difficulty.
+            string spoken = Play("Down Return Right Return s Return Home Down Down Return wait 1 End Return wait 1 End Return wait 1");
+            Assert.Contains("Simian Flu, 14 of 18", spoken);
             Assert.DoesNotContain("Disease Select", spoken);
             Assert.Contains("Current name: Simian Flu.", spoken);
         }
@@ -27,7 +27,7 @@ namespace Tests
         public void The_statistics_page_lists_the_single_player_rows_at_its_first_open()
         {
             // Leaderboards and statistics, the Statistics tab, Show, then down to the first row.
-            string spoken = Play("Down Down Down Down Down Down Return wait 1 Down Down Down Down Return wait 1 Up Up Return wait 1 Down Down Down Down Down Down Down");
+            string spoken = Play("Down Down Down Down Down Down Return wait 1 Down Down Down Down Down Return wait 1 Up Up Up Return wait 1 Down Down Down Down Down Down Down");
             Assert.Contains("\nPeople infected, 0, 7 of 23\n", spoken);
         }
 

@@ -91,9 +91,8 @@ public class ExportData : IDisposable
 		if (icon == null)
 		{
 			Debug.Log("Can't upload a null user icon");
-			return;
 		}
-		if (!m_userUploadedIcons.ContainsKey(name))
+		else if (!m_userUploadedIcons.ContainsKey(name))
 		{
 			byte[] value = icon.EncodeToPNG();
 			m_userUploadedIcons[name] = value;
@@ -238,6 +237,7 @@ public class ExportData : IDisposable
 			using (MemoryStream serializationStream = new MemoryStream(data))
 			{
 				BinaryFormatter binaryFormatter = new BinaryFormatter();
+				binaryFormatter.Binder = new ScenarioBinder();
 				obj = binaryFormatter.Deserialize(serializationStream);
 			}
 			return obj as ExportData;
@@ -246,6 +246,31 @@ public class ExportData : IDisposable
 		{
 			Debug.LogError("Local File Deserialisation Failed:\n" + message);
 			return null;
+		}
+	}
+
+	/// <summary>Lets a scenario file name only ExportData and the types its fields hold.</summary>
+	private sealed class ScenarioBinder : SerializationBinder
+	{
+		private static readonly Type[] allowed = new Type[]
+		{
+			typeof(ExportData),
+			typeof(VisibilityStatus),
+			typeof(Dictionary<string, string>),
+			typeof(Dictionary<string, byte[]>),
+			typeof(KeyValuePair<string, string>),
+			typeof(KeyValuePair<string, byte[]>),
+			Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]")
+		};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName);
+			if (Array.IndexOf(allowed, type) < 0)
+			{
+				throw new SerializationException("A scenario file cannot hold " + typeName);
+			}
+			return type;
 		}
 	}
 

@@ -115,19 +115,19 @@ public class IGameScreen : MonoBehaviour
 	public virtual void SetActive(bool b)
 	{
 		NGUITools.SetActive(base.gameObject, b);
+		if (this.FocusGroupController != null)
+		{
+			if (b)
+			{
+				CUIManager.instance.PushFocusGroup(this.FocusGroupController);
+			}
+			else if (CUIManager.instance.ActiveFocusGroup == this.FocusGroupController)
+			{
+				CUIManager.instance.PopFocusGroup();
+			}
+		}
 		if (b)
 		{
-			if (this.FocusGroupController != null)
-			{
-				if (b)
-				{
-					CUIManager.instance.PushFocusGroup(this.FocusGroupController);
-				}
-				else if (CUIManager.instance.ActiveFocusGroup == this.FocusGroupController)
-				{
-					CUIManager.instance.PopFocusGroup();
-				}
-			}
 			// A pending reloadHistory makes this activation go back in history instead of showing
 			// sub-screens. The flag is reset first, so this happens once.
 			if (reloadHistory)

@@ -116,7 +116,7 @@ public class MovingAverage
 	{
 		if (this.Sum() != 0f)
 		{
-			return (double)this.value / (double)this.Sum() * 100.0;
+			return (double)(this.Newest() - this.value) / (double)this.value * 100.0;
 		}
 		return 0.0;
 	}

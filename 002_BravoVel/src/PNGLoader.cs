@@ -25,11 +25,12 @@ public class PNGLoader : MonoBehaviour
 
     private IEnumerator CoLocalLoadPNG(string filename, string path, PNGLoader.TextureLoaded callback, int maxWidth = 184, int maxHeight = 184, TextureFormat format = TextureFormat.ARGB32)
     {
-        // The counter rises before the first yield. It falls only when the file is read, so
-        // missing files and read errors leave it raised.
+        // The counter rises before the first yield and falls after it, before the file is
+        // tried, so a missing file or a read error leaves it as it was.
         PNGLoader.iconsLoading++;
         string filepath = Path.Combine(path, filename);
         yield return null;
+        PNGLoader.iconsLoading--;
         try
         {
             // Appends ".png" only when the given name is not found and does not already end with
@@ -42,7 +43,6 @@ public class PNGLoader : MonoBehaviour
             if (File.Exists(filepath))
             {
                 byte[] fileBytes = File.ReadAllBytes(filepath);
-                PNGLoader.iconsLoading--;
                 Texture2D tex = new Texture2D(1, 1);
                 tex.LoadImage(fileBytes);
                 // A bound of -1 disables that dimension's limit. The format must match exactly or

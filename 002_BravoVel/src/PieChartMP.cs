@@ -167,11 +167,9 @@ public class PieChartMP : PieChart {
 					P2InfectedSmall.gameObject.SetActive(factorToPercents[(int)CConstants.PopStat.Dead] < factorToPercents[(int)CConstants.PopStat.Infected2]);
 				}
 			}
-			// Inside the segment loop these are divided by total on every pass, not just once.
-			p1Killed /= total;
-			p2Killed /= total;
-
 			DeadSmall.gameObject.SetActive(false);
 		}
+		p1Killed /= total;
+		p2Killed /= total;
 	}
 }

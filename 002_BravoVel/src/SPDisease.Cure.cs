@@ -702,11 +702,11 @@ public partial class SPDisease : Disease, BravoVel.ITutorial
         vampire.vampireType = Vampire.VampireType.VT_TEAM;
         vampire.currentPosition = null;
         vampire.vampireHealth = 100f;
+        vampire.vampireHealthMax = vampire.vampireHealth;
         if (this.vampHealthIncrease > 0f)
         {
             vampire.vampireHealthMax *= 1.1f;
         }
-        vampire.vampireHealthMax = vampire.vampireHealth;
         Country country = this.hqCountry;
         // Falls back to the first country when there is no headquarters.
         if (country == null)

@@ -122,7 +122,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     if (cn == "UIInput") _screen.AddItem(new AccessibleItem(labelText, ItemRole.TextInput, () => AccessibilityHost.RunNextFrame(() => c.GetType().GetProperty("isSelected")?.SetValue(c, true, null))));
                     else AddButton(labelText, c);
                 }
-                for (int i = 0; i < t.childCount; i++) stack.Push(t.GetChild(i));
+                for (int i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
             }
         }
 
@@ -145,7 +145,7 @@ namespace PlagueIncAccess.Plugin.Binders
             }
             // Otherwise search the children's subtrees for the first UILabel with text.
             var stack = new System.Collections.Generic.Stack<Transform>();
-            for (int i = 0; i < root.childCount; i++) stack.Push(root.GetChild(i));
+            for (int i = root.childCount - 1; i >= 0; i--) stack.Push(root.GetChild(i));
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
@@ -155,7 +155,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     var t1 = lbl.GetType().GetProperty("text")?.GetValue(lbl, null) as string;
                     if (!string.IsNullOrEmpty(t1)) return t1;
                 }
-                for (int i = 0; i < t.childCount; i++) stack.Push(t.GetChild(i));
+                for (int i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
             }
             return null;
         }

@@ -83,8 +83,8 @@ namespace PlagueIncAccess.Plugin.Binders
         private void CollectButtonsBeneath(Transform root, HashSet<object> seen)
         {
             if (root == null) return;
-            // Works as a stack, so the walk is depth-first and siblings come out in reverse child
-            // order; last child first.
+            // Works as a stack, so the walk is depth-first; children are pushed last first, so
+            // siblings come out in child order.
             var queue = new System.Collections.Generic.Stack<Transform>();
             queue.Push(root);
             while (queue.Count > 0)
@@ -110,7 +110,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     _screen.AddItem(new AccessibleItem(label, ItemRole.Button,
                         () => NguiClick.Click(captured)));
                 }
-                for (int i = 0; i < t.childCount; i++) queue.Push(t.GetChild(i));
+                for (int i = t.childCount - 1; i >= 0; i--) queue.Push(t.GetChild(i));
             }
         }
 
@@ -128,7 +128,7 @@ namespace PlagueIncAccess.Plugin.Binders
             }
             // Look through descendants too.
             var queue = new System.Collections.Generic.Stack<Transform>();
-            for (int i = 0; i < root.childCount; i++) queue.Push(root.GetChild(i));
+            for (int i = root.childCount - 1; i >= 0; i--) queue.Push(root.GetChild(i));
             while (queue.Count > 0)
             {
                 Transform t = queue.Pop();
@@ -139,7 +139,7 @@ namespace PlagueIncAccess.Plugin.Binders
                     string x = l.GetType().GetProperty("text")?.GetValue(l, null) as string;
                     if (!string.IsNullOrEmpty(x)) return x;
                 }
-                for (int i = 0; i < t.childCount; i++) queue.Push(t.GetChild(i));
+                for (int i = t.childCount - 1; i >= 0; i--) queue.Push(t.GetChild(i));
             }
             return null;
         }
