@@ -57,8 +57,12 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(data, "Saves", "save4.sav"), save.GetBytes());
             try
             {
-                // Escape; Load; the slot, Enter to arm it and Enter again to abandon the running game.
-                List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 3\nEscape\nDown\nDown\nReturn\nEnd\nReturn\nReturn\n", dataFolder: data).spoken.ToList();
+                // Escape; Save, whose page lists the save before the new slot, and Escape; Load; the slot,
+                // Enter to arm it and Enter again to abandon the running game.
+                List<string> spoken = StartProgramRun.Run(ClassicGame + "wait 3\nEscape\nDown\nReturn\nDown\nDown\nEscape\n" +
+                    "Down\nDown\nReturn\nEnd\nReturn\nReturn\n", dataFolder: data).spoken.ToList();
+                Assert.Contains("Save 4, 1 of 4", spoken);
+                Assert.Contains("New save, 2 of 4", spoken);
                 Assert.Contains("Loading slot 4, Old Pox failed. The game did not start.", spoken);
             }
             finally
