@@ -351,13 +351,10 @@ public class CUIManager : MonoBehaviour
 		if (previous != null && previous != screen)
 		{
 			previous.SetActive(false);
-			// A hidden screen's focus group leaves the stack, wherever it is in it.
+			// Hiding popped the screen's focus group if it was on top; one further down the
+			// stack leaves it here.
 			if (previous.FocusGroupController != null)
 			{
-				if (ActiveFocusGroup == previous.FocusGroupController)
-				{
-					PopFocusGroup();
-				}
 				mFocusStack.Remove(previous.FocusGroupController);
 			}
 		}
